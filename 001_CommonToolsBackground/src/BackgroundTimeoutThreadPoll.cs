@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Common.Tools.Background
+{
+    /// <summary>
+    /// Sleeps before calling PollMethod, so the first call comes one PollPeriod after start.
+    /// </summary>
+    public class BackgroundTimeoutThreadPoll : IBackgroundPoll
+    {
+        private bool _keepGoing;
+        private bool _stopped = true;
+        private Stopwatch _stopWatch;
+        private Thread _thread;
+        private readonly object _threadLock = new object();
+
+        public BackgroundTimeoutThreadPoll(int sleepMs, string name)
+        {
+            this.PollPeriod = sleepMs;
+            this.Name = name;
+            _stopWatch = new Stopwatch();
+        }
+
+        public string Name { get; private set; }
+
+        public bool IsStopped => this._stopped;
+
+        public int PollPeriod { get; set; }
+
+        public Func<bool> PollMethod { get; set; }
+
+        /// <summary>
+        /// Run the poller that will wake up every PollPeriod milliseconds
+        /// </summary>
+        public void StartPolling()
+        {
+            // Runs without the lock, and _stopped only clears once the thread starts, so two quick
+            // calls can each start a thread.
+            if (!_stopped)
+                return;
+            _thread = new Thread(() =>
+            {
+                // Until the thread reaches this line IsStopped still reads true, so StopPolling
+                // called right after start may return at once.
+                _stopped = false;
+                while (_keepGoing)
+                {
+                    // On the first pass the stopwatch reads 0, giving a full PollPeriod delay;
+                    // later passes subtract the previous call's time.
+                    var sleepms = this.PollPeriod - _stopWatch.ElapsedMilliseconds;
+                    if (sleepms > 0)
+                    {
+                        Task.Delay((int)(sleepms)).Wait();
+                    }
+                    _stopWatch.Restart();
+                    this.PollMethod();
+                    _stopWatch.Stop();
+                }
+                this._stopped = true;
+            });
+            _thread.IsBackground = true;
+            _thread.Name = this.Name;
+            _keepGoing = true;
+            _thread.Start();
+        }
+
+        /// <summary>
+        /// Stop the poller thread, blocking until method function has completed.
+        /// </summary>
+        public void StopPolling()
+        {
+            lock (this._threadLock)
+            {
+                _keepGoing = false;
+            }
+            while (!_stopped)
+                Task.Delay(1).Wait();
+        }
+
+        /// <summary>
+        /// Stop poller thread, execution will not block waiting for the polling
+        /// method to return
+        /// </summary>
+        public void StopPollingNoWait()
+        {
+            lock (this._threadLock)
+            {
+                _keepGoing = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TormeVan.Common.Enums
+{
+    public enum MasterDataInitializeState : byte
+    {
+        /// <summary>
+        /// Byte-backed; the default value is Uninitialized.
+        /// </summary>
+        Uninitialized,
+        Initialized
+    }
+}

@@ -1,0 +1,11 @@
+namespace TormeVan.Common.Enums
+{
+    public enum PageDataType
+    {
+        /// <summary>
+        /// Current is 0 and is the default value.
+        /// </summary>
+        Current,
+        Archive
+    }
+}

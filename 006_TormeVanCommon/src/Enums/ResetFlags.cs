@@ -1,0 +1,16 @@
+using System;
+
+namespace TormeVan.Common.Enums
+{
+    /// <summary>
+    /// Powers of two so options combine, e.g. RESTART | EEPROM = 5.
+    /// </summary>
+    [Flags]
+    public enum ResetFlags
+    {
+        NONE = 0,
+        RESTART = 1,
+        NAND = 2,
+        EEPROM = 4,
+    };
+}

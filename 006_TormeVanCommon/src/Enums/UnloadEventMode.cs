@@ -1,0 +1,22 @@
+namespace TormeVan.Common.Enums
+{
+    public enum UnloadEventMode
+    {
+        /// <summary>
+        /// Implicit values from zero in declaration order; Init is the default.
+        /// </summary>
+        Init,
+        Blocked,
+        Hold,
+        Start,
+        Unloading,
+        End,
+        Cancel,
+        Semi_Start,
+        Semi_End,
+        Manual_Start,
+        Manual_Unloading,
+        Manual_End,
+        Manual_Hold
+    }
+}

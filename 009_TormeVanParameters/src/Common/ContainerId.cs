@@ -1,0 +1,34 @@
+namespace TormeVan.Parameters.Common;
+
+/// <summary>
+/// Identifies each kind of parameter container by its ContainerType key.
+/// </summary>
+public enum ContainerId
+{
+    MachineStatus,
+    MerlinWeight,
+    MachineHours,
+    MachineSensors,
+    JoystickControl,
+    MachineControl,
+    ControllerFarmInfo,
+    SetControllerFarmInfo,
+    ModeControl,
+    ModeRefresh,
+    UnloadWeightChangeStatus,
+    SmartFilterResult,
+    WifiSettings,
+    MemoryControl,
+    EepromCrcData,
+    JoystickStatuses,
+    ControllerFileCrc,
+    ControllerDateTime,
+    /// <summary>
+    /// Each value here should map to exactly one container type.
+    /// </summary>
+    Cart,                        // Mapped to CartParameterContainer
+    StoredParameters,
+    Logging,
+    MerlinSettings,
+    UnloadDetected,
+}
