@@ -1,0 +1,65 @@
+// Stand-in for the MR.Gestures package (not served here): the gesture-aware views the apps use
+// (ContentView and ImageButton with Down/Up/DoubleTapped commands, Image with Down/Up events,
+// AbsoluteLayout with Down/Up/Panning events).
+using System.Windows.Input;
+using MR.Gestures.Maui;
+
+namespace MR.Gestures;
+
+public class ContentView : Microsoft.Maui.Controls.ContentView
+{
+    public static readonly BindableProperty DownCommandProperty = Touch.CommandProperty<ContentView>(nameof(DownCommand));
+    public static readonly BindableProperty UpCommandProperty = Touch.CommandProperty<ContentView>(nameof(UpCommand));
+    public static readonly BindableProperty DoubleTappedCommandProperty = Touch.CommandProperty<ContentView>(nameof(DoubleTappedCommand));
+
+    public ICommand DownCommand { get => (ICommand)GetValue(DownCommandProperty); set => SetValue(DownCommandProperty, value); }
+    public ICommand UpCommand { get => (ICommand)GetValue(UpCommandProperty); set => SetValue(UpCommandProperty, value); }
+    public ICommand DoubleTappedCommand { get => (ICommand)GetValue(DoubleTappedCommandProperty); set => SetValue(DoubleTappedCommandProperty, value); }
+
+    public event EventHandler<DownUpEventArgs> Down;
+    public event EventHandler<DownUpEventArgs> Up;
+    public event EventHandler<TapEventArgs> DoubleTapped;
+
+    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, DownCommand, e);
+    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, UpCommand, e);
+    public void OnDoubleTapped(TapEventArgs e) => Touch.Raise(this, DoubleTapped, DoubleTappedCommand, e);
+}
+
+public class ImageButton : Microsoft.Maui.Controls.ImageButton
+{
+    public static readonly BindableProperty DownCommandProperty = Touch.CommandProperty<ImageButton>(nameof(DownCommand));
+    public static readonly BindableProperty UpCommandProperty = Touch.CommandProperty<ImageButton>(nameof(UpCommand));
+    public static readonly BindableProperty DoubleTappedCommandProperty = Touch.CommandProperty<ImageButton>(nameof(DoubleTappedCommand));
+
+    public ICommand DownCommand { get => (ICommand)GetValue(DownCommandProperty); set => SetValue(DownCommandProperty, value); }
+    public ICommand UpCommand { get => (ICommand)GetValue(UpCommandProperty); set => SetValue(UpCommandProperty, value); }
+    public ICommand DoubleTappedCommand { get => (ICommand)GetValue(DoubleTappedCommandProperty); set => SetValue(DoubleTappedCommandProperty, value); }
+
+    public event EventHandler<DownUpEventArgs> Down;
+    public event EventHandler<DownUpEventArgs> Up;
+    public event EventHandler<TapEventArgs> DoubleTapped;
+
+    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, DownCommand, e);
+    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, UpCommand, e);
+    public void OnDoubleTapped(TapEventArgs e) => Touch.Raise(this, DoubleTapped, DoubleTappedCommand, e);
+}
+
+public class Image : Microsoft.Maui.Controls.Image
+{
+    public event EventHandler<DownUpEventArgs> Down;
+    public event EventHandler<DownUpEventArgs> Up;
+
+    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, null, e);
+    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, null, e);
+}
+
+public class AbsoluteLayout : Microsoft.Maui.Controls.AbsoluteLayout
+{
+    public event EventHandler<DownUpEventArgs> Down;
+    public event EventHandler<DownUpEventArgs> Up;
+    public event EventHandler<PanEventArgs> Panning;
+
+    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, null, e);
+    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, null, e);
+    public void OnPanning(PanEventArgs e) => Touch.Raise(this, Panning, null, e);
+}

@@ -1,0 +1,241 @@
+// Stand-in for the phone OS: starts a MAUI app as Android would (dispatcher, platform services, the app's own
+// MauiProgram.CreateMauiApp, its window and lifecycle) and lets a person or a test drive it with typed commands.
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text;
+using Acr.UserDialogs;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Handlers;
+
+namespace PhoneOs;
+
+public static class PhoneHost
+{
+    /// <summary>Starts the app. Pass the app's own method group (MauiProgram.CreateMauiApp): its assembly is the
+    /// installed package that AppInfo reports. The data folder holds the app's files, preferences and secure storage.</summary>
+    public static Phone Start(Func<MauiApp> createApp, string dataFolder) => new(createApp, dataFolder);
+
+    /// <summary>Shows the first screen, then runs one command a line from input until it ends or says quit.</summary>
+    public static void RunConsole(Func<MauiApp> createApp, string dataFolder, TextReader input, TextWriter output)
+    {
+        using var phone = Start(createApp, dataFolder);
+        output.WriteLine(phone.Show());
+        for (string line; (line = input.ReadLine()?.Trim()) != null && line != "quit";)
+            if (line.Length > 0 && !line.StartsWith('#')) output.WriteLine(phone.Run(line));
+        output.WriteLine("> quit");
+    }
+}
+
+/// <summary>A dialog over the app (MAUI's page dialogs, the file picker, Acr.UserDialogs' dialogs): answered by
+/// pressing a button, with typed text for dialogs that take it.</summary>
+public sealed class Dialog(string kind, string title, string message, IReadOnlyList<string> buttons, bool takesText, string text, Func<int, string, bool> answer)
+{
+    public string Kind => kind;
+    public string Title => title;
+    public string Message => message;
+    public IReadOnlyList<string> Buttons => buttons;
+    public bool TakesText => takesText;
+    public string Text => text;
+
+    /// <summary>Presses button N (from 0) with the typed text (null keeps Text); false when the dialog refuses.</summary>
+    public bool Answer(int button, string typed = null) => button >= 0 && button < buttons.Count && answer(button, typed ?? text);
+
+    public override string ToString() =>
+        $"{kind}{(title != null ? $" '{title}'" : "")}{(message != null ? ": " + message : "")}{(takesText ? $" [text: {text}]" : "")}{string.Concat(buttons.Select((b, i) => $" | {i + 1} {b}"))}";
+}
+
+/// <summary>A handler with no native view: it only carries the MauiContext that a platform's handler holds.</summary>
+sealed class NoView : ElementHandler<IElement, object>
+{
+    public NoView(IMauiContext context) : base(new PropertyMapper<IElement, IElementHandler>()) => SetMauiContext(context);
+    protected override object CreatePlatformElement() => new();
+}
+
+public sealed class Phone : IPlatformApplication, IDisposable
+{
+    readonly UiThread _ui;
+    readonly List<string> _notes = new();
+    readonly List<Dialog> _dialogs = new();
+    readonly MauiApp _mauiApp;
+    object _alerts;
+    Screen _screen;
+
+    internal Phone(Func<MauiApp> createApp, string dataFolder)
+    {
+        _ui = new UiThread(e => Note("[crash] " + e));
+        DispatcherProvider.SetCurrent(_ui);
+        // Android's MainThread is the looper's at all times; MAUI's own bridge sets the same during Build.
+        typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)
+            .Invoke(null, new object[] { (Func<bool>)(() => !_ui.IsDispatchRequired), (Action<Action>)(a => _ui.Dispatch(a)) });
+        Platform.Install(this, createApp.Method.DeclaringType?.Assembly ?? Assembly.GetEntryAssembly(), Directory.CreateDirectory(dataFolder).FullName);
+        UserDialogs.Instance = new UserDialogsImpl();
+        _mauiApp = _ui.Invoke(() =>
+        {
+            var mauiApp = createApp();
+            IPlatformApplication.Current = this;
+            Services = mauiApp.Services;
+            Application = Services.GetRequiredService<IApplication>();
+            // As Android does: the application and its window get handlers holding their MauiContexts (the window's
+            // a service scope), so pages made through DI and lookups of services and dispatchers find them.
+            Application.Handler = new NoView(new MauiContext(Services));
+            var windowContext = new MauiContext(Services.CreateScope().ServiceProvider);
+            foreach (var service in windowContext.Services.GetServices<IMauiInitializeScopedService>()) service.Initialize(windowContext.Services);
+            Window = (Window)Application.CreateWindow(new ActivationState(windowContext));
+            Window.Handler = new NoView(windowContext);
+            HookPageDialogs();
+            // A page whose platform view is up is "platform enabled"; until then MAUI holds back its dialogs.
+            Window.DescendantAdded += (_, e) => ShowsOnScreen(e.Element, true);
+            Window.DescendantRemoved += (_, e) => ShowsOnScreen(e.Element, false);
+            Window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page)) _ui.Dispatch(HookPageDialogs); };
+            ((IWindow)Window).Created();
+            ((IWindow)Window).Activated();
+            return mauiApp;
+        });
+        _ui.Settle(TimeSpan.FromSeconds(3));
+    }
+
+    public IServiceProvider Services { get; private set; }
+    public IApplication Application { get; private set; }
+    public Window Window { get; private set; }
+
+    /// <summary>Dialogs open now, the top one last.</summary>
+    public IReadOnlyList<Dialog> Dialogs
+    {
+        get
+        {
+            lock (_dialogs)
+                return _dialogs.Concat(((UserDialogs.Instance as UserDialogsImpl)?.Open ?? []).Select(d =>
+                    new Dialog(d.Kind.ToString(), d.Title, d.Message, d.Buttons, d.TakesText, d.Text, d.Answer))).ToList();
+        }
+    }
+
+    /// <summary>Runs test code on the UI thread.</summary>
+    public T OnUi<T>(Func<T> func) => _ui.Invoke(func);
+
+    /// <summary>The current screen as numbered text, after any notes (opened links, crashes) since the last output.</summary>
+    public string Show() => TakeNotes() + _ui.Invoke(() => (_screen = Screen.Of(this, Dialogs)).Text);
+
+    /// <summary>Runs one command (tap N, type N text, pick N row, toggle N, press N, release N, answer X, back,
+    /// flyout, open N|route, show, wait seconds) and returns it echoed with its output.</summary>
+    public string Run(string command)
+    {
+        var parts = command.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        string verb = parts[0], rest = command.Trim()[verb.Length..].Trim();
+        string said;
+        try
+        {
+            said = verb switch
+            {
+                "show" => null,
+                "wait" => Wait(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)),
+                "answer" => Answer(rest),
+                "flyout" => _ui.Invoke(() => Screen.Flyout(RootShell())),
+                "open" => Await(_ui.Invoke(() => int.TryParse(rest, out int n)
+                    ? ((IShellController)RootShell()).OnFlyoutItemSelectedAsync(Screen.FlyoutItems(RootShell())[n - 1])
+                    : RootShell().GoToAsync(rest))),
+                "back" => _ui.Invoke(() => ((IWindow)Window).BackButtonClicked() ? null : "(nothing took back: the app would close)"),
+                _ => Await(_ui.Invoke(() => (_screen ?? Screen.Of(this, Dialogs)).Act(verb, parts.Length > 1 ? int.Parse(parts[1]) : 0, parts.Length > 2 ? parts[2] : ""))),
+            };
+        }
+        catch (Exception e) { said = "? " + (e is TargetInvocationException t ? t.InnerException : e).Message; }
+        _ui.Settle(TimeSpan.FromSeconds(3));
+        return "> " + command + "\n" + (said == null ? "" : said + "\n") + (verb == "flyout" ? TakeNotes() : Show());
+    }
+
+    static void ShowsOnScreen(Element e, bool on)
+    {
+        if (e is Page page and not (Shell or NavigationPage or FlyoutPage or MultiPage<Page>)) page.IsPlatformEnabled = on;
+    }
+
+    Shell RootShell() => Window.Page as Shell ?? throw new InvalidOperationException("the app has no Shell");
+
+    string Wait(double seconds)
+    {
+        Thread.Sleep(TimeSpan.FromSeconds(seconds));
+        return null;
+    }
+
+    string Await(object result)
+    {
+        if (result is Task task && !task.Wait(TimeSpan.FromSeconds(3))) return null;
+        return (result as Task)?.Exception?.InnerException?.Message ?? result as string;
+    }
+
+    string Answer(string answer)
+    {
+        var d = Dialogs.LastOrDefault(x => x.Buttons.Count > 0) ?? throw new InvalidOperationException("no dialog is open");
+        int i = d.Buttons.ToList().FindIndex(b => string.Equals(b, answer, StringComparison.OrdinalIgnoreCase));
+        if (i < 0 && !d.TakesText) i = int.TryParse(answer, out int n) ? n - 1 : throw new InvalidOperationException("no such answer: " + answer);
+        return _ui.Invoke(() => d.Answer(Math.Max(i, 0), i < 0 ? answer : null)) ? null : "? the dialog refused that answer";
+    }
+
+    /// <summary>Opens a dialog and waits for a button (its index) and the text typed (dialogs that take text).</summary>
+    internal Task<(int Button, string Text)> Ask(string kind, string title, string message, IEnumerable<string> buttons, bool takesText = false, string text = null)
+    {
+        var done = new TaskCompletionSource<(int, string)>(TaskCreationOptions.RunContinuationsAsynchronously);
+        Dialog dialog = null;
+        dialog = new Dialog(kind, title, message, buttons.Where(b => b != null).ToList(), takesText, text, (i, typed) =>
+        {
+            lock (_dialogs) _dialogs.Remove(dialog);
+            return done.TrySetResult((i, typed));
+        });
+        lock (_dialogs) _dialogs.Add(dialog);
+        return done.Task;
+    }
+
+    internal void Note(string line) { lock (_notes) _notes.Add(line); }
+
+    string TakeNotes()
+    {
+        lock (_notes)
+        {
+            var text = new StringBuilder().AppendJoin("", _notes.Select(n => n + "\n")).ToString();
+            _notes.Clear();
+            return text;
+        }
+    }
+
+    /// <summary>Page.DisplayAlert/ActionSheet/Prompt reach the window's internal AlertManager, which hands them to a
+    /// subscription that a platform's window handler sets up. With no handler, the host puts MAUI's own delegate
+    /// subscription there (as the keyed DisplayAlert services would), with its handlers opening host dialogs.</summary>
+    internal void HookPageDialogs()
+    {
+        var manager = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Window);
+        var field = manager.GetType().GetField("_subscription", BindingFlags.Instance | BindingFlags.NonPublic);
+        if (field == null || field.GetValue(manager) != null) return;
+        if (_alerts == null)
+        {
+            var asm = typeof(Window).Assembly;
+            var subscription = asm.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription");
+            var fallback = Expression.Lambda(typeof(Func<>).MakeGenericType(subscription),
+                Expression.New(asm.GetType("Microsoft.Maui.Controls.Platform.AlertManager+AlertRequestHelper"))).Compile();
+            Func<Page, AlertArguments, Task<bool>> alert = async (_, a) =>
+                (await Ask("Alert", a.Title, a.Message, new[] { a.Accept, a.Cancel })).Button == 0 && a.Accept != null;
+            Func<Page, ActionSheetArguments, Task<string>> sheet = async (_, a) =>
+            {
+                var buttons = new[] { a.Destruction }.Concat(a.Buttons).Append(a.Cancel).Where(b => b != null).ToList();
+                return buttons[(await Ask("ActionSheet", a.Title, null, buttons)).Button];
+            };
+            Func<Page, PromptArguments, Task<string>> prompt = async (_, a) =>
+                await Ask("Prompt", a.Title, a.Message, new[] { a.Accept, a.Cancel }, true, a.InitialValue) is var r && r.Button == 0 ? r.Text : null;
+            _alerts = Activator.CreateInstance(asm.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription"), alert, sheet, prompt, fallback);
+        }
+        field.SetValue(manager, _alerts);
+    }
+
+    public void Dispose()
+    {
+        _ui.Invoke(() =>
+        {
+            IWindow window = Window;
+            window.Deactivated();
+            window.Stopped();
+            window.Destroying();
+            return 0;
+        });
+        _ui.Stop();
+        _mauiApp.Dispose();
+        DispatcherProvider.SetCurrent(null);
+    }
+}
