@@ -1,0 +1,24 @@
+// A plain stand-in for the controller device: serves the RenviRio packets on 127.0.0.1.
+// Usage: ControllerStandIn [port (default 2000)] [values file: commands as typed on the console]
+// Console commands: set ID VALUE, show ID, device FIELD VALUE (see ControllerServer.Execute).
+using ControllerStandIn;
+
+var server = new ControllerServer(args.Length > 0 ? int.Parse(args[0]) : 2000);
+if (args.Length > 1)
+{
+    foreach (var line in File.ReadLines(args[1]))
+        server.Execute(line);
+}
+
+server.Start();
+Console.WriteLine($"Controller stand-in listening on 127.0.0.1:{server.Port}");
+string command;
+while ((command = Console.ReadLine()) != null)
+{
+    var answer = server.Execute(command);
+    if (answer != null)
+        Console.WriteLine(answer);
+}
+
+// End of input does not end the stand-in: it serves until it is killed.
+Thread.Sleep(Timeout.Infinite);
