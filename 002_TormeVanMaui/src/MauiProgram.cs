@@ -34,7 +34,7 @@ using TormeVan.Core.Operations.Uef;
 using TormeVan.Core.OAuthProviders;
 using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Core.Services;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Parameters.Common;
 using TormeVan.Parameters.MasterdataFileCrc;
 using TormeVan.Parameters.ControllerDateTime;

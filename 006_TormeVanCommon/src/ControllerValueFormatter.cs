@@ -110,11 +110,11 @@ namespace TormeVan.Common
             // throws.
             switch (UnitSettings.Current.DensityUnit)
             {
-                case DensityUnit.lb_bu:
-                case DensityUnit.lb_ft3:
+                case DensityUnit.PoundsPerBushel:
+                case DensityUnit.PoundsPerCubicMeter:
                     return Math.Round(density, 1);
-                case DensityUnit.kg_m3:
-                case DensityUnit.kg_m3_V:
+                case DensityUnit.KgPerBushel:
+                case DensityUnit.KgPerCubicMeter:
                     return Math.Round(density, 3);
             }
 

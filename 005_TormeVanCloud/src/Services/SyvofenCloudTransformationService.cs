@@ -18,7 +18,7 @@ using TormeVan.Core.Services;
 using TormeVan.Core.Services.Management;
 using TormeVan.Extensions;
 using TormeVan.Farm;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.PendingOperations;

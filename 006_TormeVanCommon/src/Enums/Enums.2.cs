@@ -1,14 +1,5 @@
 namespace TormeVan.Common.Enums
 {
-    public enum SortMethod
-    {
-        None, Name,
-        Client, Farm, Field,
-        Date,
-        Bin, Truck,
-        Incoming, Outgoing,
-        LastModifiedDate
-    }
     public enum FieldsTabSelection
     {
         Clients, Farms, Fields
@@ -29,31 +20,21 @@ namespace TormeVan.Common.Enums
         Aggressive = 10000,
     }
 
-    public enum VolumeUnit
-    {
-        /// <summary>
-        /// Order matters: bu is the default zero value and the converters' fallback.
-        /// </summary>
-        bu, m3
-    }
-
     public enum AreaUnit
     {
         ac, ha
     }
     public enum BinTransferFilterMode
     {
-        All, Incoming, Outgoing
+        All, Incoming, Outgoing,
+
+        // Other names the callers use for the same modes.
+        ALL_TRANSFERS = All, GROWERS = Incoming, JACK_LEG = Outgoing
     }
 
     public enum DensityUnit
     {
         PoundsPerBushel, KgPerBushel, PoundsPerCubicMeter, KgPerCubicMeter
-    }
-
-    public enum ProductFilterStrength
-    {
-        None, Light, Moderate, Heavy, Leaden
     }
 
     public enum DisplayType : int

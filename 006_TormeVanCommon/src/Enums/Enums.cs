@@ -24,6 +24,12 @@ namespace TormeVan.Common.Enums
         Open = 0,
         Archiving,
         Archived,
+
+        // Other names the callers use: an archive is Closed while its files are being written
+        // and Complete (Valid to read) once the active data has been cleared.
+        Closed = Archiving,
+        Complete = Archived,
+        Valid = Archived,
     }
 
     public enum ButtonState: byte
@@ -113,7 +119,12 @@ namespace TormeVan.Common.Enums
     {
         Unknown = 0,
         In,
-        Out
+        Out,
+
+        // Other names the callers use: grower transfers come into the bin, jack-leg transfers
+        // go out of it.
+        GROWER = In,
+        JACK_LEG = Out,
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.PendingOperations;
 using TormeVan.Farm.TransferOperations;
 using TormeVan.Farm.UefOperations;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Parameters.CurrentControllerFarmInfo;
 
 namespace TormeVan.Core.Master

@@ -7,7 +7,7 @@ using TormeVan.Common.SavedProperties;
 using TormeVan.Core.FileIO;
 using TormeVan.Core.Master;
 using TormeVan.Core.ModeManager;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Parameters.MemoryControl;
 using System;
 using System.IO;

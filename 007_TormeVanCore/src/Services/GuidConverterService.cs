@@ -6,7 +6,7 @@ using TormeVan.Core.Archives.Services;
 using TormeVan.Core.Master;
 using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Farm.FarmObjects;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using Newtonsoft.Json;
 using Common.Logging;
 using Common.Tools;

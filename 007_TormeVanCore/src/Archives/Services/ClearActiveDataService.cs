@@ -5,7 +5,7 @@ using TormeVan.Core.FileIO;
 using TormeVan.Core.Master;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmObjects.Raw;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Parameters.CurrentControllerFarmInfo;
 using System;
 using System.IO;

@@ -13,7 +13,7 @@ using EConstants = TormeVan.Common.EConstants;
 using TormeVan.Common.Services;
 using TormeVan.Farm.FarmObjects;
 
-namespace TormeVan.FarmObjects
+namespace TormeVan.Farm.FarmObjects
 {
     /// <summary>
     /// SkipConstructor means instances read from file never run the constructor, so their logger

@@ -1,7 +1,7 @@
 using TormeVan.Farm.FarmObjects;
 using System.ComponentModel;
 
-namespace TormeVan.FarmObjects
+namespace TormeVan.Farm.FarmObjects
 {
     /// <summary>
     /// Holds the current crop, field, truck, bin and offset, and raises PropertyChanged when they

@@ -15,7 +15,7 @@ using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.PendingOperations;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using RenviRio.Communication;
 
 namespace TormeVan.Maui.Features.BinOperations.Pages

@@ -5,7 +5,7 @@ using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Maui.Utils.Services;
 using TormeVan.Common;
 using TormeVan.Common.SavedProperties;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Parameters.MachineControl;
 using TormeVan.Parameters.MachineStatus;
 using TormeVan.Parameters.Merlin;

@@ -6,7 +6,7 @@ using TormeVan.Cloud.Models;
 using TormeVan.Cloud.Services;
 using TormeVan.Common;
 using TormeVan.Core.Services;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Maui.Utils.Mvvm;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.PendingOperations;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;

@@ -5,7 +5,7 @@ using TormeVan.Maui.Utils.Navigation;
 using TormeVan.Common.Enums;
 using RenviRio.Communication;
 using Microsoft.Maui.Layouts;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Maui.Utils.Mvvm;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 

@@ -50,14 +50,14 @@ public partial class ClientFormPageViewModel : BasePageViewModel
     private IPendingOperationManager _pendingOperationManager;
     private TormeVan.Core.Master.IMasterDataManager _masterDataManager;
     private bool IsClientValid => TempClient != null && Verify.Name(TempClient.Name);
-    private TormeVan.FarmObjects.IActiveFarmObjects _activeFarmObjects;
+    private TormeVan.Farm.FarmObjects.IActiveFarmObjects _activeFarmObjects;
 
     public ClientFormPageViewModel(
         Common.Tools.ILogProvider logProvider,
         IUserDialogs userDialogs,
         IPendingOperationManager pendingOperationManager,
         TormeVan.Core.Master.IMasterDataManager masterDataManager,
-        TormeVan.FarmObjects.IActiveFarmObjects activeFarmObjects,
+        TormeVan.Farm.FarmObjects.IActiveFarmObjects activeFarmObjects,
         BasePageService basePageService,
         IOperationModeManager operationModeManager
     )

@@ -13,7 +13,7 @@ using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.PendingOperations;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 
 using Acr.UserDialogs;
 

@@ -6,7 +6,7 @@ using TormeVan.Common;
 using TormeVan.Core.Master;
 using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using Common.Logging;
 using Common.Tools;
 

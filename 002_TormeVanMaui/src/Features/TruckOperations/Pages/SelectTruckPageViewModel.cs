@@ -18,7 +18,7 @@ using TormeVan.Core.Master;
 using TormeVan.Core.Services;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmOperations;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using Microsoft.Maui.ApplicationModel;
 
 namespace TormeVan.Maui.Features.TruckOperations.Pages;

@@ -12,7 +12,7 @@ using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.PendingOperations;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 using TormeVan.Maui.Features.TruckOperations.Enums;
 using TormeVan.Maui.Features.TruckOperations.Models;
 using TormeVan.Maui.Utils.Mvvm;

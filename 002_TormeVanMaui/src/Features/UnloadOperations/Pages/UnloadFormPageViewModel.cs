@@ -23,7 +23,7 @@ using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.PendingOperations;
 using TormeVan.Farm.UefOperations;
-using TormeVan.FarmObjects;
+using TormeVan.Farm.FarmObjects;
 
 namespace TormeVan.Maui.Features.UnloadOperations.Pages;
 
