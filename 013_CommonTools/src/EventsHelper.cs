@@ -14,5 +14,13 @@ namespace Common.Tools
             foreach (var sink in del.GetInvocationList())
                 sink.DynamicInvoke(sender, e);
         }
+
+        /// <summary>
+        /// Raises an event of EventHandler&lt;T&gt; (no subscribers, nothing happens).
+        /// </summary>
+        public static void Fire<T>(this EventHandler<T> handler, object sender, T e)
+        {
+            handler?.Invoke(sender, e);
+        }
     }
 }

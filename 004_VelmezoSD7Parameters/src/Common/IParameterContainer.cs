@@ -23,6 +23,13 @@ namespace Velmezo.SD7.Parameters.Common
         Error = 6,
 
         File = 7,
+
+        // The names the app looks the containers up by.
+        MainScreen = UserInput,
+
+        Diagnostics = Diagnostic,
+
+        Preset = UserPreset,
     }
 
     public interface IParameterContainer

@@ -10,5 +10,10 @@ namespace Velmezo.SD7.Parameters.Common
         Low = 1,
         High = 2,
         Always = 3,
+
+        /// <summary>
+        /// The name the app's poller uses for Always: read at the high and at the low rate.
+        /// </summary>
+        Both = Always,
     }
 }

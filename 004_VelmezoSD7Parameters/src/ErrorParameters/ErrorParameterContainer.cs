@@ -3,7 +3,6 @@ using System.Linq;
 using Common.Tools;
 using Velmezo.SD7.Parameters.Common;
 using Velmezo.SD7.Parameters.Enums;
-using Velmezo.SD7.Parameters.Sink;
 using RenviRio.Communication;
 using RenviRio.Protocol;
 

@@ -5,7 +5,6 @@ using Common.Tools;
 using CommunityToolkit.Mvvm.Input;
 using Velmezo.SD7.Parameters.Common;
 using Velmezo.SD7.Parameters.Enums;
-using Velmezo.SD7.Parameters.ParameterFilters;
 using RenviRio.Communication;
 using RenviRio.Protocol;
 

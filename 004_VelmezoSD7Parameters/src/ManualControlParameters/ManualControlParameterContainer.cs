@@ -277,10 +277,11 @@ namespace Velmezo.SD7.Parameters.ManualControlParameters
                 ParameterId.latch_output__latch_manual_open,
                 "LatchManualOpen",
                 0);
-            // The duty cycle uses the PercentChar type and is read through GetDecimalValue like
+            // The duty cycle is a Uint16, as the restricted container defines the same id (the
+            // factory allows one definition per id), and is read through GetDecimalValue like
             // the other numeric values.
             _latchDutyCycleParameter = ParameterFactory.NumParam(
-                ParameterType.PercentChar,
+                ParameterType.Uint16,
                 ParameterId.latch_output__max_output_duty_cycle,
                 "LatchDutyCycle",
                 1);

@@ -228,12 +228,12 @@ public class RestrictedParameterContainer : ParameterContainer, IRestrictedParam
         _rightWheelMaxDutyCycleParameter = ParameterFactory.NumParam(ParameterType.Uint16, ParameterId.right_wheel_output__max_output_duty_cycle, "RightWheelMaxDutyCycle", 1);
         _leftWingTimeoutParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.left_wing_sensor__timeout, "LeftWingTimeout", 3, "seconds");
         _leftWingAngleDeltaToleranceParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.left_wing_sensor__angle_delta_tolerance, "LeftWingAngleDeltaTolerance", 1, "°");
-        _leftWingMinAngleParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.left_wing_sensor__min_angle, "LeftWingMinAngle", 1);
-        _leftWingMaxAngleParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.left_wing_sensor__max_angle, "LeftWingMaxAngle", 1);
+        _leftWingMinAngleParameter = ParameterFactory.NumParam(ParameterType.SquareRoot, ParameterId.left_wing_sensor__min_angle, "LeftWingMinAngle", 1);
+        _leftWingMaxAngleParameter = ParameterFactory.NumParam(ParameterType.SquareRoot, ParameterId.left_wing_sensor__max_angle, "LeftWingMaxAngle", 1);
         _rightWingTimeoutParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.right_wing_sensor__timeout, "RightWingTimeout", 3, "seconds");
         _rightWingAngleDeltaToleranceParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.right_wing_sensor__angle_delta_tolerance, "RightWingAngleDeltaTolerance", 1, "°");
-        _rightWingMinAngleParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.right_wing_sensor__min_angle, "RightWingMinAngle", 1);
-        _rightWingMaxAngleParameter = ParameterFactory.NumParam(ParameterType.Uint8, ParameterId.right_wing_sensor__max_angle, "RightWingMaxAngle", 1);
+        _rightWingMinAngleParameter = ParameterFactory.NumParam(ParameterType.SquareRoot, ParameterId.right_wing_sensor__min_angle, "RightWingMinAngle", 1);
+        _rightWingMaxAngleParameter = ParameterFactory.NumParam(ParameterType.SquareRoot, ParameterId.right_wing_sensor__max_angle, "RightWingMaxAngle", 1);
         // Signed Int16, unlike the other settings, because over-steer is stored relative and so
         // can be negative.
         _relativeOverSteerParameter = ParameterFactory.NumParam(ParameterType.Int16, ParameterId.steering_control__relative_over_steer, "RelativeOverSteer", 1);
