@@ -1,11 +1,13 @@
 // A plain stand-in for the controller device (the farm-machine controller the apps reach over
 // Wi-Fi): a TCP server on 127.0.0.1 that speaks the RenviRio library's own packets. It keeps a
 // table of parameter values by id, answers device-information and parameter reads, stores
-// parameter writes, and takes typed commands. It computes nothing a machine would.
+// parameter writes, keeps a folder as its file system (ControllerFiles), takes firmware, and
+// takes typed commands. It computes nothing a machine would.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using RenviRio.FileOperations.Transactions;
 using RenviRio.Parameters;
 using RenviRio.Protocol;
 using RenviRio.Protocol.Messages;
@@ -21,12 +23,15 @@ namespace ControllerStandIn
         private readonly ConcurrentDictionary<ushort, byte[]> _values = new ConcurrentDictionary<ushort, byte[]>();
         private readonly TcpListener _listener;
         private readonly List<TcpClient> _clients = new List<TcpClient>();
+        private readonly ControllerFiles _files;
 
         /// <summary>
-        /// Port 0 takes a free port; Port tells which after Start.
+        /// Port 0 takes a free port; Port tells which after Start. filesFolder is the controller's
+        /// file system (made if missing); without it, file and reprogramming requests fail.
         /// </summary>
-        public ControllerServer(int port)
+        public ControllerServer(int port, string filesFolder = null)
         {
+            _files = new ControllerFiles(filesFolder);
             _listener = new TcpListener(IPAddress.Loopback, port);
             foreach (var id in Enum.GetValues<Sd7Id>().Select(i => (int)i).Concat(Enum.GetValues<TormeVanId>().Select(i => (int)i)))
             {
@@ -40,6 +45,11 @@ namespace ControllerStandIn
         /// What the stand-in answers to a device-information request.
         /// </summary>
         public DeviceInformation Identity { get; } = new DeviceInformation { DeviceName = "ControllerStandIn", SerialNumber = "0" };
+
+        /// <summary>
+        /// While true the stand-in keeps its links but answers nothing.
+        /// </summary>
+        public bool Muted { get; set; }
 
         public void Start()
         {
@@ -70,7 +80,8 @@ namespace ControllerStandIn
         /// Runs one command and returns its answer:
         /// set ID VALUE (VALUE: a whole number, the raw wire value, in the width the id already
         /// has or 4 bytes; 0x followed by hex bytes; or text, stored NUL-terminated),
-        /// show ID, device name|serial|part|platform|version VALUE. ID is a number or an id name.
+        /// show ID, device name|serial|part|platform|version VALUE, mute on|off. ID is a number or
+        /// an id name.
         /// Empty lines and lines starting with # give null.
         /// </summary>
         public string Execute(string line)
@@ -87,8 +98,11 @@ namespace ControllerStandIn
                     return Show(id);
                 case "device" when parts.Length == 3:
                     return SetIdentity(parts[1], parts[2]);
+                case "mute" when parts.Length == 2:
+                    Muted = parts[1] == "on";
+                    return Muted ? "muted" : "answering";
                 default:
-                    return "commands: set ID VALUE | show ID | device name|serial|part|platform|version VALUE";
+                    return "commands: set ID VALUE | show ID | device name|serial|part|platform|version VALUE | mute on|off";
             }
         }
 
@@ -169,14 +183,17 @@ namespace ControllerStandIn
             {
                 var stream = client.GetStream();
                 int count;
-                while ((count = stream.Read(buffer)) > 0)
+                var restart = false;
+                while (!restart && (count = stream.Read(buffer)) > 0)
                 {
                     for (var i = 0; i < count; i++)
                     {
                         var packet = reader.Push(buffer[i]);
-                        var answer = packet is { CrcValid: true } ? Answer(packet) : null;
+                        var answer = packet is { CrcValid: true } && !Muted ? Answer(packet) : null;
                         if (answer != null)
                             stream.Write(answer.Bytes);
+                        // With a new image the controller restarts: it drops the link.
+                        restart |= answer is { Type: PacketType.ReprogramFinalizeResult } && answer.Payload[0] == 0;
                     }
                 }
             }
@@ -217,6 +234,16 @@ namespace ControllerStandIn
 
                     set.CompletePacket();
                     return set.Packet;
+                case PacketType.FileList:
+                case PacketType.FileRead:
+                case PacketType.FileWrite:
+                case PacketType.FileDelete:
+                case PacketType.ReprogramStart:
+                case PacketType.ReprogramErase:
+                case PacketType.ReprogramData:
+                case PacketType.ReprogramFinalize:
+                    var fileRequest = TransactionRequest.FromPacket(request);
+                    return fileRequest == null ? null : _files.Answer(fileRequest, Identity).ToPacket(request.Address);
                 default:
                     return null;
             }

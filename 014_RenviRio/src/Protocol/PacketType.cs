@@ -13,6 +13,26 @@ namespace RenviRio.Protocol
         SetParamResult = 0x13,
         ParamExtRd = 0x14,
         ParamExtRdResult = 0x15,
+
+        // The controller's file system (RenviRio.FileOperations).
+        FileList = 0x20,
+        FileListResult = 0x21,
+        FileRead = 0x22,
+        FileReadResult = 0x23,
+        FileWrite = 0x24,
+        FileWriteResult = 0x25,
+        FileDelete = 0x26,
+        FileDeleteResult = 0x27,
+
+        // Firmware reprogramming (RenviRio.Reprogramming), in the order a run sends them.
+        ReprogramStart = 0x30,
+        ReprogramStartResult = 0x31,
+        ReprogramErase = 0x32,
+        ReprogramEraseResult = 0x33,
+        ReprogramData = 0x34,
+        ReprogramDataResult = 0x35,
+        ReprogramFinalize = 0x36,
+        ReprogramFinalizeResult = 0x37,
     }
 
     /// <summary>
