@@ -1,4 +1,3 @@
-using DataTransfer.Lib.Helper;
 using RenviRio.FileOperations;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Storage;

@@ -1,11 +1,9 @@
 using Acr.UserDialogs;
 using CommunityToolkit.Maui;
 using Velmezo.SD7.App.Maui.Features.Dashboard.Models.Faults;
-using Velmezo.SD7.App.Maui.Features.Settings.Views.Calibration;
-using Velmezo.SD7.App.Maui.Features.Settings.Views.Diagnostics;
-using Velmezo.SD7.App.Maui.Features.Settings.Views.ManualControl;
-using Velmezo.SD7.App.Maui.Features.Settings.Views.Restricted;
+#if ANDROID
 using Velmezo.SD7.App.Maui.Platforms.Android;
+#endif
 using Velmezo.SD7.App.Maui.Utils.Email;
 using Velmezo.SD7.App.Maui.Utils.LogProviders;
 using Velmezo.SD7.App.Maui.Utils.Services;
@@ -29,8 +27,10 @@ using Common.Logging;
 using Common.Tools;
 using Common.Tools.Background;
 using CsvHelper;
+#if ANDROID
 using Android.Runtime;
 using Android.App;
+#endif
 
 namespace Velmezo.SD7.App.Maui;
 
@@ -39,7 +39,9 @@ public static class MauiProgram
 	private static IFormsDevice? _deviceWrapper;
 	public static MauiApp CreateMauiApp()
 	{
+#if ANDROID
 		UserDialogs.Init(()=> Microsoft.Maui.ApplicationModel.Platform.CurrentActivity);
+#endif
         MauiAppBuilder builder = MauiApp.CreateBuilder();
 		builder
 			.UseMauiApp<App>()
@@ -57,7 +59,9 @@ public static class MauiProgram
 			})
 			.ConfigureMauiHandlers(handlers =>
 			{
+#if ANDROID
 				handlers.AddHandler<Shell, CustomShellRenderer>();
+#endif
 			});
 		builder.RegisterServices().RegisterPages();
         return builder.Build();
@@ -80,27 +84,42 @@ public static class MauiProgram
 		var serilogProvider = new SeriLogProvider("App_Logs");
 		// Logs go under the app's external files directory in Velmezo_SD7/App_Logs; this replaces
 		// the provider built on the line above, so only this one is registered and used.
+#if ANDROID
 		serilogProvider = new SeriLogProvider(Path.Combine(Android.App.Application.Context.GetExternalFilesDir(null).AbsolutePath, "Velmezo_SD7", "App_Logs"));
 		builder.Services.AddSingleton((ILogProvider)serilogProvider);
 		builder.Services.AddSingleton<ILocalFileIO>(new LocalFileIO(Android.App.Application.Context.GetExternalFilesDir(null).AbsolutePath));
+#else
+		// Elsewhere the app's own data folder takes the place of the external files directory.
+		serilogProvider = new SeriLogProvider(Path.Combine(FileSystem.AppDataDirectory, "Velmezo_SD7", "App_Logs"));
+		builder.Services.AddSingleton((ILogProvider)serilogProvider);
+		builder.Services.AddSingleton<ILocalFileIO>(new LocalFileIO(FileSystem.AppDataDirectory));
+#endif
 		builder.Services.AddSingleton<IUserDialogs>(UserDialogs.Instance);
 		var logger = serilogProvider.GetLogger<App>();
         // On a crash the error is logged and the log is flushed before the process can go down.
         // Marking it handled keeps the Android runtime from treating the exception as fatal.
+#if ANDROID
         AndroidEnvironment.UnhandledExceptionRaiser += (s, e) =>
 		{
             logger.Error("Crash", e.Exception);
 			serilogProvider.CloseAndFlush();
             e.Handled = true;
         };
-		// The controller is reached only at this fixed address and port on the local Wi-Fi link,
-		// with a 4000 ms timeout per connection attempt.
+#else
+		AppDomain.CurrentDomain.UnhandledException += (s, e) =>
+		{
+			logger.Error("Crash", e.ExceptionObject as Exception);
+			serilogProvider.CloseAndFlush();
+		};
+#endif
+		// The controller is reached at this address and port on the local Wi-Fi link (settings whose
+		// defaults are the controller's fixed address), with a 4000 ms timeout per connection attempt.
 		var addresses = new List<TcpDeviceConnectionInfo>
 		{
 			new TcpDeviceConnectionInfo()
 			{
-				Address = "192.168.5.1",
-				Port = 2000,
+				Address = Preferences.Default.Get("ControllerAddress", "192.168.5.1"),
+				Port = Preferences.Default.Get("ControllerPort", 2000),
 				Timeout = TimeSpan.FromMilliseconds(4000)
 			}
 		};

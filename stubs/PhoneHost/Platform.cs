@@ -1,7 +1,8 @@
 // Stand-in for the phone OS: the platform services that plain net10.0 lacks (Essentials' Preferences,
 // SecureStorage, FileSystem, AppInfo, DeviceInfo, DeviceDisplay, Connectivity, Launcher, Browser, Share,
-// FilePicker, HapticFeedback), file-backed under the app's data folder and installed through Essentials'
+// FilePicker, HapticFeedback, named font sizes), file-backed under the app's data folder and installed through Essentials'
 // own internal SetDefault/SetCurrent seams, as a platform's implementation would be.
+#pragma warning disable CS0612 // named font sizes are obsolete in MAUI 10, yet the apps' XAML still names them
 using System.Globalization;
 using System.Net.NetworkInformation;
 using System.Reflection;
@@ -31,6 +32,8 @@ static class Platform
         Set(typeof(Share), new Opener(phone));
         Set(typeof(HapticFeedback), new Opener(phone));
         Set(typeof(FilePicker), new Picker(phone, Path.Combine(dataFolder, "Download")));
+        // Named font sizes (FontSize="Title"), which a platform registers as a dependency service.
+        Microsoft.Maui.Controls.DependencyService.RegisterSingleton<Microsoft.Maui.Controls.Internals.IFontNamedSizeService>(new NamedSizes());
         // VersionTracking's own implementation works once Preferences and AppInfo are in; drop one made earlier.
         Set(typeof(VersionTracking), null);
     }
@@ -166,6 +169,16 @@ static class Platform
         public Task RequestAsync(ShareMultipleFilesRequest request) => Open($"[share] {request.Title}: {string.Join(", ", request.Files.Select(f => f.FullPath))}");
         public bool IsSupported => true;
         public void Perform(HapticFeedbackType type) => phone.Note("[vibrate] " + type);
+    }
+
+    /// <summary>Android's sizes in device-independent units.</summary>
+    sealed class NamedSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10, NamedSize.Small or NamedSize.Default => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
+            NamedSize.Body or NamedSize.Subtitle => 16, NamedSize.Caption => 12, NamedSize.Header => 96, NamedSize.Title => 24, _ => 14,
+        };
     }
 
     /// <summary>The system file picker: a dialog listing the files in the phone's Download folder.</summary>

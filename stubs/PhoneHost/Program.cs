@@ -7,7 +7,7 @@ static class Program
     // Each app's own MauiProgram.CreateMauiApp, passed as a method group (its assembly is the installed package).
     static readonly Dictionary<string, Func<MauiApp>> Apps = new()
     {
-        ["sd7"] = NotInBuild("sd7"),
+        ["sd7"] = Velmezo.SD7.App.Maui.MauiProgram.CreateMauiApp,
         ["tormevan"] = NotInBuild("tormevan"),
     };
 

@@ -27,7 +27,7 @@ sealed class Screen
         if (page != null)
         {
             foreach (var item in page.ToolbarItems) screen.Add(item, "", "Toolbar: " + item.Text);
-            if (Shell.GetTitleView(page) is View title) screen.Walk(title, "");
+            if ((Shell.GetTitleView(page) ?? (window.Page is Shell s ? Shell.GetTitleView(s) : null)) is View title) screen.Walk(title, "");
             screen.Walk(page, "");
         }
         foreach (var d in dialogs) screen._text.AppendLine("-- " + d);

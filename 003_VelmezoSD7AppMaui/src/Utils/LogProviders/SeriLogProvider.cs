@@ -3,7 +3,9 @@ using Serilog;
 using Common.Logging.Serilog;
 using System.IO;
 using Serilog.Events;
+#if ANDROID
 using Velmezo.SD7.App.Maui.Platforms.Android.Serilog;
+#endif
 
 namespace Velmezo.SD7.App.Maui.Utils.LogProviders
 {
@@ -28,7 +30,9 @@ namespace Velmezo.SD7.App.Maui.Utils.LogProviders
                     10000)
                 .WriteTo.Debug(LogEventLevel.Verbose,
                     outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] ({ThreadId}) [{SourceContext}] {Message}{NewLine}{Exception}")
+#if ANDROID
                 .WriteTo.Logcat("Super Duper 7", LogEventLevel.Verbose, "{Message:lj}{NewLine}{Exception}")
+#endif
                 .CreateLogger();
             LogManager.Adapter = new SerilogFactoryAdapter(Log.Logger);
         }

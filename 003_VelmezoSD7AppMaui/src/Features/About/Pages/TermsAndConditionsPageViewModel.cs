@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Velmezo.SD7.App.Maui.Features.About.Services;
 
 namespace Velmezo.SD7.App.Maui.Features.About.Pages;
 

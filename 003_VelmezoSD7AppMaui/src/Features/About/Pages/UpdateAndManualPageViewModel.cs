@@ -1,5 +1,7 @@
+#if ANDROID
 using Android.Icu.Text;
 using AndroidX.Lifecycle;
+#endif
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Velmezo.SD7.App.Maui;

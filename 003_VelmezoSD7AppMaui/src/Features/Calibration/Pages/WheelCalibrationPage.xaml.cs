@@ -1,5 +1,4 @@
 using Velmezo.SD7.App.Maui.Features.Calibration.Pages;
-using Velmezo.SD7.App.Maui.Utils.Comparers;
 using Velmezo.SD7.Parameters.CalibrationParameters;
 using Velmezo.SD7.Parameters.ManualControlParameters;
 

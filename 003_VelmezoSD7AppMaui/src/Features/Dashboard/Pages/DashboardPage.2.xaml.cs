@@ -1,7 +1,6 @@
 using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Mvvm.Input;
 using Velmezo.SD7.App.Maui.Features.Dashboard.Controls;
-using Velmezo.SD7.App.Maui.Features.Dashboard.Popups;
 using Velmezo.SD7.Parameters.Enums;
 using Velmezo.SD7.Parameters.MainParameters;
 using Velmezo.SD7.Parameters.UserPresetParameters;

@@ -1,7 +1,4 @@
 using CommunityToolkit.Maui.Alerts;
-using Velmezo.SD7.App.Maui.Features.Dashboard.Data;
-using Velmezo.SD7.App.Maui.Features.Navigation;
-using Velmezo.SD7.App.Maui.Services;
 using Velmezo.SD7.Parameters.Enums;
 using Microsoft.Maui.Controls;
 

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using Velmezo.SD7.App.Maui.Features.Dashboard.ViewModels;
 using Velmezo.SD7.Parameters.MainParameters;
 
 namespace Velmezo.SD7.App.Maui.Features.Dashboard.Pages;

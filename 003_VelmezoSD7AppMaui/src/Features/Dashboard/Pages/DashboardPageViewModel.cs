@@ -337,16 +337,16 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
     /// even if the target flag is true.
     /// </summary>
     private static TransitionStatus ComputeTransitionStatus(bool inProgress, bool disableAutoControl, bool manualConfirmed,
-                                                            bool failure, bool success, bool pause = false) => !inProgress ? TransitionStatus.Idle :
-                                                                                                               disableAutoControl ? (manualConfirmed ? TransitionStatus.ManualCompleted : TransitionStatus.ManualNeeded) :
-                                                                                                               failure ? TransitionStatus.Failed :
-                                                                                                               success ? TransitionStatus.Successful :
-                                                                                                               pause ? TransitionStatus.Paused : TransitionStatus.Active;
+                                                            bool failure, bool success, bool pause = false) => !inProgress ? TransitionStatus.Waiting :
+                                                                                                               disableAutoControl ? (manualConfirmed ? TransitionStatus.ManualConfirmed : TransitionStatus.ManualControl) :
+                                                                                                               failure ? TransitionStatus.Failure :
+                                                                                                               success ? TransitionStatus.Success :
+                                                                                                               pause ? TransitionStatus.Pause : TransitionStatus.InProgress;
 
     [NotifyPropertyDependsOn(nameof(ManualControlParameter.DownPressureOutputCommandValue), nameof(ErrorParameter.DownPressureDisableAutoControlValue),
         nameof(ManualControlParameter.DownPressureManualConfirmValue), nameof(ManualControlParameter.DownPressureModelPositionValue))]
     public TransitionStatus TransitionDownPressureTransportStatus => ComputeTransitionStatus(
-        ManualControlParameter.DownPressureOutputCommandValue == DownPressureOutputCommand.Transport,
+        ManualControlParameter.DownPressureOutputCommandValue == DownPressureOutputCommand.Lift,
         ErrorParameter.DownPressureDisableAutoControlValue,
         ManualControlParameter.DownPressureManualConfirmValue == ManualConfirmPosition.Transport,
         false,
@@ -357,7 +357,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ErrorParameter.PitchTimeoutValue),
         nameof(ManualControlParameter.PitchPidTargetReachedValue))]
     public TransitionStatus TransitionPitchTransportStatus => ComputeTransitionStatus(
-        ManualControlParameter.PitchOutputCommandValue == OutputCommand.PositionTransport,
+        ManualControlParameter.PitchOutputCommandValue == OutputCommand.Transport,
         ErrorParameter.PitchDisableAutoControlValue,
         ManualControlParameter.PitchManualConfirmValue == ManualConfirmPosition.Transport,
         ErrorParameter.PitchSensorErrorValue || ErrorParameter.PitchTimeoutValue,
@@ -367,7 +367,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ManualControlParameter.PitchManualConfirmValue), nameof(ErrorParameter.PitchSensorErrorValue),
         nameof(ErrorParameter.PitchTimeoutValue), nameof(ManualControlParameter.PitchPidTargetReachedValue))]
     public TransitionStatus TransitionPitchFieldStatus => ComputeTransitionStatus(
-        ManualControlParameter.PitchOutputCommandValue == OutputCommand.PositionField,
+        ManualControlParameter.PitchOutputCommandValue == OutputCommand.Field,
         ErrorParameter.PitchDisableAutoControlValue,
         ManualControlParameter.PitchManualConfirmValue == ManualConfirmPosition.Field,
         ErrorParameter.PitchSensorErrorValue || ErrorParameter.PitchTimeoutValue,
@@ -377,7 +377,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ManualControlParameter.TineManualConfirmValue), nameof(ErrorParameter.TineSensorErrorValue), nameof(ErrorParameter.TineTimeoutValue),
         nameof(ManualControlParameter.TinePidTargetReachedValue))]
     public TransitionStatus TransitionTineTransportStatus => ComputeTransitionStatus(
-        MainParameter.TineOutputCommandValue == OutputCommand.PositionTransport,
+        MainParameter.TineOutputCommandValue == OutputCommand.Transport,
         ErrorParameter.TineDisableAutoControlValue,
         ManualControlParameter.TineManualConfirmValue == ManualConfirmPosition.Transport,
         ErrorParameter.TineSensorErrorValue || ErrorParameter.TineTimeoutValue,
@@ -391,8 +391,8 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         get
         {
             var outputCommand = MainParameter.TineOutputCommandValue;
-            // Field progress counts both the PointTillage and PositionField commands.
-            var inProgress = outputCommand == OutputCommand.PointTillage || outputCommand == OutputCommand.PositionField;
+            // Field progress counts the Field command; the controller has no tillage command of its own.
+            var inProgress = outputCommand == OutputCommand.Field;
             return ComputeTransitionStatus(inProgress,
                 ErrorParameter.TineDisableAutoControlValue,
                 ManualControlParameter.TineManualConfirmValue == ManualConfirmPosition.Field,
@@ -405,7 +405,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ManualControlParameter.LeftWheelManualConfirmValue), nameof(ErrorParameter.LeftWheelSensorErrorValue),
         nameof(ErrorParameter.LeftWheelTimeoutValue), nameof(ManualControlParameter.LeftWheelPidTargetReachedValue))]
     public TransitionStatus TransitionLeftWheelTransportStatus => ComputeTransitionStatus(
-        ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionTransport,
+        ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Transport,
         ErrorParameter.LeftWheelDisableAutoControlValue,
         ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.Transport,
         ErrorParameter.LeftWheelSensorErrorValue || ErrorParameter.LeftWheelTimeoutValue,
@@ -415,7 +415,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ManualControlParameter.LeftWheelManualConfirmValue), nameof(ErrorParameter.LeftWheelSensorErrorValue),
         nameof(ErrorParameter.LeftWheelTimeoutValue), nameof(ManualControlParameter.LeftWheelPidTargetReachedValue))]
     public TransitionStatus TransitionLeftWheelFieldStatus => ComputeTransitionStatus(
-        ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionField,
+        ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Field,
         ErrorParameter.LeftWheelDisableAutoControlValue,
         ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.Field,
         ErrorParameter.LeftWheelSensorErrorValue || ErrorParameter.LeftWheelTimeoutValue,
@@ -425,19 +425,19 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ManualControlParameter.LeftWheelManualConfirmValue), nameof(ErrorParameter.LeftWheelSensorErrorValue),
         nameof(ErrorParameter.LeftWheelTimeoutValue), nameof(ManualControlParameter.LeftWheelPidTargetReachedValue))]
     public TransitionStatus TransitionLeftWheelPivotStatus => ComputeTransitionStatus(
-        ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionField
-        || ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionReverse,
+        ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Field
+        || ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Pivot,
         ErrorParameter.LeftWheelDisableAutoControlValue,
         ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.Field
         || ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.Pivot,
         ErrorParameter.LeftWheelSensorErrorValue || ErrorParameter.LeftWheelTimeoutValue,
-        ManualControlParameter.LeftWheelPidTargetReachedValue || ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionField);
+        ManualControlParameter.LeftWheelPidTargetReachedValue || ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Field);
 
     [NotifyPropertyDependsOn(nameof(ManualControlParameter.RightWheelOutputCommandValue), nameof(ErrorParameter.RightWheelDisableAutoControlValue),
         nameof(ManualControlParameter.RightWheelManualConfirmValue), nameof(ErrorParameter.RightWheelSensorErrorValue),
         nameof(ErrorParameter.RightWheelTimeoutValue), nameof(ManualControlParameter.RightWheelPidTargetReachedValue))]
     public TransitionStatus TransitionRightWheelTransportStatus => ComputeTransitionStatus(
-        ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionTransport,
+        ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Transport,
         ErrorParameter.RightWheelDisableAutoControlValue,
         ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.Transport,
         ErrorParameter.RightWheelSensorErrorValue || ErrorParameter.RightWheelTimeoutValue,
@@ -448,7 +448,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ManualControlParameter.RightWheelManualConfirmValue), nameof(ErrorParameter.RightWheelSensorErrorValue),
         nameof(ErrorParameter.RightWheelTimeoutValue), nameof(ManualControlParameter.RightWheelPidTargetReachedValue))]
     public TransitionStatus TransitionRightWheelFieldStatus => ComputeTransitionStatus(
-        ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionField,
+        ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Field,
         ErrorParameter.RightWheelDisableAutoControlValue,
         ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.Field,
         ErrorParameter.RightWheelSensorErrorValue || ErrorParameter.RightWheelTimeoutValue,
@@ -458,13 +458,13 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         nameof(ManualControlParameter.RightWheelManualConfirmValue), nameof(ErrorParameter.RightWheelSensorErrorValue),
         nameof(ErrorParameter.RightWheelTimeoutValue), nameof(ManualControlParameter.RightWheelPidTargetReachedValue))]
     public TransitionStatus TransitionRightWheelPivotStatus => ComputeTransitionStatus(
-        ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionField
-        || ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionReverse,
+        ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Field
+        || ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Pivot,
         ErrorParameter.RightWheelDisableAutoControlValue,
         ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.Field
         || ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.Pivot,
         ErrorParameter.RightWheelSensorErrorValue || ErrorParameter.RightWheelTimeoutValue,
-        ManualControlParameter.RightWheelPidTargetReachedValue || ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionField);
+        ManualControlParameter.RightWheelPidTargetReachedValue || ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Field);
 
     [NotifyPropertyDependsOn(nameof(ManualControlParameter.LatchOutputCommandValue), nameof(ErrorParameter.LatchDisableAutoControlValue), nameof(ManualControlParameter.LatchManualOpenValue),
         nameof(ErrorParameter.LatchOutputErrorStateValue))]
@@ -472,7 +472,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         ManualControlParameter.LatchOutputCommandValue == LatchOutputCommand.Close,
         ErrorParameter.LatchDisableAutoControlValue,
         !ManualControlParameter.LatchManualOpenValue,
-        ErrorParameter.LatchOutputErrorStateValue != LatchOutputErrorState.Nothing,
+        ErrorParameter.LatchOutputErrorStateValue != OutputError.None,
         ManualControlParameter.LatchOutputCommandValue == LatchOutputCommand.Close);
 
     [NotifyPropertyDependsOn(nameof(ManualControlParameter.LatchOutputCommandValue), nameof(ErrorParameter.LatchDisableAutoControlValue), nameof(ManualControlParameter.LatchManualOpenValue),
@@ -481,7 +481,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
         ManualControlParameter.LatchOutputCommandValue == LatchOutputCommand.Open,
         ErrorParameter.LatchDisableAutoControlValue,
         ManualControlParameter.LatchManualOpenValue,
-        ErrorParameter.LatchOutputErrorStateValue != LatchOutputErrorState.Nothing,
+        ErrorParameter.LatchOutputErrorStateValue != OutputError.None,
         ManualControlParameter.LatchOutputCommandValue == LatchOutputCommand.Open);
 
     [NotifyPropertyDependsOn(nameof(ManualControlParameter.LatchOutputCommandValue))]
@@ -503,16 +503,16 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
             // && binds tighter than ||. This step is in progress when both wheels are reversing
             // and each has reached or been confirmed at Field or Pivot, or when either wheel is
             // already commanded to Field.
-            var inProgress = ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionReverse
-                             && ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionReverse
+            var inProgress = ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Pivot
+                             && ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Pivot
                              && (ManualControlParameter.LeftWheelPidTargetReachedValue
                                  || ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.Field
                                  || ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.Pivot)
                              && (ManualControlParameter.RightWheelPidTargetReachedValue
                                  || ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.Field
                                  || ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.Pivot)
-                             || ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionField
-                             || ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionField;
+                             || ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Field
+                             || ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Field;
             // Success needs both latches set and both wheels at Field, each reached or confirmed.
             // Pause applies while either wheel has neither reached its target nor been confirmed.
             return ComputeTransitionStatus(inProgress,
@@ -520,14 +520,14 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
                 false,
                 false,
                 ErrorParameter.LatchLeftValue && ErrorParameter.LatchRightValue
-                                              && ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.PositionField
-                                              && ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.PositionField
+                                              && ManualControlParameter.LeftWheelOutputCommandValue == OutputCommand.Field
+                                              && ManualControlParameter.RightWheelOutputCommandValue == OutputCommand.Field
                                               && (ManualControlParameter.LeftWheelPidTargetReachedValue ||
                                                   ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.Field)
                                               && (ManualControlParameter.RightWheelPidTargetReachedValue ||
                                                   ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.Field),
-                !ManualControlParameter.LeftWheelPidTargetReachedValue && ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.NotConfirm
-                || !ManualControlParameter.RightWheelPidTargetReachedValue && ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.NotConfirm);
+                !ManualControlParameter.LeftWheelPidTargetReachedValue && ManualControlParameter.LeftWheelManualConfirmValue == ManualConfirmPosition.None
+                || !ManualControlParameter.RightWheelPidTargetReachedValue && ManualControlParameter.RightWheelManualConfirmValue == ManualConfirmPosition.None);
         }
     }
 
@@ -546,7 +546,7 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
     [RelayCommand]
     private Task GoToCalibration() => Shell.Current.GoToAsync("//WheelCalibrationPage");
 
-    private Task PopupManualControls(TransitionStep step, ManualControlKind kind, ManualConfirmPosition targetPosition = ManualConfirmPosition.NotConfirm)
+    private Task PopupManualControls(TransitionStep step, ManualControlKind kind, ManualConfirmPosition targetPosition = ManualConfirmPosition.None)
     {
         var modalViewModel = new ManualControlModalViewModel(_userDialogs, kind, targetPosition)
         {

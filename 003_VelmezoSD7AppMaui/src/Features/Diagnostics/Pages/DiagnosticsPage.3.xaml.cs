@@ -1,4 +1,3 @@
-using Velmezo.SD7.App.Maui.Core.Pages;
 using System.Reflection;
 
 namespace Velmezo.SD7.App.Maui.Features.Diagnostics.Pages;

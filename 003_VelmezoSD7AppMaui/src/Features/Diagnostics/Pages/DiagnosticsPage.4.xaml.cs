@@ -9,6 +9,7 @@ public partial class DiagnosticsPage : BasePage
     public DiagnosticsPage()
     {
         InitializeComponent();
+        ApplyCodeBindings();
         // This instance is independent of any main page state, so values shown here are not shared
         // with other screens.
         BindingContext = new DiagnosticsPageViewModel();
@@ -17,6 +18,7 @@ public partial class DiagnosticsPage : BasePage
     public DiagnosticsPage(MainPageViewModel pageViewModel)
     {
         InitializeComponent();
+        ApplyCodeBindings();
         // A null main view model, or one without a diagnostics view model, falls back to a fresh
         // instance, so the bindings always have a context.
         BindingContext = pageViewModel?.DiagnosticsPageViewModel ?? new DiagnosticsPageViewModel();

@@ -9,12 +9,8 @@ namespace Velmezo.SD7.App.Maui.Features.Diagnostics.Pages
         /// receives; each path is resolved by name at runtime, so a renamed view-model property
         /// leaves its control blank without a compile error.
         /// </summary>
-        public DiagnosticsPage()
+        private void ApplyWingAndLatchBindings()
         {
-            // Must run first: the named controls are created by InitializeComponent and are null
-            // until it returns.
-            InitializeComponent();
-
             // TwoWay entries push the typed text back into the bound parameter, so a technician's
             // edit changes the tuning value, not just the display.
             RightWheelOutputKiEntry.SetBinding(Entry.TextProperty,

@@ -1,5 +1,3 @@
-using Velmezo.SD7.App.Maui.Common.Pages;
-using Velmezo.SD7.App.Maui.Common.Util;
 using Velmezo.SD7.App.Maui.Features.Diagnostics.ViewModels;
 
 namespace Velmezo.SD7.App.Maui.Features.Diagnostics.Pages;
@@ -13,7 +11,20 @@ public partial class DiagnosticsPage : BasePage
     public DiagnosticsPage(DiagnosticsPageViewModel vm)
     {
         InitializeComponent();
+        ApplyCodeBindings();
         // Set after InitializeComponent so XAML bindings resolve against the view model.
         BindingContext = vm;
+    }
+
+    /// <summary>
+    /// Binds the controls that the code rather than the XAML binds; the named controls exist once
+    /// InitializeComponent has returned.
+    /// </summary>
+    private void ApplyCodeBindings()
+    {
+        ApplyDownPressureBindings();
+        ApplyTineBindings();
+        ApplyWingAndLatchBindings();
+        TineAndPitchSection.Content = BuildTineAndPitchSection();
     }
 }

@@ -72,7 +72,7 @@ namespace Velmezo.SD7.App.Maui.Features.ManualControl.Modals
         /// </summary>
         public bool ShowLeftRight => kind == ManualControlKind.RightWheel || kind == ManualControlKind.LeftWheel;
 
-        public bool ShowTopBottom => kind == ManualControlKind.Pitch || kind == ManualControlKind.Roll;
+        public bool ShowTopBottom => kind == ManualControlKind.Pitch || kind == ManualControlKind.Tine;
 
         public bool ShowLatch => kind == ManualControlKind.Latch;
 

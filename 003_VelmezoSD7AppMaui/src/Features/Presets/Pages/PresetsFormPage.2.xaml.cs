@@ -1,7 +1,9 @@
 using Velmezo.SD7.App.Maui.Features;
 using Velmezo.SD7.App.Maui.Features.Presets.Models;
 using Velmezo.SD7.App.Maui.Features.Presets.ViewModels;
+#if ANDROID
 using Velmezo.SD7.App.Maui.Platforms.Android.Services;
+#endif
 
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;

@@ -1,6 +1,5 @@
 namespace Velmezo.SD7.App.Maui.Features.Presets.Pages;
 
-using Velmezo.SD7.App.Maui.Base.UI.Pages;
 using Velmezo.SD7.App.Maui.Features.Presets.ViewModels;
 
 public partial class PresetsFormPage : BasePage
@@ -12,6 +11,7 @@ public partial class PresetsFormPage : BasePage
     public PresetsFormPage(PresetsFormPageViewModel vm)
     {
         InitializeComponent();
+        BuildContent();
         // Set after InitializeComponent so XAML bindings resolve against this view model.
         BindingContext = vm;
     }

@@ -291,31 +291,31 @@ public partial class FaultCollectionProvider : IFaultCollectionProvider, System.
             // give one harness fault instead of two sensor faults.
             FaultBHarnessFault.Active = _errorParameter.LeftWheelSensorErrorValue && _errorParameter.LeftWingSensorErrorValue;
             // Output faults are active for any occurrence other than None.
-            FaultDownPressureOutputFault.Active = _errorParameter.DownPressureOutputErrorStateValue != FaultOccurrence.None;
+            FaultDownPressureOutputFault.Active = _errorParameter.DownPressureOutputErrorStateValue != OutputError.None;
             FaultTineSensorFault.Active = _errorParameter.TineSensorErrorValue && !FaultDHarnessFault.Active;
-            FaultTineIncreaseOutputFault.Active = _errorParameter.TineIncreaseOutputErrorStateValue != FaultOccurrence.None;
-            FaultTineDecreaseOutputFault.Active = _errorParameter.TineDecreaseOutputErrorStateValue != FaultOccurrence.None;
+            FaultTineIncreaseOutputFault.Active = _errorParameter.TineIncreaseOutputErrorStateValue != OutputError.None;
+            FaultTineDecreaseOutputFault.Active = _errorParameter.TineDecreaseOutputErrorStateValue != OutputError.None;
             FaultPitchSensorFault.Active = _errorParameter.PitchSensorErrorValue && !FaultDHarnessFault.Active;
-            FaultPitchIncreaseOutputFault.Active = _errorParameter.PitchIncreaseOutputErrorStateValue != FaultOccurrence.None;
-            FaultPitchDecreaseOutputFault.Active = _errorParameter.PitchDecreaseOutputErrorStateValue != FaultOccurrence.None;
+            FaultPitchIncreaseOutputFault.Active = _errorParameter.PitchIncreaseOutputErrorStateValue != OutputError.None;
+            FaultPitchDecreaseOutputFault.Active = _errorParameter.PitchDecreaseOutputErrorStateValue != OutputError.None;
             FaultSteeringControlFault.Active = _errorParameter.SteeringControlErrorValue;
             FaultLeftWheelSensorFault.Active = _errorParameter.LeftWheelSensorErrorValue && !FaultBHarnessFault.Active;
-            FaultLeftWheelIncreaseOutputFault.Active = _errorParameter.LeftWheelIncreaseOutputErrorStateValue != FaultOccurrence.None;
-            FaultLeftWheelDecreaseOutputFault.Active = _errorParameter.LeftWheelDecreaseOutputErrorStateValue != FaultOccurrence.None;
+            FaultLeftWheelIncreaseOutputFault.Active = _errorParameter.LeftWheelIncreaseOutputErrorStateValue != OutputError.None;
+            FaultLeftWheelDecreaseOutputFault.Active = _errorParameter.LeftWheelDecreaseOutputErrorStateValue != OutputError.None;
             FaultRightWheelSensorFault.Active = _errorParameter.RightWheelSensorErrorValue && !FaultDHarnessFault.Active;
-            FaultRightWheelIncreaseOutputFault.Active = _errorParameter.RightWheelIncreaseOutputErrorStateValue != FaultOccurrence.None;
-            FaultRightWheelDecreaseOutputFault.Active = _errorParameter.RightWheelDecreaseOutputErrorStateValue != FaultOccurrence.None;
+            FaultRightWheelIncreaseOutputFault.Active = _errorParameter.RightWheelIncreaseOutputErrorStateValue != OutputError.None;
+            FaultRightWheelDecreaseOutputFault.Active = _errorParameter.RightWheelDecreaseOutputErrorStateValue != OutputError.None;
             FaultLeftWingSensorFault.Active = _errorParameter.LeftWingSensorErrorValue && !FaultBHarnessFault.Active;
             FaultRightWingSensorFault.Active = _errorParameter.RightWingSensorErrorValue && !FaultDHarnessFault.Active;
-            FaultLatchOutputFault.Active = _errorParameter.LatchOutputErrorStateValue != FaultOccurrence.None;
-            // Latch faults only apply when unfolded; in any other fold state they are off.
-            FaultLeftLatchFault.Active = _mainParameter.CurrentFoldState == FoldState.Unfolded && !_errorParameter.LatchLeftValue;
-            FaultRightLatchFault.Active = _mainParameter.CurrentFoldState == FoldState.Unfolded && !_errorParameter.LatchRightValue;
+            FaultLatchOutputFault.Active = _errorParameter.LatchOutputErrorStateValue != OutputError.None;
+            // Latch faults only apply when unfolded (in field mode); in any other fold state they are off.
+            FaultLeftLatchFault.Active = _mainParameter.CurrentFoldState == FoldState.Field && !_errorParameter.LatchLeftValue;
+            FaultRightLatchFault.Active = _mainParameter.CurrentFoldState == FoldState.Field && !_errorParameter.LatchRightValue;
             FaultTineTimeoutFault.Active = _errorParameter.TineTimeoutValue;
             FaultPitchTimeoutFault.Active = _errorParameter.PitchTimeoutValue;
             FaultLeftWheelTimeoutFault.Active = _errorParameter.LeftWheelTimeoutValue;
             FaultRightWheelTimeoutFault.Active = _errorParameter.RightWheelTimeoutValue;
-            FaultTinePhasing.Active = _mainParameter.TineOutputCommandValue == OutputCommand.PHASING;
+            FaultTinePhasing.Active = _mainParameter.TineOutputCommandValue == OutputCommand.Phase;
             // Manual faults are hidden on calibration pages, where CalibrationMode is raised
             // instead.
             FaultTineManualFault.Active = _errorParameter.TineDisableAutoControlValue && !calibrationMode;
