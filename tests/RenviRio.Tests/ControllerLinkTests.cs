@@ -146,11 +146,6 @@ public class ControllerLinkTests : IDisposable
         Assert.True(SpinWait.SpinUntil(condition, Wait), "timed out");
     }
 
-    private class LogProvider : ILogProvider
-    {
-        public ILog GetLogger<T>() => LogManager.GetLogger<T>();
-    }
-
     private class BlockingQueue<T>
     {
         private readonly System.Collections.Concurrent.BlockingCollection<T> _items = new();
@@ -163,4 +158,9 @@ public class ControllerLinkTests : IDisposable
             return item;
         }
     }
+}
+
+internal class LogProvider : ILogProvider
+{
+    public ILog GetLogger<T>() => LogManager.GetLogger<T>();
 }

@@ -1,5 +1,4 @@
 using Common.Logging;
-using Common.Tools;
 using ControllerStandIn;
 using RenviRio.Communication;
 using RenviRio.Communication.Connection.Implementations;
@@ -100,10 +99,5 @@ public class FileOperationsTests : IDisposable
         var data = System.Text.Encoding.ASCII.GetBytes("xx123456789");
 
         Assert.Equal(0xCBF43926u, Crc32.calculate_crc32(0xFFFFFFFF, ref data, 2, data.Length));
-    }
-
-    private class LogProvider : ILogProvider
-    {
-        public ILog GetLogger<T>() => LogManager.GetLogger<T>();
     }
 }

@@ -26,7 +26,11 @@ namespace RenviRio.Protocol
         /// </summary>
         public abstract byte[] GetBytes();
 
-        public abstract void SetValue(byte[] bytes);
+        public virtual void SetValue(byte[] bytes)
+        {
+            SetPending = true;
+            Update(bytes);
+        }
 
         public abstract void Update(byte[] bytes);
     }

@@ -11,13 +11,11 @@ namespace RenviRio.Protocol
     public class NumericParameter : ControllerParameter
     {
         private readonly object _lock = new object();
-        private byte[] _bytes;
         private decimal _raw;
         private bool _received;
 
         public NumericParameter(NumericParameterDescriptor descriptor) : base(descriptor)
         {
-            _bytes = new byte[descriptor.Width];
         }
 
         public event EventHandler<uint> ValueUpdated;
@@ -56,12 +54,6 @@ namespace RenviRio.Protocol
             SetValue(RawValue.Encode(raw, NumericDescriptor.Width));
         }
 
-        public override void SetValue(byte[] bytes)
-        {
-            SetPending = true;
-            Update(bytes);
-        }
-
         /// <summary>
         /// Takes the first Width bytes (a shorter value is widened by its sign).
         /// </summary>
@@ -76,7 +68,6 @@ namespace RenviRio.Protocol
                     return;
                 _received = true;
                 _raw = raw;
-                _bytes = RawValue.Encode(raw, NumericDescriptor.Width);
             }
 
             EventsHelper.Fire(ValueUpdated, this, Descriptor.Id);
@@ -86,7 +77,7 @@ namespace RenviRio.Protocol
         {
             lock (_lock)
             {
-                return (byte[])_bytes.Clone();
+                return RawValue.Encode(_raw, NumericDescriptor.Width);
             }
         }
 

@@ -34,12 +34,6 @@ namespace RenviRio.Protocol
             }
         }
 
-        public override void SetValue(byte[] bytes)
-        {
-            SetPending = true;
-            Update(bytes);
-        }
-
         public override void Update(byte[] bytes)
         {
             if (bytes == null)

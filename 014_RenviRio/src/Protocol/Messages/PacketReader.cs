@@ -24,11 +24,10 @@ namespace RenviRio.Protocol.Messages
 
             var frame = _frame.ToArray();
             _frame.Clear();
-            var crc = (ushort)(frame[^2] | frame[^1] << 8);
-            return new Packet((PacketType)frame[1], frame[2], frame.AsSpan(Packet.HeaderSize, length).ToArray())
-            {
-                CrcValid = crc == Crc16.Compute(frame, 1, Packet.HeaderSize - 1 + length)
-            };
+            var packet = new Packet((PacketType)frame[1], frame[2], frame.AsSpan(Packet.HeaderSize, length).ToArray());
+            // The packet frames the same header and payload anew, so only a wrong CRC makes it differ.
+            packet.CrcValid = frame.AsSpan().SequenceEqual(packet.Bytes);
+            return packet;
         }
     }
 
