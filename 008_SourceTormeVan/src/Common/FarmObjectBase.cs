@@ -4,8 +4,8 @@ using System.Runtime.CompilerServices;
 namespace TormeVan.Farm.Common
 {
     /// <summary>
-    /// Change notification shared by the farm records, so bound views see edits. It holds no
-    /// serialized data: each record declares its own contract members.
+    /// Change notification shared by the farm records and queued operations, so bound views see
+    /// edits. It holds no serialized data: each record declares its own contract members.
     /// </summary>
     public abstract class FarmObjectBase : INotifyPropertyChanged
     {

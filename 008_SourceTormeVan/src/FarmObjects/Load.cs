@@ -6,8 +6,8 @@ using TormeVan.Common.RawReadings;
 namespace TormeVan.Farm.FarmObjects
 {
     /// <summary>
-    /// The stored form of an unload. Two loads are equal when every stored value is equal, which
-    /// is how a queued edit finds the record it was made from.
+    /// The stored form of an unload. Two loads are equal when every stored value but the
+    /// deprecated ids is equal, which is how a queued edit finds the record it was made from.
     /// </summary>
     [ProtoContract]
     public class Load : FarmObjectBase, ILoad

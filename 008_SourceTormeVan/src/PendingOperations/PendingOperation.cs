@@ -1,6 +1,5 @@
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using ProtoBuf;
+using TormeVan.Farm.Common;
 using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.TransferOperations;
 using TormeVan.Farm.UefOperations;
@@ -15,14 +14,12 @@ namespace TormeVan.Farm.PendingOperations
     [ProtoInclude(100, typeof(FarmOperation))]
     [ProtoInclude(101, typeof(TransferOperation))]
     [ProtoInclude(102, typeof(UefOperation))]
-    public abstract class PendingOperation : IPendingOperation, IFlagForRemoval, INotifyPropertyChanged
+    public abstract class PendingOperation : FarmObjectBase, IPendingOperation, IFlagForRemoval
     {
         private Guid _id;
         private bool _executed;
         private PendingOperationResult _operationResult;
         private bool _flagForRemoval;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         [ProtoMember(1)]
         public Guid Id { get => _id; set => Set(ref _id, value); }
@@ -39,14 +36,6 @@ namespace TormeVan.Farm.PendingOperations
         public abstract string OperationName { get; }
 
         public abstract string OperatedObjectType { get; }
-
-        protected void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-                return;
-            field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 
     /// <summary>
