@@ -51,22 +51,19 @@ namespace Velmezo.SD7.App.Maui
             return results;
         }
 
-        public Task<ControllerFileOperationResultData> PushFileToControllerWithRetries(string localFileName, string sourceFolder, int retryAttempts, int retryDelayMs, string saveFileName = null)
+        public async Task<ControllerFileOperationResultData> PushFileToControllerWithRetries(string localFileName, string sourceFolder, int retryAttempts, int retryDelayMs, string saveFileName = null)
         {
             var path = Path.Combine(sourceFolder, localFileName);
             if (!_localFileIO.FileExists(path))
             {
                 _logger.Warn($"Local file not found {path}");
-                return Task.FromResult(new ControllerFileOperationResultData(localFileName, ControllerFileOperationResult.FileNotFound));
+                return new ControllerFileOperationResultData(localFileName, ControllerFileOperationResult.FileNotFound);
             }
 
-            return WithRetries(async () =>
-            {
-                using var file = _localFileIO.OpenFileForReading(path);
-                var memory = new MemoryStream();
-                await file.CopyToAsync(memory);
-                return await PushStream(localFileName, memory, saveFileName ?? localFileName);
-            }, retryAttempts, retryDelayMs);
+            using var file = _localFileIO.OpenFileForReading(path);
+            var memory = new MemoryStream();
+            await file.CopyToAsync(memory);
+            return await PushStreamToControllerWithRetries(localFileName, memory, retryAttempts, retryDelayMs, saveFileName);
         }
 
         public async Task<List<ControllerFileOperationResultData>> PushFilesToControllerWithRetries(List<string> filesToPush, string sourcePath, int retryAttempts, int retryDelayMs)

@@ -3,9 +3,12 @@ using Common.Logging;
 using Common.Tools;
 using Common.Tools.Background;
 using ControllerStandIn;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using RenviRio.Communication;
 using RenviRio.Communication.Wifi;
 using RenviRio.Protocol;
+using Velmezo.SD7.App.Maui;
 using Velmezo.SD7.Parameters.Common;
 using Velmezo.SD7.Parameters.ErrorParameters;
 using Velmezo.SD7.Parameters.MainParameters;
@@ -23,6 +26,7 @@ public class ContainerTests : IDisposable
     private readonly TcpDeviceConnectionManager _manager;
     private readonly IDeviceConnection _connection;
     private readonly MasterParameterContainer _master;
+    private readonly SendingEngine _sending;
 
     public ContainerTests()
     {
@@ -32,15 +36,17 @@ public class ContainerTests : IDisposable
             new BackgroundThreadPollFactory(), false, 100);
         _connection = _manager.MainDeviceConnection;
         _master = new MasterParameterContainer(new InlineDevice(), _connection);
-        // What the app's engines do: send what a container has ready, apply read results.
-        foreach (var container in _master.Containers)
-            container.ParameterReadyToSend += (_, packet) => _connection.Send(packet);
-        _connection.PacketReceived += (_, args) => ApplyReadResults(args.ReceivedPacket.Packet);
+        // The app's engines: polling sends reads and what a container has ready; replies are applied.
+        var services = new ServiceCollection().AddSingleton(_connection).AddSingleton(_master)
+            .AddSingleton<IBackgroundPollFactory>(new BackgroundThreadPollFactory()).BuildServiceProvider();
+        new ParsingEngine(services, NullLogger<ParsingEngine>.Instance);
+        _sending = new SendingEngine(services, NullLogger<SendingEngine>.Instance);
         Assert.True(SpinWait.SpinUntil(() => _connection.ConnectionStatus, Wait), "not connected");
     }
 
     public void Dispose()
     {
+        _sending.Polling = false;
         _manager.Dispose();
         _standIn.Stop();
     }
@@ -53,7 +59,7 @@ public class ContainerTests : IDisposable
         main.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(IMainParameter.PitchValue)) changed.Set(); };
         _standIn.Execute("set pitch_sensor__position -125");
 
-        Poll(PollingPriority.Low);
+        _sending.Polling = true;
 
         Assert.True(changed.Wait(Wait), "no change");
         Assert.Equal(-12.5m, main.PitchValue);
@@ -63,6 +69,7 @@ public class ContainerTests : IDisposable
     public void SettingAManualControlParameterChangesTheStandInsValue()
     {
         var manual = _master.GetParameterContainer<IManualControlParameter>(ContainerId.ManualControl);
+        _sending.Polling = true;
 
         manual.DownPressureManualControlPercentValue = 42.5m;
 
@@ -96,34 +103,6 @@ public class ContainerTests : IDisposable
 
         Assert.Equal(reported, raised);
         Assert.Equal(serial, main.SerialNumberValue);
-    }
-
-    // What the app's sending engine does on a tick of this priority.
-    private void Poll(PollingPriority priority)
-    {
-        var formatter = new ParameterReadFormatter();
-        formatter.Initialize(_connection.Address);
-        foreach (var container in _master.Containers.Where(c => c.PollingPriority == priority && c.RequestUpdate))
-        foreach (var parameter in container.Parameters.Where(p => !p.SetPending))
-            formatter.Add(parameter);
-        formatter.CompletePacket();
-        _connection.Send(formatter.Packet);
-    }
-
-    // What the app's parsing engine does with read and set results.
-    private void ApplyReadResults(Packet packet)
-    {
-        var index = 0;
-        foreach (var result in ParameterReadParser.GetParameterResults(packet, ref index))
-        {
-            var parameter = _master.Containers.SelectMany(c => c.Parameters).FirstOrDefault(p => p.Descriptor.Id == result.ParameterId);
-            if (parameter == null)
-                continue;
-            if (packet.Type == PacketType.SetParamResult)
-                parameter.SetPending = false;
-            else if (result.ResultCode == (byte)ParameterResultCode.Success && !parameter.SetPending)
-                parameter.Update(result.Value);
-        }
     }
 
     private class InlineDevice : IFormsDevice
