@@ -19,7 +19,7 @@ public interface IUserDialogs
     Task<PromptResult> PromptAsync(PromptConfig config);
     void ShowLoading(string title = null);
     void HideLoading();
-    IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true);
+    IProgressDialog Loading(string title = null, bool show = true);
     IDisposable Toast(string title, TimeSpan? dismissTimer = null);
     IDisposable Toast(ToastConfig config);
 }

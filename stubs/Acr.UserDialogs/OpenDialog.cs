@@ -2,8 +2,6 @@
 // which a host shows and answers. The namespace is the package's Infrastructure one, which 002 imports.
 namespace Acr.UserDialogs.Infrastructure;
 
-public enum DialogKind { Alert, Confirm, Prompt, ActionSheet, DatePrompt, TimePrompt, Loading, Toast }
-
 /// <summary>One dialog on screen: what it shows and the buttons a person can press.</summary>
 public sealed class OpenDialog : IDisposable
 {
@@ -11,8 +9,8 @@ public sealed class OpenDialog : IDisposable
     // Takes the button index and the text; gives back what pressing it does, or null to refuse.
     private readonly Func<int, string, Action> _answer;
 
-    internal OpenDialog(UserDialogsImpl owner, DialogKind kind, string title, string message, string[] buttons,
-        string text, InputType inputType, Func<int, string, Action> answer)
+    internal OpenDialog(UserDialogsImpl owner, string kind, string title, string message, string[] buttons,
+        string text, Func<int, string, Action> answer)
     {
         _owner = owner;
         Kind = kind;
@@ -20,19 +18,18 @@ public sealed class OpenDialog : IDisposable
         Message = message;
         Buttons = buttons;
         Text = text;
-        InputType = inputType;
         _answer = answer;
     }
 
-    public DialogKind Kind { get; }
+    /// <summary>Alert, Confirm, Prompt, ActionSheet, DatePrompt, TimePrompt, Loading, Toast, or a kind a host opens.</summary>
+    public string Kind { get; }
     public string Title { get; }
     public string Message { get; }
     public IReadOnlyList<string> Buttons { get; }
     /// <summary>Starting text of a prompt, or the date (yyyy-MM-dd) / time (HH:mm) a picker shows.</summary>
     public string Text { get; }
-    public InputType InputType { get; }
     /// <summary>True for prompts and date/time pickers, which take typed text with the answer.</summary>
-    public bool TakesText => Kind is DialogKind.Prompt or DialogKind.DatePrompt or DialogKind.TimePrompt;
+    public bool TakesText => Kind is "Prompt" or "DatePrompt" or "TimePrompt";
 
     /// <summary>
     /// Presses button <paramref name="button"/> (index into Buttons) with the typed text (null keeps

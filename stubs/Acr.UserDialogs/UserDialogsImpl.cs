@@ -1,6 +1,7 @@
 // Stand-in for the Acr.UserDialogs package (not served here): instead of drawing dialogs on a
-// phone screen it keeps them in a list that a host reads (Open, Changed) and answers
-// (OpenDialog.Answer). Nothing answers by itself; awaiting calls finish only when answered.
+// phone screen it keeps them in a list that a host reads (Open) and answers (OpenDialog.Answer);
+// a host opens its own dialogs there too (Show). Nothing answers by itself; awaiting calls finish
+// only when answered.
 using System.Globalization;
 using Acr.UserDialogs.Infrastructure;
 
@@ -17,24 +18,20 @@ public class UserDialogsImpl : IUserDialogs
         get { lock (_open) return _open.ToArray(); }
     }
 
-    /// <summary>Raised after a dialog opens or closes.</summary>
-    public event EventHandler Changed;
-
     internal bool Remove(OpenDialog dialog)
     {
-        bool removed;
-        lock (_open) removed = _open.Remove(dialog);
-        if (removed)
-            Changed?.Invoke(this, EventArgs.Empty);
-        return removed;
+        lock (_open) return _open.Remove(dialog);
     }
 
-    private OpenDialog Show(DialogKind kind, string title, string message, string[] buttons, string text,
-        Func<int, string, Action> answer, InputType inputType = InputType.Default)
+    /// <summary>
+    /// Puts a dialog on screen. <paramref name="answer"/> takes the button index and the typed text
+    /// and gives back what pressing that button does, or null to refuse it.
+    /// </summary>
+    public OpenDialog Show(string kind, string title, string message, string[] buttons, string text,
+        Func<int, string, Action> answer)
     {
-        var dialog = new OpenDialog(this, kind, title, message, buttons, text, inputType, answer);
+        var dialog = new OpenDialog(this, kind, title, message, buttons, text, answer);
         lock (_open) _open.Add(dialog);
-        Changed?.Invoke(this, EventArgs.Empty);
         return dialog;
     }
 
@@ -56,7 +53,7 @@ public class UserDialogsImpl : IUserDialogs
     public Task AlertAsync(AlertConfig config) => Await<bool>(done => ShowAlert(config, () => done(true)));
 
     private OpenDialog ShowAlert(AlertConfig c, Action done)
-        => Show(DialogKind.Alert, c.Title, c.Message, [c.OkText], null, (_, _) => () =>
+        => Show("Alert", c.Title, c.Message, [c.OkText], null, (_, _) => () =>
         {
             c.OnAction?.Invoke();
             done?.Invoke();
@@ -67,7 +64,7 @@ public class UserDialogsImpl : IUserDialogs
         var options = config.Options.ToList();
         if (config.Cancel != null)
             options.Add(config.Cancel);
-        return Show(DialogKind.ActionSheet, config.Title, null, options.Select(o => o.Text).ToArray(), null,
+        return Show("ActionSheet", config.Title, null, options.Select(o => o.Text).ToArray(), null,
             (i, _) => () => options[i].Action?.Invoke());
     }
 
@@ -79,7 +76,7 @@ public class UserDialogsImpl : IUserDialogs
     public Task<bool> ConfirmAsync(ConfirmConfig config) => Await<bool>(done => ShowConfirm(config, done));
 
     private OpenDialog ShowConfirm(ConfirmConfig c, Action<bool> done)
-        => Show(DialogKind.Confirm, c.Title, c.Message, [c.OkText, c.CancelText], null, (i, _) => () =>
+        => Show("Confirm", c.Title, c.Message, [c.OkText, c.CancelText], null, (i, _) => () =>
         {
             c.OnAction?.Invoke(i == 0);
             done?.Invoke(i == 0);
@@ -88,7 +85,7 @@ public class UserDialogsImpl : IUserDialogs
     public Task<DatePromptResult> DatePromptAsync(DatePromptConfig config)
     {
         var shown = config.SelectedDate ?? DateTime.Today;
-        return Await<DatePromptResult>(done => Show(DialogKind.DatePrompt, config.Title, null, ["Ok", "Cancel"],
+        return Await<DatePromptResult>(done => Show("DatePrompt", config.Title, null, ["Ok", "Cancel"],
             shown.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), (i, text) =>
             {
                 if (i == 1)
@@ -102,7 +99,7 @@ public class UserDialogsImpl : IUserDialogs
     public Task<TimePromptResult> TimePromptAsync(TimePromptConfig config)
     {
         var shown = config.SelectedTime ?? DateTime.Now.TimeOfDay;
-        return Await<TimePromptResult>(done => Show(DialogKind.TimePrompt, config.Title, null, ["Ok", "Cancel"],
+        return Await<TimePromptResult>(done => Show("TimePrompt", config.Title, null, ["Ok", "Cancel"],
             shown.ToString(@"hh\:mm", CultureInfo.InvariantCulture), (i, text) =>
             {
                 if (i == 1)
@@ -126,7 +123,7 @@ public class UserDialogsImpl : IUserDialogs
     public Task<PromptResult> PromptAsync(PromptConfig config) => Await<PromptResult>(done => ShowPrompt(config, done));
 
     private OpenDialog ShowPrompt(PromptConfig c, Action<PromptResult> done)
-        => Show(DialogKind.Prompt, c.Title, c.Message, c.IsCancellable ? [c.OkText, c.CancelText] : [c.OkText],
+        => Show("Prompt", c.Title, c.Message, c.IsCancellable ? [c.OkText, c.CancelText] : [c.OkText],
             c.Text ?? "", (i, text) =>
             {
                 // The input box takes no more than MaxLength characters.
@@ -146,7 +143,7 @@ public class UserDialogsImpl : IUserDialogs
                     c.OnAction?.Invoke(result);
                     done?.Invoke(result);
                 };
-            }, c.InputType);
+            });
 
     public void ShowLoading(string title = null)
     {
@@ -160,9 +157,9 @@ public class UserDialogsImpl : IUserDialogs
         _loading = null;
     }
 
-    public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true)
+    public IProgressDialog Loading(string title = null, bool show = true)
     {
-        var dialog = new ProgressDialog(this, title, onCancel, cancelText ?? "Cancel");
+        var dialog = new ProgressDialog(this, title);
         if (show)
             dialog.Show();
         return dialog;
@@ -174,25 +171,17 @@ public class UserDialogsImpl : IUserDialogs
     /// <summary>Shows the toast until its duration has passed, as a phone does.</summary>
     public IDisposable Toast(ToastConfig config)
     {
-        var toast = Show(DialogKind.Toast, null, config.Message, [], null, (_, _) => null);
+        var toast = Show("Toast", null, config.Message, [], null, (_, _) => null);
         Task.Delay(config.Duration).ContinueWith(_ => toast.Dispose());
         return toast;
     }
 
-    private sealed class ProgressDialog(UserDialogsImpl owner, string title, Action onCancel, string cancelText) : IProgressDialog
+    private sealed class ProgressDialog(UserDialogsImpl owner, string title) : IProgressDialog
     {
         private OpenDialog _shown;
 
-        public void Show()
-        {
-            // Without onCancel the loading dialog has no button: only the code hides it.
-            _shown ??= owner.Show(DialogKind.Loading, title, null, onCancel == null ? [] : [cancelText], null,
-                (_, _) => () =>
-                {
-                    _shown = null;
-                    onCancel();
-                });
-        }
+        /// <summary>The loading dialog has no button: only the code hides it.</summary>
+        public void Show() => _shown ??= owner.Show("Loading", title, null, [], null, (_, _) => null);
 
         public void Hide()
         {

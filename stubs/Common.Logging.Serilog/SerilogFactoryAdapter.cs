@@ -8,10 +8,6 @@ namespace Common.Logging.Serilog;
 
 public class SerilogFactoryAdapter(global::Serilog.ILogger logger) : AbstractCachingLoggerFactoryAdapter(true)
 {
-    public SerilogFactoryAdapter() : this(global::Serilog.Log.Logger)
-    {
-    }
-
     protected override ILog CreateLogger(string name)
         => new SerilogCommonLogger(logger.ForContext(Constants.SourceContextPropertyName, name));
 }

@@ -1,15 +1,5 @@
 // Stand-in for the CommunityToolkit.Maui package (not served here): Expander, which shows its Header
 // and, while IsExpanded, its content below; tapping the header toggles it.
-using CommunityToolkit.Maui.Core.Primitives;
-
-namespace CommunityToolkit.Maui.Core.Primitives
-{
-    public class ExpandedChangedEventArgs(bool isExpanded) : EventArgs
-    {
-        public bool IsExpanded { get; } = isExpanded;
-    }
-}
-
 namespace CommunityToolkit.Maui.Views
 {
     [ContentProperty(nameof(Content))]
@@ -21,20 +11,16 @@ namespace CommunityToolkit.Maui.Views
         public static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(View), typeof(Expander),
             propertyChanged: (b, _, n) => ((Expander)b)._header.Content = (View)n);
         public static readonly BindableProperty IsExpandedProperty = BindableProperty.Create(nameof(IsExpanded), typeof(bool), typeof(Expander),
-            false, BindingMode.TwoWay, propertyChanged: (b, _, n) => ((Expander)b).OnExpandedChanged((bool)n));
+            false, BindingMode.TwoWay, propertyChanged: (b, _, n) => ((Expander)b)._body.IsVisible = (bool)n);
 
         private readonly ContentView _header = new();
         private readonly ContentView _body = new() { IsVisible = false };
-        private readonly VerticalStackLayout _layout;
 
         public Expander()
         {
             _header.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsExpanded = !IsExpanded) });
-            _layout = [_header, _body];
-            base.Content = _layout;
+            base.Content = new VerticalStackLayout { _header, _body };
         }
-
-        public event EventHandler<ExpandedChangedEventArgs> ExpandedChanged;
 
         public new View Content
         {
@@ -52,12 +38,6 @@ namespace CommunityToolkit.Maui.Views
         {
             get => (bool)GetValue(IsExpandedProperty);
             set => SetValue(IsExpandedProperty, value);
-        }
-
-        private void OnExpandedChanged(bool isExpanded)
-        {
-            _body.IsVisible = isExpanded;
-            ExpandedChanged?.Invoke(this, new ExpandedChangedEventArgs(isExpanded));
         }
     }
 }

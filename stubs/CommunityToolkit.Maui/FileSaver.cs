@@ -1,6 +1,5 @@
 // Stand-in for the CommunityToolkit.Maui package (not served here): FileSaver.Default.SaveAsync and
-// FileSaverResult. A phone asks where to save; here files go to a folder the host chooses
-// (FileSaver.SetDefault(new FileSaverImplementation(folder))), by default Downloads in the temp folder.
+// FileSaverResult. A phone asks where to save; here files go to Downloads in the temp folder.
 namespace CommunityToolkit.Maui.Storage;
 
 public record FileSaverResult(string FilePath, Exception Exception)
@@ -15,9 +14,7 @@ public interface IFileSaver
 
 public static class FileSaver
 {
-    public static IFileSaver Default { get; private set; } = new FileSaverImplementation(Path.Combine(Path.GetTempPath(), "Downloads"));
-
-    public static void SetDefault(IFileSaver implementation) => Default = implementation;
+    public static IFileSaver Default { get; } = new FileSaverImplementation(Path.Combine(Path.GetTempPath(), "Downloads"));
 }
 
 public class FileSaverImplementation(string folder) : IFileSaver

@@ -1,6 +1,6 @@
 // Stand-in for the MR.Gestures package (not served here): ConfigureMRGestures, the event args the
-// apps' handlers take, and the raising logic. A phone's touch system calls OnDown/OnUp/OnPanning/
-// OnDoubleTapped on the gesture-aware views; here the host does, for what a person typed.
+// apps' handlers take, and the raising logic. A phone's touch system calls OnDown/OnUp on the
+// gesture-aware views; here the host does, for what a person typed.
 using System.Windows.Input;
 using MR.Gestures.Maui;
 
@@ -9,7 +9,7 @@ namespace MR.Gestures
     public static class MauiAppBuilderExtensions
     {
         /// <summary>On a phone this registers the gesture handlers; without handlers there is nothing to add.</summary>
-        public static MauiAppBuilder ConfigureMRGestures(this MauiAppBuilder builder, string licenseKey = null) => builder;
+        public static MauiAppBuilder ConfigureMRGestures(this MauiAppBuilder builder) => builder;
     }
 
     public class DownUpEventArgs(Point center) : EventArgs
@@ -19,11 +19,6 @@ namespace MR.Gestures
     }
 
     public class PanEventArgs(Point center) : EventArgs
-    {
-        public Point Center { get; } = center;
-    }
-
-    public class TapEventArgs(Point center) : EventArgs
     {
         public Point Center { get; } = center;
     }
@@ -44,7 +39,7 @@ namespace MR.Gestures.Maui
         /// Delivers a gesture to an enabled view: the event first, then the command with the event
         /// args as its parameter. A disabled view gets no touches, as on a phone.
         /// </summary>
-        public static void Raise<TArgs>(VisualElement view, EventHandler<TArgs> handler, ICommand command, TArgs args)
+        public static void Raise(VisualElement view, EventHandler<DownUpEventArgs> handler, ICommand command, DownUpEventArgs args)
         {
             if (!view.IsEnabled)
                 return;

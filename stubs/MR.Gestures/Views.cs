@@ -1,6 +1,7 @@
 // Stand-in for the MR.Gestures package (not served here): the gesture-aware views the apps use
 // (ContentView and ImageButton with Down/Up/DoubleTapped commands, Image with Down/Up events,
-// AbsoluteLayout with Down/Up/Panning events).
+// AbsoluteLayout with Down/Up/Panning events). Touches arrive through OnDown/OnUp, which the host
+// calls; nothing here raises DoubleTapped or Panning, as the host has no such touch.
 using System.Windows.Input;
 using MR.Gestures.Maui;
 
@@ -16,13 +17,8 @@ public class ContentView : Microsoft.Maui.Controls.ContentView
     public ICommand UpCommand { get => (ICommand)GetValue(UpCommandProperty); set => SetValue(UpCommandProperty, value); }
     public ICommand DoubleTappedCommand { get => (ICommand)GetValue(DoubleTappedCommandProperty); set => SetValue(DoubleTappedCommandProperty, value); }
 
-    public event EventHandler<DownUpEventArgs> Down;
-    public event EventHandler<DownUpEventArgs> Up;
-    public event EventHandler<TapEventArgs> DoubleTapped;
-
-    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, DownCommand, e);
-    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, UpCommand, e);
-    public void OnDoubleTapped(TapEventArgs e) => Touch.Raise(this, DoubleTapped, DoubleTappedCommand, e);
+    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, null, DownCommand, e);
+    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, null, UpCommand, e);
 }
 
 public class ImageButton : Microsoft.Maui.Controls.ImageButton
@@ -35,13 +31,8 @@ public class ImageButton : Microsoft.Maui.Controls.ImageButton
     public ICommand UpCommand { get => (ICommand)GetValue(UpCommandProperty); set => SetValue(UpCommandProperty, value); }
     public ICommand DoubleTappedCommand { get => (ICommand)GetValue(DoubleTappedCommandProperty); set => SetValue(DoubleTappedCommandProperty, value); }
 
-    public event EventHandler<DownUpEventArgs> Down;
-    public event EventHandler<DownUpEventArgs> Up;
-    public event EventHandler<TapEventArgs> DoubleTapped;
-
-    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, DownCommand, e);
-    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, UpCommand, e);
-    public void OnDoubleTapped(TapEventArgs e) => Touch.Raise(this, DoubleTapped, DoubleTappedCommand, e);
+    public void OnDown(DownUpEventArgs e) => Touch.Raise(this, null, DownCommand, e);
+    public void OnUp(DownUpEventArgs e) => Touch.Raise(this, null, UpCommand, e);
 }
 
 public class Image : Microsoft.Maui.Controls.Image
@@ -61,5 +52,4 @@ public class AbsoluteLayout : Microsoft.Maui.Controls.AbsoluteLayout
 
     public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, null, e);
     public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, null, e);
-    public void OnPanning(PanEventArgs e) => Touch.Raise(this, Panning, null, e);
 }

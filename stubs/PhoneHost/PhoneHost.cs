@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
 using Acr.UserDialogs;
+using Acr.UserDialogs.Infrastructure;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Handlers;
@@ -27,24 +28,6 @@ public static class PhoneHost
     }
 }
 
-/// <summary>A dialog over the app (MAUI's page dialogs, the file picker, Acr.UserDialogs' dialogs): answered by
-/// pressing a button, with typed text for dialogs that take it.</summary>
-public sealed class Dialog(string kind, string title, string message, IReadOnlyList<string> buttons, bool takesText, string text, Func<int, string, bool> answer)
-{
-    public string Kind => kind;
-    public string Title => title;
-    public string Message => message;
-    public IReadOnlyList<string> Buttons => buttons;
-    public bool TakesText => takesText;
-    public string Text => text;
-
-    /// <summary>Presses button N (from 0) with the typed text (null keeps Text); false when the dialog refuses.</summary>
-    public bool Answer(int button, string typed = null) => button >= 0 && button < buttons.Count && answer(button, typed ?? text);
-
-    public override string ToString() =>
-        $"{kind}{(title != null ? $" '{title}'" : "")}{(message != null ? ": " + message : "")}{(takesText ? $" [text: {text}]" : "")}{string.Concat(buttons.Select((b, i) => $" | {i + 1} {b}"))}";
-}
-
 /// <summary>A handler with no native view: it only carries the MauiContext that a platform's handler holds.</summary>
 sealed class NoView : ElementHandler<IElement, object>
 {
@@ -56,7 +39,8 @@ public sealed class Phone : IPlatformApplication, IDisposable
 {
     readonly UiThread _ui;
     readonly List<string> _notes = new();
-    readonly List<Dialog> _dialogs = new();
+    // The phone's one dialog layer: Acr.UserDialogs' dialogs and the host's own (page dialogs, the file picker).
+    readonly UserDialogsImpl _dialogs = new();
     readonly MauiApp _mauiApp;
     object _alerts;
     Screen _screen;
@@ -69,7 +53,7 @@ public sealed class Phone : IPlatformApplication, IDisposable
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)
             .Invoke(null, new object[] { (Func<bool>)(() => !_ui.IsDispatchRequired), (Action<Action>)(a => _ui.Dispatch(a)) });
         Platform.Install(this, createApp.Method.DeclaringType?.Assembly ?? Assembly.GetEntryAssembly(), Directory.CreateDirectory(dataFolder).FullName);
-        UserDialogs.Instance = new UserDialogsImpl();
+        UserDialogs.Instance = _dialogs;
         _mauiApp = _ui.Invoke(() =>
         {
             var mauiApp = createApp();
@@ -100,15 +84,7 @@ public sealed class Phone : IPlatformApplication, IDisposable
     public Window Window { get; private set; }
 
     /// <summary>Dialogs open now, the top one last.</summary>
-    public IReadOnlyList<Dialog> Dialogs
-    {
-        get
-        {
-            lock (_dialogs)
-                return _dialogs.Concat(((UserDialogs.Instance as UserDialogsImpl)?.Open ?? []).Select(d =>
-                    new Dialog(d.Kind.ToString(), d.Title, d.Message, d.Buttons, d.TakesText, d.Text, d.Answer))).ToList();
-        }
-    }
+    public IReadOnlyList<OpenDialog> Dialogs => _dialogs.Open;
 
     /// <summary>Runs test code on the UI thread.</summary>
     public T OnUi<T>(Func<T> func) => _ui.Invoke(func);
@@ -170,17 +146,11 @@ public sealed class Phone : IPlatformApplication, IDisposable
         return _ui.Invoke(() => d.Answer(Math.Max(i, 0), i < 0 ? answer : null)) ? null : "? the dialog refused that answer";
     }
 
-    /// <summary>Opens a dialog and waits for a button (its index) and the text typed (dialogs that take text).</summary>
-    internal Task<(int Button, string Text)> Ask(string kind, string title, string message, IEnumerable<string> buttons, bool takesText = false, string text = null)
+    /// <summary>Opens a dialog and waits for a button (its index) and the text typed (a Prompt takes text).</summary>
+    internal Task<(int Button, string Text)> Ask(string kind, string title, string message, IEnumerable<string> buttons, string text = null)
     {
         var done = new TaskCompletionSource<(int, string)>(TaskCreationOptions.RunContinuationsAsynchronously);
-        Dialog dialog = null;
-        dialog = new Dialog(kind, title, message, buttons.Where(b => b != null).ToList(), takesText, text, (i, typed) =>
-        {
-            lock (_dialogs) _dialogs.Remove(dialog);
-            return done.TrySetResult((i, typed));
-        });
-        lock (_dialogs) _dialogs.Add(dialog);
+        _dialogs.Show(kind, title, message, buttons.Where(b => b != null).ToArray(), text, (i, typed) => () => done.TrySetResult((i, typed)));
         return done.Task;
     }
 
@@ -218,7 +188,7 @@ public sealed class Phone : IPlatformApplication, IDisposable
                 return buttons[(await Ask("ActionSheet", a.Title, null, buttons)).Button];
             };
             Func<Page, PromptArguments, Task<string>> prompt = async (_, a) =>
-                await Ask("Prompt", a.Title, a.Message, new[] { a.Accept, a.Cancel }, true, a.InitialValue) is var r && r.Button == 0 ? r.Text : null;
+                await Ask("Prompt", a.Title, a.Message, new[] { a.Accept, a.Cancel }, a.InitialValue) is var r && r.Button == 0 ? r.Text : null;
             _alerts = Activator.CreateInstance(asm.GetType("Microsoft.Maui.Controls.Platform.DelegateAlertSubscription"), alert, sheet, prompt, fallback);
         }
         field.SetValue(manager, _alerts);

@@ -4,6 +4,8 @@ using System.Collections;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Acr.UserDialogs.Infrastructure;
+using CommunityToolkit.Maui.Alerts;
 
 namespace PhoneOs;
 
@@ -15,7 +17,7 @@ sealed class Screen
 
     public string Text => _text.ToString();
 
-    public static Screen Of(Phone phone, IReadOnlyList<Dialog> dialogs)
+    public static Screen Of(Phone phone, IReadOnlyList<OpenDialog> dialogs)
     {
         phone.HookPageDialogs();
         var screen = new Screen();
@@ -30,9 +32,13 @@ sealed class Screen
             if ((Shell.GetTitleView(page) ?? (window.Page is Shell s ? Shell.GetTitleView(s) : null)) is View title) screen.Walk(title, "");
             screen.Walk(page, "");
         }
-        foreach (var d in dialogs) screen._text.AppendLine("-- " + d);
+        foreach (var d in dialogs) screen._text.AppendLine("-- " + Describe(d));
+        foreach (var t in Toast.Shown) screen._text.AppendLine("-- Toast: " + t.Text);
         return screen;
     }
+
+    static string Describe(OpenDialog d) =>
+        $"{d.Kind}{(d.Title != null ? $" '{d.Title}'" : "")}{(d.Message != null ? ": " + d.Message : "")}{(d.TakesText ? $" [text: {d.Text}]" : "")}{string.Concat(d.Buttons.Select((b, i) => $" | {i + 1} {b}"))}";
 
     /// <summary>The page a person sees: Shell creates its current content when shown, as its platform renderer does.</summary>
     static Page Visible(Page page) => page switch

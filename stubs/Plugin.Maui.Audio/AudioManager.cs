@@ -1,6 +1,6 @@
 // Stand-in for the Plugin.Maui.Audio package (not served here): AudioManager.Current, CreatePlayer,
 // Seek and Play as 002's alarms call them. There is no sound device: a player loads the sound's
-// bytes and Play reports the playback ended at once.
+// bytes, and Seek and Play have nothing to drive.
 namespace Plugin.Maui.Audio;
 
 public interface IAudioManager
@@ -8,9 +8,8 @@ public interface IAudioManager
     IAudioPlayer CreatePlayer(Stream audioStream);
 }
 
-public interface IAudioPlayer : IDisposable
+public interface IAudioPlayer
 {
-    event EventHandler PlaybackEnded;
     void Seek(double position);
     void Play();
 }
@@ -28,15 +27,11 @@ public class AudioManager : IAudioManager
 
     private sealed class AudioPlayer : IAudioPlayer
     {
-        public event EventHandler PlaybackEnded;
-
         public void Seek(double position)
         {
         }
 
-        public void Play() => PlaybackEnded?.Invoke(this, EventArgs.Empty);
-
-        public void Dispose()
+        public void Play()
         {
         }
     }

@@ -1,13 +1,10 @@
-// Stand-in for the SkiaSharp.Views.Maui.Controls package (not served here): UseSkiaSharp and an
-// SKCanvasView whose PaintSurface draws onto a real SkiaSharp raster surface of the view's size.
-using SkiaSharp.Views.Maui;
-
+// Stand-in for the SkiaSharp.Views.Maui.Controls package (not served here): UseSkiaSharp, and the two
+// namespaces that 002's BinTransfersPage imports with using lines while drawing nothing with them,
+// each held by one of the package's types.
 namespace SkiaSharp.Views.Maui
 {
-    public class SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info) : EventArgs
+    public class SKPaintSurfaceEventArgs : EventArgs
     {
-        public SKSurface Surface { get; } = surface;
-        public SKImageInfo Info { get; } = info;
     }
 }
 
@@ -15,21 +12,6 @@ namespace SkiaSharp.Views.Maui.Controls
 {
     public class SKCanvasView : View
     {
-        public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
-
-        /// <summary>Draws the view again: PaintSurface paints a fresh surface, whose picture is kept in LastImage.</summary>
-        public void InvalidateSurface()
-        {
-            // Without a platform layout the view has no Width until a host sizes it; the requested size stands in.
-            var info = new SKImageInfo(Math.Max(1, (int)(Width > 0 ? Width : WidthRequest)), Math.Max(1, (int)(Height > 0 ? Height : HeightRequest)));
-            using var surface = SKSurface.Create(info);
-            PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
-            LastImage?.Dispose();
-            LastImage = surface.Snapshot();
-        }
-
-        /// <summary>What the last PaintSurface drew, for a host to show or save.</summary>
-        public SKImage LastImage { get; private set; }
     }
 }
 
