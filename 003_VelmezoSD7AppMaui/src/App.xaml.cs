@@ -11,6 +11,7 @@ public partial class App : Application
     public App(IServiceProvider services)
     {
         _services = services;
+        services.GetRequiredService<ILocalFileIO>().InitializeFolderStucture();
         InitializeComponent();
     }
 

@@ -35,6 +35,13 @@ sealed class NoView : ElementHandler<IElement, object>
     protected override object CreatePlatformElement() => new();
 }
 
+/// <summary>A view's handler with no native view: it carries the window's MauiContext.</summary>
+sealed class NoPlatformView : ViewHandler<IView, object>
+{
+    public NoPlatformView(IMauiContext context) : base(new PropertyMapper<IView, IViewHandler>()) => SetMauiContext(context);
+    protected override object CreatePlatformView() => new();
+}
+
 public sealed class Phone : IPlatformApplication, IDisposable
 {
     readonly UiThread _ui;
@@ -69,7 +76,12 @@ public sealed class Phone : IPlatformApplication, IDisposable
             Window.Handler = new NoView(windowContext);
             HookPageDialogs();
             // A page whose platform view is up is "platform enabled"; until then MAUI holds back its dialogs.
-            Window.DescendantAdded += (_, e) => ShowsOnScreen(e.Element, true);
+            // A view on screen has a handler holding the window's MauiContext, as a platform's views do.
+            Window.DescendantAdded += (_, e) =>
+            {
+                ShowsOnScreen(e.Element, true);
+                if (e.Element is View { Handler: null } view) view.Handler = new NoPlatformView(windowContext);
+            };
             Window.DescendantRemoved += (_, e) => ShowsOnScreen(e.Element, false);
             Window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page)) _ui.Dispatch(HookPageDialogs); };
             ((IWindow)Window).Created();

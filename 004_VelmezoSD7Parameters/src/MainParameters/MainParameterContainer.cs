@@ -139,13 +139,12 @@ public class MainParameterContainer : ParameterContainer, IMainParameter
                 FirePropertyChangedEvent(nameof(SteeringValue));
                 break;
             case ParameterId.target_fold_state:
-                // Fold states are sent as single bytes; a byte with no FoldState name is stored as
-                // that raw value, not as Unknown.
-                _targetFoldState = (FoldState) Convert.ToByte(parameter.Value);
+                // Fold states are sent as single signed bytes: 0xFF is Unknown (-1).
+                _targetFoldState = (FoldState)(sbyte) Convert.ToByte(parameter.Value);
                 FirePropertyChangedEvent(nameof(TargetFoldState));
                 break;
             case ParameterId.current_fold_state:
-                _currentFoldState = (FoldState)Convert.ToByte(parameter.Value);
+                _currentFoldState = (FoldState)(sbyte)Convert.ToByte(parameter.Value);
                 FirePropertyChangedEvent(nameof(CurrentFoldState));
                 break;
             case ParameterId.steering_mode:
