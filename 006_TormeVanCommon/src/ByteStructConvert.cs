@@ -14,7 +14,7 @@ namespace TormeVan.Common
         /// <typeparam name="T"></typeparam>
         /// <param name="bytes"></param>
         /// <returns></returns>
-        public static T ByteArrayToStructure<T>(byte[] bytes) where T : struct
+        public static T ByteArrayToStructure<T>(this byte[] bytes) where T : struct
         {
             // The array is pinned so the GC cannot move it while the marshaller reads from its
             // address. The array must hold at least Marshal.SizeOf(T) bytes.
@@ -33,7 +33,7 @@ namespace TormeVan.Common
         /// </summary>
         /// <param name="data"></param>
         /// <returns></returns>
-        public static byte[] StructureToByteArray(object data)
+        public static byte[] StructureToByteArray(this object data)
         {
             // allocate bytes
             int rawsize = Marshal.SizeOf(data);

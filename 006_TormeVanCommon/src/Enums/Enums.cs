@@ -17,6 +17,12 @@ namespace TormeVan.Common.Enums
         Gate,
         Pivot,
         SpoutZ,
+
+        // The names the machine control container uses.
+        AugerFold = Fold,
+        AugerGate = Gate,
+        AugerPivot = Pivot,
+        AugerSpoutZ = SpoutZ,
     }
 
     public enum ArchiveStatus

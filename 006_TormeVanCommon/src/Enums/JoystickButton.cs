@@ -16,6 +16,14 @@ namespace TormeVan.Common.Enums
         ButtonCState,
         ButtonDState,
         ButtonEState,
-        ButtonFState
+        ButtonFState,
+
+        // The names the joystick container and pages use.
+        ButtonA = ButtonAState,
+        ButtonB = ButtonBState,
+        ButtonC = ButtonCState,
+        ButtonD = ButtonDState,
+        ButtonE = ButtonEState,
+        ButtonF = ButtonFState,
     };
 }

@@ -14,6 +14,13 @@ namespace TormeVan.Common.Enums
         ConfigParameters    = 2,
         ConfigActive        = 4,
         ConfigZeroes        = 8,
-        ConfigCart          = 16
+        ConfigCart          = 16,
+
+        // The names the EEPROM CRC container uses.
+        Hours = ConfigHours,
+        Parameters = ConfigParameters,
+        Active = ConfigActive,
+        Zeroes = ConfigZeroes,
+        Cart = ConfigCart,
     }
 }

@@ -31,4 +31,14 @@ public enum ContainerId
     Logging,
     MerlinSettings,
     UnloadDetected,
+
+    // The names the app looks the containers up by (one value, two names).
+    MachineSensorReading = MachineSensors,
+    ModeKey = ModeControl,
+    Joystick = JoystickControl,
+    JoystickStatus = JoystickStatuses,
+    UnloadWeightChange = UnloadWeightChangeStatus,
+    Wifi = WifiSettings,
+    LoggingControl = Logging,
+    CurrentControllerFarmInfo = ControllerFarmInfo,
 }

@@ -15,7 +15,6 @@ using RenviRio.Protocol;
 using TormeVan.Parameters.UnloadWeightChange;
 using TormeVan.Parameters.SmartFilterResult;
 using TormeVan.Parameters.Logging;
-using TormeVan.Common.Structs;
 using TormeVan.Parameters.WifiSettings;
 using TormeVan.Parameters.Cart;
 using TormeVan.Parameters.CurrentControllerFarmInfo;

@@ -23,5 +23,11 @@ public enum PollingPriority
     /// <summary>
     /// This is for containers that need constant updates, the interval of priority levels is bypassed for this.
     /// </summary>
-    Always
+    Always,
+
+    // The names the app's poller (SendingEngine) reads by: LowRate is read on every tick, also in
+    // low-bandwidth mode; HighRate2 on four ticks of five; HighRate1 on the fifth.
+    LowRate = Always,
+    HighRate2 = High,
+    HighRate1 = Low,
 }

@@ -2,7 +2,6 @@ using RenviRio.Protocol;
 using RenviRio.Communication;
 using Common.Tools;
 using System.Text;
-using TormeVan.Common.Interfaces;
 using TormeVan.Common;
 
 using TormeVan.Parameters.Common;

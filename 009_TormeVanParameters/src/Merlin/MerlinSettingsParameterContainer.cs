@@ -1,5 +1,6 @@
 using System;
 using Common.Tools;
+using TormeVan.Common;
 using TormeVan.Common.Enums;
 using TormeVan.Parameters.Common;
 using RenviRio.Communication;
