@@ -80,6 +80,8 @@ namespace ControllerStandIn
         /// Runs one command and returns its answer:
         /// set ID VALUE (VALUE: a whole number, the raw wire value, in the width the id already
         /// has or 4 bytes; 0x followed by hex bytes; or text, stored NUL-terminated),
+        /// set ID@N VALUE (VALUE, a number in 4 bytes, written at byte N of a structured value,
+        /// which grows with zeros to hold it),
         /// show ID, device name|serial|part|platform|version VALUE, mute on|off. ID is a number or
         /// an id name.
         /// Empty lines and lines starting with # give null.
@@ -91,6 +93,13 @@ namespace ControllerStandIn
                 return null;
             switch (parts[0])
             {
+                case "set" when parts.Length == 3 && parts[1].Split('@') is [var name, var at] && TryParseId(name, out var id) && int.TryParse(at, out var offset):
+                    var part = ParseValue(parts[2], 4);
+                    var whole = GetValue(id) ?? Array.Empty<byte>();
+                    Array.Resize(ref whole, Math.Max(whole.Length, offset + part.Length));
+                    part.CopyTo(whole, offset);
+                    _values[id] = whole;
+                    return Show(id);
                 case "set" when parts.Length == 3 && TryParseId(parts[1], out var id):
                     _values[id] = ParseValue(parts[2], GetValue(id)?.Length ?? 0);
                     return Show(id);
@@ -102,7 +111,7 @@ namespace ControllerStandIn
                     Muted = parts[1] == "on";
                     return Muted ? "muted" : "answering";
                 default:
-                    return "commands: set ID VALUE | show ID | device name|serial|part|platform|version VALUE | mute on|off";
+                    return "commands: set ID VALUE | set ID@N VALUE | show ID | device name|serial|part|platform|version VALUE | mute on|off";
             }
         }
 

@@ -1,7 +1,7 @@
 // A plain stand-in for the controller device: serves the RenviRio packets on 127.0.0.1.
 // Usage: ControllerStandIn [port (default 2000)] [values file: commands as typed on the console]
 //        [--files folder: the controller's file system, where firmware is kept too]
-// Console commands: set ID VALUE, show ID, device FIELD VALUE, mute on|off (see ControllerServer.Execute).
+// Console commands: set ID VALUE, set ID@N VALUE, show ID, device FIELD VALUE, mute on|off (see ControllerServer.Execute).
 using ControllerStandIn;
 
 var filesAt = Array.IndexOf(args, "--files");
