@@ -17,7 +17,8 @@ namespace Velmezo.SD7.App.Maui.Utils.Services
 
         /// <summary>
         /// Any response, even an error status, counts as online. A timeout after 500 ms or any
-        /// exception is logged and returns false.
+        /// exception is logged and returns false. The address is a setting whose default is the
+        /// public check page.
         /// </summary>
         public async Task<bool> CheckForInternetConnection()
         {
@@ -26,7 +27,7 @@ namespace Velmezo.SD7.App.Maui.Utils.Services
                 var timeout = new CancellationTokenSource();
                 timeout.CancelAfter(TimeSpan.FromMilliseconds(500));
                 using var client = new HttpClient();
-                using var response = await client.GetAsync("https://google.com/generate_204", timeout.Token);
+                using var response = await client.GetAsync(Preferences.Default.Get("InternetCheckUrl", "https://google.com/generate_204"), timeout.Token);
                 return true;
             }
             catch (Exception e)

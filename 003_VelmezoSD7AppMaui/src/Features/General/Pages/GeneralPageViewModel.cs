@@ -12,6 +12,8 @@ public partial class GeneralPageViewModel : NavigationAwareBaseViewModel
 	private readonly IUserDialogs _userDialogs;
 	private readonly GeneralSettingItem _presetStepSize;
 	private readonly GeneralSettingItem _inverseSteering;
+	// Set while a row shows a value read from the controller: the switch's Toggled event it causes is not a tap.
+	private bool _showingReadValue;
 	public List<GeneralSettingItem> Items {get;set;}
 	public IMainParameter MainParameter { get; }
 	public GeneralPageViewModel(IAppNavigator appNavigator, ILogProvider logProvider, IMainParameter mainParameter, IUserDialogs userDialogs) : base(appNavigator)
@@ -39,7 +41,9 @@ public partial class GeneralPageViewModel : NavigationAwareBaseViewModel
 					_presetStepSize.Value = MainParameter.PresetStepSizeValue;
 					break;
 				case nameof(MainParameter.InverseSteeringValue):
+					_showingReadValue = true;
 					_inverseSteering.Value = MainParameter.InverseSteeringValue;
+					_showingReadValue = false;
 					break;
 			}
 		};
@@ -63,7 +67,8 @@ public partial class GeneralPageViewModel : NavigationAwareBaseViewModel
 	[RelayCommand]
 	public void Toggled(GeneralSettingItem item)
 	{
-		item?.OnAction?.Invoke();
+		if (!_showingReadValue)
+			item?.OnAction?.Invoke();
 	}
 
 	/// <summary>
