@@ -51,5 +51,6 @@ namespace TormeVan.Common.Enums
         MasterData,
         Archive,
         ArchiveTemp,
+        Archives = Archive
     }
 }

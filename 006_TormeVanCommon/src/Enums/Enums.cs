@@ -9,6 +9,10 @@ namespace TormeVan.Common.Enums
         InvalidMinMax,
         InvalidMinMaxDifference,
         InvalidDataSize,
+        /// <summary>
+        /// No result read yet.
+        /// </summary>
+        Unknown = 255
     }
 
     public enum AngleSensor: ushort

@@ -6,6 +6,7 @@ namespace TormeVan.Common.Enums
     public enum HarnessLayout : byte
     {
         HM_CONNECT,
-        HM_PRO
+        HM_PRO,
+        NoGate
     }
 }

@@ -7,7 +7,7 @@ namespace TormeVan.Common.Enums
         /// <summary>
         /// NONE has its own entry, so a healthy state also yields a title and text.
         /// </summary>
-        private static readonly Dictionary<LoadcellError, (string title, string info)> Map = new()
+        private static readonly Dictionary<LoadcellError, (string Header, string Detail)> Map = new()
         {
             { LoadcellError.NONE,                   (ResourceStrings.LoadCellErrorNoneHeader, ResourceStrings.LoadCellErrorNoneDetail) },
             { LoadcellError.ANOMALY_WARN,           (ResourceStrings.LoadCellErrorAnomalyWarnHeader, ResourceStrings.LoadCellErrorAnomalyWarnDetail) },
@@ -26,7 +26,7 @@ namespace TormeVan.Common.Enums
         /// Returns false for codes missing from the map, yet still fills the output with the
         /// unidentified texts, so callers can always display something.
         /// </summary>
-        public static bool GetDetails(LoadcellError errorKey, out (string title, string info) errorDetails)
+        public static bool GetDetails(LoadcellError errorKey, out (string Header, string Detail) errorDetails)
         {
             if(Map.TryGetValue(errorKey, out errorDetails)) {
                 return true;

@@ -23,6 +23,31 @@ namespace TormeVan.Common.Enums
         GenericLogs,
 
         LegacyUnloads,
-        ResendUnloadsTxt
+        ResendUnloadsTxt,
+
+        // The archive's files (season header and data).
+        Archive,
+        Header,
+        Trailer,
+
+        // Names the core's callers use for the files above.
+        Unload = Unloads,
+        SplitUnloadList = Unloads,
+        UnloadList = LegacyUnloads,
+        LegacyUnloadBackup = LegacyUnloads,
+        UnloadRecord = LegacyUnloads,
+        BinTransfers = Transfers,
+        ActiveFarmObjects = ActiveInfo,
+        ActiveFarmObjectsV3 = ActiveInfo,
+        uef = Uefs,
+        Config = Configs,
+        UseCrc = CrcCheck,
+        DebugLog = DebugLogs,
+        UnloadLog = UnloadLogs,
+        WeightLog = WeightLogs,
+        AugerLog = AugerLogs,
+        DriveLog = DriveLogs,
+        GenericLog = GenericLogs,
+        ResendUnloads = ResendUnloadsTxt
     }
 }

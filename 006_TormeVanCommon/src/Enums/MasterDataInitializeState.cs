@@ -6,6 +6,7 @@ namespace TormeVan.Common.Enums
         /// Byte-backed; the default value is Uninitialized.
         /// </summary>
         Uninitialized,
-        Initialized
+        Initialized,
+        Required = Uninitialized
     }
 }

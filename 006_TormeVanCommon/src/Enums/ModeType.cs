@@ -5,6 +5,11 @@ namespace TormeVan.Common.Enums
         /// <summary>
         /// Unconnected is 0, so a default ModeType means no connection.
         /// </summary>
-        Unconnected, Master, Monitor
+        Unconnected, Master, Monitor,
+        // Names the core's mode manager uses.
+        MasterMode = Master,
+        Connected = Monitor,
+        View = Monitor,
+        Disconnected = Unconnected
     }
 }

@@ -7,6 +7,7 @@ namespace TormeVan.Common.Enums
         /// </summary>
         Unknown = 0,
         Ok,
-        Corrupt
+        Corrupt,
+        Failed = Corrupt
     }
 }

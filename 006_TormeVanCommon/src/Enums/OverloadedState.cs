@@ -10,6 +10,8 @@ namespace TormeVan.Common.Enums
         UNKNOWN = 0,
         BALANCED,
         FRONT_OVERLOADED,
-        BACK_OVERLOADED
+        BACK_OVERLOADED,
+        OverloadedFront = FRONT_OVERLOADED,
+        OverloadedBack = BACK_OVERLOADED
     }
 }

@@ -11,6 +11,11 @@ namespace TormeVan.Common.Enums
         OUT_OF_RANGE    = 3,
         ACCESS_DENIED   = 4,
         INCORRECT_FORMAT = 5,
-        TOO_LARGE        = 6
+        TOO_LARGE        = 6,
+        SetSucceed = OK,
+        /// <summary>
+        /// No result read yet.
+        /// </summary>
+        None = 255
     };
 }

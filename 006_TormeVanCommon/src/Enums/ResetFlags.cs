@@ -12,5 +12,7 @@ namespace TormeVan.Common.Enums
         RESTART = 1,
         NAND = 2,
         EEPROM = 4,
+        Reset = RESTART,
+        ControlProcessorReset = RESTART
     };
 }

@@ -15,6 +15,24 @@ namespace TormeVan.Common.Enums
         Name,
         Bin,
         Truck,
-        LastModifiedDate
+        LastModifiedDate,
+        // The sorts the core's sort and filter services name.
+        IdentifierAZ,
+        ModifiedNewest,
+        ClientAZ,
+        FarmAZ,
+        BinTransferTime,
+        BinTransferSource,
+        BinTransferDestination,
+        Time,
+        NameAscending,
+        FieldAscending,
+        ProductAscending,
+        CarrierNameAscending,
+        WeightAscending,
+        WeightDescending,
+        PercentFullAscending,
+        PercentFullDescending,
+        LastModifiedDateDescending
     };
 }

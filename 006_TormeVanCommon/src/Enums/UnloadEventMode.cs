@@ -17,6 +17,9 @@ namespace TormeVan.Common.Enums
         Manual_Start,
         Manual_Unloading,
         Manual_End,
-        Manual_Hold
+        Manual_Hold,
+        // The two quiet modes as the archive service names them.
+        Idle = Init,
+        Weighing = Hold
     }
 }

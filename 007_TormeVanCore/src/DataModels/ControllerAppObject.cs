@@ -4,7 +4,7 @@ using Common.Logging;
 using Common.Tools;
 using TormeVan.Core.FileIO;
 using TormeVan.Farm.FarmObjects;
-using TormeVan.Parameters.ParameterLookup;
+
 using RenviRio.Communication;
 using RenviRio.Protocol;
 using RenviRio.Reprogramming;

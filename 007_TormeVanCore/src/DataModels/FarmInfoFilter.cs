@@ -1,6 +1,6 @@
 using TormeVan.Farm.FarmObjects;
-using TormeVan.Parameters.Models;
-using TormeVan.Parameters.ParameterLookup;
+
+
 
 namespace TormeVan.Core.DataModels;
 

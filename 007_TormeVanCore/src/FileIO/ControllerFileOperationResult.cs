@@ -9,6 +9,10 @@ namespace TormeVan.Core.FileIO
         Failed,
         Success,
         Cancelled,
-        FileNotFound
+        FileNotFound,
+        /// <summary>
+        /// The name the diagnostics page reads for Success.
+        /// </summary>
+        FileTransferSuccessful = Success
     }
 }

@@ -42,4 +42,19 @@ public interface ICrcFileService
     /// <param name="crcPosition">The position of the CRC in the stream.</param>
     /// <returns>A memory stream with the CRC removed.</returns>
     MemoryStream RemoveCrc(Stream stream, CrcPosition crcPosition);
+
+    /// <summary>
+    /// Serializes the data and writes it with its CRC appended.
+    /// </summary>
+    void AppendCrc<T>(T data, Stream destination);
+
+    /// <summary>
+    /// Serializes the data and writes it with its CRC prepended.
+    /// </summary>
+    void WriteSerializedData<T>(T data, Stream destination);
+
+    /// <summary>
+    /// Reads serialized data back, without its prepended CRC when it has one.
+    /// </summary>
+    T ReadSerializedData<T>(Stream source) where T : class;
 }

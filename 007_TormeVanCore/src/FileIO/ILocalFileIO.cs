@@ -1,3 +1,4 @@
+using RenviRio.FileOperations;
 using TormeVan.Common.Enums;
 using TormeVan.Core.DataModels;
 
@@ -47,6 +48,16 @@ public interface ILocalFileIO
    /// <param name="filepath">The path of the file.</param>
    /// <returns>The stream for reading.</returns>
    Stream OpenFileForReading(string filepath);
+
+   /// <summary>
+   /// Creates a new file for writing (the file must not exist).
+   /// </summary>
+   Stream OpenNewFileForWriting(string filepath);
+
+   /// <summary>
+   /// Opens a file for writing from its start, creating it when missing.
+   /// </summary>
+   Stream OpenFileForWriting(string filepath);
 
    /// <summary>
    /// Deletes a file at the specified file path.

@@ -1,3 +1,4 @@
+using RenviRio.FileOperations;
 using TormeVan.Common.Enums;
 using TormeVan.Common.SavedProperties;
 using TormeVan.Core.DataModels;
@@ -65,6 +66,11 @@ public interface IMasterDataFileIO : IDataFileIO
     /// <param name="index">the index of the indexed file (such as UNLOAD(0), RESTORE.4, etc.)</param>
     /// <returns>The stream that represents opening the file.</returns>
     Task<Stream> OpenDataFile(MasterDataFile typeToOpen, int index);
+
+    /// <summary>
+    /// Reads a data file back as an object; null when it is missing or empty.
+    /// </summary>
+    Task<T> ReadDataFile<T>(MasterDataFile typeToRead) where T : class;
 
     /// <summary>
     /// Opens a master temporary data file for reading

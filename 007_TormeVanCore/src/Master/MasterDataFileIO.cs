@@ -2,10 +2,10 @@ using System.Collections;
 using System.Text.RegularExpressions;
 using Common.Logging;
 using Common.Tools;
-using Common.Tools.Model;
+
 using TormeVan.Common.Coordinator;
 using TormeVan.Common.Enums;
-using TormeVan.Common.ExtensionMethods;
+
 using TormeVan.Common.SavedProperties;
 using TormeVan.Core.DataModels;
 using TormeVan.Core.FileIO;
@@ -545,6 +545,14 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
                 return noCrcStream;
             }
         }, null);
+    }
+
+    public async Task<T> ReadDataFile<T>(MasterDataFile typeToRead) where T : class
+    {
+        if (!await CheckDataFileExists(typeToRead))
+            return null;
+        using var stream = await OpenDataFile(typeToRead);
+        return stream == null || stream.Length == 0 ? null : _crcFileService.ReadSerializedData<T>(stream);
     }
 
     public async Task<Stream?> OpenTemporaryDataFile(MasterDataFile fileType)

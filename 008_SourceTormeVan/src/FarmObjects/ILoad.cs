@@ -11,6 +11,7 @@ namespace TormeVan.Farm.FarmObjects
     {
         Guid Id { get; set; }
         double Weight { get; set; }
+        string WeightString { get; }
         DateTime StartDateTime { get; set; }
         DateTime EndDateTime { get; set; }
         DateTime LastModifiedDate { get; set; }

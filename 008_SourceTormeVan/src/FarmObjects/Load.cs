@@ -53,6 +53,11 @@ namespace TormeVan.Farm.FarmObjects
         [ProtoMember(2)]
         public double Weight { get => _weight; set => Set(ref _weight, value); }
 
+        /// <summary>
+        /// The weight as text, for matching unloads and for logs.
+        /// </summary>
+        public string WeightString => Weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
         [ProtoMember(3)]
         public DateTime StartDateTime { get => _startDateTime; set => Set(ref _startDateTime, value); }
 

@@ -201,5 +201,46 @@ namespace TormeVan.Parameters.Common
 
         ACTIVE_FIELD_NAME = 1601,
         ACTIVE_CROP_NAME = 1602,
+
+        /// <summary>
+        /// The names a logged unload entry (uef file) gives the values it records: the ids of the
+        /// values the controller holds at the unload.
+        /// </summary>
+        UnloadDetectUnloadId = CURRENT_UNLOAD_ID,
+        UnloadDetectUnloadId17th = CURRENT_UNLOAD_ID_EXTENDED,
+        UnloadDetectFieldId = SELECTED_FIELD_ID,
+        UnloadDetectFieldId17th = SELECTED_FIELD_ID_EXTENDED,
+        UnloadDetectTruckId = SELECTED_TRUCK_ID,
+        UnloadDetectTruckId17th = SELECTED_TRUCK_ID_EXTENDED,
+        UnloadDetectBinId = SELECTED_BIN_ID,
+        UnloadDetectBinId17th = SELECTED_BIN_ID_EXTENDED,
+        UnloadDetectCropId = SELECTED_CROP_ID,
+        UnloadDetectCropId17th = SELECTED_CROP_ID_EXTENDED,
+        UnloadDetectTruckloadId = ACTIVE_TRUCKLOAD_ID,
+        UnloadDetectTruckloadId17th = ACTIVE_TRUCKLOAD_ID_EXTENDED,
+        UnloadDetectParentTruckloadId = ACTIVE_PARENT_TRUCKLOAD_ID,
+        UnloadDetectParentTruckloadId17th = ACTIVE_PARENT_TRUCKLOAD_ID_EXTENDED,
+        UnloadDetectParentTruckId = ACTIVE_PARENT_TRUCK_ID,
+        UnloadDetectParentTruckId17th = ACTIVE_PARENT_TRUCK_ID_EXTENDED,
+        UnloadDetectUnload1000ths = UNLOAD_WEIGHT,
+        UnloadDetectUnload = LAST_UNLOAD_WEIGHT,
+        UnloadDetectStartLoad = UNLOAD_START_WEIGHT,
+        UnloadDetectEndLoad = UNLOAD_END_WEIGHT,
+        UnloadDetectCropDensity1000ths = ACTIVE_CROP_DENSITY,
+        UnloadDetectCropTemperature10ths = ACTIVE_CROP_TEMPERATURE,
+        UnloadDetectCropMoisture10ths = ACTIVE_CROP_MOISTURE,
+        UnloadDetectOffset10000ths = ACTIVE_OFFSET,
+        UnloadDetectLatitude = UNLOAD_GPS_LATITUDE,
+        UnloadDetectLongitude = UNLOAD_GPS_LONGITUDE,
+        UnloadDetectUnloadStartDate = UNLOAD_START_DATE,
+        UnloadDetectUnloadStartTime = UNLOAD_START_TIME,
+        UnloadDetectUnloadEndDate = UNLOAD_END_DATE,
+        UnloadDetectUnloadEndTime = UNLOAD_END_TIME,
+        UnloadDetectScaleSlopeCalib1000ths = CALIBRATION_FACTOR_READ_ONLY,
+        UnloadDetectGpsFixFlag = GPS_HAS_LOCK,
+        UnloadDetectGpsLatitude = GPS_LATITUDE,
+        UnloadDetectGpsLongitude = GPS_LONGITUDE,
+        UnloadDetectFieldName = ACTIVE_FIELD_NAME,
+        UnloadDetectCropName = ACTIVE_CROP_NAME,
     }
 }

@@ -8,6 +8,10 @@ namespace TormeVan.Parameters.ControllerFileCrc
     {
         FarmInfo = 0x01,
         Unloads = 0x02,
-        Transfers = 0x03
+        Transfers = 0x03,
+        // Names the core's master data file IO uses.
+        FileCrc = FarmInfo,
+        UnloadFile = Unloads,
+        TransfersFile = Transfers
     }
 }

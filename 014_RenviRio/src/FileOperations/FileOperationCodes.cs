@@ -51,3 +51,39 @@ namespace RenviRio.FileOperations
         public DateTime Timestamp { get; set; }
     }
 }
+
+namespace RenviRio.FileOperations
+{
+    /// <summary>
+    /// A file in a local folder: its name, full path, time and size.
+    /// </summary>
+    public class FileInformation
+    {
+        public string Name { get; set; }
+
+        public string Path { get; set; }
+
+        public DateTime DateTime { get; set; }
+
+        public long Size { get; set; }
+    }
+
+    /// <summary>
+    /// A finished directory listing of the controller: the files and how the listing ended.
+    /// </summary>
+    public class ListDirectoryResultEventArgs : EventArgs
+    {
+        public ListDirectoryResultEventArgs(List<ControllerFileInformation> listing, FileOperationsErrorCode? localResult, FileOperationResultCode? controllerResult)
+        {
+            Listing = listing;
+            LocalResult = localResult;
+            ControllerResult = controllerResult;
+        }
+
+        public List<ControllerFileInformation> Listing { get; }
+
+        public FileOperationsErrorCode? LocalResult { get; }
+
+        public FileOperationResultCode? ControllerResult { get; }
+    }
+}

@@ -1,9 +1,13 @@
+using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
 namespace TormeVan.Core.DataModels.Faults
 {
-  public interface IFault
+  /// <summary>
+  /// A single fault shown to the user; Action runs when the fault's button is confirmed.
+  /// </summary>
+  public interface IFault: INotifyPropertyChanged
   {
     FaultLevel Level { get; set; }
     Action Action { get; set; }

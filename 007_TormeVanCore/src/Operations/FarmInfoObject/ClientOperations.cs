@@ -1,4 +1,3 @@
-namespace TormeVan.Core.Operations.FarmInfoObject;
 
 using TormeVan.Core.Master;
 using TormeVan.Farm.FarmObjects;
@@ -10,6 +9,8 @@ using Common.Tools;
 
 using System;
 using System.Linq;
+
+namespace TormeVan.Core.Operations.FarmInfoObject;
 
 /// <summary>
 /// Perform operations (add, edit, remove) on the farm's Client list.

@@ -2,7 +2,7 @@ using Acr.UserDialogs;
 using Common.Logging;
 using Common.Tools;
 using TormeVan.Common.Enums;
-using TormeVan.Common.EventMessages;
+
 using TormeVan.Common.SavedProperties;
 using TormeVan.Core.Master;
 using TormeVan.Parameters.CurrentControllerFarmInfo;
