@@ -1,4 +1,5 @@
 using System.Text;
+using Microsoft.Maui.Storage;
 using TormeVan.Common.SavedProperties;
 using TormeVan.Core.FileIO;
 
@@ -8,6 +9,7 @@ public class DiagnosticEmailer:IDiagnosticsEmailer
 {
     readonly ILocalFileIO _localFileIo;
     readonly IVelmezoSavedProperties _velmezoSavedProperties;
+    readonly IPreferences _preferences;
 
     public event EventHandler<string> StatusUpdated;
     public event EventHandler<string> EmailSendFailed;
@@ -18,10 +20,15 @@ public class DiagnosticEmailer:IDiagnosticsEmailer
     readonly string UserName = "noreply-logs@mail.example";
     readonly string ToAddress = "diagnostics@support.example";
 
-    public DiagnosticEmailer(ILocalFileIO localFileIo, IVelmezoSavedProperties velmezoSavedProperties)
+    /// <summary>
+    /// The SMTP server comes from the preferences SmtpHost, SmtpPort and SmtpTls (defaults: the
+    /// host and port above, with TLS).
+    /// </summary>
+    public DiagnosticEmailer(ILocalFileIO localFileIo, IVelmezoSavedProperties velmezoSavedProperties, IPreferences preferences)
     {
         _localFileIo = localFileIo;
         _velmezoSavedProperties = velmezoSavedProperties;
+        _preferences = preferences;
     }
 
     public bool SendDiagnostics(string message = "")
@@ -32,8 +39,9 @@ public class DiagnosticEmailer:IDiagnosticsEmailer
         {
             Password = Password,
             UserName = UserName,
-            Host = Host,
-            Port = Port,
+            Host = _preferences.Get("SmtpHost", Host),
+            Port = _preferences.Get("SmtpPort", Port),
+            UseTls = _preferences.Get("SmtpTls", true),
             TimeoutMs = Convert.ToInt32(TimeSpan.FromMinutes(3).TotalMilliseconds),
         };
 

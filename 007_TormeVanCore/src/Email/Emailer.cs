@@ -14,6 +14,7 @@ namespace TormeVan.Core.Email
         public string Password { get; set; }
         public string Host { get; set; }
         public int Port { get; set; }
+        public bool UseTls { get; set; } = true;
         public int TimeoutMs { get { return _timeoutMs; } set { _timeoutMs = value; } }
 
         private const int SMTPS_PORT = 465;
@@ -51,7 +52,8 @@ namespace TormeVan.Core.Email
             {
                 smtp.Timeout = TimeoutMs;
 
-                var connectSecurity = Port == SMTPS_PORT ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTls;
+                var connectSecurity = !UseTls ? SecureSocketOptions.None
+                    : Port == SMTPS_PORT ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTls;
                 CancellationTokenSource cancelTokenSource = new CancellationTokenSource();
 
                 Task.Factory.StartNew(async () =>

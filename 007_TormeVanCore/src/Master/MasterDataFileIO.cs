@@ -633,6 +633,10 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
             }
 
 
+            // A type whose temporary file is the real one (use.crc, ...) is written in place.
+            if (temp == GetFilePath(typeToSave, index))
+                return;
+
             // The destination is opened for writing rather than created new, so SetLength
             // afterwards trims any longer old content past the copied bytes. Example: old 500
             // bytes, new 300 bytes leaves exactly 300.
@@ -803,6 +807,8 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
             case MasterDataFile.FarmInfo:
             case MasterDataFile.Unload:
             case MasterDataFile.Transfers:
+            case MasterDataFile.ActiveInfo:
+            case MasterDataFile.PendingOperations:
                 return TemporaryPrefix + baseFileName;
             // For these types the temporary name equals the real name, so a pull writes straight
             // onto the final file.
