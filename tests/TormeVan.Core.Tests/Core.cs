@@ -71,11 +71,13 @@ public sealed class Core : IDisposable
         var info = new TcpDeviceConnectionInfo { Address = "127.0.0.1", Port = StandIn.Port, Timeout = Wait };
         _manager = new TcpDeviceConnectionManager(logProvider, new SocketFactory(), new List<TcpDeviceConnectionInfo> { info }, polls, false, 100);
         var connection = _manager.MainDeviceConnection;
-        var master = new MasterParameterContainer(new InlineDevice(), connection);
+        var device = new InlineDevice();
+        var master = new MasterParameterContainer(device, connection);
         var resultListener = new ParameterResultListener(connection);
 
         var s = new ServiceCollection();
         s.AddSingleton<ILogProvider>(logProvider);
+        s.AddSingleton<IFormsDevice>(device);
         s.AddSingleton<IBackgroundPollFactory>(polls);
         s.AddSingleton<IPreferences>(Preferences);
         s.AddSingleton<IUserDialogs>(UserDialogs.Instance);

@@ -1,3 +1,6 @@
+using Acr.UserDialogs;
+using Acr.UserDialogs.Infrastructure;
+using TormeVan.Core.Archives.Services;
 using TormeVan.Core.Exceptions;
 using TormeVan.Core.Master;
 using TormeVan.Core.ModeManager;
@@ -21,6 +24,43 @@ public class CoreTests
         core.StandIn.Execute($"set MODE_KEY {core.Get<IOperationModeManager>().MasterKey}");
         Assert.True(SpinWait.SpinUntil(() => syncer.CurrentState == MasterDataState.Hold, Core.Wait), syncer.CurrentState.ToString());
         return syncer;
+    }
+
+    // Presses a button of the next dialog of that kind, as a person on the phone would.
+    private static OpenDialog Answer(string kind, string button, string text = null)
+    {
+        var open = (UserDialogsImpl)UserDialogs.Instance;
+        OpenDialog dialog = null;
+        Assert.True(SpinWait.SpinUntil(() => (dialog = open.Open.FirstOrDefault(d => d.Kind == kind)) != null, Core.Wait), "no " + kind);
+        Assert.True(dialog.Answer(button == null ? 0 : dialog.Buttons.ToList().IndexOf(button), text), $"{dialog.Title}: {dialog.Message}");
+        return dialog;
+    }
+
+    [Fact]
+    public async Task ArchiveOfActiveDataIsListedAndReadBackAndActiveDataIsCleared()
+    {
+        using var core = new Core();
+        await SyncedAsMaster(core);
+        core.StandIn.Execute("set MERLIN_WEIGHT@32 0x0101"); // both Merlins online
+        var manager = core.Get<IMasterDataManager>();
+        var unload = new Load { Id = Guid.NewGuid(), Weight = 12345, StartDateTime = DateTime.UtcNow.AddMinutes(-5), EndDateTime = DateTime.UtcNow };
+        await manager.AddUnloadsToUnloadList(new List<ILoad> { unload });
+        Assert.Single(manager.ViewableUnloads);
+        Assert.True(SpinWait.SpinUntil(() => core.Get<TormeVan.Parameters.Merlin.IMerlinWeightParameter>().Merlin2Online, Core.Wait));
+
+        var archiving = core.Get<IArchiveService>().ArchiveActiveData();
+        Answer("Confirm", TormeVan.Common.ResourceStrings.ArchiveData);
+        Answer("Prompt", "Save", "Harvest 1");
+        var done = Answer("Alert", null);
+        await archiving;
+        Assert.True(TormeVan.Common.ResourceStrings.Archived == done.Title, done.Message);
+
+        var archives = core.Get<IGetArchiveService>();
+        var header = Assert.Single(archives.GetArchiveHeaders());
+        Assert.Equal("Harvest 1", header.Name);
+        var data = await archives.LoadArchiveDataForHeader(header);
+        Assert.Contains(data.Unloads, u => u.Id == unload.Id && u.Weight == 12345);
+        Assert.Empty(manager.ViewableUnloads);
     }
 
     [Fact]

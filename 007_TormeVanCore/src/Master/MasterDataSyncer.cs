@@ -10,6 +10,7 @@ using TormeVan.Core.DataModels;
 using TormeVan.Core.FileIO;
 using TormeVan.Core.ModeManager;
 using TormeVan.Core.PendingOperationManagement;
+using TormeVan.Farm.FarmObjects;
 using RenviRio.Communication;
 
 namespace TormeVan.Core.Master;
@@ -19,7 +20,8 @@ namespace TormeVan.Core.Master;
 /// the controller's files. Start: the local files are loaded (Initialize); once the controller is
 /// connected a restore point is saved, master mode is requested (ApplyConnection), and the
 /// controller's farm info, unloads, unload event logs and transfers are pulled and read in
-/// (FileSync); a file the controller lacks is pushed from the local copy. In Hold, queued pending
+/// (FileSync); a file the controller lacks is pushed from the local copy. The active farm objects
+/// are loaded after the farm info. In Hold, queued pending
 /// operations are applied once the user has granted execute permission (ApplyOperations): they
 /// run on the local data, the farm info and transfers are pushed to the controller, the executed
 /// ones are cleared, and the files are pulled again. A failed file operation ends in
@@ -51,12 +53,13 @@ public class MasterDataSyncer : IMasterDataSyncer
     private readonly IPendingOperationManager _pendingOperationManager;
     private readonly IVelmezoSavedProperties _savedProperties;
     private readonly ISendingEngine _sendingEngine;
+    private readonly IActiveFarmObjects _activeFarmObjects;
     private readonly StateMachine<MasterDataState, Trigger> _machine;
     private readonly SemaphoreSlim _fireLock = new(1, 1);
 
     public MasterDataSyncer(ILogProvider logProvider, IDeviceConnection deviceConnection, IOperationModeManager operationModeManager,
         IMasterDataManager masterDataManager, IMasterDataFileIO masterDataFileIO, IPendingOperationManager pendingOperationManager,
-        IVelmezoSavedProperties savedProperties, ISendingEngine sendingEngine)
+        IVelmezoSavedProperties savedProperties, ISendingEngine sendingEngine, IActiveFarmObjects activeFarmObjects)
     {
         _logger = logProvider.GetLogger<MasterDataSyncer>();
         _deviceConnection = deviceConnection;
@@ -66,6 +69,7 @@ public class MasterDataSyncer : IMasterDataSyncer
         _pendingOperationManager = pendingOperationManager;
         _savedProperties = savedProperties;
         _sendingEngine = sendingEngine;
+        _activeFarmObjects = activeFarmObjects;
 
         _machine = new StateMachine<MasterDataState, Trigger>(MasterDataState.Start, FiringMode.Queued);
         _machine.Configure(MasterDataState.Start)
@@ -183,6 +187,7 @@ public class MasterDataSyncer : IMasterDataSyncer
         await _masterDataManager.InitializeUnloadsFromFile();
         await _masterDataManager.InitializeTransfersFromFile();
         await _pendingOperationManager.InitializeFromFile();
+        await _activeFarmObjects.InitializeActiveObjectsFromFile(_masterDataManager.FarmInfo);
         // The controller's parameters (the master key among them) are polled from here on.
         _sendingEngine.Polling = true;
         await _machine.FireAsync(Trigger.VerifyConnection);
@@ -224,6 +229,7 @@ public class MasterDataSyncer : IMasterDataSyncer
             await _masterDataManager.UpdateUnloadsFromFiles();
             await _masterDataFileIO.PullMissingUnloadEventLogsFromController();
             await _masterDataManager.AddUnloadsFromUefFiles();
+            await _activeFarmObjects.InitializeActiveObjectsFromFile(_masterDataManager.FarmInfo);
             _masterDataManager.RaisePropertyChangedEvents();
         }
 
