@@ -1,6 +1,11 @@
 using Acr.UserDialogs;
 using Acr.UserDialogs.Infrastructure;
+using System.IO.Compression;
+using System.Net;
+using MimeKit;
+using netDumbster.smtp;
 using TormeVan.Core.Archives.Services;
+using TormeVan.Core.Email;
 using TormeVan.Core.Exceptions;
 using TormeVan.Core.Master;
 using TormeVan.Core.ModeManager;
@@ -43,7 +48,8 @@ public class CoreTests
         await SyncedAsMaster(core);
         core.StandIn.Execute("set MERLIN_WEIGHT@32 0x0101"); // both Merlins online
         var manager = core.Get<IMasterDataManager>();
-        var unload = new Load { Id = Guid.NewGuid(), Weight = 12345, StartDateTime = DateTime.UtcNow.AddMinutes(-5), EndDateTime = DateTime.UtcNow };
+        var crop = manager.FarmInfo.Crops.First();
+        var unload = new Load { Id = Guid.NewGuid(), Weight = 12345, CropId = crop.Id, StartDateTime = DateTime.UtcNow.AddMinutes(-5), EndDateTime = DateTime.UtcNow };
         await manager.AddUnloadsToUnloadList(new List<ILoad> { unload });
         Assert.Single(manager.ViewableUnloads);
         Assert.True(SpinWait.SpinUntil(() => core.Get<TormeVan.Parameters.Merlin.IMerlinWeightParameter>().Merlin2Online, Core.Wait));
@@ -59,7 +65,8 @@ public class CoreTests
         var header = Assert.Single(archives.GetArchiveHeaders());
         Assert.Equal("Harvest 1", header.Name);
         var data = await archives.LoadArchiveDataForHeader(header);
-        Assert.Contains(data.Unloads, u => u.Id == unload.Id && u.Weight == 12345);
+        // The unload took its crop's name when it was added.
+        Assert.Contains(data.Unloads, u => u.Id == unload.Id && u.Weight == 12345 && u.CropName == crop.Name);
         Assert.Empty(manager.ViewableUnloads);
     }
 
@@ -109,5 +116,42 @@ public class CoreTests
         var e = Assert.Throws<InvalidCsvImportHeaderException>(() =>
             core.Get<IImportService>().GetFieldsWithFarmAndClient(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(csv))).ToList());
         Assert.Contains("area", e.Message);
+    }
+
+    [Fact]
+    public void DiagnosticsEmailArrivesWithTheAppFilesAttached()
+    {
+        using var core = new Core();
+        using var smtp = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build();
+        core.Preferences.Set("SmtpHost", "127.0.0.1");
+        core.Preferences.Set("SmtpPort", smtp.Configuration.Port);
+        core.Preferences.Set("SmtpTls", false);
+        var logs = Directory.CreateDirectory(Path.Combine(core.Folder, "Velmezo_SyvoFen", "App_Logs")).FullName;
+        File.WriteAllText(Path.Combine(logs, "app.log"), "started");
+
+        Assert.True(core.Get<IDiagnosticsEmailer>().SendDiagnostics("cart stopped weighing"));
+
+        var mail = MimeMessage.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Assert.Single(smtp.ReceivedEmail).Data)));
+        Assert.Contains("cart stopped weighing", mail.HtmlBody);
+        var zip = (MimePart)Assert.Single(mail.Attachments);
+        var bytes = new MemoryStream();
+        zip.Content.DecodeTo(bytes);
+        using var archive = new ZipArchive(bytes);
+        Assert.Contains(archive.Entries, e => e.FullName.EndsWith("App_Logs/app.log"));
+    }
+
+    [Fact]
+    public void DiagnosticsEmailToAServerThatIsNotThereReportsTheFailure()
+    {
+        using var core = new Core();
+        core.Preferences.Set("SmtpHost", "127.0.0.1");
+        core.Preferences.Set("SmtpPort", 1);
+        core.Preferences.Set("SmtpTls", false);
+        var emailer = core.Get<IDiagnosticsEmailer>();
+        string failure = null;
+        emailer.EmailSendFailed += (s, e) => failure = e;
+
+        Assert.False(emailer.SendDiagnostics());
+        Assert.NotNull(failure);
     }
 }
