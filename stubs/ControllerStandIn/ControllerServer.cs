@@ -24,6 +24,8 @@ namespace ControllerStandIn
         private readonly TcpListener _listener;
         private readonly List<TcpClient> _clients = new List<TcpClient>();
         private readonly ControllerFiles _files;
+        // mirror FROM TO: a value the link sets under FROM is stored under TO as well.
+        private readonly ConcurrentDictionary<ushort, ushort> _mirrors = new ConcurrentDictionary<ushort, ushort>();
 
         /// <summary>
         /// Port 0 takes a free port; Port tells which after Start. filesFolder is the controller's
@@ -82,8 +84,8 @@ namespace ControllerStandIn
         /// has or 4 bytes; 0x followed by hex bytes; or text, stored NUL-terminated),
         /// set ID@N VALUE (VALUE, a number in 4 bytes, written at byte N of a structured value,
         /// which grows with zeros to hold it),
-        /// show ID, device name|serial|part|platform|version VALUE, mute on|off. ID is a number or
-        /// an id name.
+        /// show ID, device name|serial|part|platform|version VALUE, mute on|off, mirror FROM TO (a
+        /// value the link sets under FROM is stored under TO too). ID is a number or an id name.
         /// Empty lines and lines starting with # give null.
         /// </summary>
         public string Execute(string line)
@@ -107,11 +109,14 @@ namespace ControllerStandIn
                     return Show(id);
                 case "device" when parts.Length == 3:
                     return SetIdentity(parts[1], parts[2]);
+                case "mirror" when parts.Length == 3 && TryParseId(parts[1], out var from) && TryParseId(parts[2], out var to):
+                    _mirrors[from] = to;
+                    return $"{from} -> {to}";
                 case "mute" when parts.Length == 2:
                     Muted = parts[1] == "on";
                     return Muted ? "muted" : "answering";
                 default:
-                    return "commands: set ID VALUE | set ID@N VALUE | show ID | device name|serial|part|platform|version VALUE | mute on|off";
+                    return "commands: set ID VALUE | set ID@N VALUE | show ID | device name|serial|part|platform|version VALUE | mute on|off | mirror FROM TO";
             }
         }
 
@@ -238,6 +243,8 @@ namespace ControllerStandIn
                     foreach (var (id, value) in ParameterRequestParser.GetSetValues(request))
                     {
                         _values[id] = value;
+                        if (_mirrors.TryGetValue(id, out var mirror))
+                            _values[mirror] = value;
                         set.Add(id, ParameterResultCode.Success, null);
                     }
 

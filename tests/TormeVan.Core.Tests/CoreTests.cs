@@ -19,14 +19,12 @@ namespace TormeVan.Core.Tests;
 
 public class CoreTests
 {
-    // The syncer started as the app's shell starts it; the stand-in takes the app's master key
-    // as a controller does when it grants master mode.
+    // The syncer started as the app's shell starts it; the stand-in grants master mode (its values
+    // file mirrors the key the app writes into the stored key).
     private static async Task<IMasterDataSyncer> SyncedAsMaster(Core core)
     {
         var syncer = core.Get<IMasterDataSyncer>();
         await syncer.StartMasterDataSyncer();
-        Assert.True(SpinWait.SpinUntil(() => syncer.CurrentState == MasterDataState.ApplyConnection, Core.Wait), syncer.CurrentState.ToString());
-        core.StandIn.Execute($"set MODE_KEY {core.Get<IOperationModeManager>().MasterKey}");
         Assert.True(SpinWait.SpinUntil(() => syncer.CurrentState == MasterDataState.Hold, Core.Wait), syncer.CurrentState.ToString());
         return syncer;
     }
