@@ -2,10 +2,10 @@ using System.Collections;
 using System.Text.RegularExpressions;
 using Common.Logging;
 using Common.Tools;
-using Common.Tools.Model;
+
 using TormeVan.Common.Coordinator;
 using TormeVan.Common.Enums;
-using TormeVan.Common.ExtensionMethods;
+
 using TormeVan.Common.SavedProperties;
 using TormeVan.Core.DataModels;
 using TormeVan.Core.FileIO;
@@ -547,6 +547,14 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
         }, null);
     }
 
+    public async Task<T> ReadDataFile<T>(MasterDataFile typeToRead) where T : class
+    {
+        if (!await CheckDataFileExists(typeToRead))
+            return null;
+        using var stream = await OpenDataFile(typeToRead);
+        return stream == null || stream.Length == 0 ? null : _crcFileService.ReadSerializedData<T>(stream);
+    }
+
     public async Task<Stream?> OpenTemporaryDataFile(MasterDataFile fileType)
     {
         return await OpenTemporaryDataFile(fileType, 0);
@@ -624,6 +632,10 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
                 }
             }
 
+
+            // A type whose temporary file is the real one (use.crc, ...) is written in place.
+            if (temp == GetFilePath(typeToSave, index))
+                return;
 
             // The destination is opened for writing rather than created new, so SetLength
             // afterwards trims any longer old content past the copied bytes. Example: old 500
@@ -795,6 +807,8 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
             case MasterDataFile.FarmInfo:
             case MasterDataFile.Unload:
             case MasterDataFile.Transfers:
+            case MasterDataFile.ActiveInfo:
+            case MasterDataFile.PendingOperations:
                 return TemporaryPrefix + baseFileName;
             // For these types the temporary name equals the real name, so a pull writes straight
             // onto the final file.
