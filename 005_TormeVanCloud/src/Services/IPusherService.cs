@@ -1,5 +1,4 @@
 using TormeVan.Cloud.Models;
-using TormeVan.Common.Requests;
 
 namespace TormeVan.Cloud.Services;
 

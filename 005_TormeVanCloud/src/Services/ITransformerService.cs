@@ -17,7 +17,7 @@ public interface ITransformerService
     /// Returns null when nothing needs syncing; the cloud checksums and last sync date decide which
     /// controller data goes into the package.
     /// </summary>
-    Task<DataSyncContainer?> TransformControllerDataToCloudDataSyncContainer(ChecksumResponse cloudChecksums, DateTime lastSyncDate);
+    Task<DataSyncContainer?> TransformControllerDataToCloudDataSyncContainer(ChecksumResponse cloudChecksums, DateTime lastSyncDate = default);
     ParameterSyncContainer? TransformControllerDataToCloudParameterSyncContainer();
 
     IEnumerable<IPendingOperation> TransformFarmDataFromCloudToPendingOperations(FarmDataSyncContainer farmDataSyncContainer);
