@@ -1,4 +1,3 @@
-using TormeVan.Maui.ViewModels;
 
 namespace TormeVan.Maui;
 

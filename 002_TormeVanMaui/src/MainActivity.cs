@@ -1,17 +1,8 @@
 using Acr.UserDialogs;
-using Android.App;
-using Android.Content;
-using Android.Content.PM;
-using Android.Net;
-using Android.OS;
-using AndroidX.AppCompat.App;
-using TormeVan.Maui.Features.Imports.Pages;
-using TormeVan.Maui.Platforms.Android.Serilog;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Cloud.Services;
 using TormeVan.Common;
 using TormeVan.Common.SavedProperties;
-using TormeVan.Core.Debugging;
 using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.PendingOperations;
@@ -21,13 +12,22 @@ using RenviRio.Communication.Wifi.Adapter;
 using RenviRio.FileOperations.Transactions;
 using RenviRio.Protocol.Messages.DataPages;
 using RenviRio.Reprogramming;
-using RenviRio.Reprogramming.Reprogrammers;
 using Microsoft.Extensions.Configuration;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+#if ANDROID
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Net;
+using Android.OS;
+using AndroidX.AppCompat.App;
+using TormeVan.Maui.Features.Imports.Pages;
+using TormeVan.Maui.Platforms.Android.Serilog;
 using Thread = System.Threading.Thread;
+#endif
 
 namespace TormeVan.Maui;
 
@@ -36,6 +36,7 @@ namespace TormeVan.Maui;
 /// OnNewIntent instead of starting a new activity. The listed configuration changes are handled in
 /// place, without recreating the activity.
 /// </summary>
+#if ANDROID
 [Activity(Label = "SyvoFen Connect",
           Theme = "@style/Maui.SplashTheme",
           MainLauncher=true,
@@ -95,13 +96,15 @@ public class MainActivity : MauiAppCompatActivity
     }
 }
 
+// 007 (RequestSender, DirectoryInformation) and 006 (TaskThrowsExceptionOnMainThreadExtenstion) hold the
+// copies that are built.
 public class RequestSender : IRequestSender
 {
-    private Common.Logging.ILog _logger;
+    private global::Common.Logging.ILog _logger;
     private IUserDialogs _userDialogs;
     private CancellationTokenSource _cts;
 
-    public RequestSender(Common.Tools.ILogProvider logProvider, IUserDialogs userDialogs)
+    public RequestSender(global::Common.Tools.ILogProvider logProvider, IUserDialogs userDialogs)
     {
         _logger = logProvider.GetLogger<RequestSender>();
         _userDialogs = userDialogs;
@@ -196,7 +199,9 @@ public class DirectoryInformation
     public string Name { get; private set; }
 }
 
-public class SeriLogProvider : Common.Tools.ILogProvider
+#endif
+
+public class SeriLogProvider : global::Common.Tools.ILogProvider
 {
     public SeriLogProvider(string appLogDirectoryPath)
     {
@@ -216,15 +221,17 @@ public class SeriLogProvider : Common.Tools.ILogProvider
                 retainedFileCountLimit: 14 // Keep last 14 log files
             ))
             .WriteTo.Debug(restrictedToMinimumLevel: Serilog.Events.LogEventLevel.Verbose, outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] ({ThreadId}) [{SourceContext}] {Message}{NewLine}{Exception}")
+#if ANDROID
             .WriteTo.Logcat("HMConnect", restrictedToMinimumLevel: Serilog.Events.LogEventLevel.Verbose, outputTemplate: "{Message:lj}{NewLine}{Exception}")
+#endif
             .CreateLogger();
 
-        Common.Logging.LogManager.Adapter = new Common.Logging.Serilog.SerilogFactoryAdapter(Serilog.Log.Logger);
+        global::Common.Logging.LogManager.Adapter = new global::Common.Logging.Serilog.SerilogFactoryAdapter(Serilog.Log.Logger);
     }
 
-    public Common.Logging.ILog GetLogger<T>()
+    public global::Common.Logging.ILog GetLogger<T>()
     {
-        return Common.Logging.LogManager.GetLogger<T>();
+        return global::Common.Logging.LogManager.GetLogger<T>();
     }
 
     public void CloseAndFlush()
@@ -254,6 +261,6 @@ public class ThreadIdEnricher : Serilog.Core.ILogEventEnricher
     public void Enrich(Serilog.Events.LogEvent logEvent, Serilog.Core.ILogEventPropertyFactory propertyFactory)
     {
         // An existing ThreadId is left as is; the value is the managed thread id.
-        logEvent.AddPropertyIfAbsent(propertyFactory.CreateProperty("ThreadId", Thread.CurrentThread.ManagedThreadId));
+        logEvent.AddPropertyIfAbsent(propertyFactory.CreateProperty("ThreadId", System.Threading.Thread.CurrentThread.ManagedThreadId));
     }
 }

@@ -1,6 +1,8 @@
 using Acr.UserDialogs;
 
+#if ANDROID
 using AndroidX.AppCompat.Widget;
+#endif
 
 using CommunityToolkit.Maui;
 using CommunityToolkit.Mvvm.Messaging;
@@ -64,7 +66,9 @@ using RenviRio.Reprogramming;
 
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+#if ANDROID
 using Microsoft.Maui.Controls.Compatibility.Hosting;
+#endif
 using Microsoft.Maui.Handlers;
 
 using MR.Gestures;
@@ -89,8 +93,10 @@ namespace TormeVan.Maui
         public static MauiApp CreateMauiApp()
         {
             // Inizialize Android Modals
+#if ANDROID
             UserDialogs.Init(() => Microsoft.Maui.ApplicationModel.Platform.CurrentActivity);
             AllowMultiLineTruncationOnAndroid();
+#endif
             var builder = MauiApp.CreateBuilder();
             // Runs before the builder chain. A missing settings resource throws here and stops app
             // start-up before any service is registered.
@@ -108,7 +114,9 @@ namespace TormeVan.Maui
                 })
                 .ConfigureMRGestures()
                 .UseSkiaSharp()
+#if ANDROID
                 .UseMauiCompatibility()
+#endif
                 .RegisterServices()
                 .RegisterPages()
                 .ConfigureMauiHandlers(handlers =>
@@ -144,19 +152,23 @@ namespace TormeVan.Maui
             builder.Services.AddSingleton<IHasInternetService, HasInternetService>();
             // Kept in a local so that the same poll factory instance is passed to the connection
             // manager and registered in DI.
-            var pollThreadFactory = new Common.Tools.Background.BackgroundThreadPollFactory();
-            builder.Services.AddSingleton<Common.Tools.Background.IBackgroundPollFactory>((Common.Tools.Background.IBackgroundPollFactory)pollThreadFactory);
+            var pollThreadFactory = new global::Common.Tools.Background.BackgroundThreadPollFactory();
+            builder.Services.AddSingleton<global::Common.Tools.Background.IBackgroundPollFactory>((global::Common.Tools.Background.IBackgroundPollFactory)pollThreadFactory);
 
             // Fallback provider with a relative log folder. It is used for the startup banner when
             // Android reports no external files directory.
             SeriLogProvider logProvider = new SeriLogProvider("App_Logs");
+#if ANDROID
             string dir = global::Android.App.Application.Context.GetExternalFilesDir(null)?.AbsolutePath;
+#else
+            string dir = FileSystem.AppDataDirectory;
+#endif
             // ILogProvider and ILocalFileIO are registered only when the external files directory
             // exists. Logs then go under Velmezo_SyvoFen/App_Logs inside it.
             if (dir != null)
             {
                 logProvider = new SeriLogProvider(Path.Combine(dir, "Velmezo_SyvoFen", "App_Logs"));
-                builder.Services.AddSingleton<Common.Tools.ILogProvider>(logProvider);
+                builder.Services.AddSingleton<global::Common.Tools.ILogProvider>(logProvider);
                 builder.Services.AddSingleton<ILocalFileIO>(new LocalFileIO(dir));
             }
 
@@ -173,7 +185,7 @@ namespace TormeVan.Maui
 
             // The list holds one controller endpoint, and a connection attempt to it is given a
             // 4-second timeout.
-            var deviceConnectionInformation = new List<TcpDeviceConnectionInfo> { new TcpDeviceConnectionInfo() { Address = "192.168.5.1", Port = 2000, Timeout = TimeSpan.FromSeconds(4) } };
+            var deviceConnectionInformation = new List<TcpDeviceConnectionInfo> { new TcpDeviceConnectionInfo() { Address = Preferences.Default.Get("ControllerAddress", "192.168.5.1"), Port = Preferences.Default.Get("ControllerPort", 2000), Timeout = TimeSpan.FromSeconds(4) } };
             var deviceConnectManager = new TcpDeviceConnectionManager
                 (logProvider, new SocketFactory(PlatformSocketType.Default),
                     deviceConnectionInformation, pollThreadFactory, false, 1000);
@@ -349,6 +361,7 @@ namespace TormeVan.Maui
         /// Runs before the builder is created, so every label handler made later picks up the extra
         /// mappings.
         /// </summary>
+#if ANDROID
         private static void AllowMultiLineTruncationOnAndroid()
         {
             // AppendToMapping runs after the stock LineBreakMode mapping, so the line limit is
@@ -366,6 +379,7 @@ namespace TormeVan.Maui
                 ApplyMaxLines((LabelHandler)handler, label);
             });
         }
+#endif
 
         /// <summary>
         /// Scans this assembly for page and view model types and registers each one as transient.
@@ -403,6 +417,7 @@ namespace TormeVan.Maui
         /// <summary>
         /// Copies the label's MaxLines value onto the native Android TextView.
         /// </summary>
+#if ANDROID
         internal static void ApplyMaxLines(LabelHandler handler, Microsoft.Maui.ILabel label)
         {
             AppCompatTextView platformView = handler.PlatformView;
@@ -413,5 +428,6 @@ namespace TormeVan.Maui
                 platformView.SetMaxLines(formsLabel.MaxLines);
             }
         }
+#endif
     }
 }

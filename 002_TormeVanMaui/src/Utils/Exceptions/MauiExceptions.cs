@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Runtime;
+#endif
 
 namespace TormeVan.Maui.Utils.Exceptions
 {
@@ -16,6 +18,7 @@ namespace TormeVan.Maui.Utils.Exceptions
                 += (s, e) => UnhandledException?.Invoke(s, e);
             // Android exceptions raised with a null sender are not forwarded. Forwarded ones are
             // always reported as terminating.
+#if ANDROID
             AndroidEnvironment.UnhandledExceptionRaiser
                 += (s, e) =>
                 {
@@ -24,7 +27,7 @@ namespace TormeVan.Maui.Utils.Exceptions
                         UnhandledException?.Invoke(s, new UnhandledExceptionEventArgs(e.Exception, true));
                     }
                 };
-
+#endif
         }
     }
 }

@@ -1,5 +1,4 @@
 using TormeVan.Common;
-using TormeVan.Core.Debugging;
 using RenviRio.Communication;
 using TormeVan.Common.SavedProperties;
 using TormeVan.Core.PendingOperationManagement;

@@ -7,7 +7,7 @@ using TormeVan.Farm.FarmObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Common.Logging;
+using global::Common.Logging;
 
 namespace TormeVan.Maui.Utils.Services;
 
@@ -27,7 +27,7 @@ public class SyncToCloudService : ISyncToCloudService
         IPendingOperationManager pendingOperationManager,
         ITransformerService transformerService,
         ICloudRestService cloudRestService,
-        Common.Tools.ILogProvider logProvider)
+        global::Common.Tools.ILogProvider logProvider)
     {
         _velmezoSavedProperties = velmezoSavedProperties;
         _userDialogs = userDialogs;
