@@ -9,7 +9,6 @@ using Common.Tools;
 using TormeVan.Maui.Features.PendingOperations.Pages;
 using TormeVan.Maui.Utils.Exceptions;
 using TormeVan.Maui.Utils.Services;
-using TormeVan.Maui.Views;
 using TormeVan.Cloud.Models;
 using TormeVan.Cloud.Services;
 using TormeVan.Common;

@@ -13,6 +13,7 @@ using RenviRio.FileOperations.Transactions;
 using RenviRio.Protocol.Messages.DataPages;
 using RenviRio.Reprogramming;
 using Microsoft.Extensions.Configuration;
+using Serilog;
 using System;
 using System.Linq;
 using System.Threading;

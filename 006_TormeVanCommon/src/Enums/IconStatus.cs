@@ -7,6 +7,11 @@ namespace TormeVan.Common.Enums
     {
         Gray,
         Green,
-        Red
+        Red,
+
+        // Other names the callers use for the same statuses.
+        NotAvailable = Gray, NotApplicable = Gray, Minor = Gray,
+        Available = Green, Good = Green, Ok = Green,
+        Warning = Red, Error = Red, Bad = Red
     }
 }

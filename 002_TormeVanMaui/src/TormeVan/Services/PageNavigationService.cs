@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using TormeVan.Maui.Features.Controller.Pages;
-using TormeVan.Maui.Features.Loadcells.Pages;
 using TormeVan.Maui.Features.UnloadOperations.Pages;
 using TormeVan.Common.Enums;
 using TormeVan.Core.ModeManager;

@@ -93,6 +93,41 @@ public partial class BasePage
         };
     }
 
+    private bool _controlsBound;
+
+    /// <summary>
+    /// Binds the page's controls in code; a page overrides it. It runs once, when the page first gets
+    /// its view model.
+    /// </summary>
+    protected virtual void BindControls()
+    {
+    }
+
+    protected override void OnBindingContextChanged()
+    {
+        base.OnBindingContextChanged();
+        if (!_controlsBound && BindingContext is BasePageViewModel)
+        {
+            _controlsBound = true;
+            BindControls();
+        }
+    }
+
+    /// <summary>
+    /// Lets the user pick one of the items (the selected one marked) and hands the pick to
+    /// onItemSelected; a cancel picks nothing.
+    /// </summary>
+    protected async Task DisplayPopupItemSelectionAsync<T>(View anchor, IEnumerable<T> items, T selectedItem, Func<T, Task> onItemSelected)
+    {
+        var list = items?.ToList() ?? new List<T>();
+        var names = list.Select(item => (Equals(item, selectedItem) ? "* " : "")
+            + (item?.GetType().GetProperty("Name")?.GetValue(item) as string ?? item?.ToString())).ToArray();
+        var choice = await DisplayActionSheet(null, "Cancel", null, names);
+        var index = Array.IndexOf(names, choice);
+        if (index >= 0)
+            await onItemSelected(list[index]);
+    }
+
     protected override async void OnAppearing()
     {
         // Clearing IsLoading before the hook re-enables input and navigation as soon as the page

@@ -7,6 +7,8 @@ namespace TormeVan.Core.DataModels.Faults
     {
         Unknown,
         OK,
+        // The name the app's converters use for the same level.
+        Ok = OK,
         Minor,
         Critical
     }

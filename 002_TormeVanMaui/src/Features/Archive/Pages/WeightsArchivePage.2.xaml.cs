@@ -1,4 +1,3 @@
-using TormeVan.Maui.Features.Archive.Controls;
 using TormeVan.Maui.Features.Archive.Pages;
 using TormeVan.Maui.Features.Archive.TemplateSelectors;
 using TormeVan.Maui.UI.Controls.Shared;

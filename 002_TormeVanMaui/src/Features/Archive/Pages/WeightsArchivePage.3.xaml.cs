@@ -1,8 +1,4 @@
 using TormeVan.Maui.Features.Archive.Enums;
-using TormeVan.Maui.Features.Routing;
-using TormeVan.Maui.Features.Routing.Enums;
-using TormeVan.Maui.Helpers;
-using TormeVan.Maui.Utils.Helpers;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common.Enums;
 using TormeVan.Core.DataModels;

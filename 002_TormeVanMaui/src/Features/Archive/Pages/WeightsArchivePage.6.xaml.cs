@@ -1,4 +1,3 @@
-using TormeVan.Maui.Features.Archive.LayoutDescriptions;
 using TormeVan.Maui.UI.Controls.Shared;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;

@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using TormeVan.Maui.Features.BinOperations.Models;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Maui.Utils.UiHelpers;
 using TormeVan.Common;
 using TormeVan.Common.Enums;
 using TormeVan.Core;

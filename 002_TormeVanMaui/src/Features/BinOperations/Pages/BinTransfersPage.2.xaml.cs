@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using TormeVan.Maui.Features.BinOperations.TemplateSelectors;
-using TormeVan.Maui.Services;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Core.Extensions;
 using TormeVan.Farm;
 
 namespace TormeVan.Maui.Features.BinOperations.Pages;

@@ -1,8 +1,5 @@
 using System;
-using TormeVan.Maui.Codebehind.ListManagers;
-using TormeVan.Maui.Features.BinOperations.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
-using Velmezo.Syvofen.Meters;
 
 namespace TormeVan.Maui.Features.BinOperations.Pages
 {

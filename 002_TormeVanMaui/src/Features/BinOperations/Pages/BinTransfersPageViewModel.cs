@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using TormeVan.Maui.Features.BinOperations.Models;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Maui.Utils.Navigation;
 using TormeVan.Common;
 using TormeVan.Common.Enums;
 using TormeVan.Core.Archives.Constants;

@@ -56,14 +56,14 @@ public partial class SelectBinPageViewModel : BasePageViewModel
 
     private readonly IServiceResolver _serviceResolver;
     private readonly IFarmObjectSortService _farmObjectSortService;
-    private readonly Common.Logging.ILog _logger;
+    private readonly global::Common.Logging.ILog _logger;
 
     public bool AllowEditing => Permission == FarmInfoActionPermission.Allow;
 
     public bool ShowOutSelection => TransferSelection != TransferSelection.None;
     public IDataManager DataManager { get; private set; }
 
-    public SelectBinPageViewModel(Common.Tools.ILogProvider logProvider, BasePageService basePageService, IServiceResolver serviceResolver, IFarmObjectSortService farmObjectSortService, IUnitSettings unitSettings)
+    public SelectBinPageViewModel(global::Common.Tools.ILogProvider logProvider, BasePageService basePageService, IServiceResolver serviceResolver, IFarmObjectSortService farmObjectSortService, IUnitSettings unitSettings)
     : base(basePageService)
     {
         _logger = logProvider.GetLogger<SelectBinPageViewModel>();

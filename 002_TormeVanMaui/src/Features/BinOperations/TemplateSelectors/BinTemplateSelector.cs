@@ -1,4 +1,3 @@
-using TormeVan.Maui.Views.BinOperations;
 using TormeVan.Common;
 using TormeVan.Farm.FarmObjects;
 

@@ -1,4 +1,3 @@
-using TormeVan.Maui.Views.BinOperations;
 using TormeVan.Common.Enums;
 using TormeVan.Farm.FarmObjects;
 

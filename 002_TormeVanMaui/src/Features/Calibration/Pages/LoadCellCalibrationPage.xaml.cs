@@ -1,4 +1,3 @@
-using TormeVan.Maui.Features.Calibration.Converters;
 using TormeVan.Maui.UI.Controls.Shared;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;

@@ -47,12 +47,12 @@ namespace TormeVan.Maui.Features.Calibration.Pages
         /// </summary>
         private const double DutyCycleWarning = 35.0;
 
-        private Common.Logging.ILog _logger;
+        private global::Common.Logging.ILog _logger;
         private readonly IMachineControlParameter _machineControlParameter;
         private Acr.UserDialogs.IUserDialogs _userDialogs;
 
         public OutputsCalibrationPageViewModel(
-            Common.Tools.ILogProvider logProvider,
+            global::Common.Tools.ILogProvider logProvider,
             Acr.UserDialogs.IUserDialogs dialogs,
             IMachineControlParameter machineControlParameter,
             IMachineSensorReadingParameter machineSensorReadingParameter,

@@ -15,10 +15,10 @@ namespace TormeVan.Maui.Features.Calibration.Pages
     /// </summary>
     public class PivotSensorCalibrationPageViewModel : AngleSensorCalibrationPageBaseViewModel
     {
-        private Common.Logging.ILog _logger;
+        private global::Common.Logging.ILog _logger;
 
         public PivotSensorCalibrationPageViewModel(
-            Common.Tools.ILogProvider logProvider,
+            global::Common.Tools.ILogProvider logProvider,
             IUserDialogs userDialogs,
             IMachineControlParameter machineControlParameter,
             IMachineSensorReadingParameter machineSensorReadingParameter,

@@ -19,7 +19,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
         private bool _maxHardStopSetResultReceived = false;
         private bool _freshMinMaxValues = false;
 
-        private readonly Common.Logging.ILog _logger;
+        private readonly global::Common.Logging.ILog _logger;
         private readonly IRequestSender _requestSender;
         private readonly IMachineControlParameter _machineControlParameter;
         private readonly IUserDialogs _userDialogs;
@@ -35,7 +35,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
 
         public SpoutZSensorCalibrationPageViewModel(
             TormeVan.Maui.Utils.Mvvm.BasePageService basePageService,
-            Common.Tools.ILogProvider logProvider,
+            global::Common.Tools.ILogProvider logProvider,
             IUserDialogs userDialogs,
             IMachineControlParameter machineControlParameter,
             IMachineSensorReadingParameter machineSensorReadingParameter,

@@ -1,9 +1,5 @@
 using CommunityToolkit.Maui.Views;
-using TormeVan.Maui.Features.Cameras.Services;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Maui.Utils.Resources;
-using TormeVan.Maui.Utils.Views;
-using TormeVan.Maui.Utils.Views.Browser.Pages;
 
 namespace TormeVan.Maui.Features.Calibration.Pages;
 

@@ -1,17 +1,7 @@
 using TormeVan.Maui.UI.Controls.Shared;
-using TormeVan.Maui.Utils.Converters.MultiBindingConverters;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Common.Communication;
-using TormeVan.Common.DataModels.CloudTowerPoint;
-using TormeVan.Common.Loader;
-using TormeVan.Common.Utils.Logging;
-using TormeVan.Common.Utils.Units;
 using TormeVan.Core.DataModels;
-using TormeVan.Core.Parameters;
-using TormeVan.Core.Parameters.Enums;
-using TormeVan.Core.Parameters.SettingsModels;
 using TormeVan.Core.Services;
-using TormeVan.Core.Utils.Logging;
 using TormeVan.Farm.FarmObjects;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;

@@ -11,7 +11,7 @@ public partial class SetLoggingPageViewModel : BasePageViewModel
 {
 	private readonly IPurgeControllerLogFilesService _purgeControllerLogFilesService;
 	private bool _toggleAllowed;
-	private readonly Common.Logging.ILog _logger;
+	private readonly global::Common.Logging.ILog _logger;
 
 	public ILoggingParameter LoggingParameter { get; }
 

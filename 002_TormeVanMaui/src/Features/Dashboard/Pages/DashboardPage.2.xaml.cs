@@ -8,7 +8,6 @@ using TormeVan.Maui.Utils.Mvvm;
 /// <summary>
 /// The main display.
 /// </summary>
-[XamlFilePath(@"Features/Dashboard/Pages/DashboardPage.xaml")]
 public partial class DashboardPage
     : BasePage
 {

@@ -1,7 +1,3 @@
-using TormeVan.Maui.Features.Compartment.Pages;
-using TormeVan.Maui.Modals.SelectionList;
-using TormeVan.Maui.Utils.Extensions;
-using TormeVan.Maui.Utils.Navigation;
 using TormeVan.Common.Enums;
 using RenviRio.Communication;
 using Microsoft.Maui.Layouts;
@@ -13,6 +9,16 @@ namespace TormeVan.Maui.Features.Dashboard.Pages;
 
 public partial class DashboardPage : BasePage
 {
+    public DashboardPage(DashboardPageViewModel vm) : base(vm, "")
+    {
+        InitializeComponent();
+        BindingContext = vm;
+    }
+
+    private DashboardPageViewModel ViewModel => (DashboardPageViewModel)BindingContext;
+
+    // The truck popup offers the view model's trucks and marks its active one.
+    private DashboardPageViewModel ActiveFarmObjects => ViewModel;
 
     /// <summary>
     /// Event handlers must return void, so this is async void; an exception thrown past the await

@@ -1,4 +1,3 @@
-using TormeVan.Common.CustomEventArguments;
 using TormeVan.Maui.Utils.Mvvm;
 using System.Diagnostics;
 

@@ -1,6 +1,5 @@
 namespace TormeVan.Maui.Features.Diagnostics.Pages;
 
-using TormeVan.Maui.Features.Diagnostics.Pages.Mvvm;
 using TormeVan.Maui.Utils.Mvvm;
 
 [XamlFilePath( "Features/Diagnostics/Pages/ParameterReadingDiagnosticsPage.xaml" )]

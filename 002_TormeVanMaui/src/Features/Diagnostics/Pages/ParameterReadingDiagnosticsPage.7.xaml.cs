@@ -1,4 +1,3 @@
-using TormeVan.Maui.Features.Diagnostics.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Input;
 using TormeVan.Maui.Features.FieldOperations.Enums;
 using TormeVan.Maui.Features.TruckOperations.Models;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Maui.Utils.Navigation;
 using TormeVan.Common;
 using TormeVan.Core.ModeManager;
 using TormeVan.Core.PendingOperationManagement;
@@ -44,7 +43,7 @@ public partial class ClientFormPageViewModel : BasePageViewModel
     public bool DisplayDelete => !IsDefault && IsClientEditMode;
     private bool NotIsDefault => !IsDefault;
 
-    private Common.Logging.ILog _logger;
+    private global::Common.Logging.ILog _logger;
     private IUserDialogs _userDialogs;
     private IOperationModeManager _operationModeManager;
     private IPendingOperationManager _pendingOperationManager;
@@ -53,7 +52,7 @@ public partial class ClientFormPageViewModel : BasePageViewModel
     private TormeVan.Farm.FarmObjects.IActiveFarmObjects _activeFarmObjects;
 
     public ClientFormPageViewModel(
-        Common.Tools.ILogProvider logProvider,
+        global::Common.Tools.ILogProvider logProvider,
         IUserDialogs userDialogs,
         IPendingOperationManager pendingOperationManager,
         TormeVan.Core.Master.IMasterDataManager masterDataManager,

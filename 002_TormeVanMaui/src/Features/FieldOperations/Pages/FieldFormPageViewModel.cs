@@ -48,7 +48,7 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
         /// This is null in add mode and set to the original field in edit mode.
         /// </summary>
         private Field? _fieldToEdit;
-        private readonly Common.Logging.ILog _logger;
+        private readonly global::Common.Logging.ILog _logger;
         private readonly IUserDialogs _userDialogs;
         private readonly IOperationModeManager _operationModeManager;
         private readonly IPendingOperationManager _pendingOperationManager;
@@ -104,7 +104,7 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
         /// </summary>
         private List<FarmOperation> _farmOperations = [];
 
-        public FieldFormPageViewModel(Common.Tools.ILogProvider logProvider, IUserDialogs dialogs, IPendingOperationManager pendingOperationManager, TormeVan.Core.Master.IMasterDataManager masterDataManager, IActiveFarmObjects activeFarmObjects, IUnitSettings unitSettings, BasePageService basePageService, IOperationModeManager operationModeManager) : base(basePageService)
+        public FieldFormPageViewModel(global::Common.Tools.ILogProvider logProvider, IUserDialogs dialogs, IPendingOperationManager pendingOperationManager, TormeVan.Core.Master.IMasterDataManager masterDataManager, IActiveFarmObjects activeFarmObjects, IUnitSettings unitSettings, BasePageService basePageService, IOperationModeManager operationModeManager) : base(basePageService)
         {
             _logger = logProvider.GetLogger<FieldFormPageViewModel>();
             _userDialogs = dialogs;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Maui.Markup;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
-using TormeVan.Maui.Features.FieldOperations.Controls;
 using TormeVan.Maui.Features.FieldOperations.TemplateSelectors;
 using TormeVan.Maui.UI.Controls.Shared;
 using TormeVan.Maui.Utils.Mvvm;

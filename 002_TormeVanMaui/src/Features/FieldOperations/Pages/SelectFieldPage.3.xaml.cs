@@ -1,5 +1,4 @@
 using TormeVan.Maui.Features.FieldOperations.Enums;
-using TormeVan.Maui.Features.Settings.Pages;
 using TormeVan.Maui.Utils;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common.Enums;

@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
-using TormeVan.Maui.Features.FieldOperations.Messages;
 using TormeVan.Maui.UI.Controls.Shared;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Core.CommonItems.Interfaces;
 using TormeVan.Farm.FarmObjects;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;

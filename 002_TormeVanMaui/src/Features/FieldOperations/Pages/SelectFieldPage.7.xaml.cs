@@ -2,13 +2,9 @@ using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Storage;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using TormeVan.Maui.Features.FieldOperations.Popups;
-using TormeVan.Maui.Features.Welcome.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Core.Interface;
 using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;
-using TormeVan.Syvofen.ProcessData;
 
 namespace TormeVan.Maui.Features.FieldOperations.Pages;
 

@@ -1,9 +1,6 @@
-using TormeVan.Maui.Core;
-using TormeVan.Maui.Features.GeneralSettings.Models;
 using TormeVan.Maui.Utils;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Core.DataModels;
-using TormeVan.Core.Services.MachineConfig;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TormeVan.Maui.Features.GeneralSettings.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Core.DataModels;
 using Microsoft.Maui;

@@ -1,6 +1,5 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Core.Views;
-using TormeVan.Maui.Features.GeneralSettings.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Core.DataModels;
 

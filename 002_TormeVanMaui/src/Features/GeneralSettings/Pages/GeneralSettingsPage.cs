@@ -1,7 +1,5 @@
 namespace TormeVan.Maui.Features.GeneralSettings.Pages;
 
-using TormeVan.Maui.Features.Main.Controls.RadioButtons;
-using TormeVan.Maui.Features.Main.Models;
 using TormeVan.Maui.Utils;
 using TormeVan.Maui.Utils.Mvvm;
 using MR.Gestures;

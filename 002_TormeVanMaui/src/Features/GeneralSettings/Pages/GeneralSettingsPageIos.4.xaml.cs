@@ -1,6 +1,5 @@
 namespace TormeVan.Maui.Features.GeneralSettings.Pages
 {
-    using TormeVan.Maui.Features.GeneralSettings.ViewModels;
     using TormeVan.Maui.Utils.Mvvm;
     using TormeVan.Core.DataModels;
     using Microsoft.Maui;

@@ -1,6 +1,5 @@
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Core.DataModels;
-using TormeVan.Core.Enums;
 using TormeVan.Cloud;
 using TormeVan.Farm;
 

@@ -4,7 +4,6 @@ using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
 
 using TormeVan.Core.DataModels;
-using TormeVan.Maui.Features.GeneralSettings.ViewModels;
 using TormeVan.Maui.Utils;
 using TormeVan.Maui.Utils.Mvvm;
 

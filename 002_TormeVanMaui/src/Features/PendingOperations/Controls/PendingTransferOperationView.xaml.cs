@@ -1,4 +1,3 @@
- using TormeVan.Maui.Features.PendingOperations.ViewModels;
 using TormeVan.Common;
 using TormeVan.Core;
 using TormeVan.Farm;

@@ -1,12 +1,6 @@
-using TormeVan.Maui.Extensions;
 using TormeVan.Maui.Features.PendingOperations.Controls;
 using TormeVan.Maui.Features.PendingOperations.TemplateSelectors;
 using TormeVan.Maui.Utils.Mvvm;
-using TormeVan.Common.Shared;
-using TormeVan.Common.Shared.Sync.FarmSync;
-using TormeVan.Common.Shared.Sync.TransferSync;
-using TormeVan.Common.Shared.Sync.UefSync;
-using TormeVan.Core.PendingOperations.Services;
 using TormeVan.Farm.FarmOperations;
 using Microsoft.Maui.Controls;
 using BaseOperation = TormeVan.Common.Shared.Sync.BaseSync.BaseOperation;

@@ -1,8 +1,5 @@
 using CommunityToolkit.Maui.Views;
 using TormeVan.Maui.Features.PendingOperations.Controls;
-using TormeVan.Maui.Features.PendingOperations.Views;
-using TormeVan.Maui.Helpers;
-using TormeVan.Maui.Services.Navigation;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;
 using TormeVan.Farm.FarmOperations;

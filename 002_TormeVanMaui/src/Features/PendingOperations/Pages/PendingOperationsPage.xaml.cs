@@ -1,6 +1,5 @@
 using CommunityToolkit.Maui.Markup;
 using CommunityToolkit.Mvvm.DependencyInjection;
-using TormeVan.Maui.Features.JobSite.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
 
 namespace TormeVan.Maui.Features.PendingOperations.Pages;

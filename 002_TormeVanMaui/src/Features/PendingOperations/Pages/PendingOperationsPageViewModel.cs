@@ -1,11 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using TormeVan.Maui.Features.PendingOperations.Views;
-using TormeVan.Maui.Services.Navigation;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;
-using TormeVan.Common.Dialogs;
-using TormeVan.Core.OperationPersistence;
 using TormeVan.Farm.FarmOperations;
 using TormeVan.Farm.TransferOperations;
 using TormeVan.Farm.UefOperations;

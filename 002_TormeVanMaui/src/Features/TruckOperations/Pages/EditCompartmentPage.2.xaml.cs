@@ -1,4 +1,3 @@
-using TormeVan.Maui.DependenceResolverAdapters;
 using TormeVan.Maui.Utils.Mvvm;
 
 namespace TormeVan.Maui.Features.TruckOperations.Pages;

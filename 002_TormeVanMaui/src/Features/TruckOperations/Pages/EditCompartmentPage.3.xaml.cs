@@ -1,4 +1,3 @@
-using TormeVan.Maui.Features.TruckOperations.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
 using Microsoft.Maui.Controls;
 

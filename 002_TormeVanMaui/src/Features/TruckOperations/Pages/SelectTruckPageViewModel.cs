@@ -7,7 +7,6 @@ using Common.Logging;
 using Common.Tools;
 using TormeVan.Maui.Features.TruckOperations.Enums;
 using TormeVan.Maui.Features.TruckOperations.Models;
-using TormeVan.Maui.Utils.Extensions.Threading;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;
 using TormeVan.Common.Enums;

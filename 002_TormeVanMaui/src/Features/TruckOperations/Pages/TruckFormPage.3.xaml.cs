@@ -1,11 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
-using TormeVan.Maui.Common.Enums;
-using TormeVan.Maui.Features.TruckOperations.ViewModels;
-using TormeVan.Maui.Utils.Dialogs;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common.Enums;
 using TormeVan.Common.Extensions;
-using TormeVan.Cloud.Api.Unit;
 using TormeVan.Common;
 using TormeVan.Core;
 using TormeVan.Farm.FarmObjects;

@@ -1,7 +1,6 @@
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using TormeVan.Maui.Features.TruckOperations.ViewModels;
 using TormeVan.Maui.UI.Controls.Shared;
 using TormeVan.Farm.FarmObjects;
 

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using TormeVan.Maui.Features.UnloadOperations.Constants;
 using TormeVan.Maui.Features.UnloadOperations.Models;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;
@@ -102,7 +101,7 @@ public partial class TruckloadSelectPageViewModel : BasePageViewModel
     private UnloadSelectPageViewModelAttributes _attributes;
     private readonly IServiceResolver _serviceResolver;
     private IUserDialogs _dialogs;
-    private Common.Logging.ILog _logger;
+    private global::Common.Logging.ILog _logger;
     private IVelmezoSavedProperties _savedProperties;
     private IReportSender _reportSender;
     private readonly IFarmObjectFilterService _farmObjectFilterService;

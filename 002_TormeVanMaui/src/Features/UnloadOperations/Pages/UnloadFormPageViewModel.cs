@@ -14,7 +14,6 @@ using TormeVan.Maui.Features.TruckOperations.Models;
 using TormeVan.Maui.Features.TruckOperations.Enums;
 using TormeVan.Common;
 using TormeVan.Common.Enums;
-using TormeVan.Common.GpsClient;
 using TormeVan.Core.Master;
 using TormeVan.Core.ModeManager;
 using TormeVan.Core.PendingOperationManagement;

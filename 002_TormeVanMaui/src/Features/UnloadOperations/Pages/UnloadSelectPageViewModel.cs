@@ -50,7 +50,7 @@ public partial class UnloadSelectPageViewModel : BasePageViewModel
     private UnloadSelectPageViewModelAttributes _attributes;
     private readonly IServiceResolver _serviceResolver;
     private IUserDialogs _dialogs;
-    private Common.Logging.ILog _logger;
+    private global::Common.Logging.ILog _logger;
     private IVelmezoSavedProperties _savedProperties;
     private IReportSender _reportSender;
     private readonly IFarmObjectFilterService _farmObjectFilterService;

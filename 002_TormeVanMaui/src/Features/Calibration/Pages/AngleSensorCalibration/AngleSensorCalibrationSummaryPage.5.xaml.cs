@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls;
-using TormeVan.Maui.Features.Calibration.ViewModels;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Parameters.MachineSensorReading.AngleSensors;
 

@@ -4,7 +4,6 @@ using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;
 using TormeVan.Common.Enums;
 using TormeVan.Core.Communication;
-using TormeVan.Core.Communication.Requests;
 using TormeVan.Parameters.MachineSensorReading;
 using TormeVan.Parameters.MachineSensorReading.AngleSensors;
 using TormeVan.Parameters.MachineControl;
@@ -23,7 +22,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages.AngleSensorCalibration
         private const ushort ResponseTimeoutMs = 5000;
         private const ushort SendDelayMs = 500;
 
-        private readonly Common.Logging.ILog _logger;
+        private readonly global::Common.Logging.ILog _logger;
         private readonly IUserDialogs _userDialogs;
 
         private readonly IMachineControlParameter _machineControlParameter;

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using TormeVan.Maui.Common;
 using TormeVan.Common;
 using TormeVan.Core;
 

@@ -1,4 +1,3 @@
-using TormeVan.Maui.Controller;
 using TormeVan.Maui.Features.Calibration.Pages;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;
