@@ -51,6 +51,7 @@ namespace TormeVan.Common.Enums
         MasterData,
         Archive,
         ArchiveTemp,
-        Archives = Archive
+        Archives = Archive,
+        Master = MasterData
     }
 }

@@ -47,7 +47,10 @@ namespace TormeVan.Common.Enums
         Released=0,
         Pressed,
         DoublePress,
-        Invalid
+        Invalid,
+
+        // Other names the joystick page uses for the same states: a double press latches.
+        Idle = Released, ActiveMomentary = Pressed, ActiveLatching = DoublePress, Error = Invalid
     }
 
     public enum ConfidenceLevels: byte
@@ -111,6 +114,9 @@ namespace TormeVan.Common.Enums
         TRANSFERRING,
         TRANSFERRED,
         RESTORING,
+
+        // The names the restore page uses: restoring, and the restore files pushed.
+        Restoring = RESTORING, Restored = TRANSFERRED
     }
 
     public enum ExcitationVoltage : byte

@@ -7,6 +7,9 @@ namespace TormeVan.Common.Enums
     {
         HM_CONNECT,
         HM_PRO,
-        NoGate
+        NoGate,
+
+        // The name the joystick page uses for the same layout.
+        ProHarness = HM_PRO
     }
 }

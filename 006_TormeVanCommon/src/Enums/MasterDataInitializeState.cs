@@ -7,6 +7,7 @@ namespace TormeVan.Common.Enums
         /// </summary>
         Uninitialized,
         Initialized,
-        Required = Uninitialized
+        Required = Uninitialized,
+        NoFarmInfo = Uninitialized
     }
 }

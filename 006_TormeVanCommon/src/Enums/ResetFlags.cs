@@ -13,6 +13,8 @@ namespace TormeVan.Common.Enums
         NAND = 2,
         EEPROM = 4,
         Reset = RESTART,
-        ControlProcessorReset = RESTART
+        ControlProcessorReset = RESTART,
+        // The controller's configuration is kept in its EEPROM.
+        ConfigOnly = EEPROM
     };
 }

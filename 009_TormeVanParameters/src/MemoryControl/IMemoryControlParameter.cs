@@ -11,7 +11,7 @@ namespace TormeVan.Parameters.MemoryControl
         /// <summary>
         /// Flags choose what to reset; they can be combined.
         /// </summary>
-        void ResetController(ResetFlags flags);
+        void ResetController(ResetFlags flags = ResetFlags.RESTART);
         void SetMasterDataState(MasterDataInitializeState state);
         void SetFileRestoreState(ControllerRestoreState state);
     }

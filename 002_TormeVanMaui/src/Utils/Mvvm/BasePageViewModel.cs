@@ -229,6 +229,14 @@ namespace TormeVan.Maui.Utils.Mvvm
             return NavigateAsync(target, data);
         }
 
+        /// <summary>Asks a yes/no question; true for yes.</summary>
+        protected Task<bool> DisplayQuestionAlertYesNoAsync(string title, string message)
+            => Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync(message, title, "Yes", "No");
+
+        /// <summary>Shows a loading dialog with the title until it is hidden.</summary>
+        protected Acr.UserDialogs.IProgressDialog CreateProgressDialog(string title)
+            => Acr.UserDialogs.UserDialogs.Instance.Loading(title);
+
         [ObservableProperty]
         private bool _navigationGuard;
 

@@ -11,8 +11,9 @@ using TormeVan.Maui.Utils.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+// The toasts take System.Drawing colours.
+using Color = System.Drawing.Color;
 using System.Threading.Tasks;
-using VelmezoSavedProperties = TormeVan.Common.SavedProperties.SaveProperties;
 
 namespace TormeVan.Maui.Features.CloudSync.Pages;
 public partial class CloudRegistrationPageViewModel : BasePageViewModel

@@ -138,7 +138,7 @@ public partial class RestoreParameterPageViewModel : BasePageViewModel
                 }
                 break;
             }
-            case _ when !validRange:
+            case var _ when !validRange:
                 await _userDialogs.AlertAsync(new AlertConfig
                 {
                     Title = ResourceStrings.InvalidParameterValue,

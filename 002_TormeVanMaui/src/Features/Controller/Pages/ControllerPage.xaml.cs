@@ -26,7 +26,7 @@ public partial class ControllerPageViewModel : BasePageViewModel
     [RelayCommand]
     private async Task NavigateToWifiSetupPage()
     {
-        _ = await NavigateAsync(nameof(WifiSetupPage));
+        await NavigateAsync(nameof(WifiSetupPage));
     }
 
     [RelayCommand]
@@ -34,18 +34,18 @@ public partial class ControllerPageViewModel : BasePageViewModel
     {
         // Reprogramming is the only target resolved against this view model's own assembly; the
         // other three entries pass no assembly to NavigateAsync.
-        _ = await NavigateAsync(nameof(ReprogrammingPage), GetType().GetTypeInfo().Assembly);
+        await NavigateAsync(nameof(ReprogrammingPage), GetType().GetTypeInfo().Assembly);
     }
 
     [RelayCommand] 
     private async Task NavigateToSetLoggingPage()
     {
-        _ = await NavigateAsync(nameof(SetLoggingPage));
+        await NavigateAsync(nameof(SetLoggingPage));
     }
 
     [RelayCommand]
     private async Task NavigateToRestoreControllerPage()
     {
-        _ = await NavigateAsync(nameof(RestoreControllerPage));
+        await NavigateAsync(nameof(RestoreControllerPage));
     }
 }

@@ -3,6 +3,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Common.Logging;
 using System.Drawing;
+// The toasts take System.Drawing colours.
+using Color = System.Drawing.Color;
 using System.Text.RegularExpressions;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;

@@ -27,6 +27,10 @@ using FarmField = TormeVan.Farm.FarmObjects.Field;
 
 namespace TormeVan.Maui.Features.Imports.Pages
 {
+    // The farm records, not the CSV rows of the same names (nor the TormeVan.Farm namespace).
+    using Client = TormeVan.Farm.FarmObjects.Client;
+    using Farm = TormeVan.Farm.FarmObjects.Farm;
+
     public partial class CsvFileImportPageViewModel : BasePageViewModel
     {
         [ObservableProperty] private bool _isBusy;
