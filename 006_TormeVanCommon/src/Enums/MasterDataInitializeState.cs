@@ -8,6 +8,8 @@ namespace TormeVan.Common.Enums
         Uninitialized,
         Initialized,
         Required = Uninitialized,
-        NoFarmInfo = Uninitialized
+        NoFarmInfo = Uninitialized,
+        // The shell corrects the controller's clock only once master data is initialized.
+        Walk = Initialized
     }
 }

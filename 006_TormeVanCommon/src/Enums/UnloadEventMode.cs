@@ -20,6 +20,9 @@ namespace TormeVan.Common.Enums
         Manual_Hold,
         // The two quiet modes as the archive service names them.
         Idle = Init,
-        Weighing = Hold
+        Weighing = Hold,
+        // The unloading modes as the shell's weight alarms name them.
+        UnloadInProgress = Unloading,
+        UnloadCartInProgress = Manual_Unloading
     }
 }
