@@ -15,7 +15,6 @@ using TormeVan.Common.DataModels;
 using TormeVan.Common.Enums;
 using TormeVan.Common.SavedProperties;
 using TormeVan.Core.Services;
-using TormeVan.Core.Services.Management;
 using TormeVan.Extensions;
 using TormeVan.Farm;
 using TormeVan.Farm.FarmObjects;

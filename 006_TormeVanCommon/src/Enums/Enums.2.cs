@@ -51,6 +51,8 @@ namespace TormeVan.Common.Enums
         MasterData,
         Archive,
         ArchiveTemp,
-        Archives = Archive
+        Archives = Archive,
+        // The app's root folder, which All resolves to.
+        Root = All
     }
 }

@@ -6,6 +6,9 @@ namespace TormeVan.Common.Enums
         /// Current is 0 and is the default value.
         /// </summary>
         Current,
-        Archive
+        Archive,
+        // The names the cloud transformation service gives the connected controller's data.
+        ConnectedHmii = Current,
+        Hmii = Current
     }
 }

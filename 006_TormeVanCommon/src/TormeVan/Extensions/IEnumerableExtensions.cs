@@ -36,7 +36,7 @@ namespace TormeVan.Extensions
         /// </summary>
         public static Dictionary<TKey, TElement> ToSafeDictionary<TSource, TKey, TElement>
             (this IEnumerable<TSource> source, System.Func<TSource, TKey> keySelector,
-                System.Func<TSource, TElement> elementSelector, IEqualityComparer<TKey> comparer)
+                System.Func<TSource, TElement> elementSelector, IEqualityComparer<TKey> comparer = null)
         {
             if (source == null)
             {
