@@ -52,6 +52,8 @@ namespace TormeVan.Common.Enums
         Archive,
         ArchiveTemp,
         Archives = Archive,
-        Master = MasterData
+        Master = MasterData,
+        // The app's root folder, which All resolves to.
+        Root = All
     }
 }
