@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using TormeVan.Maui.Features.Controller.Pages;
 using TormeVan.Maui.Features.CloudSync.Pages;
-using TormeVan.Maui.Features.UnloadOperations.Pages;
 using TormeVan.Common.Enums;
 using TormeVan.Core.ModeManager;
 using TormeVan.Core.Services;
@@ -53,7 +52,7 @@ public class PageNavigationService : IPageNavigationService
         if (HasMaster())
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                Shell.Current.GoToAsync($"{nameof(AngleSensorCalibrationPreviewPage)}");
+                Shell.Current.GoToAsync($"AngleSensorCalibrationPreviewPage");
             });
     }
 
@@ -63,7 +62,7 @@ public class PageNavigationService : IPageNavigationService
         {
             // The "//" prefix makes this an absolute route, replacing the navigation stack instead
             // of pushing onto it.
-            Shell.Current.GoToAsync($"//{nameof(PendingOperationsPage)}");
+            Shell.Current.GoToAsync($"//PendingOperationsPage");
         });
     }
 
@@ -72,7 +71,7 @@ public class PageNavigationService : IPageNavigationService
         if (HasMaster())
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                Shell.Current.GoToAsync($"{nameof(LoadCellCalibrationPage)}");
+                Shell.Current.GoToAsync($"LoadCellCalibrationPage");
             });
     }
 
