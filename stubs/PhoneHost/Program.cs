@@ -8,10 +8,8 @@ static class Program
     static readonly Dictionary<string, Func<MauiApp>> Apps = new()
     {
         ["sd7"] = Velmezo.SD7.App.Maui.MauiProgram.CreateMauiApp,
-        ["tormevan"] = NotInBuild("tormevan"),
+        ["tormevan"] = TormeVan.Maui.MauiProgram.CreateMauiApp,
     };
-
-    static Func<MauiApp> NotInBuild(string name) => () => throw new InvalidOperationException($"The {name} app is not in the build yet.");
 
     static int Main(string[] args)
     {
