@@ -14,7 +14,8 @@ namespace Velmezo.SD7.App.Maui
     /// </summary>
     public class ControllerFileIO : IControllerFileIO
     {
-        private static readonly SemaphoreSlim ControllerOperationLock = new SemaphoreSlim(1, 1);
+        // One controller call at a time for this app (the file IO is a singleton).
+        private readonly SemaphoreSlim ControllerOperationLock = new SemaphoreSlim(1, 1);
         private readonly IFileService _fileService;
         private readonly ILocalFileIO _localFileIO;
         private readonly ILog _logger;
