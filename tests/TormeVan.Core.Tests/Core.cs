@@ -9,6 +9,7 @@ using Microsoft.Maui.Storage;
 using RenviRio.Communication;
 using RenviRio.Communication.Wifi;
 using RenviRio.FileOperations;
+using TormeVan.Cloud.Services;
 using TormeVan.Common;
 using TormeVan.Common.Converters;
 using TormeVan.Common.SavedProperties;
@@ -153,6 +154,8 @@ public sealed class Core : IDisposable
         s.AddSingleton<IFailedDeserializeService, FailedDeserializeService>();
         s.AddSingleton<IUefPurgeService, UefPurgeService>();
         s.AddSingleton<IImportService, CsvImportService>();
+        s.AddSingleton<IServiceResolver, ServiceResolver>();
+        s.AddSingleton<ITransformerService, SyvofenCloudTransformationService>();
         Services = s.BuildServiceProvider();
         Services.GetRequiredService<IParsingEngine>();
         Services.GetRequiredService<ISendingEngine>();

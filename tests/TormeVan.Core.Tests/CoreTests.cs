@@ -4,6 +4,9 @@ using System.IO.Compression;
 using System.Net;
 using MimeKit;
 using netDumbster.smtp;
+using TormeVan.Cloud.Responses;
+using TormeVan.Cloud.Services;
+using TormeVan.Common.DataModels;
 using TormeVan.Core.Archives.Services;
 using TormeVan.Core.Email;
 using TormeVan.Core.Exceptions;
@@ -13,6 +16,8 @@ using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Core.Services;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmOperations;
+using TormeVan.Farm.PendingOperations;
+using TormeVan.Farm.UefOperations;
 using Xunit;
 
 namespace TormeVan.Core.Tests;
@@ -90,6 +95,82 @@ public class CoreTests
         Assert.True(await manager.TryUpdateFromTemporaryFile(TormeVan.Common.Enums.MasterDataFile.FarmInfo));
         Assert.Contains(manager.FarmInfo.Bins, b => b.Id == bin.Id && b.Name == "East bin");
         Assert.True(File.Exists(Path.Combine(core.Folder, "controller", "farmInfo.bin")));
+    }
+
+    // The cart's transformer as the cloud sync page starts it, the cart saved as the app saves it on connecting.
+    private static ITransformerService Transformer(Core core)
+    {
+        new TormeVan.Core.CartIds.CartIds(core.Get<TormeVan.Parameters.Cart.ICartParameter>(), null, core.Get<TormeVan.Common.SavedProperties.IVelmezoSavedProperties>(),
+            core.Get<RenviRio.Communication.IDeviceConnection>(), core.Get<TormeVan.Parameters.CurrentControllerFarmInfo.ICurrentControllerFarmInfoParameter>()).SaveCartIdentification();
+        var transformer = core.Get<ITransformerService>();
+        transformer.InitializeTransformationService();
+        return transformer;
+    }
+
+    private static string Values(object o) => o switch
+    {
+        Client c => $"client {c.Id} {c.Name} {c.LastModifiedDate:O}",
+        Farm.FarmObjects.Farm f => $"farm {f.Id} {f.Name} {f.ParentId} {f.LastModifiedDate:O}",
+        Field f => $"field {f.Id} {f.Name} {f.ParentId} {f.Area.Acres} {f.LastModifiedDate:O}",
+        Truck t => $"truck {t.Id} {t.Name} {t.WeightCapacityKg} {t.WeightAlarm1Kg} {t.WeightAlarm2Kg} {t.WeightAlarm3Kg} {t.WeightAlarm4Kg} {t.TruckloadId} {t.LastModifiedDate:O}",
+        Bin b => $"bin {b.Id} {b.Name} {b.VolumeCapacityBushels} {b.LastModifiedDate:O}",
+        Crop c => $"crop {c.Id} {c.Name} {c.Density} {c.Moisture} {c.Temperature} {c.LastModifiedDate:O}",
+        Load u => $"unload {u.Id} {u.Weight} {u.CropId} {u.CropName} {u.CropMoisture} {u.FieldId} {u.FieldName} {u.TruckId} {u.BinId} {u.StartDateTime:O} {u.EndDateTime:O} {u.LastModifiedDate:O}",
+        _ => ""
+    };
+
+    [Fact]
+    public async Task SyvofenCloudTransformationServiceTurnsFarmObjectsToCloudObjectsAndBackUnchanged()
+    {
+        var date = new DateTime(2026, 9, 1, 8, 30, 0, DateTimeKind.Utc);
+        var client = new Client { Id = Guid.NewGuid(), Name = "Miller", LastModifiedDate = date };
+        var farm = new Farm.FarmObjects.Farm { Id = Guid.NewGuid(), Name = "North", ParentId = client.Id };
+        var field = new Field { Id = Guid.NewGuid(), Name = "Creek", ParentId = farm.Id, Area = new AreaData { Acres = 40.5 }, LastModifiedDate = date };
+        var truck = new Truck { Id = Guid.NewGuid(), Name = "Semi", WeightCapacityKg = 30000, WeightAlarm1Kg = 25000, WeightAlarm4Kg = 29000, TruckloadId = Guid.NewGuid(), LastModifiedDate = date };
+        var bin = new Bin { Id = Guid.NewGuid(), Name = "East bin", VolumeCapacityBushels = 5000, LastModifiedDate = date };
+        var crop = new Crop { Id = Guid.NewGuid(), Name = "Barley", Density = 0.618, Moisture = 14.5, Temperature = 12.3, LastModifiedDate = date };
+        var unload = new Load { Id = Guid.NewGuid(), Weight = 12345, CropId = crop.Id, CropMoisture = 14.5, FieldId = field.Id, TruckId = truck.Id, BinId = bin.Id, StartDateTime = date, EndDateTime = date.AddMinutes(4), LastModifiedDate = date };
+        var ids = new[] { client.Id, farm.Id, field.Id, truck.Id, bin.Id, crop.Id, unload.Id };
+        List<string> sentObjects;
+        FarmDataSyncContainer cloud;
+        using (var core = new Core())
+        {
+            var syncer = await SyncedAsMaster(core);
+            var pending = core.Get<IPendingOperationManager>();
+            await pending.QueueOperations(new List<IPendingOperation>
+            {
+                new FarmOperation(FarmOperationType.Add, client), new FarmOperation(FarmOperationType.Add, farm), new FarmOperation(FarmOperationType.Add, field),
+                new FarmOperation(FarmOperationType.Add, truck), new FarmOperation(FarmOperationType.Add, bin), new FarmOperation(FarmOperationType.Add, crop)
+            });
+            pending.GrantExecutePermission();
+            Assert.True(SpinWait.SpinUntil(() => syncer.CurrentState == MasterDataState.Hold && !pending.PendingItemsExist, Core.Wait), syncer.CurrentState.ToString());
+            var manager = core.Get<IMasterDataManager>();
+            await manager.AddUnloadsToUnloadList(new List<ILoad> { unload });
+            var farmInfo = manager.FarmInfo;
+            sentObjects = farmInfo.Clients.Concat<object>(farmInfo.Farms).Concat(farmInfo.Fields).Concat(farmInfo.Trucks).Concat(farmInfo.Bins)
+                .Concat(farmInfo.Crops).Concat(manager.Loads.GetAllUnloads()).Where(o => ids.Contains((Guid)((dynamic)o).Id)).Select(Values).ToList();
+
+            // A first sync: the cloud holds nothing, so the cart sends all it has.
+            var sent = await Transformer(core).TransformControllerDataToCloudDataSyncContainer(new ChecksumResponse());
+            cloud = new FarmDataSyncContainer
+            {
+                Clients = sent.ClientChecksums, Farms = sent.FarmChecksums, Fields = sent.FieldChecksums, Trucks = sent.TruckChecksums,
+                Bins = sent.BinChecksums, Crops = sent.CropChecksums, Unloads = sent.UnloadChecksums
+            };
+        }
+
+        // The cloud's records, on a cart that lacks them, become the operations that add the same objects.
+        using (var core = new Core())
+        {
+            await SyncedAsMaster(core);
+            var operations = Transformer(core).TransformFarmDataFromCloudToPendingOperations(cloud).ToList();
+            var back = operations.Where(o => ids.Contains(o.Id)).Select(o => o is FarmOperation f
+                ? (f.OperationType == FarmOperationType.Add, (object)f.Client ?? (object)f.Farm ?? (object)f.Field ?? (object)f.Truck ?? (object)f.Bin ?? f.Crop)
+                : (((UefOperation)o).Action == TormeVan.Common.Enums.SimpleAction.Added, ((UefOperation)o).NewEntry)).ToList();
+            Assert.Equal(7, sentObjects.Count);
+            Assert.All(back, b => Assert.True(b.Item1, Values(b.Item2)));
+            Assert.Equal(sentObjects.Order(), back.Select(b => Values(b.Item2)).Order());
+        }
     }
 
     [Fact]

@@ -285,7 +285,7 @@ namespace TormeVan.Cloud.Services
                              CropId = unload.CropId,
                              CropName = unload.CropName,
                              CropDensity = unload.CropDensity,
-                             CropMoisture = Convert.ToUInt16(unload.CropMoisture),
+                             CropMoisture = unload.CropMoisture,
                              Offset = unload.CropMoistureOffset,
                              CropTemperature = unload.CropTemperature,
                              FieldId = unload.FieldId,
@@ -975,7 +975,7 @@ namespace TormeVan.Cloud.Services
                         {
                             Id = crop.Id,
                             Name = crop.Name,
-                            Moisture = (ushort)crop.Moisture,
+                            Moisture = crop.Moisture,
                             Density = crop.Density,
                             Temperature = crop.Temperature,
                             LastModifiedDate = crop.LastModifiedDate
@@ -1332,7 +1332,7 @@ namespace TormeVan.Cloud.Services
                         {
                             Id = crop.Id,
                             Name = crop.Name,
-                            Moisture = (ushort)crop.Moisture,
+                            Moisture = crop.Moisture,
                             Density = crop.Density,
                             Temperature = crop.Temperature,
                             LastModifiedDate = crop.LastModifiedDate
