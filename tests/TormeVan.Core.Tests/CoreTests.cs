@@ -89,10 +89,14 @@ public class CoreTests
         Assert.True(SpinWait.SpinUntil(() => syncer.CurrentState == MasterDataState.Hold && !pending.PendingItemsExist, Core.Wait), syncer.CurrentState.ToString());
 
         // The farm info read back from the controller's file holds the bin.
+        // The syncer may take the pulled temporary file first, so the pull is tried again until this read takes it.
         var readBack = core.Get<IMasterDataFileIO>();
-        Assert.Equal(Core.Success, (await readBack.PullFarmInfoFromController()).ResultCode);
         var manager = core.Get<IMasterDataManager>();
-        Assert.True(await manager.TryUpdateFromTemporaryFile(TormeVan.Common.Enums.MasterDataFile.FarmInfo));
+        var read = false;
+        for (var attempt = 0; attempt < 5 && !read; attempt++)
+            read = (await readBack.PullFarmInfoFromController()).ResultCode == Core.Success
+                   && await manager.TryUpdateFromTemporaryFile(TormeVan.Common.Enums.MasterDataFile.FarmInfo);
+        Assert.True(read);
         Assert.Contains(manager.FarmInfo.Bins, b => b.Id == bin.Id && b.Name == "East bin");
         Assert.True(File.Exists(Path.Combine(core.Folder, "controller", "farmInfo.bin")));
     }
