@@ -7,6 +7,7 @@ using CommunityToolkit.Mvvm.Input;
 using Common.Logging;
 using Common.Tools;
 using TormeVan.Maui.Features.About.Pages;
+using TormeVan.Maui.Features.PendingOperations.Pages;
 using TormeVan.Maui.Utils.Exceptions;
 using TormeVan.Maui.Utils.Services;
 using TormeVan.Cloud.Models;
@@ -198,7 +199,7 @@ public partial class AppShellViewModel : ObservableObject
         {
             // No prompt is shown when the pending operations page is already open; in that case
             // neither navigation nor DenyExecutePermission happens.
-            if (Shell.Current.CurrentPage.GetType().Name != "PendingOperationsPage")
+            if (Shell.Current.CurrentPage.GetType() != typeof(PendingOperationsPage))
             {
                 if (await _userDialogs.ConfirmAsync(new ConfirmConfig()
                     {

@@ -1,6 +1,7 @@
 using Acr.UserDialogs;
 using TormeVan.Maui.Features.Controller.Pages;
 using TormeVan.Maui.Features.CloudSync.Pages;
+using TormeVan.Maui.Features.UnloadOperations.Pages;
 using TormeVan.Common.Enums;
 using TormeVan.Core.ModeManager;
 using TormeVan.Core.Services;
@@ -52,7 +53,7 @@ public class PageNavigationService : IPageNavigationService
         if (HasMaster())
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                Shell.Current.GoToAsync($"AngleSensorCalibrationPreviewPage");
+                Shell.Current.GoToAsync($"{nameof(AngleSensorCalibrationPreviewPage)}");
             });
     }
 
@@ -62,7 +63,7 @@ public class PageNavigationService : IPageNavigationService
         {
             // The "//" prefix makes this an absolute route, replacing the navigation stack instead
             // of pushing onto it.
-            Shell.Current.GoToAsync($"//PendingOperationsPage");
+            Shell.Current.GoToAsync($"//{nameof(PendingOperationsPage)}");
         });
     }
 
@@ -71,7 +72,7 @@ public class PageNavigationService : IPageNavigationService
         if (HasMaster())
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                Shell.Current.GoToAsync($"LoadCellCalibrationPage");
+                Shell.Current.GoToAsync($"{nameof(LoadCellCalibrationPage)}");
             });
     }
 
