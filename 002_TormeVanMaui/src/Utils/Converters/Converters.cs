@@ -87,3 +87,24 @@ public class ProHarnessConverter : IValueConverter
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
 }
+
+/// <summary>
+/// The connection flag as text: the parameter's first string when disconnected, its second when connected.
+/// </summary>
+public class ConnectionStatusToStringConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
+        parameter is Tuple<string, string> texts ? (value is true ? texts.Item2 : texts.Item1) : value?.ToString();
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
+}
+
+/// <summary>
+/// A master key (RKEY) as eight hex digits, so the app's key and the controller's can be compared.
+/// </summary>
+public class MasterKeyToHexConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is uint key ? $"0x{key:X8}" : value?.ToString();
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
+}
