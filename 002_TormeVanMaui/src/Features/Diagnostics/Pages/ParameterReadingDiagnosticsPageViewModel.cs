@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using TormeVan.Common.Converters;
 using TormeVan.Core.Archives.Services;
@@ -36,9 +37,9 @@ public partial class ParameterReadingDiagnosticsPageViewModel(BasePageService ba
     public IUnloadWeightChangeParameter UnloadWeightChangeParameter { get; } = unloadWeightChangeParameter;
 
     public string SelectedWeightUnit => VelmezoSavedProperties.WeightUnit.ToString();
+    public bool IsControllerConnected => DeviceConnection.ConnectionStatus;
+    public string ControllerType => DeviceConnection.DeviceInformation?.HardwarePlatform.ToString();
 
-    [ObservableProperty] private bool _isControllerConnected;
-    [ObservableProperty] private string _controllerType;
     [ObservableProperty] private double _totalOpenSeasonWeight;
     [ObservableProperty] private double _totalOpenSeasonVolume;
     [ObservableProperty] private double _totalArchivedWeight;
@@ -49,8 +50,6 @@ public partial class ParameterReadingDiagnosticsPageViewModel(BasePageService ba
     public override async Task OnAppearingAsync()
     {
         await base.OnAppearingAsync();
-        IsControllerConnected = DeviceConnection.ConnectionStatus;
-        ControllerType = DeviceConnection.DeviceInformation?.HardwarePlatform.ToString();
 
         var openSeason = masterDataManager.ViewableUnloads;
         TotalOpenSeasonWeight = openSeason.Sum(u => u.Weight);
@@ -59,13 +58,32 @@ public partial class ParameterReadingDiagnosticsPageViewModel(BasePageService ba
         var archived = new List<ILoad>();
         foreach (var header in getArchiveService.GetArchiveHeaders())
         {
-            archived.AddRange((await getArchiveService.LoadArchiveDataForHeader(header)).Unloads.Where(u => !u.Deleted));
+            // A header whose file fails to load gives null (the service has already told the user).
+            var archiveData = await getArchiveService.LoadArchiveDataForHeader(header);
+            if (archiveData != null)
+            {
+                archived.AddRange(archiveData.Unloads.Where(u => !u.Deleted));
+            }
         }
         TotalArchivedWeight = archived.Sum(u => u.Weight);
         TotalArchivedVolume = archived.Sum(Bushels);
 
         TotalAvailableDataWeight = TotalOpenSeasonWeight + TotalArchivedWeight;
         TotalAvailableDataVolume = TotalOpenSeasonVolume + TotalArchivedVolume;
+    }
+
+    /// <summary>
+    /// The base view model re-evaluates ControllerStatus on every link change, so the connection
+    /// and controller type follow it.
+    /// </summary>
+    protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+    {
+        base.OnPropertyChanged(e);
+        if (e.PropertyName == nameof(ControllerStatus))
+        {
+            OnPropertyChanged(nameof(IsControllerConnected));
+            OnPropertyChanged(nameof(ControllerType));
+        }
     }
 
     private double Bushels(ILoad load) => weightConverter.ConvertKgToBushels(load.Weight, load.CropDensity);
