@@ -19,7 +19,7 @@ public class WeightsArchiveFilterPageViewModelAttributes(FarmInfo farmInfo,
     /// Each selection may be null when nothing is chosen at that level; callers must handle that.
     /// </summary>
     public Client? SelectedClient => _farmInfoFilter.SelectedClient;
-    public Farm? SelectedFarm => _farmInfoFilter.SelectedFarm;
+    public TormeVan.Farm.FarmObjects.Farm? SelectedFarm => _farmInfoFilter.SelectedFarm;
     public Field? SelectedField => _farmInfoFilter.SelectedField;
     public Crop? SelectedCrop => _farmInfoFilter.SelectedCrop;
 }

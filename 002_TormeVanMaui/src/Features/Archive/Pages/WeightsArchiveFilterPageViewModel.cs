@@ -96,7 +96,7 @@ public partial class WeightsArchiveFilterPageViewModel : BasePageViewModel
     private async Task ApplyFilter()
     {
         Client? selectedClient = null;
-        Farm? selectedFarm = null;
+        TormeVan.Farm.FarmObjects.Farm? selectedFarm = null;
         Field? selectedField = null;
 
         // "as string" yields null for a Field, so any choice other than "All" enters here. The
@@ -109,7 +109,7 @@ public partial class WeightsArchiveFilterPageViewModel : BasePageViewModel
         }
         else if (SelectedFarm as string != ResourceStrings.All)
         {
-            selectedFarm = (Farm)SelectedFarm;
+            selectedFarm = (TormeVan.Farm.FarmObjects.Farm)SelectedFarm;
             selectedClient = selectedFarm?.ParentClient;
         }
         else if (SelectedClient as string != ResourceStrings.All)
@@ -156,7 +156,7 @@ public partial class WeightsArchiveFilterPageViewModel : BasePageViewModel
         }
         else
         {
-            var selectedFarm = SelectedFarm as Farm;
+            var selectedFarm = SelectedFarm as TormeVan.Farm.FarmObjects.Farm;
             if (selectedFarm != null)
             {
                 filteredFields = _attributes.FarmInfo.Fields.Where(x => x.ParentFarm.Id == selectedFarm.Id);
