@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using TormeVan.Common;
+using TormeVan.Core.DataModels;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Graphics;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
@@ -9,6 +14,18 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 {
 	public partial class GeneralSettingsPageIos : BasePage
 	{
+		/// <summary>
+		/// Page is tied to its general-settings view model and titled "General".
+		/// </summary>
+		public GeneralSettingsPageIos(GeneralSettingsPageViewModel vm): base(vm, "General")
+		{
+			InitializeComponent();
+
+			// Binding context is set after InitializeComponent so XAML bindings resolve against this
+			// view model.
+			BindingContext = vm;
+		}
+
 		[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
 		private void InitializeComponent()
 		{
@@ -132,6 +149,283 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 			row.Add(switchControl);
 
 			return row;
+		}
+
+		private DataTemplate CreateProductSettingItemTemplate()
+		{
+			// The factory runs once per realized row, so the idiom check and resources are resolved
+			// per row, not once per page.
+			return new DataTemplate(() =>
+			{
+				bool isPhone = DeviceInfo.Current.Idiom == DeviceIdiom.Phone;
+				double fontSize = isPhone ? 17d : 22d;
+
+				// Row 0 takes the remaining height and row 1 is exactly 1 unit for the divider; e.g. a
+				// 50 unit phone row leaves 49 for the text.
+				var grid = new Grid
+				{
+					HeightRequest = isPhone ? 50d : 70d,
+					RowDefinitions = new RowDefinitionCollection(
+						new RowDefinition(GridLength.Star),
+						new RowDefinition(new GridLength(1d)))
+				};
+
+				var titleSpan = new Span
+				{
+					TextColor = FindResource("PrimaryText") as Color,
+					FontSize = fontSize
+				};
+				titleSpan.SetBinding(Span.TextProperty, nameof(ProductSettingItem.Title));
+
+				// A newline span splits title and detail onto two lines inside one label, so both
+				// share the label's enabled state and margin.
+				var separatorSpan = new Span
+				{
+					Text = "\n",
+					FontSize = fontSize
+				};
+
+				var detailSpan = new Span
+				{
+					TextColor = FindResource("Gray600") as Color,
+					FontSize = fontSize
+				};
+				detailSpan.SetBinding(Span.TextProperty, nameof(ProductSettingItem.Detail));
+
+				var formattedText = new FormattedString();
+				formattedText.Spans.Add(titleSpan);
+				formattedText.Spans.Add(separatorSpan);
+				formattedText.Spans.Add(detailSpan);
+
+				var label = new Label
+				{
+					InputTransparent = true,
+					Margin = new Thickness(10d, 0d),
+					FormattedText = formattedText
+				};
+				// Binding IsEnabled on the label lets the platform dim both spans together when the
+				// setting is disabled.
+				label.SetBinding(VisualElement.IsEnabledProperty, nameof(ProductSettingItem.IsEnabled));
+				grid.Add(label, 0, 0);
+
+				var divider = new BoxView
+				{
+					Style = FindResource("RowDivider") as Style
+				};
+				grid.Add(divider, 0, 1);
+
+				return grid;
+			});
+		}
+
+		/// <summary>
+		/// Page resources win over application resources; a missing key gives null, so the color or
+		/// style is simply left unset.
+		/// </summary>
+		private object FindResource(string key)
+		{
+			if (Resources != null && Resources.TryGetValue(key, out var value))
+			{
+				return value;
+			}
+
+			if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out var appValue))
+			{
+				return appValue;
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// Builds the row shown for a single <see cref="ProductSettingItem"/>.
+		/// </summary>
+		/// <returns>The row view.</returns>
+		private View CreateProductSettingItemView()
+		{
+			// Any idiom other than Phone, such as tablet or desktop, gets the larger sizes.
+			bool isPhone = DeviceInfo.Current.Idiom == DeviceIdiom.Phone;
+			double fontSize = isPhone ? 17d : 22d;
+
+			// Row 1 is a fixed one-unit divider and row 0 takes the rest. On a phone that leaves
+			// 49 of the 50 units for the text.
+			var grid = new Grid
+			{
+				HeightRequest = isPhone ? 50d : 70d,
+				RowDefinitions = new RowDefinitionCollection(
+					new RowDefinition(GridLength.Star),
+					new RowDefinition(new GridLength(1d))),
+			};
+
+			var titleSpan = new Span { FontSize = fontSize };
+			// Bindings resolve against the row's binding context, which is expected to be a
+			// ProductSettingItem.
+			titleSpan.SetBinding(Span.TextProperty, nameof(ProductSettingItem.Title));
+			titleSpan.SetValue(Span.TextColorProperty, this.LookupResource("PrimaryText"));
+
+			// The title and detail share one label. This newline span puts the detail on a second
+			// line. It uses the same font size so that line's height matches the others.
+			var lineBreakSpan = new Span { Text = "\n", FontSize = fontSize };
+
+			var detailSpan = new Span { FontSize = fontSize };
+			detailSpan.SetBinding(Span.TextProperty, nameof(ProductSettingItem.Detail));
+			detailSpan.SetValue(Span.TextColorProperty, this.LookupResource("Gray600"));
+
+			var formattedText = new FormattedString();
+			formattedText.Spans.Add(titleSpan);
+			formattedText.Spans.Add(lineBreakSpan);
+			formattedText.Spans.Add(detailSpan);
+
+			// InputTransparent lets taps pass through the label to the row behind it.
+			var label = new Label
+			{
+				InputTransparent = true,
+				Margin = new Thickness(10d, 0d),
+				FormattedText = formattedText,
+			};
+			Grid.SetRow(label, 0);
+			grid.Children.Add(label);
+
+			var divider = new BoxView();
+			Grid.SetRow(divider, 1);
+			divider.SetValue(VisualElement.StyleProperty, this.LookupResource("RowDivider"));
+			grid.Children.Add(divider);
+
+			return grid;
+		}
+
+		/// <summary>
+		/// Looks up a resource on the page first and then on the application.
+		/// </summary>
+		/// <param name="key">Resource key.</param>
+		/// <returns>The resource, or null when none is found.</returns>
+		private object LookupResource(string key)
+		{
+			// Page resources are checked first, so a page-level key overrides the application's.
+			if (this.Resources.TryGetValue(key, out object value))
+			{
+				return value;
+			}
+
+			if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+			{
+				return value;
+			}
+
+			// A missing key yields null, which leaves the text colour or divider style unset.
+			return null;
+		}
+
+		private object LoadSteerLockTemplate()
+		{
+			// Row 0 takes the remaining height; row 1 is a fixed 1-unit strip that holds only the
+			// divider.
+			var layout = new Grid
+			{
+				HeightRequest = new OnIdiom<double> { Phone = 50, Default = 70 },
+				RowDefinitions =
+				{
+					new RowDefinition(GridLength.Star),
+					new RowDefinition(new GridLength(1))
+				}
+			};
+
+			var titleLabel = new Label
+			{
+				Margin = new Thickness(10, 0),
+				VerticalOptions = LayoutOptions.Center,
+				FontSize = new OnIdiom<double> { Phone = 17, Default = 22 }
+			};
+			Grid.SetRow(titleLabel, 0);
+			titleLabel.SetBinding(Label.TextProperty, new Binding(nameof(ProductSettingItem.Title)));
+			titleLabel.SetValue(Label.TextColorProperty, FindStaticResource("PrimaryText"));
+			layout.Children.Add(titleLabel);
+
+			// Shares row 0 with the title; End alignment keeps it on the right.
+			var steerLockSwitch = new Switch
+			{
+				HorizontalOptions = LayoutOptions.End,
+				VerticalOptions = LayoutOptions.Center,
+				Margin = new Thickness(10, 0)
+			};
+			Grid.SetRow(steerLockSwitch, 0);
+			// Binds to the page's view model, not the row's ProductSettingItem, so every row using
+			// this template reads the same VisibleSteerLockControl value.
+			steerLockSwitch.SetBinding(
+				Switch.IsToggledProperty,
+				new Binding(
+					"VisibleSteerLockControl",
+					source: new RelativeBindingSource(
+						RelativeBindingSourceMode.FindAncestorBindingContext,
+						typeof(GeneralSettingsPageViewModel))));
+			layout.Children.Add(steerLockSwitch);
+
+			var divider = new BoxView();
+			Grid.SetRow(divider, 1);
+			divider.SetValue(VisualElement.StyleProperty, FindStaticResource("RowDivider"));
+			layout.Children.Add(divider);
+
+			return layout;
+		}
+
+		/// <summary>
+		/// Page resources win over application resources. A key found in neither throws.
+		/// </summary>
+		private object FindStaticResource(string key)
+		{
+			if (Resources != null && Resources.TryGetValue(key, out var value))
+				return value;
+			if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
+				return value;
+			throw new KeyNotFoundException($"StaticResource not found for key {key}");
+		}
+
+		private object LoadDataTemplate()
+		{
+			// The second row is one unit high and holds only the divider.
+			Grid grid = new Grid()
+			{
+				HeightRequest = DeviceInfo.Idiom == DeviceIdiom.Phone ? 50 : 70,
+				RowDefinitions =
+				{
+					new RowDefinition() { Height = GridLength.Star },
+					new RowDefinition() { Height = new GridLength(1)}
+				}
+			};
+
+			grid.Add(new Label()
+			{
+				Text = ResourceStrings.ICloudStopLoginNotification,
+				FontSize = DeviceInfo.Idiom == DeviceIdiom.Phone ? 17 : 22,
+				Margin = new Thickness(10, 0),
+				VerticalOptions = LayoutOptions.Center,
+				TextColor = (Color)Application.Current.Resources["PrimaryText"]
+			}, 0, 0);
+
+			Switch toggle = new Switch
+			{
+				HorizontalOptions = LayoutOptions.End,
+				VerticalOptions = LayoutOptions.Center,
+				Margin = new Thickness(10, 0)
+			};
+			// The switch binds to the ancestor whose BindingContext is a GeneralSettingsPageViewModel
+			// rather than to the row's own context, so the path must match that view model's property
+			// name.
+			toggle.SetBinding(Switch.IsToggledProperty,
+							  new Binding("ICloudStopLoginNotification",
+										  source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext,
+										  typeof(GeneralSettingsPageViewModel))));
+			// The label and switch share cell 0,0; End alignment keeps the switch at the right edge
+			// over the label.
+			grid.Add(toggle, 0, 0);
+
+
+			grid.Add(new BoxView()
+			{
+				Style = (Style)Application.Current.Resources["RowDivider"]
+			}, 0, 1);
+
+			return grid;
 		}
 	}
 }
