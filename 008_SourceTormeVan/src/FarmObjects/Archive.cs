@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Globalization;
 using ProtoBuf;
 using TormeVan.Common.Enums;
 
@@ -21,6 +22,11 @@ namespace TormeVan.Farm.FarmObjects
 
         [ProtoMember(4)]
         public ArchiveStatus Status { get; set; }
+
+        /// <summary>
+        /// What the archive list shows: the given name, or the local close time where none was given.
+        /// </summary>
+        public string DisplayValue => string.IsNullOrEmpty(Name) ? CloseDateTimeUtc.ToLocalTime().ToString(CultureInfo.InvariantCulture) : Name;
     }
 
     /// <summary>
