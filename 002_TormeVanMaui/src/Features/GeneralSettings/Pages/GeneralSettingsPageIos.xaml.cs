@@ -32,27 +32,27 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 			var resources = new ResourceDictionary();
 			this.Resources = resources;
 
-			var settingTemplate = new DataTemplate(CreatePickerSettingRow);
+			var settingTemplate = CreateProductSettingItemTemplate();
 			resources.Add("SettingTemplate", settingTemplate);
-			var masterSettingTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var masterSettingTemplate = CreateProductSettingItemTemplate();
 			resources.Add("MasterSettingTemplate", masterSettingTemplate);
-			var binWarningTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var binWarningTemplate = CreateProductSettingItemTemplate();
 			resources.Add("BinWarningTemplate", binWarningTemplate);
-			var steerLockTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var steerLockTemplate = new DataTemplate(LoadSteerLockTemplate);
 			resources.Add("SteerLockTemplate", steerLockTemplate);
-			var unloadWeightAlarmsTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var unloadWeightAlarmsTemplate = new DataTemplate(() => CreateSwitchSettingRow(nameof(GeneralSettingsPageViewModel.UnloadWeightAlarms)));
 			resources.Add("UnloadWeightAlarmsTemplate", unloadWeightAlarmsTemplate);
-			var foldFailAlarmTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var foldFailAlarmTemplate = new DataTemplate(() => CreateSwitchSettingRow(nameof(GeneralSettingsPageViewModel.FoldFailAlarm)));
 			resources.Add("FoldFailAlarmTemplate", foldFailAlarmTemplate);
-			var augerUnfoldedAlarmTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var augerUnfoldedAlarmTemplate = new DataTemplate(() => CreateSwitchSettingRow(nameof(GeneralSettingsPageViewModel.AugerUnfoldedAlarm)));
 			resources.Add("AugerUnfoldedAlarmTemplate", augerUnfoldedAlarmTemplate);
-			var groupUnloadsByTruckloadTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var groupUnloadsByTruckloadTemplate = new DataTemplate(() => CreateSwitchSettingRow(nameof(GeneralSettingsPageViewModel.GroupUnloadsByTruckload)));
 			resources.Add("GroupUnloadsByTruckloadTemplate", groupUnloadsByTruckloadTemplate);
-			var truckSelectionClearsPrevTruckTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var truckSelectionClearsPrevTruckTemplate = new DataTemplate(() => CreateSwitchSettingRow(nameof(GeneralSettingsPageViewModel.TruckSelectionClearsPrevTruck)));
 			resources.Add("TruckSelectionClearsPrevTruckTemplate", truckSelectionClearsPrevTruckTemplate);
-			var visibleCartBalanceIndicatorTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var visibleCartBalanceIndicatorTemplate = new DataTemplate(() => CreateSwitchSettingRow(nameof(GeneralSettingsPageViewModel.VisibleCartBalanceIndicator)));
 			resources.Add("VisibleCartBalanceIndicatorTemplate", visibleCartBalanceIndicatorTemplate);
-			var iCloudStopLoginNotificationTemplate = new DataTemplate(CreateSwitchSettingRow);
+			var iCloudStopLoginNotificationTemplate = new DataTemplate(LoadDataTemplate);
 			resources.Add("ICloudStopLoginNotificationTemplate", iCloudStopLoginNotificationTemplate);
 
 			var generalTemplateSelector = new GeneralTemplateSelector
@@ -111,7 +111,7 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 			// Lets a long setting name shrink and truncate instead of pushing the control off the
 			// row.
 			label.SetValue(FlexLayout.ShrinkProperty, 1f);
-			label.SetBinding(Label.TextProperty, new Binding("Text", BindingMode.OneWay));
+			label.SetBinding(Label.TextProperty, new Binding(nameof(ProductSettingItem.Title), BindingMode.OneWay));
 			return label;
 		}
 
@@ -134,18 +134,18 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 		}
 
 		/// <summary>
-		/// Every switch template uses this factory, so those rows share one layout and differ only
-		/// by the template key the selector returns.
+		/// The switch templates use this factory, so those rows share one layout and differ only
+		/// by the view model setting their switch shows.
 		/// </summary>
-		private static View CreateSwitchSettingRow()
+		private static View CreateSwitchSettingRow(string propertyName)
 		{
 			var row = CreateSettingRowLayout();
 			row.Add(CreateSettingLabel());
 
 			var switchControl = new Switch();
 			// No mode is given, so IsToggled uses its default binding mode, and flipping the
-			// switch updates the bound item.
-			switchControl.SetBinding(Switch.IsToggledProperty, new Binding("IsToggled"));
+			// switch updates the view model's setting.
+			switchControl.SetBinding(Switch.IsToggledProperty, new Binding(propertyName, source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(GeneralSettingsPageViewModel))));
 			row.Add(switchControl);
 
 			return row;
