@@ -15,9 +15,16 @@ public class FAPickerCaretDown : Picker
     protected override void OnPropertyChanged(string propertyName = null)
     {
         base.OnPropertyChanged(propertyName);
-        if (propertyName == nameof(ItemsSource) && AutoSelect && SelectedIndex < 0 && ItemsSource?.Count > 0)
+        // Posted, so the picker has taken the new items (and cleared a selection they lack) first.
+        if (propertyName == nameof(ItemsSource) && AutoSelect)
         {
-            SelectedIndex = 0;
+            Dispatcher?.Dispatch(() =>
+            {
+                if (SelectedIndex < 0 && ItemsSource?.Count > 0)
+                {
+                    SelectedIndex = 0;
+                }
+            });
         }
     }
 }
