@@ -1,5 +1,6 @@
 using Acr.UserDialogs;
 using Common.Logging;
+using Common.Tools;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using TormeVan.Maui.Features.BinOperations.Models;

@@ -29,7 +29,7 @@ public class FilterUnloadsPageViewModelAttributes
     /// construction time.
     /// </summary>
     public Client SelectedClient => _farmInfoFilter.SelectedClient;
-    public Farm SelectedFarm => _farmInfoFilter.SelectedFarm;
+    public TormeVan.Farm.FarmObjects.Farm SelectedFarm => _farmInfoFilter.SelectedFarm;
     public Field SelectedField => _farmInfoFilter.SelectedField;
     public Crop SelectedCrop => _farmInfoFilter.SelectedCrop;
 }

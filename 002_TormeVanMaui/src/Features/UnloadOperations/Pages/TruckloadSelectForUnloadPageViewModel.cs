@@ -122,7 +122,7 @@ namespace TormeVan.Maui.Features.UnloadOperations.Pages
         /// Groups the truck's unloads by TruckloadId into one Truckload per id, ordered newest
         /// first by DateTimeForOrdering; a truck with no unloads yields an empty list.
         /// </summary>
-        private List<Truckload> GetTruckloadsForTruck(Truck truck)
+        private List<Truckload> GetTruckloadsForTruck(TormeVan.Farm.FarmObjects.Truck truck)
         {
             return _dataManager.ViewableUnloads
                 .Where(u => u.TruckId == truck.Id)

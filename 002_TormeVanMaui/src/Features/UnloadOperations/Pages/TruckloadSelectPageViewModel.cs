@@ -1,6 +1,7 @@
 using Acr.UserDialogs;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Common.Tools;
 using TormeVan.Maui.Features.UnloadOperations.Models;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Common;

@@ -17,15 +17,6 @@ using CommunityToolkit.Mvvm.Input;
 
 namespace TormeVan.Maui.Features.BinOperations.Pages;
 
-public partial class BinTransferSummaryPage : BasePage
-{
-    public BinTransferSummaryPage(BinTransferSummaryPageService service, BinTransferSummaryPageViewModel viewModel) : base(service)
-    {
-        BindingContext = viewModel;
-        InitializeComponent();
-    }
-}
-
 public partial class BinTransferSummaryPageViewModel : BasePageViewModel
 {
     private ILog _logger;
