@@ -66,6 +66,11 @@ public interface IPendingOperationManager : INotifyPropertyChanged, IPendingOper
     bool HasReadOnlyCommands { get; }
 
     /// <summary>
+    /// The pending operations, as the pending operations page lists them.
+    /// </summary>
+    PendingOperations Pending { get; }
+
+    /// <summary>
     /// True if there are any items in the pending.txt file.
     /// </summary>
     bool PendingItemsExist { get; }
