@@ -70,6 +70,11 @@ namespace TormeVan.Farm.FarmObjects
         [ProtoMember(10)]
         public DateTime DateTime { get => _dateTime; set => Set(ref _dateTime, value); }
 
+        // The transfer's date and time as the bin transfer rows show them.
+        public string LocalDateString => DateTime.ToLocalTime().ToString("d MMM yy");
+
+        public string LocalTimeString => DateTime.ToLocalTime().ToString("h:mm tt");
+
         [ProtoMember(11)]
         public DateTime LastModifiedDate { get => _lastModifiedDate; set => Set(ref _lastModifiedDate, value); }
 

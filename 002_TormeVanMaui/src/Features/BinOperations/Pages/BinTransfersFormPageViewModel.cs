@@ -199,7 +199,7 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
         var inputType = InputType.Number;
         // Pounds by weight and kilograms by volume take decimals and show three places, e.g.
         // 1234.5678 shows as "1,234.568" instead of "1,235".
-        if ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.Lbs)
+        if ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.lbs)
             || (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.Kilograms))
         {
             format = "{0:#,##0.000}";
@@ -250,23 +250,23 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
         // The selection mode travels to the bin page and comes back in TransferBinSelect to say
         // which end to set.
         await NavigateAsync(nameof(SelectBinPage),
-            attributes: new SelectBinPageViewModelAttributes(PageDataType.Farm,
-                FarmInfoActionPermission.Read, TransferSelection.Source));
+            args: new SelectBinPageViewModelAttributes(PageDataType.Current,
+                FarmInfoActionPermission.Denied, TransferSelection.Source));
     }
 
     [RelayCommand]
     private async Task SelectDestination()
     {
         await NavigateAsync(nameof(SelectBinPage),
-            attributes: new SelectBinPageViewModelAttributes(PageDataType.Farm,
-                FarmInfoActionPermission.Read, TransferSelection.Destination));
+            args: new SelectBinPageViewModelAttributes(PageDataType.Current,
+                FarmInfoActionPermission.Denied, TransferSelection.Destination));
     }
 
     [RelayCommand]
     private async Task SelectCrop()
     {
-        await NavigateAsync(nameof(GrainVariety.Pages.SelectCropPage),
-            attributes: new SyvofenApp.Maui.Features.CropOperations.Models.SelectCropPageViewModelAttributes(PageDataType.Farm, false));
+        await NavigateAsync(nameof(CropOperations.Pages.SelectCropPage),
+            args: new Velmezo.SyvofenApp.Maui.Features.CropOperations.Models.SelectCropPageViewModelAttributes(PageDataType.Current, false));
     }
 
     [RelayCommand]
@@ -345,8 +345,8 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
         if (IsEditMode)
         {
             await NavigateAsync(nameof(BinTransferSummaryPage),
-                attributes: new BinTransferSummaryPageViewModelAttributes(_attributes.PageDataType,
-                    binTransfer: BinTransferToEdit)
+                args: new BinTransferSummaryPageViewModelAttributes(_attributes.PageDataType,
+                    transferToDelete: BinTransferToEdit)
             );
         }
         else
@@ -362,14 +362,14 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
         if (IsEditMode)
         {
             await NavigateAsync(nameof(BinTransferSummaryPage),
-                attributes: new BinTransferSummaryPageViewModelAttributes(_attributes.PageDataType,
+                args: new BinTransferSummaryPageViewModelAttributes(_attributes.PageDataType,
                     transferSummaryData: new TransferSummaryData(BinTransferToEdit, TempBinTransfer))
                 );
         }
         else
         {
             await NavigateAsync(nameof(BinTransferSummaryPage),
-                attributes: new BinTransferSummaryPageViewModelAttributes(_attributes.PageDataType,
+                args: new BinTransferSummaryPageViewModelAttributes(_attributes.PageDataType,
                     transferSummaryData: new TransferSummaryData(TempBinTransfer))
                 );
         }

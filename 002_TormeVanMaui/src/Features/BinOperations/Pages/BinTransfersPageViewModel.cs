@@ -75,8 +75,8 @@ public partial class BinTransfersPageViewModel : BasePageViewModel
 
         // Filter and sort controls are mutually exclusive by data type; any other type shows
         // neither, and the list then goes through the filter path.
-        UseFilterControl = data.PageDataType == PageDataType.FARM_OBJECT;
-        UseSortControl = data.PageDataType == PageDataType.REMOTE_BIN_TRANSFER;
+        UseFilterControl = data.PageDataType == PageDataType.Current;
+        UseSortControl = data.PageDataType == PageDataType.Archive;
 
         SortFilters = SortControlFilters.BinTransfersFilters;
         // First() throws if BinTransfersFilters is empty.
@@ -134,7 +134,7 @@ public partial class BinTransfersPageViewModel : BasePageViewModel
                 // Refresh the farm object references before the form uses them.
                 transfer.UpdateFarmObjectReferences(_dataManager.FarmInfo);
                 _logger.Info("Edit BinTransfer : " + transfer.Id);
-                await NavigateAsync(nameof(BinTransfersFormPage), new BinTransfersFormPageViewModelAttributes(_pageData.PageDataType, transfer: transfer));
+                await NavigateAsync(nameof(BinTransfersFormPage), new BinTransfersFormPageViewModelAttributes(_pageData.PageDataType, binTransfer: transfer));
             }
             else
             {
@@ -223,7 +223,7 @@ public partial class BinTransfersPageViewModel : BasePageViewModel
         }
 
         // Always sorted by type, descending, whatever the mode.
-        return _farmObjectSortService.SortBinTransfers(allTransfers, SortMethod.TYPE, ListSortDirection.Descending);
+        return _farmObjectSortService.SortBinTransfers(allTransfers, SortMethod.None, ListSortDirection.Descending);
     }
 
     /// <summary>

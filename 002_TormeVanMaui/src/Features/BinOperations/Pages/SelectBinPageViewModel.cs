@@ -195,7 +195,7 @@ public partial class SelectBinPageViewModel : BasePageViewModel
         {
             // Transfer history always opens on the real data set, whatever data type this page was
             // given.
-            await NavigateAsync("BinTransfersPage", new BinTransfersPageViewModelAttributes(PageDataType.Real, bin));
+            await NavigateAsync("BinTransfersPage", new BinTransfersPageViewModelAttributes(PageDataType.Current, bin));
         }
     }
 

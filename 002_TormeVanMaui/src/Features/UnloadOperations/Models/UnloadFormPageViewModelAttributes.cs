@@ -13,9 +13,9 @@ public class UnloadFormPageViewModelAttributes : BaseViewModelAttributes
     public UnloadFormPageViewModelAttributes(ILoad? selectedUnload, PageDataType pageDataType) : base(pageDataType)
     {
         SelectedUnload = selectedUnload;
-        // The action is fixed here from the unload passed in: null means show all unloads,
+        // The action is fixed here from the unload passed in: null means a new unload,
         // otherwise edit that one. Setting SelectedUnload later does not update FormPageAction.
-        FormPageAction = SelectedUnload == null ? _Enums.UnloadFormPageViewModelAction.ShowAllUnloads 
-            : _Enums.UnloadFormPageViewModelAction.NavigateToEditUnload;
+        FormPageAction = SelectedUnload == null ? _Enums.UnloadFormPageViewModelAction.Add 
+            : _Enums.UnloadFormPageViewModelAction.Edit;
     }
 }

@@ -215,7 +215,7 @@ public partial class TruckloadSelectPageViewModel : BasePageViewModel
     private async Task AddNew()
     {
         await NavigateAsync(
-            nameof(Constants.UnloadPageTypes.UnloadFormPage),
+            nameof(UnloadFormPage),
             new UnloadFormPageViewModelAttributes(null, _attributes.PageDataType));
     }
 
@@ -223,11 +223,11 @@ public partial class TruckloadSelectPageViewModel : BasePageViewModel
     private async Task UpdateFilter()
     {
         await NavigateAsync(
-            nameof(Constants.UnloadPageTypes.UnloadFilterPage),
+            nameof(UnloadFilterPage),
             new FilterUnloadsPageViewModelAttributes(
                 DataManager.FarmInfo,
                 _attributes.ClientFarmFieldFilter,
-                FilterType.Attribute,
+                FilterType.Unloads,
                 Enums.UnloadOperationGrouping.Truckload));
     }
 
@@ -235,7 +235,7 @@ public partial class TruckloadSelectPageViewModel : BasePageViewModel
     private async Task RowTapped(ILoad load)
     {
         await NavigateAsync(
-            nameof(Constants.UnloadPageTypes.UnloadFormPage),
+            nameof(UnloadFormPage),
             new UnloadFormPageViewModelAttributes(load, _attributes.PageDataType));
     }
 
@@ -252,7 +252,7 @@ public partial class TruckloadSelectPageViewModel : BasePageViewModel
         // Clears the grouping preference before navigating, so the ungrouped list opens next time
         // as well.
         VelmezoSavedProperties.GroupUnloadsByTruckload = false;
-        await NavigateAsync($"../{nameof(Constants.UnloadPageTypes.UnloadSelectPage)}", _attributes);
+        await NavigateAsync($"../{nameof(UnloadSelectPage)}", _attributes);
     }
 
     [RelayCommand]

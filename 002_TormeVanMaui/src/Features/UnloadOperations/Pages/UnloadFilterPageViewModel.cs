@@ -65,13 +65,13 @@ public partial class UnloadFilterPageViewModel : BasePageViewModel
         var crops = new List<object>() { ResourceStrings.All };
         crops.AddRange(filterAttributes.FarmInfo.Crops);
         Crops = crops;
-        SelectedCrop = filterAttributes.SelectedCrop ?? ResourceStrings.All;
+        SelectedCrop = (object)filterAttributes.SelectedCrop ?? ResourceStrings.All;
         // Client is set before farm and farm before field because each change rebuilds the lists
         // below it and resets a selection missing from them. The client and farm come from the
         // field's parents so the field survives that narrowing.
-        SelectedClient = filterAttributes.SelectedField?.ParentFarm?.ParentClient ?? filterAttributes.SelectedFarm?.ParentClient ?? filterAttributes.SelectedClient ?? ResourceStrings.All;
-        SelectedFarm = filterAttributes.SelectedField?.ParentFarm ?? filterAttributes.SelectedFarm ?? ResourceStrings.All;
-        SelectedField = filterAttributes.SelectedField ?? ResourceStrings.All;
+        SelectedClient = filterAttributes.SelectedField?.ParentFarm?.ParentClient ?? filterAttributes.SelectedFarm?.ParentClient ?? (object)filterAttributes.SelectedClient ?? ResourceStrings.All;
+        SelectedFarm = filterAttributes.SelectedField?.ParentFarm ?? (object)filterAttributes.SelectedFarm ?? ResourceStrings.All;
+        SelectedField = (object)filterAttributes.SelectedField ?? ResourceStrings.All;
         return base.OnAttributesReceived(attributes);
     }
 
@@ -79,7 +79,7 @@ public partial class UnloadFilterPageViewModel : BasePageViewModel
     async Task ApplyFilter()
     {
         Field field = null;
-        Farm farm = null;
+        TormeVan.Farm.FarmObjects.Farm farm = null;
         Client client = null;
         Crop crop = null;
         // The most specific choice wins. A field brings its farm and client, and a farm brings its
@@ -92,7 +92,7 @@ public partial class UnloadFilterPageViewModel : BasePageViewModel
         }
         else if (SelectedFarm as string != ResourceStrings.All)
         {
-            farm = (Farm)SelectedFarm;
+            farm = (TormeVan.Farm.FarmObjects.Farm)SelectedFarm;
             client = farm?.ParentClient;
         }
         else if (SelectedClient as string != ResourceStrings.All)
@@ -135,7 +135,7 @@ public partial class UnloadFilterPageViewModel : BasePageViewModel
         }
         else
         {
-            if (SelectedFarm is Farm farm)
+            if (SelectedFarm is TormeVan.Farm.FarmObjects.Farm farm)
             {
                 items = _attributes.FarmInfo.Fields.Where(x => x.ParentFarm.Id == farm.Id);
             }

@@ -91,14 +91,14 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
 
             switch (formAttributes.FormPageAction)
             {
-                case UnloadFormPageViewModelAction.New:
+                case UnloadFormPageViewModelAction.Add:
                     {
                         IsLoadEditMode = false;
 
                         Truck defaultTruck = _dataManager.FarmInfo.Trucks.FirstOrDefault(t => t.Id.Equals(EConstants.DefaultGuid))
                                         ?? throw new KeyNotFoundException("Default Truck not found!");
                         // Use the correct active truck based on PageDataType
-                        var currentActiveTruck = _pageDataType == PageDataType.Original ? _activeFarmObjects.ActiveTruck : defaultTruck;
+                        var currentActiveTruck = _pageDataType == PageDataType.Current ? _activeFarmObjects.ActiveTruck : defaultTruck;
 
                         if (currentActiveTruck.ParentId is not null)
                             currentActiveTruck.UpdateParentReference(_dataManager.FarmInfo, _logger);
@@ -108,19 +108,19 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
                             Id = Guid.NewGuid(),
                             Weight = 0,
                             // Use the correct active crop based on PageDataType
-                            CropId = _pageDataType == PageDataType.Original ? _activeFarmObjects.ActiveCrop.Id : EConstants.DefaultGuid,
+                            CropId = _pageDataType == PageDataType.Current ? _activeFarmObjects.ActiveCrop.Id : EConstants.DefaultGuid,
                             // Use the correct active field based on PageDataType
-                            FieldId = _pageDataType == PageDataType.Original ? _activeFarmObjects.ActiveField.Id : EConstants.DefaultGuid,
+                            FieldId = _pageDataType == PageDataType.Current ? _activeFarmObjects.ActiveField.Id : EConstants.DefaultGuid,
                             // Use the correct truck reference based on PageDataType
-                            TruckId = _pageDataType == PageDataType.Original ? currentActiveTruck.Id : EConstants.DefaultGuid,
+                            TruckId = _pageDataType == PageDataType.Current ? currentActiveTruck.Id : EConstants.DefaultGuid,
                             // Use the correct active bin based on PageDataType
-                            BinId = _pageDataType == PageDataType.Original ? _activeFarmObjects.ActiveBin.Id : EConstants.DefaultGuid,
+                            BinId = _pageDataType == PageDataType.Current ? _activeFarmObjects.ActiveBin.Id : EConstants.DefaultGuid,
                             // Use the correct active crop density based on PageDataType
-                            CropDensity = _pageDataType == PageDataType.Original ? _activeFarmObjects.ActiveCrop.Density : 60,
+                            CropDensity = _pageDataType == PageDataType.Current ? _activeFarmObjects.ActiveCrop.Density : 60,
                             // Use the correct active crop moisture based on PageDataType
-                            CropMoisture = _pageDataType == PageDataType.Original ? _activeFarmObjects.ActiveCrop.Moisture : 0,
+                            CropMoisture = _pageDataType == PageDataType.Current ? _activeFarmObjects.ActiveCrop.Moisture : 0,
                             // Use the correct active crop temperature based on PageDataType
-                            CropTemperature = _pageDataType == PageDataType.Original ? _activeFarmObjects.ActiveCrop.Temperature : 0,
+                            CropTemperature = _pageDataType == PageDataType.Current ? _activeFarmObjects.ActiveCrop.Temperature : 0,
                             Latitude = 0,
                             Longitude = 0,
                             StartDateTime = DateTime.Now.ToUniversalTime(),
@@ -286,20 +286,20 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
     private async Task Cancel() => await NavigateBackAsync();
 
     [RelayCommand]
-    private async Task SelectCrop() => await NavigateAsync<SelectCropPageViewModelAttributes>("SelectCropPage",
+    private async Task SelectCrop() => await NavigateAsync("SelectCropPage",
         new SelectCropPageViewModelAttributes(_pageDataType, false));
 
     [RelayCommand]
-    private async Task SelectField() => await NavigateAsync<SelectFieldPageViewModelAttributes>("SelectFieldPage",
+    private async Task SelectField() => await NavigateAsync("SelectFieldPage",
         new SelectFieldPageViewModelAttributes(_pageDataType, false, _dataManager.FarmInfo.Fields.FirstOrDefault(f => f.Id == TempLoad.FieldId)));
 
     [RelayCommand]
-    private async Task SelectTruck() => await NavigateAsync<SelectTruckPageViewModelAttributes>("SelectTruckPage",
+    private async Task SelectTruck() => await NavigateAsync("SelectTruckPage",
         new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruckAndTruckload, _pageDataType, false, TempLoad.ShallowCopy()));
 
     [RelayCommand]
-    private async Task SelectBin() => await NavigateAsync<SelectBinPageViewModelAttributes>("SelectBinPage", 
-        new SelectBinPageViewModelAttributes(_pageDataType));
+    private async Task SelectBin() => await NavigateAsync("SelectBinPage", 
+        new SelectBinPageViewModelAttributes(_pageDataType, FarmInfoActionPermission.Denied, TransferSelection.None));
 
     [RelayCommand]
     private async Task EnterUnloadWeight()

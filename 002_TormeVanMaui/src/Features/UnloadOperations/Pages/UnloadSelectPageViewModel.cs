@@ -220,14 +220,15 @@ public partial class UnloadSelectPageViewModel : BasePageViewModel
     private async Task AddNew()
     {
         await NavigateAsync(nameof(UnloadFormPage),
-            new UnloadFormPageViewModelAttributes(LoadDataSource: _attributes.PageDataType));
+            new UnloadFormPageViewModelAttributes(null, _attributes.PageDataType));
     }
 
     [RelayCommand]
     private async Task UpdateFilter()
     {
         await NavigateAsync(nameof(UnloadFilterPage),
-            new FilterUnloadsPageViewModelAttributes(DataManager.FarmInfo, _attributes.ClientFarmFieldFilter));
+            new FilterUnloadsPageViewModelAttributes(DataManager.FarmInfo, _attributes.ClientFarmFieldFilter,
+                FilterType.Unloads, Enums.UnloadOperationGrouping.Unload));
     }
 
     [RelayCommand]
