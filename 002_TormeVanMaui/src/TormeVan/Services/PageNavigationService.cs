@@ -1,6 +1,7 @@
 using Acr.UserDialogs;
 using TormeVan.Maui.Features.Controller.Pages;
 using TormeVan.Maui.Features.CloudSync.Pages;
+using TormeVan.Maui.Features.PendingOperations.Pages;
 using TormeVan.Maui.Features.UnloadOperations.Pages;
 using TormeVan.Common.Enums;
 using TormeVan.Core.ModeManager;

@@ -200,7 +200,7 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
         // Pounds by weight and kilograms by volume take decimals and show three places, e.g.
         // 1234.5678 shows as "1,234.568" instead of "1,235".
         if ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.lbs)
-            || (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.Kilograms))
+            || (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.m3))
         {
             format = "{0:#,##0.000}";
             inputType = InputType.DecimalNumber;

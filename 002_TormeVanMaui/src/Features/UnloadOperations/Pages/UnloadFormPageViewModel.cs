@@ -307,10 +307,10 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
         double kgValue = 0;
 
         string format = UnitSettings is not null && ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.Kilograms) || 
-                                (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.Pounds))
+                                (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.m3))
                                 ? "{0:#,##0.000}" : "{0:#,##0}";
         var inputType = UnitSettings is not null && ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.Kilograms) || 
-                                (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.Pounds))
+                                (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.m3))
                                 ? InputType.DecimalNumber : InputType.Number;
 
         var result = await _userDialogs.PromptAsync(new PromptConfig

@@ -49,7 +49,7 @@ public partial class UnloadRowView : ContentView
         BindableProperty.Create(nameof(CalibrationFactor), typeof(string), typeof(UnloadRowView));
 
     public static readonly BindableProperty CropMoistureProperty =
-        BindableProperty.Create(nameof(CropMoisture), typeof(double), typeof(TruckloadExpandingRow));
+        BindableProperty.Create(nameof(CropMoisture), typeof(double), typeof(UnloadRowView));
 
     public UnloadRowView()
     {

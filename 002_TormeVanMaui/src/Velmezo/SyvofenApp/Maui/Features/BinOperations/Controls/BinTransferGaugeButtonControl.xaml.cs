@@ -45,7 +45,7 @@ public partial class BinTransferGaugeButtonControl : ContentView
     /// Imperial when the host sets nothing.
     /// </summary>
     public static readonly BindableProperty CurrentUnitTypeProperty = BindableProperty.Create(
-        nameof(CurrentUnitType), typeof(UnitType), typeof(LabelledGaugeControl), UnitType.Imperial,
+        nameof(CurrentUnitType), typeof(UnitType), typeof(LabelledGaugeControl), UnitType.Volume,
         BindingMode.TwoWay);
 
     /// <summary>
