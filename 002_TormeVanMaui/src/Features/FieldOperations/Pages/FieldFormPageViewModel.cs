@@ -41,7 +41,7 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
         private Client _selectedClient;
 
         [ObservableProperty]
-        private Farm _selectedFarm;
+        private TormeVan.Farm.FarmObjects.Farm _selectedFarm;
 
 
         /// <summary>

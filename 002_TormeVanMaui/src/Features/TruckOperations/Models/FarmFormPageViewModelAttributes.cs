@@ -13,13 +13,13 @@ namespace TormeVan.Maui.Features.TruckOperations.Models
     {
         public readonly FieldOperationFormPageViewModelAction Action;
 
-        public readonly Farm? FarmToEdit;
+        public readonly TormeVan.Farm.FarmObjects.Farm? FarmToEdit;
         public readonly Guid ParentId;
 
         public FarmFormPageViewModelAttributes(PageDataType pageDataType,
                                                 FieldOperationFormPageViewModelAction action,
                                                 Guid parentId = default,
-                                                Farm? farmToEdit = null)
+                                                TormeVan.Farm.FarmObjects.Farm? farmToEdit = null)
             : base(pageDataType)
         {
             Action = action;

@@ -25,7 +25,7 @@ namespace TormeVan.Maui.Features.TruckOperations.Pages
         /// The compartment property
         /// </summary>
         [ObservableProperty]
-        private Truck _compartment;
+        public partial Truck Compartment { get; set; }
         /// <summary>
         /// The compartment name property
         /// </summary>
@@ -75,7 +75,7 @@ namespace TormeVan.Maui.Features.TruckOperations.Pages
         private bool _compartmentAlarmChanged;
 
         [ObservableProperty]
-        private IUnitSettings _unitSettings;
+        public partial IUnitSettings UnitSettings { get; set; }
         /// <summary>
         /// The dialogs
         /// </summary>
