@@ -20,7 +20,7 @@ namespace TormeVan.Maui.Utils.Converters
         {
             // Any unit other than hectares shows the raw value unchanged, so the bound value is
             // taken to be in acres.
-            if (UnitSettings.AreaUnit != AreaUnit.Ha)
+            if (UnitSettings.AreaUnit != AreaUnit.ha)
             {
                 // Format "#,##0.000" gives three decimals with thousands separators, e.g. 1234.5
                 // becomes "1,234.500" plus the unit name.

@@ -431,7 +431,7 @@ namespace TormeVan.Maui.Features.CropOperations.Pages
                 double.TryParse(result.Text, out var temp);
                 var tempBeforeConversion = temp;
 
-                if (_unitSettings.TemperatureUnit == TemperatureUnit.Fahrenheit)
+                if (_unitSettings.TemperatureUnit == TemperatureUnit.F)
                 {
                     // Stored in Celsius. For example, 212 °F gives (212 − 32) × 5 / 9 = 100 °C.
                     temp = (temp - 32) * 5 / 9;
@@ -542,21 +542,21 @@ namespace TormeVan.Maui.Features.CropOperations.Pages
                 case UnitType type:
                     if (!Enum.IsDefined(typeof(UnitType), type))
                     {
-                        _unitSettings.SetActiveUnitType(UnitType.Metric);
+                        _unitSettings.SetActiveUnitType(UnitType.Weight);
                         throw new InvalidEnumArgumentException(ResourceStrings.SelectedUnitType);
                     }
                     break;
                 case WeightUnit type:
                     if (!Enum.IsDefined(typeof(WeightUnit), type))
                     {
-                        _unitSettings.SetActiveWeightUnit(WeightUnit.Bushels);
+                        _unitSettings.SetActiveWeightUnit(WeightUnit.kg);
                         throw new InvalidEnumArgumentException(ResourceStrings.WeightUnit);
                     }
                     break;
                 case VolumeUnit type:
                     if (!Enum.IsDefined(typeof(VolumeUnit), type))
                     {
-                        _unitSettings.SetActiveVolumeUnit(VolumeUnit.Tonnes);
+                        _unitSettings.SetActiveVolumeUnit(VolumeUnit.bu);
                         throw new InvalidEnumArgumentException(ResourceStrings.VolumeUnit);
 
                     }
@@ -564,28 +564,28 @@ namespace TormeVan.Maui.Features.CropOperations.Pages
                 case AreaUnit type:
                     if (!Enum.IsDefined(typeof(AreaUnit), type))
                     {
-                        _unitSettings.SetActiveAreaUnit(AreaUnit.Acres);
+                        _unitSettings.SetActiveAreaUnit(AreaUnit.ac);
                         throw new InvalidEnumArgumentException(ResourceStrings.AreaUnit);
                     }
                     break;
                 case DensityUnit type:
                     if (!Enum.IsDefined(typeof(DensityUnit), type))
                     {
-                        _unitSettings.SetActiveDensityUnit(DensityUnit.Pounds);
+                        _unitSettings.SetActiveDensityUnit(DensityUnit.PoundsPerBushel);
                         throw new InvalidEnumArgumentException(ResourceStrings.DensityUnit);
                     }
                     break;
                 case TemperatureUnit type:
                     if (!Enum.IsDefined(typeof(TemperatureUnit), type))
                     {
-                        _unitSettings.SetActiveTemperatureUnit(TemperatureUnit.Celsius);
+                        _unitSettings.SetActiveTemperatureUnit(TemperatureUnit.C);
                         throw new InvalidEnumArgumentException(ResourceStrings.TemperatureUnit);
                     }
                     break;
                 case ProductValueResolution resolution:
                     if (!Enum.IsDefined(typeof(ProductValueResolution), resolution))
                     {
-                        _unitSettings.SetActiveWeightStepResolution(ProductValueResolution.Tenth);
+                        _unitSettings.SetActiveWeightStepResolution(ProductValueResolution.Ten);
                         throw new InvalidEnumArgumentException(ResourceStrings.StepResolution);
                     }
                     break;

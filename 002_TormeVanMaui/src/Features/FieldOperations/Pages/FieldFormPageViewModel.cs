@@ -304,7 +304,7 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
                 {
                     // The typed value is converted to acres and rounded to one decimal. For
                     // example, 12.345 acres is stored as 12.3.
-                    newArea.Acres = Math.Round(UnitManager.ConvertSelectedAreaUnitToUnit(areaValue, AreaUnit.Acres), 1);
+                    newArea.Acres = Math.Round(UnitManager.ConvertSelectedAreaUnitToUnit(areaValue, AreaUnit.ac), 1);
                 }
 
                 if (TormeVan.Farm.Verify.AreaAcreas(newArea.Acres))

@@ -147,9 +147,9 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
         CurrentTab = FieldsTabEnum.Clients;
         SortFilters = SortControlFilters.NameAndLastModifiedDateFilter;
         // All three lists start sorted by last modified, ascending.
-        ClientsSortParameter = new SortParameter(SortMethod.LastModified, ListSortDirection.Ascending);
-        FarmsSortParameter = new SortParameter(SortMethod.LastModified, ListSortDirection.Ascending);
-        FieldsSortParameter = new SortParameter(SortMethod.LastModified, ListSortDirection.Ascending);
+        ClientsSortParameter = new SortParameter(SortMethod.LastModifiedDate, ListSortDirection.Ascending);
+        FarmsSortParameter = new SortParameter(SortMethod.LastModifiedDate, ListSortDirection.Ascending);
+        FieldsSortParameter = new SortParameter(SortMethod.LastModifiedDate, ListSortDirection.Ascending);
         PageLoaded = true;
         _userDialogs = userDialogs;
     }
@@ -346,7 +346,7 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
     private async Task EditClient(Client client)
     {
         await NavigateAsync("ClientFormPage",
-            new ClientFormPageViewModelAttributes(PageDataType.Live, FieldOperationFormPageViewModelAction.Edit,
+            new ClientFormPageViewModelAttributes(PageDataType.Current, FieldOperationFormPageViewModelAction.Edit,
                 client));
     }
 
@@ -355,14 +355,14 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
     {
         // Uses SelectedClient.Id as the parent, so a client must be selected. Forms always open
         // against Live data, whatever PageDataType this page was opened with.
-        await NavigateAsync("FarmFormPage", new FarmFormPageViewModelAttributes(PageDataType.Live,
+        await NavigateAsync("FarmFormPage", new FarmFormPageViewModelAttributes(PageDataType.Current,
             FieldOperationFormPageViewModelAction.Edit, SelectedClient.Id, farm));
     }
 
     [RelayCommand]
     private async Task EditField(Field field)
     {
-        await NavigateAsync("FieldFormPage", new FieldFormPageViewModelAttributes(PageDataType.Live,
+        await NavigateAsync("FieldFormPage", new FieldFormPageViewModelAttributes(PageDataType.Current,
             FieldOperationFormPageViewModelAction.Edit, SelectedFarm.Id, field));
     }
 
@@ -374,12 +374,12 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
         if (VelmezoSavedProperties.GroupUnloadsByTruckload)
         {
             await NavigateAsync("TruckloadSelectPage",
-                new UnloadSelectPageViewModelAttributes(PageDataType.Live, false, false, farmInfoFilter));
+                new UnloadSelectPageViewModelAttributes(PageDataType.Current, false, false, farmInfoFilter));
         }
         else
         {
             await NavigateAsync("UnloadSelectPage",
-                new UnloadSelectPageViewModelAttributes(PageDataType.Live, false, false, farmInfoFilter));
+                new UnloadSelectPageViewModelAttributes(PageDataType.Current, false, false, farmInfoFilter));
         }
 
         await Task.CompletedTask;
@@ -394,17 +394,17 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
         {
             case FieldsTabEnum.Clients:
                 await NavigateAsync("ClientFormPage",
-                    new ClientFormPageViewModelAttributes(PageDataType.Live,
+                    new ClientFormPageViewModelAttributes(PageDataType.Current,
                         FieldOperationFormPageViewModelAction.Add, null));
                 break;
             case FieldsTabEnum.Farms:
                 await NavigateAsync("FarmFormPage",
-                    new FarmFormPageViewModelAttributes(PageDataType.Live,
+                    new FarmFormPageViewModelAttributes(PageDataType.Current,
                         FieldOperationFormPageViewModelAction.Add, SelectedClient.Id, null));
                 break;
             case FieldsTabEnum.Fields:
                 await NavigateAsync("FieldFormPage",
-                    new FieldFormPageViewModelAttributes(PageDataType.Live,
+                    new FieldFormPageViewModelAttributes(PageDataType.Current,
                         FieldOperationFormPageViewModelAction.Add, SelectedFarm.Id, null));
                 break;
         }

@@ -17,7 +17,7 @@ namespace TormeVan.Maui.Features.FieldOperations.TemplateSelectors
             return item switch
             {
                 Client => ClientsTemplate,
-                Farm => FarmsTemplate,
+                TormeVan.Farm.FarmObjects.Farm => FarmsTemplate,
                 Field => FieldsTemplate,
                 _ => throw new NotSupportedException($"{item?.GetType().Name} is not a valid {nameof(SelectFieldPageTemplateSelector)} type")
             };

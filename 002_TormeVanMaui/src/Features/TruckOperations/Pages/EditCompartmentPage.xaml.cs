@@ -77,10 +77,10 @@ public partial class EditCompartmentPage : BasePage
 	/// assigned by the view.
 	/// </summary>
 	private static readonly BindingBase ClearWeightCommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.ClearWeightCommand, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.ClearWeightCommand), BindingMode.OneWay);
 
 	private static readonly BindingBase EditWeightCapacityCommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterCompartmentWeightCapacityCommand, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterCompartmentWeightCapacityCommand), BindingMode.OneWay);
 
 	/// <summary>
 	/// This path is the same as WeightCapacityBinding. The editor and the display therefore always
@@ -98,7 +98,7 @@ public partial class EditCompartmentPage : BasePage
 	/// and the settings when adding or moving a level.
 	/// </summary>
 	private static readonly BindingBase EditWeightAlert1CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterWeightAlarm1Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterWeightAlarm1Command), BindingMode.OneWay);
 
 	private static readonly BindingBase WeightAlert1ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm1, BindingMode.TwoWay);
@@ -107,7 +107,7 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase EditVolumeAlert1CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterTruckVolumeAlarm1Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterTruckVolumeAlarm1Command), BindingMode.OneWay);
 
 	private static readonly BindingBase VolumeAlert1ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm1, BindingMode.TwoWay);
@@ -116,7 +116,7 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase EditWeightAlert2CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterWeightAlarm2Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterWeightAlarm2Command), BindingMode.OneWay);
 
 	private static readonly BindingBase WeightAlert2ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm2, BindingMode.TwoWay);
@@ -125,7 +125,7 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase EditVolumeAlert2CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterTruckVolumeAlarm2Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterTruckVolumeAlarm2Command), BindingMode.OneWay);
 
 	private static readonly BindingBase VolumeAlert2ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm2, BindingMode.TwoWay);
@@ -134,7 +134,7 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase EditWeightAlert3CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterWeightAlarm3Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterWeightAlarm3Command), BindingMode.OneWay);
 
 	private static readonly BindingBase WeightAlert3ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm3, BindingMode.TwoWay);
@@ -143,7 +143,7 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase EditVolumeAlert3CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterTruckVolumeAlarm3Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterTruckVolumeAlarm3Command), BindingMode.OneWay);
 
 	private static readonly BindingBase VolumeAlert3ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm3, BindingMode.TwoWay);
@@ -152,7 +152,7 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase EditWeightAlert4CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterWeightAlarm4Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterWeightAlarm4Command), BindingMode.OneWay);
 
 	private static readonly BindingBase WeightAlert4ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm4, BindingMode.TwoWay);
@@ -161,7 +161,7 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase EditVolumeAlert4CommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.EnterTruckVolumeAlarm4Command, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.EnterTruckVolumeAlarm4Command), BindingMode.OneWay);
 
 	private static readonly BindingBase VolumeAlert4ValueBinding =
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.WeightAlarm4, BindingMode.TwoWay);
@@ -170,12 +170,12 @@ public partial class EditCompartmentPage : BasePage
 		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.UnitSettings, BindingMode.TwoWay);
 
 	private static readonly BindingBase CancelCommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.CancelCommand, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.CancelCommand), BindingMode.OneWay);
 
 	/// <summary>
 	/// The Save button binds to ConfirmCommand, so renaming either side needs the other changed
 	/// too.
 	/// </summary>
 	private static readonly BindingBase SaveCommandBinding =
-		BindingBase.Create(static (EditCompartmentPageViewModel vm) => vm.ConfirmCommand, BindingMode.OneWay);
+		new Binding(nameof(EditCompartmentPageViewModel.ConfirmCommand), BindingMode.OneWay);
 }

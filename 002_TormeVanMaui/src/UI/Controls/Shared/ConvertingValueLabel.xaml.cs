@@ -196,7 +196,7 @@ public partial class ConvertingValueLabel : ContentView
                 case UnitType.Weight:
                     return UnitSettings.WeightUnit == WeightUnit.Kilograms ? "{0:#,##0.000}" : "{0:#,##0}";
                 case UnitType.Volume:
-                    return UnitSettings.VolumeUnit == VolumeUnit.Pounds ? "{0:#,##0.000}" : "{0:#,##0}";
+                    return UnitSettings.VolumeUnit == VolumeUnit.m3 ? "{0:#,##0.000}" : "{0:#,##0}";
                 default:
                     return "{0:#,##0}";
             }
@@ -241,8 +241,8 @@ public partial class ConvertingValueLabel : ContentView
                         case VolumeUnit.Bushels:
                             valueToConvert = buValue;
                             break;
-                        case VolumeUnit.Pounds:
-                            // Pounds are derived from the bushel value, so ValueBushel must be set
+                        case VolumeUnit.m3:
+                            // Cubic metres are derived from the bushel value, so ValueBushel must be set
                             // for volume display. ValueKg is ignored here.
                             valueToConvert = UnitManager.ConvertBuToSelectedVolume(buValue);
                             break;

@@ -54,7 +54,7 @@ public partial class LabelledGaugeControl : ContentView
             defaultBindingMode: BindingMode.TwoWay);
 
     /// <summary>
-    /// Native means "use the unit type from UnitSettings".
+    /// None means "use the unit type from UnitSettings".
     /// </summary>
     public static readonly BindableProperty UnitTypeProperty =
         BindableProperty.Create(nameof(UnitType), typeof(UnitType), typeof(LabelledGaugeControl),
@@ -83,7 +83,7 @@ public partial class LabelledGaugeControl : ContentView
 
     public static readonly BindableProperty CurrentUnitTypeProperty =
         BindableProperty.Create(nameof(CurrentUnitType), typeof(UnitType), typeof(LabelledGaugeControl),
-            UnitType.Metric, defaultBindingMode: BindingMode.TwoWay);
+            UnitType.Weight, defaultBindingMode: BindingMode.TwoWay);
 
     private EventHandler<string> _unitChangeHandler;
 
@@ -265,9 +265,9 @@ public partial class LabelledGaugeControl : ContentView
             return;
         }
 
-        // Native defers to the unit system chosen in the user's settings. An explicit Metric or
-        // Imperial overrides it for this gauge only.
-        if (unitType == UnitType.Native)
+        // None defers to the unit type chosen in the user's settings. An explicit Weight or
+        // Volume overrides it for this gauge only.
+        if (unitType == UnitType.None)
         {
             unitType = settings.UnitType;
         }
@@ -290,7 +290,7 @@ public partial class LabelledGaugeControl : ContentView
 
         switch (unitType)
         {
-            case UnitType.Metric:
+            case UnitType.Weight:
                 var weightConverter = settings.WeightConverter;
                 var weightUnit = settings.WeightUnit;
                 var weightProgress = labelledGauge.WeightKg;
@@ -318,12 +318,12 @@ public partial class LabelledGaugeControl : ContentView
                 // Kilograms are shown with three decimals and every other weight unit as whole
                 // numbers. For example, 1234.5 shows as "1,234.500" in kilograms, or as "1,235"
                 // otherwise.
-                var isDecimalWeightUnit = weightUnit == WeightUnit.Kilogram;
+                var isDecimalWeightUnit = weightUnit == WeightUnit.kg;
                 progress = isDecimalWeightUnit ? String.Format("{0:#,##0.000}", valueProgress) : String.Format("{0:#,##0}", valueProgress);
                 capacity = isDecimalWeightUnit ? String.Format("{0:#,##0.000}", valueCapacity) : String.Format("{0:#,##0}", valueCapacity);
 
                 break;
-            case UnitType.Imperial:
+            case UnitType.Volume:
                 var volumeUnit = settings.VolumeUnit;
                 var volumeProgress = labelledGauge.VolumeBushels;
                 var volumeCapacity = labelledGauge.VolumeBushelsCapacity;

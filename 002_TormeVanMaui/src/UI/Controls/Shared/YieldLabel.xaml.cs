@@ -166,7 +166,7 @@ namespace TormeVan.Maui.UI.Controls.Shared
                 // ValueAcre is an area in acres, and dividing by acres per hectare turns it into
                 // hectares. For example, 247.1 acres at roughly 2.471 acres per hectare gives
                 // about 100 hectares.
-                if (settings.AreaUnit == AreaUnit.Hectare)
+                if (settings.AreaUnit == AreaUnit.ha)
                 {
                     valueAcre = valueAcre / EConstants.ACRES_PER_HECTARE;
 
@@ -187,7 +187,7 @@ namespace TormeVan.Maui.UI.Controls.Shared
                 // Tonne-per-hectare units show three decimals, because yields in tonnes are small
                 // numbers. All other units round to whole numbers with group separators, so 1234.5
                 // is shown as "1,235".
-                string output = (settings.WeightUnit == WeightUnit.TonPerHectare || settings.VolumeUnit == VolumeUnit.TonnePerHectare) ? $"{successfulConversion:#,##0.000}" : $"{successfulConversion:#,##0}";
+                string output = (settings.WeightUnit == WeightUnit.t || settings.VolumeUnit == VolumeUnit.m3) ? $"{successfulConversion:#,##0.000}" : $"{successfulConversion:#,##0}";
 
                 unitText = $"{unitText}/{settings.AreaUnit}";
 
