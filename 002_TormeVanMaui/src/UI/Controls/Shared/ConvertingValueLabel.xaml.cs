@@ -242,7 +242,7 @@ public partial class ConvertingValueLabel : ContentView
                             valueToConvert = buValue;
                             break;
                         case VolumeUnit.m3:
-                            // Pounds are derived from the bushel value, so ValueBushel must be set
+                            // Cubic metres are derived from the bushel value, so ValueBushel must be set
                             // for volume display. ValueKg is ignored here.
                             valueToConvert = UnitManager.ConvertBuToSelectedVolume(buValue);
                             break;

@@ -54,7 +54,7 @@ public partial class LabelledGaugeControl : ContentView
             defaultBindingMode: BindingMode.TwoWay);
 
     /// <summary>
-    /// Native means "use the unit type from UnitSettings".
+    /// None means "use the unit type from UnitSettings".
     /// </summary>
     public static readonly BindableProperty UnitTypeProperty =
         BindableProperty.Create(nameof(UnitType), typeof(UnitType), typeof(LabelledGaugeControl),
@@ -265,8 +265,8 @@ public partial class LabelledGaugeControl : ContentView
             return;
         }
 
-        // Native defers to the unit system chosen in the user's settings. An explicit Metric or
-        // Imperial overrides it for this gauge only.
+        // None defers to the unit type chosen in the user's settings. An explicit Weight or
+        // Volume overrides it for this gauge only.
         if (unitType == UnitType.None)
         {
             unitType = settings.UnitType;
