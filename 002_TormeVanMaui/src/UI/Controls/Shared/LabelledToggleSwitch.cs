@@ -1,3 +1,5 @@
+using System.Windows.Input;
+
 namespace TormeVan.Maui.UI.Controls.Shared;
 
 /// <summary>
@@ -11,6 +13,7 @@ public class LabelledToggleSwitch : ContentView
         propertyChanged: (bindable, _, newValue) => ((LabelledToggleSwitch)bindable)._left.Text = (string)newValue);
     public static readonly BindableProperty RightLabelTextProperty = BindableProperty.Create(nameof(RightLabelText), typeof(string), typeof(LabelledToggleSwitch), string.Empty,
         propertyChanged: (bindable, _, newValue) => ((LabelledToggleSwitch)bindable)._right.Text = (string)newValue);
+    public static readonly BindableProperty ToggleCommandProperty = BindableProperty.Create(nameof(ToggleCommand), typeof(ICommand), typeof(LabelledToggleSwitch));
 
     private readonly Label _left = new() { VerticalOptions = LayoutOptions.Center };
     private readonly Switch _switch = new();
@@ -18,11 +21,19 @@ public class LabelledToggleSwitch : ContentView
 
     public LabelledToggleSwitch()
     {
-        _switch.Toggled += (_, e) => IsToggled = e.Value;
+        _switch.Toggled += (_, e) =>
+        {
+            // Only a flip by the user (not a bound value arriving) runs the command, after the new state is set.
+            if (IsToggled == e.Value)
+                return;
+            IsToggled = e.Value;
+            ToggleCommand?.Execute(null);
+        };
         Content = new HorizontalStackLayout { Spacing = 8, Children = { _left, _switch, _right } };
     }
 
     public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
     public string LeftLabelText { get => (string)GetValue(LeftLabelTextProperty); set => SetValue(LeftLabelTextProperty, value); }
     public string RightLabelText { get => (string)GetValue(RightLabelTextProperty); set => SetValue(RightLabelTextProperty, value); }
+    public ICommand ToggleCommand { get => (ICommand)GetValue(ToggleCommandProperty); set => SetValue(ToggleCommandProperty, value); }
 }

@@ -9,7 +9,6 @@ using TormeVan.Parameters.MachineSensorReading.AngleSensors;
 using TormeVan.Parameters.MachineControl;
 using System.ComponentModel;
 using Color = Microsoft.Maui.Graphics.Color;
-using Common.Tools.ObjectProviders;
 using Common.Tools;
 
 namespace TormeVan.Maui.Features.Calibration.Pages.AngleSensorCalibration

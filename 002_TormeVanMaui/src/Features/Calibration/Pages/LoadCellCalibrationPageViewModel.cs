@@ -23,14 +23,8 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
-using static TormeVan.Parameters.Loadcells.ILoadcellParameters;
 
 namespace TormeVan.Maui.Features.Calibration.Pages;
-
-public partial class LoadCellCalibrationPage : BasePage
-{
-
-}
 
 public partial class LoadCellCalibrationPageViewModel(ILogProvider logProvider,
                                                       IBaseDeviceConnectionManager deviceConnectionManager,
