@@ -23,6 +23,10 @@ namespace TormeVan.Common.Enums
         Weighing = Hold,
         // The unloading modes as the shell's weight alarms name them.
         UnloadInProgress = Unloading,
-        UnloadCartInProgress = Manual_Unloading
+        UnloadCartInProgress = Manual_Unloading,
+        // The auto controls page's names for the detection modes, in the order it lists them.
+        Off = 0, CartAndDelayOff, CartSpeedOnAndDelayOff, DelayOn, Double, Timeout, TimeoutCartAndDelayOff,
+        TimeoutCartSpeedOnAndDelayOff, TimeoutDelayOn, TimeoutDoubleCartAndDelayOff, TimeoutDoubleCartSpeedOnAndDelayOff,
+        TimeoutDoubleDelayOff, TimeoutDoubleDelayOn
     }
 }

@@ -541,8 +541,8 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             GateCloseColor = GetColorFromButtonState(JoystickStatusesParameter.ButtonDState);
             PivotUpColor = GetColorFromButtonState(JoystickStatusesParameter.ButtonEState);
             PivotDownColor = GetColorFromButtonState(JoystickStatusesParameter.ButtonFState);
-            ZCCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Retracted);
-            ZCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Extended);
+            ZCCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Min);
+            ZCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Max);
         }
 
         void UpdateMaxDutyCycleSetting()
@@ -562,7 +562,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    NavigateBackAsync(null, animated: false);
+                    NavigateBackAsync(null);
                 });
             }
         }
@@ -663,7 +663,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                             Message = "Calibration could not be completed. Please reconnect and try again.",
                             OnAction = () =>
                             {
-                                NavigateBackAsync(null, animated: false);
+                                NavigateBackAsync(null);
                             }
 
                         });
@@ -740,19 +740,19 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                 {
                     case AngleCalibrateResultCode.Success:
                         break;
-                    case AngleCalibrateResultCode.InvalidStoredValue:
+                    case AngleCalibrateResultCode.InvalidStoredAngle:
                         alertConfig.Title = $"Invalid {Sensor.StoredLabel} Value";
                         alertConfig.Message = $"The {Sensor.SensorType}-{Sensor.StoredLabel} value must be within the ({Sensor.MinLabel}/{Sensor.MaxLabel}) value range.";
                         break;
-                    case AngleCalibrateResultCode.InvalidMinMaxValues:
+                    case AngleCalibrateResultCode.InvalidMinMax:
                         alertConfig.Title = $"Invalid ({Sensor.MinLabel}/{Sensor.MaxLabel}) Values";
                         alertConfig.Message = $"Ensure the {Sensor.MinLabel} value is less than the {Sensor.MaxLabel} value.";
                         break;
-                    case AngleCalibrateResultCode.InvalidMinMaxValueRange:
+                    case AngleCalibrateResultCode.InvalidMinMaxDifference:
                         alertConfig.Title = $"Invalid ({Sensor.MinLabel}/{Sensor.MaxLabel}) Values";
                         alertConfig.Message = $"The ({Sensor.MinLabel}/{Sensor.MaxLabel}) value range is too small!\n\nIncrease the range and try again.";
                         break;
-                    case AngleCalibrateResultCode.Fail:
+                    case AngleCalibrateResultCode.Error:
                     default:
                         alertConfig.Title = "Calibration Failed";
                         // Unknown codes land here too, showing their numeric value as a short.
@@ -780,7 +780,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 _userDialogs.HideLoading();
-                if (result != ParameterResult.Success)
+                if (result != ParameterResult.OK)
                 {
                     // Only a failure shows an alert. Success just closes the loading dialog.
                     _userDialogs.Alert($"There was a problem reversing the {Sensor.SensorType} sensor.\n\n -- Code:({(short)result})", $"Reverse {Sensor.SensorType} Sensor Failed");
@@ -794,7 +794,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             return buttonState switch
             {
                 ButtonState.Pressed or
-                ButtonState.Holding => _activeColor,
+                ButtonState.DoublePress => _activeColor,
                 ButtonState.Error => _errorColor,
                 _ => _idleColor
             };
@@ -804,8 +804,8 @@ namespace TormeVan.Maui.Features.Calibration.Pages
         {
             return zSpout switch
             {
-                SpoutDirection.Retracted => (xAxis > ThumbStickTolerance) ? _activeColor : _idleColor,
-                SpoutDirection.Extended => (xAxis < -ThumbStickTolerance) ? _activeColor : _idleColor,
+                SpoutDirection.Min => (xAxis > ThumbStickTolerance) ? _activeColor : _idleColor,
+                SpoutDirection.Max => (xAxis < -ThumbStickTolerance) ? _activeColor : _idleColor,
                 _ => _idleColor
             };
         }
@@ -846,8 +846,8 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                     break;
                 // One X-axis change recolours both spout buttons, since they share the axis.
                 case nameof(buttonStatus.XAxis):
-                    ZCCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Retracted);
-                    ZCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Extended);
+                    ZCCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Min);
+                    ZCWColor = GetColorFromThumbstick(JoystickStatusesParameter.XAxis, SpoutDirection.Max);
                     break;
             }
         }

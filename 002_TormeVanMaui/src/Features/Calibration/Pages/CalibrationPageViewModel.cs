@@ -22,7 +22,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
         {
             // Weight calibration starts with choosing a location, so it passes the Location page
             // type with a new FarmInfoFilter; every other screen opens with no parameters.
-            UnloadSelectPageViewModelAttributes attributes = new UnloadSelectPageViewModelAttributes(PageDataType.Location, true, false, new FarmInfoFilter());
+            UnloadSelectPageViewModelAttributes attributes = new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, false, new FarmInfoFilter());
             await NavigateAsync("WeightCalibrationPage", attributes);
         }
 

@@ -13,8 +13,8 @@ namespace TormeVan.Maui.Features.Calibration.Pages
 {
     public class SpoutZSensorCalibrationPageViewModel : AngleSensorCalibrationPageBaseViewModel
     {
-        private ParameterResult _minHardStopSetResult = ParameterResult.ReverseSwitchedWaitingForMcu;
-        private ParameterResult _maxHardStopSetResult = ParameterResult.ReverseSwitchedWaitingForMcu;
+        private ParameterResult _minHardStopSetResult = ParameterResult.None;
+        private ParameterResult _maxHardStopSetResult = ParameterResult.None;
         private bool _minHardStopSetResultReceived = false;
         private bool _maxHardStopSetResultReceived = false;
         private bool _freshMinMaxValues = false;
@@ -28,10 +28,10 @@ namespace TormeVan.Maui.Features.Calibration.Pages
 
         private bool MinAndMaxHardstopSetResultsReceived => _minHardStopSetResultReceived && _maxHardStopSetResultReceived;
         /// <summary>
-        /// Mismatched min and max results collapse to ReverseSwitchedWaitingForMcu, so a reset
-        /// counts as successful only when both report WrittenSuccesfully.
+        /// Mismatched min and max results collapse to None, so a reset
+        /// counts as successful only when both report OK.
         /// </summary>
-        private ParameterResult MinAndMaxHardstopSetResult => _minHardStopSetResult != _maxHardStopSetResult ? ParameterResult.ReverseSwitchedWaitingForMcu : _minHardStopSetResult;
+        private ParameterResult MinAndMaxHardstopSetResult => _minHardStopSetResult != _maxHardStopSetResult ? ParameterResult.None : _minHardStopSetResult;
 
         public SpoutZSensorCalibrationPageViewModel(
             TormeVan.Maui.Utils.Mvvm.BasePageService basePageService,
@@ -116,11 +116,11 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             });
 
             await _requestSender.SendRequestWithTimeout(
-                action: SendResetHardstopsRequest,
-                timeoutAction: () => { },
-                timeoutMessage: "Hardstop Reset Timed-Out.", 
-                requestIntervalInMilliseconds: 500, 
-                requestTimeoutInMilliseconds: 5000).ConfigureAwait(false);
+                requestMethod: SendResetHardstopsRequest,
+                timedOutCallback: () => { },
+                timedOutMessage: "Hardstop Reset Timed-Out.", 
+                delay: 500, 
+                timeoutMs: 5000).ConfigureAwait(false);
         }
 
         private void _setSpoutZHardStopsResultListener_SpoutZMinHardstopResultReceived(object sender, ParameterResult result)
@@ -174,7 +174,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             {
                 _userDialogs.HideLoading();
 
-                if (MinAndMaxHardstopSetResult != ParameterResult.WrittenSuccesfully)
+                if (MinAndMaxHardstopSetResult != ParameterResult.OK)
                 {
                     // Both raw codes are shown because the combined result cannot tell which stop
                     // failed or whether the two simply disagreed.
@@ -192,8 +192,8 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             // attempt count only if they arrive after the latest send.
             _minHardStopSetResultReceived = false;
             _maxHardStopSetResultReceived = false;
-            _minHardStopSetResult = ParameterResult.ReverseSwitchedWaitingForMcu;
-            _maxHardStopSetResult = ParameterResult.ReverseSwitchedWaitingForMcu;
+            _minHardStopSetResult = ParameterResult.None;
+            _maxHardStopSetResult = ParameterResult.None;
 
             _machineControlParameter.SendResetSpoutZHardstops();
 

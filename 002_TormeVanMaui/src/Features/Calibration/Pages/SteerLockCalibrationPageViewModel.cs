@@ -29,7 +29,7 @@ public partial class SteerLockCalibrationPageViewModel : BasePageViewModel
         {
             // In kilometre mode the step is the reciprocal of the miles-per-kilometre constant
             // rather than 1.
-            if (UnitSettings.SpeedUnit == SpeedUnit.Kilometers)
+            if (UnitSettings.SpeedUnit == SpeedUnit.kph)
                 return 1d / EConstants.MILES_PER_KM;
             return 1;
         }

@@ -622,11 +622,11 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                     // to whole numbers, so 12.6 and 7.6 add up to 13 + 8 = 21.
                     if (UnitSettings.UnitType == UnitType.Volume)
                     {
-                        calc += UnitSettings.VolumeUnit == VolumeUnit.Quart ? Math.Round(load.AccumulatedVolume, 3) : Math.Round(load.AccumulatedVolume);
+                        calc += UnitSettings.VolumeUnit == VolumeUnit.m3 ? Math.Round(load.AccumulatedVolume, 3) : Math.Round(load.AccumulatedVolume);
                     }
                     else
                     {
-                        calc += UnitSettings.WeightUnit == WeightUnit.Lb ? Math.Round(UnitManager.ConvertToSelectedWeight(load.TotalWeightKg), 2) : Math.Round(UnitManager.ConvertToSelectedWeight(load.TotalWeightKg));
+                        calc += UnitSettings.WeightUnit == WeightUnit.lbs ? Math.Round(UnitManager.ConvertToSelectedWeight(load.TotalWeightKg), 2) : Math.Round(UnitManager.ConvertToSelectedWeight(load.TotalWeightKg));
                     }
                 }
 
@@ -647,14 +647,14 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                 {
                     if (UnitSettings.UnitType == UnitType.Volume)
                     {
-                        calc += UnitSettings.VolumeUnit == VolumeUnit.Quart ? Math.Round(load.VolumeInSelectedUnits, 3) : Math.Round(load.VolumeInSelectedUnits);
+                        calc += UnitSettings.VolumeUnit == VolumeUnit.m3 ? Math.Round(load.VolumeInSelectedUnits, 3) : Math.Round(load.VolumeInSelectedUnits);
                     }
                     else
                     {
                         // Pounds keep 3 decimals here, while the truckload path keeps 2 for
                         // pounds. The two totals can therefore differ slightly for the same
                         // unloads.
-                        calc += UnitSettings.WeightUnit == WeightUnit.Lb ? Math.Round(load.WeightInSelectedUnits, 3) : Math.Round(load.WeightInSelectedUnits);
+                        calc += UnitSettings.WeightUnit == WeightUnit.lbs ? Math.Round(load.WeightInSelectedUnits, 3) : Math.Round(load.WeightInSelectedUnits);
                     }
                 }
 

@@ -207,7 +207,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages.AngleSensorCalibration
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 _userDialogs.HideLoading();
-                if (result == ParameterResult.Success)
+                if (result == ParameterResult.OK)
                 {
                     _userDialogs.Alert(_calibrationCompletedSuccessfully);
                     return;

@@ -12,7 +12,7 @@ public partial class SpoutZSensorCalibrationPage : BasePage
   /// </summary>
   public SpoutZSensorCalibrationPage(
     SpoutZSensorCalibrationPageViewModel vm)
-    : base((IViewModel) vm, "Spout Z Sensor Calibration")
+    : base((BasePageViewModel) vm, "Spout Z Sensor Calibration")
   {
     this.InitializeComponent();
     // Sets the binding context after InitializeComponent so the XAML's compiled bindings resolve

@@ -38,7 +38,7 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
     /// prompt's min/max strings use the same formatting.
     /// </summary>
     public string CurrentWeightChangeThresholdConvertedString =>
-        _unitSettings.WeightUnit != WeightUnit.Lb
+        _unitSettings.WeightUnit != WeightUnit.lbs
             ? $"{_weightConverter.ConvertKgToUnit(_merlinSettingsParameter.WeightChangeThreshold, _unitSettings.WeightUnit):0} {_unitSettings.GetFriendlyString(_unitSettings.WeightUnit)}"
             : $"{_weightConverter.ConvertKgToUnit(_merlinSettingsParameter.WeightChangeThreshold, _unitSettings.WeightUnit):F2} {_unitSettings.GetFriendlyString(_unitSettings.WeightUnit)}";
 
@@ -173,7 +173,7 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
         }
         else if (!UnloadEventState())
         {
-            _machineControlParameter.SendManualUnloadControl(ManualUnloadControl.AutoUnload);
+            _machineControlParameter.SendManualUnloadControl(ManualUnloadControl.Auto);
         }
     }
 
@@ -184,11 +184,11 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
         {
             // These strings are only shown in the prompt message. The checks below compare against
             // the converted numbers, not these strings.
-            var maximumWeightString = _unitSettings.WeightUnit == WeightUnit.Lb
+            var maximumWeightString = _unitSettings.WeightUnit == WeightUnit.lbs
                 ? $"{_weightConverter.ConvertKgToUnit(350, _unitSettings.WeightUnit):F2} {_unitSettings.GetFriendlyString(_unitSettings.WeightUnit)}"
                 : $"{_weightConverter.ConvertKgToUnit(350, _unitSettings.WeightUnit):0} {_unitSettings.GetFriendlyString(_unitSettings.WeightUnit)}";
 
-            var minimumWeightString = _unitSettings.WeightUnit == WeightUnit.Lb
+            var minimumWeightString = _unitSettings.WeightUnit == WeightUnit.lbs
                 ? $"{_weightConverter.ConvertKgToUnit(50, _unitSettings.WeightUnit):F2} {_unitSettings.GetFriendlyString(_unitSettings.WeightUnit)}"
                 : $"{_weightConverter.ConvertKgToUnit(50, _unitSettings.WeightUnit):0} {_unitSettings.GetFriendlyString(_unitSettings.WeightUnit)}";
 
@@ -298,21 +298,21 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
         {
             switch (level)
             {
-                case ConfidenceLevels.confidence_00:
+                case ConfidenceLevels.NONE:
                     return ResourceStrings.None;
-                case ConfidenceLevels.confidence_02:
+                case ConfidenceLevels.CONFIDENCE_MIN:
                     return ResourceStrings.Minimum;
-                case ConfidenceLevels.confidence_09:
+                case ConfidenceLevels.CONFIDENCE_VERY_LOW:
                     return ResourceStrings.VeryLow;
-                case ConfidenceLevels.confidence_11:
+                case ConfidenceLevels.CONFIDENCE_LOW:
                     return ResourceStrings.Low;
-                case ConfidenceLevels.confidence_16:
+                case ConfidenceLevels.CONFIDENCE_MODERATE:
                     return ResourceStrings.Moderate;
-                case ConfidenceLevels.confidence_25:
+                case ConfidenceLevels.CONFIDENCE_HIGH:
                     return ResourceStrings.High;
-                case ConfidenceLevels.confidence_45:
+                case ConfidenceLevels.CONFIDENCE_VERY_HIGH:
                     return ResourceStrings.VeryHigh;
-                case ConfidenceLevels.confidence_70:
+                case ConfidenceLevels.CONFIDENCE_MAX:
                     return ResourceStrings.Maximum;
                 default:
                     return ResourceStrings.None;
@@ -354,7 +354,7 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
         {
             switch (rate)
             {
-                case EndUnloadRate.Off:
+                case EndUnloadRate.None:
                     return ResourceStrings.None;
                 case EndUnloadRate.Slow:
                     return ResourceStrings.Slow;
