@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Parameters.MachineSensorReading.AngleSensors;
+using Velmezo.SyvofenApp.Maui.Features.Calibration.Pages.AngleSensorCalibration.TemplateSelectors;
 
 namespace TormeVan.Maui.Features.Calibration.Pages.AngleSensorCalibration;
 
@@ -15,6 +16,9 @@ public partial class AngleSensorCalibrationSummaryPage : BasePage
         InitializeComponent();
         // Set after InitializeComponent so XAML bindings resolve against this view model.
         this.BindingContext = vm;
+        // The sensor cards show the sensor's own readings and limits (the XAML's templates name members a sensor doesn't have).
+        var selector = (SensorSummaryTemplateSelector)Resources["SensorSummaryTemplateSelector"];
+        selector.BaseSensorSummaryTemplate = selector.SpoutZSensorSummaryTemplate = CreateSensorSummaryTemplate();
     }
 
     private const string PrimaryTextKey = "PrimaryText";
