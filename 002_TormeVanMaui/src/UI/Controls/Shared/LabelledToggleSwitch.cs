@@ -27,7 +27,8 @@ public class LabelledToggleSwitch : ContentView
             if (IsToggled == e.Value)
                 return;
             IsToggled = e.Value;
-            ToggleCommand?.Execute(null);
+            if (ToggleCommand?.CanExecute(null) == true)
+                ToggleCommand.Execute(null);
         };
         Content = new HorizontalStackLayout { Spacing = 8, Children = { _left, _switch, _right } };
     }
