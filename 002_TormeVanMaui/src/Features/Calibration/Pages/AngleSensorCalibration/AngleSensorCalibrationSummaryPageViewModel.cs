@@ -9,7 +9,6 @@ using TormeVan.Parameters.MachineSensorReading.AngleSensors;
 using TormeVan.Parameters.MachineControl;
 using System.ComponentModel;
 using Color = Microsoft.Maui.Graphics.Color;
-using Common.Tools.ObjectProviders;
 using Common.Tools;
 
 namespace TormeVan.Maui.Features.Calibration.Pages.AngleSensorCalibration
@@ -208,7 +207,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages.AngleSensorCalibration
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 _userDialogs.HideLoading();
-                if (result == ParameterResult.Success)
+                if (result == ParameterResult.OK)
                 {
                     _userDialogs.Alert(_calibrationCompletedSuccessfully);
                     return;
