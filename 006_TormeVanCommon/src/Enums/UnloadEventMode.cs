@@ -27,6 +27,10 @@ namespace TormeVan.Common.Enums
         // The auto controls page's names for the detection modes, in the order it lists them.
         Off = 0, CartAndDelayOff, CartSpeedOnAndDelayOff, DelayOn, Double, Timeout, TimeoutCartAndDelayOff,
         TimeoutCartSpeedOnAndDelayOff, TimeoutDelayOn, TimeoutDoubleCartAndDelayOff, TimeoutDoubleCartSpeedOnAndDelayOff,
-        TimeoutDoubleDelayOff, TimeoutDoubleDelayOn
+        TimeoutDoubleDelayOff, TimeoutDoubleDelayOn,
+        // The general settings page's event names (UnloadEventState), new values after the ones above.
+        UnloadAutoEvent = Manual_Hold + 1, UnloadFoldSwitchSeen, UnloadPPEvent, UnloadPPFoldSwitchSeen, UnloadPPMonitorEvent,
+        UnloadPPSpreadSwitchSeen, UnloadSpreadSwitchSeen, UnloadLocalSwitchSeen, UnloadRemoteSwitchSeen, UnloadPPLocalSwitchSeen,
+        UnloadPPRemoteSwitchSeen, UnloadManualSwitchSeen, UnloadNoEvent, LoadEvent, LoadFoldSwitchSeen, NoLoadSwitchSeen, NeutralModeEvent
     }
 }

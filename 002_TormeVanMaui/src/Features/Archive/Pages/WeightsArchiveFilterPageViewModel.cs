@@ -81,13 +81,13 @@ public partial class WeightsArchiveFilterPageViewModel : BasePageViewModel
         // The field is set first, then the farm, then the client. Each later setter narrows the
         // lists and resets the field or farm to "All" if it is no longer listed. Taking the farm
         // and client from the field's parents lets the field stay selected.
-        SelectedField = weightsArchiveFilterPageViewModelAttributes.SelectedField ?? ResourceStrings.All;
+        SelectedField = (object)weightsArchiveFilterPageViewModelAttributes.SelectedField ?? ResourceStrings.All;
         // A passed field sets the farm to the field's parent farm, overriding any passed farm, so
         // the farm and field choices agree.
-        SelectedFarm = weightsArchiveFilterPageViewModelAttributes.SelectedField?.ParentFarm ?? weightsArchiveFilterPageViewModelAttributes.SelectedFarm ?? ResourceStrings.All;
+        SelectedFarm = weightsArchiveFilterPageViewModelAttributes.SelectedField?.ParentFarm ?? (object)weightsArchiveFilterPageViewModelAttributes.SelectedFarm ?? ResourceStrings.All;
         // The client follows the most specific choice passed in: the field's farm's client, then
         // the farm's client, then the client itself.
-        SelectedClient = weightsArchiveFilterPageViewModelAttributes.SelectedField?.ParentFarm?.ParentClient ?? weightsArchiveFilterPageViewModelAttributes.SelectedFarm?.ParentClient ?? weightsArchiveFilterPageViewModelAttributes.SelectedClient ?? ResourceStrings.All;
+        SelectedClient = weightsArchiveFilterPageViewModelAttributes.SelectedField?.ParentFarm?.ParentClient ?? weightsArchiveFilterPageViewModelAttributes.SelectedFarm?.ParentClient ?? (object)weightsArchiveFilterPageViewModelAttributes.SelectedClient ?? ResourceStrings.All;
 
         return base.OnAttributesReceived(attributes);
     }

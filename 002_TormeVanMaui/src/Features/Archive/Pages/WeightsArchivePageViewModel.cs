@@ -251,7 +251,7 @@ public partial class WeightsArchivePageViewModel : BasePageViewModel
         await NavigateAsync("WeightsArchiveFilterPage", 
             new WeightsArchiveFilterPageViewModelAttributes(_attributes.Archive.Data.FarmInfo, 
                 _clientFarmFilter, 
-                FilterType.Weight));
+                FilterType.Weights));
     }
 
     private void UpdateFieldsList()

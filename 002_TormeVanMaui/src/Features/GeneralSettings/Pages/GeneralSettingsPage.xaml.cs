@@ -47,7 +47,7 @@ public partial class GeneralSettingsPage : BasePage
         var truckSelectionClearsPrevTruckTemplate = CreateSwitchSettingTemplate(nameof(GeneralSettingsPageViewModel.TruckSelectionClearsPrevTruck));
         var visibleCartBalanceIndicatorTemplate = CreateSwitchSettingTemplate(nameof(GeneralSettingsPageViewModel.VisibleCartBalanceIndicator));
 
-        var templateSelector = new GeneralTemplateSelector
+        var templateSelector = new TemplateSelectors.GeneralTemplateSelector
         {
             SettingTemplate = settingTemplate,
             MasterSettingTemplate = masterSettingTemplate,

@@ -55,7 +55,7 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 			var iCloudStopLoginNotificationTemplate = new DataTemplate(LoadDataTemplate);
 			resources.Add("ICloudStopLoginNotificationTemplate", iCloudStopLoginNotificationTemplate);
 
-			var generalTemplateSelector = new GeneralTemplateSelector
+			var generalTemplateSelector = new TemplateSelectors.GeneralTemplateSelector
 			{
 				SettingTemplate = settingTemplate,
 				MasterSettingTemplate = masterSettingTemplate,

@@ -118,7 +118,7 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
             {
                 // Enabling the indicator also sends the manual unload control command, matching
                 // the "enables Automatic Unload Detection" message shown to the operator.
-                _machineControlParameter.SendManualUnloadControl(ManualUnloadControl.Enabled);
+                _machineControlParameter.SendManualUnloadControl(ManualUnloadControl.Auto);
                 setCartBalanceIndicator = true;
             }
         }
@@ -204,7 +204,7 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
         }
     }
 
-    public ObservableCollection<ProductSettingItem> GeneralSettingsSource { get; private set; }
+    public ObservableCollection<ProductSettingItem> GeneralSettingsSource { get; set; }
     #endregion
     public GeneralSettingsPageViewModel(
         ILogProvider logProvider,
@@ -292,7 +292,7 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
         _cartBalanceIndicator = new ProductSettingItem(ResourceStrings.CartBalanceIndicator);
         // Stored limit is always in bushels. Metric shows the rounded cubic-metre value with no
         // unit suffix; imperial shows the rounded bushels followed by the unit name.
-        string currentBinWarningVolumeLimit = _unitSettings.VolumeUnit == VolumeUnit.Metric ? Math.Round(UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels)).ToString(CultureInfo.InvariantCulture) : Math.Round(_savedProperties.BinWarningVolumeLimitBushels).ToString(CultureInfo.InvariantCulture) + _unitSettings.VolumeUnit.ToString();
+        string currentBinWarningVolumeLimit = _unitSettings.VolumeUnit == VolumeUnit.m3 ? Math.Round(UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels)).ToString(CultureInfo.InvariantCulture) : Math.Round(_savedProperties.BinWarningVolumeLimitBushels).ToString(CultureInfo.InvariantCulture) + _unitSettings.VolumeUnit.ToString();
         _binVolumeWarningLimit = new ProductSettingItem(ResourceStrings.BinVolumeWarningLimit, currentBinWarningVolumeLimit, SetBinVolumeWarningLimit);
         // This order is the order of the rows on screen.
         GeneralSettingsSource = new ObservableCollection<ProductSettingItem>
@@ -329,7 +329,7 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
         {
             // The prompt is seeded with the unrounded value in the current unit, so it can differ
             // from the rounded figure shown in the row.
-            double currentBinWarningVolumeLimit = _unitSettings.VolumeUnit == VolumeUnit.Metric ? UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels) : _savedProperties.BinWarningVolumeLimitBushels;
+            double currentBinWarningVolumeLimit = _unitSettings.VolumeUnit == VolumeUnit.m3 ? UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels) : _savedProperties.BinWarningVolumeLimitBushels;
             var prompt = await _dialogs.PromptAsync(new PromptConfig
             {
                 OkText = ResourceStrings.Save,
@@ -347,7 +347,7 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
                 {
                     // Input is converted back to bushels before saving, so the stored value keeps
                     // one unit whatever the display unit is.
-                    _savedProperties.BinWarningVolumeLimitBushels = _unitSettings.VolumeUnit == VolumeUnit.Metric ? UnitManager.ConvertM3ToBu(unloadWeight) : unloadWeight;
+                    _savedProperties.BinWarningVolumeLimitBushels = _unitSettings.VolumeUnit == VolumeUnit.m3 ? UnitManager.ConvertM3ToBu(unloadWeight) : unloadWeight;
                 }
                 else
                 {
@@ -381,7 +381,7 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
                 _volumeUnitSetting.Detail = GetActionSheetString(_unitSettings.VolumeUnit);
                 // Same formatting as the initial row text, so the limit keeps matching the
                 // selected volume unit.
-                _binVolumeWarningLimit.Detail = _unitSettings.VolumeUnit == VolumeUnit.Metric ? Math.Round(UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels)).ToString(CultureInfo.InvariantCulture) : Math.Round(_savedProperties.BinWarningVolumeLimitBushels).ToString(CultureInfo.InvariantCulture) + _unitSettings.VolumeUnit.ToString();
+                _binVolumeWarningLimit.Detail = _unitSettings.VolumeUnit == VolumeUnit.m3 ? Math.Round(UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels)).ToString(CultureInfo.InvariantCulture) : Math.Round(_savedProperties.BinWarningVolumeLimitBushels).ToString(CultureInfo.InvariantCulture) + _unitSettings.VolumeUnit.ToString();
                 DetermineWeightStepSettingEnabled();
                 break;
 
@@ -475,9 +475,9 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
         List<ActionSheetOption> unitOptions = new List<ActionSheetOption>();
         foreach (UnitType unit in Enum.GetValues(typeof(UnitType)))
         {
-            // ManagedByDataCard is left out of the main unit type sheet but is still offered in
+            // None is left out of the main unit type sheet but is still offered in
             // both override sheets.
-            if (unit == UnitType.ManagedByDataCard)
+            if (unit == UnitType.None)
                 continue;
 
             unitOptions.Add(new ActionSheetOption(GetActionSheetString(unit), () =>
@@ -676,35 +676,35 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
             case WeightUnit weightUnit:
                 if (!Enum.IsDefined(typeof(WeightUnit), weightUnit))
                 {
-                    _unitSettings.SetActiveWeightUnit(WeightUnit.Kilopounds);
+                    _unitSettings.SetActiveWeightUnit(WeightUnit.lbs);
                     throw new InvalidEnumArgumentException(ResourceStrings.WeightUnit);
                 }
                 break;
             case VolumeUnit volumeUnit:
                 if (!Enum.IsDefined(typeof(VolumeUnit), volumeUnit))
                 {
-                    _unitSettings.SetActiveVolumeUnit(VolumeUnit.Imperial);
+                    _unitSettings.SetActiveVolumeUnit(VolumeUnit.bu);
                     throw new InvalidEnumArgumentException(ResourceStrings.VolumeUnit);
                 }
                 break;
             case AreaUnit areaUnit:
                 if (!Enum.IsDefined(typeof(AreaUnit), areaUnit))
                 {
-                    _unitSettings.SetActiveAreaUnit(AreaUnit.Imperial);
+                    _unitSettings.SetActiveAreaUnit(AreaUnit.ac);
                     throw new InvalidEnumArgumentException(ResourceStrings.AreaUnit);
                 }
                 break;
             case DensityUnit densityUnit:
                 if (!Enum.IsDefined(typeof(DensityUnit), densityUnit))
                 {
-                    _unitSettings.SetActiveDensityUnit(DensityUnit.Imperial);
+                    _unitSettings.SetActiveDensityUnit(DensityUnit.PoundsPerBushel);
                     throw new InvalidEnumArgumentException(ResourceStrings.DensityUnit);
                 }
                 break;
             case TemperatureUnit temperatureUnit:
                 if (!Enum.IsDefined(typeof(TemperatureUnit), temperatureUnit))
                 {
-                    _unitSettings.SetActiveTemperatureUnit(TemperatureUnit.Fahrenheit);
+                    _unitSettings.SetActiveTemperatureUnit(TemperatureUnit.F);
                     throw new InvalidEnumArgumentException(ResourceStrings.TemperatureUnit);
                 }
                 break;
@@ -878,7 +878,7 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
     }
     private void SavedProperties_BinVolumeWarningLimitUpdated(object sender, EventArgs e)
     {
-        _binVolumeWarningLimit.Detail = _unitSettings.VolumeUnit == VolumeUnit.Metric ? Math.Round(UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels)).ToString(CultureInfo.InvariantCulture) : Math.Round(_savedProperties.BinWarningVolumeLimitBushels).ToString(CultureInfo.InvariantCulture) + _unitSettings.VolumeUnit.ToString();
+        _binVolumeWarningLimit.Detail = _unitSettings.VolumeUnit == VolumeUnit.m3 ? Math.Round(UnitManager.ConvertBuToM3(_savedProperties.BinWarningVolumeLimitBushels)).ToString(CultureInfo.InvariantCulture) : Math.Round(_savedProperties.BinWarningVolumeLimitBushels).ToString(CultureInfo.InvariantCulture) + _unitSettings.VolumeUnit.ToString();
     }
 
     /// <summary>
