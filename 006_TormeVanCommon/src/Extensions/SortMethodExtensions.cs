@@ -10,7 +10,7 @@ namespace TormeVan.Common.Extensions
         public static string GetResourceString(this SortMethod sortMethod) => sortMethod switch
         {
             SortMethod.None => ResourceStrings.None,
-            SortMethod.Name => ResourceStrings.SortName,
+            SortMethod.Name or SortMethod.NameAscending => ResourceStrings.SortName,
             SortMethod.Client => ResourceStrings.Clients,
             SortMethod.Farm => ResourceStrings.Farms,
             SortMethod.Field => ResourceStrings.Fields,
@@ -19,7 +19,7 @@ namespace TormeVan.Common.Extensions
             SortMethod.Truck => ResourceStrings.Trucks,
             SortMethod.Incoming => ResourceStrings.Incoming,
             SortMethod.Outgoing => ResourceStrings.Outgoing,
-            SortMethod.LastModifiedDate => ResourceStrings.LastModifiedDateTime,
+            SortMethod.LastModifiedDate or SortMethod.LastModifiedDateDescending => ResourceStrings.LastModifiedDateTime,
             _ => throw new ArgumentOutOfRangeException($"Failed to get {nameof(SortMethod)} resource string for value {sortMethod}")
         };
     }
