@@ -2,7 +2,10 @@ using System.Text.RegularExpressions;
 using ControllerStandIn;
 using TormeVan.Common.Enums;
 using TormeVan.Core.ModeManager;
+using TormeVan.Maui.Features.CropOperations.Pages;
 using TormeVan.Maui.Features.FieldOperations.Pages;
+using Velmezo.SyvofenApp.Maui.Features.CropOperations.Models;
+using TormeVan.Maui.Features.TruckOperations.Enums;
 using TormeVan.Maui.Features.TruckOperations.Models;
 
 namespace TormeVan.App.Tests;
@@ -123,5 +126,56 @@ public sealed class FieldCropTruckTests : AppTestBase, IDisposable
         TapRow("North Acres");
         TapRow("Home Farm");
         Do("show");
+    }
+
+    [Fact]
+    public void Crop_AddWithMoistureSettings_ReachesTheControllerFiles()
+    {
+        StartAsMaster();
+        Open("SelectCropPage", new SelectCropPageViewModelAttributes(PageDataType.Current, true));
+        var crops = _phone.OnUi(() => (SelectCropPageViewModel)Shell.Current.CurrentPage.BindingContext);
+        _phone.OnUi(() => crops.AddNewCommand.ExecuteAsync(null));
+        WaitForScreen("Add Crop");
+        Enter("name", "Rye");
+        Enter("density", "55");
+        Enter("moisture", "abc");
+        Assert.Contains(_phone.Dialogs, d => d.Message == "Invalid Crop Moisture" || d.Title == "Invalid Crop Moisture");
+        _phone.Run("answer Ok");
+        Enter("moisture", "14.5");
+        Tap("Tap area (ContentView)");
+        Enter("moisture offset", "0.3");
+        _phone.Run($"pick {Element("Picker 'moisture mapping'")} 42");
+        Do("show");
+        Tap("Button: Save");
+        Execute();
+        WaitFor(() => ControllerFarmInfo().Contains("Rye"));
+
+        Open("SelectCropPage", new SelectCropPageViewModelAttributes(PageDataType.Current, true));
+        crops = _phone.OnUi(() => (SelectCropPageViewModel)Shell.Current.CurrentPage.BindingContext);
+        WaitForScreen("Rye | Density | Moisture | Temperature | 55.0 lb/bu | 14.5 %");
+        _phone.OnUi(() => crops.EditCommand.ExecuteAsync(crops.Crops.Single(c => c.Name == "Rye")));
+        WaitForScreen("Edit Crop");
+        Enter("name", "Winter Rye");
+        Enter("moisture", "13");
+        Tap("Button: Save");
+        Execute();
+        WaitFor(() => ControllerFarmInfo().Contains("Winter Rye"));
+        WaitForScreen("Winter Rye | Density | Moisture | Temperature | 55.0 lb/bu | 13.0 %");
+    }
+
+    [Fact]
+    public void Scratch()
+    {
+        StartAsMaster();
+        var route = Environment.GetEnvironmentVariable("P16A_ROUTE");
+        Open(route, route switch
+        {
+            "SelectCropPage" => new Velmezo.SyvofenApp.Maui.Features.CropOperations.Models.SelectCropPageViewModelAttributes(PageDataType.Current, true),
+            "SelectTruckPage" => new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true),
+            _ => new SelectFieldPageViewModelAttributes(PageDataType.Current, true),
+        });
+        foreach (var c in Environment.GetEnvironmentVariable("P16A_CMDS").Split(';'))
+            Do(c.Trim());
+        foreach (var f in Directory.GetFiles(_files)) Console.WriteLine(f + ": " + Regex.Replace(File.ReadAllText(f), @"[^\x20-\x7e]+", "."));
     }
 }
