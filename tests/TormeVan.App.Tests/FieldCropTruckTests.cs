@@ -4,6 +4,7 @@ using TormeVan.Common.Enums;
 using TormeVan.Core.ModeManager;
 using TormeVan.Maui.Features.CropOperations.Pages;
 using TormeVan.Maui.Features.FieldOperations.Pages;
+using TormeVan.Maui.Features.TruckOperations.Pages;
 using Velmezo.SyvofenApp.Maui.Features.CropOperations.Models;
 using TormeVan.Maui.Features.TruckOperations.Enums;
 using TormeVan.Maui.Features.TruckOperations.Models;
@@ -12,7 +13,7 @@ namespace TormeVan.App.Tests;
 
 /// <summary>Fields, farms and clients; crops; trucks and compartments; the offline cart.</summary>
 [Collection("phone")]
-public sealed class FieldCropTruckTests : AppTestBase, IDisposable
+public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
 {
     /// <summary>A controller with a file system, which the farm info reaches after the pending operations run.</summary>
     private readonly ControllerServer _controller;
@@ -164,18 +165,30 @@ public sealed class FieldCropTruckTests : AppTestBase, IDisposable
     }
 
     [Fact]
-    public void Scratch()
+    public void Truck_AddWithCompartments_ReachesTheControllerFiles()
     {
         StartAsMaster();
-        var route = Environment.GetEnvironmentVariable("P16A_ROUTE");
-        Open(route, route switch
-        {
-            "SelectCropPage" => new Velmezo.SyvofenApp.Maui.Features.CropOperations.Models.SelectCropPageViewModelAttributes(PageDataType.Current, true),
-            "SelectTruckPage" => new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true),
-            _ => new SelectFieldPageViewModelAttributes(PageDataType.Current, true),
-        });
-        foreach (var c in Environment.GetEnvironmentVariable("P16A_CMDS").Split(';'))
-            Do(c.Trim());
-        foreach (var f in Directory.GetFiles(_files)) Console.WriteLine(f + ": " + Regex.Replace(File.ReadAllText(f), @"[^\x20-\x7e]+", "."));
+        Open("SelectTruckPage", new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true));
+        var trucks = _phone.OnUi(() => (SelectTruckPageViewModel)Shell.Current.CurrentPage.BindingContext);
+        _phone.OnUi(() => trucks.AddNewCommand.ExecuteAsync(null));
+        WaitForScreen("Add Truck");
+        Tap("Button: Save");
+        Assert.Contains(_phone.Dialogs, d => d.Title == "Warning");
+        _phone.Run("answer Ok");
+        Enter("name", "Grain Hauler");
+        Tap("Button: \n+ COMPARTMENTS");
+        _phone.Run("answer Add Compartment");
+        Tap("Button: Grain Hauler(1)");
+        WaitForScreen("Edit Compartment");
+        Enter("Weight Alarm 1", "20000");
+        Do("show");
+        Tap("Button: Save");
+        WaitForScreen("Add Truck");
+        Do("show");
+        Tap("Button: Save");
+        Execute();
+        WaitFor(() => ControllerFarmInfo().Contains("Grain Hauler (2)"));
+        Open("SelectTruckPage", new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true));
+        WaitForScreen("Grain Hauler | 0.000/50,000.000 kg");
     }
 }

@@ -110,11 +110,13 @@ namespace TormeVan.Farm.FarmObjects
             }
 
             foreach (var truck in Trucks)
-                truck.Compartments.Clear();
+                foreach (var compartment in truck.Compartments)
+                    compartment.ParentTruck = truck;
             foreach (var truck in Trucks.Where(t => t.ParentId.HasValue))
             {
                 truck.UpdateParentReference(this, logger);
-                truck.ParentTruck?.Compartments.Add(truck);
+                if (truck.ParentTruck?.Compartments.Contains(truck) == false)
+                    truck.ParentTruck.Compartments.Add(truck);
             }
         }
 

@@ -9,8 +9,8 @@ namespace TormeVan.Farm.FarmObjects
 {
     /// <summary>
     /// A truck, or a compartment of one: a compartment is a truck whose ParentId names the truck
-    /// it belongs to. ParentTruck and Compartments are links rebuilt from the ids after loading
-    /// (FarmInfo.UpdateParentReferences) and are not stored.
+    /// it belongs to, stored in that truck's Compartments (the truck operations add and replace
+    /// them there). ParentTruck is a link rebuilt after loading (FarmInfo.UpdateParentReferences).
     /// </summary>
     [ProtoContract]
     public class Truck : FarmObjectBase
@@ -71,6 +71,7 @@ namespace TormeVan.Farm.FarmObjects
 
         public Truck ParentTruck { get => _parentTruck; set => Set(ref _parentTruck, value); }
 
+        [ProtoMember(12)]
         public ObservableCollection<Truck> Compartments { get => _compartments; set => Set(ref _compartments, value); }
 
         /// <summary>
