@@ -98,35 +98,42 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         StartAsMaster();
         var fields = OpenFields();
         _phone.OnUi(() => fields.AddCommand.ExecuteAsync(null));
+        WaitForScreen("Add Client");
+        Tap("Button: Property name");
+        _phone.Run("answer Save");
+        Assert.Contains(_phone.Dialogs, d => d.Message == "Invalid client name");
         _phone.Run("answer Ok");
+        Element("Button: Save (disabled)");
         Enter("Property name", "North Acres");
         Tap("Button: Save");
         Execute();
         WaitFor(() => ControllerFarmInfo().Contains("North Acres"));
 
         fields = OpenFields();
-        WaitForScreen("North Acres");
         TapRow("North Acres");
         _phone.OnUi(() => fields.AddCommand.ExecuteAsync(null));
         Enter("Property name", "Home Farm");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("Home Farm"));
-
-        fields = OpenFields();
-        TapRow("North Acres");
         TapRow("Home Farm");
         _phone.OnUi(() => fields.AddCommand.ExecuteAsync(null));
         Enter("Property name", "River Field");
         Enter("Property area", "120.5");
-        Do("show");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("River Field"));
-        fields = OpenFields();
+        WaitForScreen("River Field | 0.000 kg");
+        WaitFor(() => ControllerFarmInfo().Contains("Home Farm") && ControllerFarmInfo().Contains("River Field"));
+
+        _phone.OnUi(() => fields.EditFieldCommand.ExecuteAsync(fields.FieldsList.Single()));
+        WaitForScreen("Edit Field");
+        Enter("Property name", "River Field East");
+        Tap("Button: Save");
+        Execute();
+        WaitFor(() => ControllerFarmInfo().Contains("River Field East"));
+        OpenFields();
         TapRow("North Acres");
         TapRow("Home Farm");
-        Do("show");
+        WaitForScreen("River Field East | 0.000 kg");
     }
 
     [Fact]
@@ -190,5 +197,30 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         WaitFor(() => ControllerFarmInfo().Contains("Grain Hauler (2)"));
         Open("SelectTruckPage", new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true));
         WaitForScreen("Grain Hauler | 0.000/50,000.000 kg");
+    }
+
+    [Fact]
+    public void OfflineCart_PickedOnlyWhileOffline()
+    {
+        var carts = new Dictionary<long, object>
+        {
+            [7] = new { CartGuid = 7, CartSerialNumber = "TV0007", SSID = "North cart" },
+            [9] = new { CartGuid = 9, CartSerialNumber = "TV0009", SSID = "South cart" },
+        };
+        Start(more: new() { ["ControllerPort"] = _controller.Port.ToString(), ["CART_IDS"] = System.Text.Json.JsonSerializer.Serialize(carts) });
+        _phone.Run("open //SelectOfflineCart");
+        WaitForScreen("Cart S/N:  TV0009");
+        var connection = _phone.Services.GetRequiredService<RenviRio.Communication.IDeviceConnection>();
+        WaitFor(() => connection.ConnectionStatus, 30);
+        TapRow("Folder Id:  9");
+        Do("show");
+        _phone.Run("answer Ok");
+
+        _controller.Stop();
+        WaitFor(() => !connection.ConnectionStatus, 30);
+        TapRow("Folder Id:  9");
+        WaitFor(() => Location() == "//DashboardPage");
+        var farmInfo = _phone.Services.GetRequiredService<TormeVan.Parameters.CurrentControllerFarmInfo.ICurrentControllerFarmInfoParameter>();
+        Assert.Equal(9u, farmInfo.CartGuid);
     }
 }
