@@ -105,7 +105,7 @@ public sealed class Phone : IPlatformApplication, IDisposable
     public string Show() => TakeNotes() + _ui.Invoke(() => (_screen = Screen.Of(this, Dialogs)).Text);
 
     /// <summary>Runs one command (tap N, type N text, pick N row, toggle N, press N, release N, answer X, back,
-    /// flyout, open N|route, show, wait seconds) and returns it echoed with its output.</summary>
+    /// flyout, open N|route|route Type args, show, wait seconds) and returns it echoed with its output.</summary>
     public string Run(string command)
     {
         var parts = command.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -121,7 +121,7 @@ public sealed class Phone : IPlatformApplication, IDisposable
                 "flyout" => _ui.Invoke(() => Screen.Flyout(RootShell())),
                 "open" => Await(_ui.Invoke(() => int.TryParse(rest, out int n)
                     ? ((IShellController)RootShell()).OnFlyoutItemSelectedAsync(Screen.FlyoutItems(RootShell())[n - 1])
-                    : RootShell().GoToAsync(rest))),
+                    : rest.Split(' ') is { Length: > 1 } words ? OpenWith(words) : RootShell().GoToAsync(rest))),
                 "back" => _ui.Invoke(() => ((IWindow)Window).BackButtonClicked() ? null : "(nothing took back: the app would close)"),
                 _ => Await(_ui.Invoke(() => (_screen ?? Screen.Of(this, Dialogs)).Act(verb, parts.Length > 1 ? int.Parse(parts[1]) : 0, parts.Length > 2 ? parts[2] : ""))),
             };
@@ -134,6 +134,22 @@ public sealed class Phone : IPlatformApplication, IDisposable
     static void ShowsOnScreen(Element e, bool on)
     {
         if (e is Page page and not (Shell or NavigationPage or FlyoutPage or MultiPage<Page>)) page.IsPlatformEnabled = on;
+    }
+
+    /// <summary>open ROUTE TYPE ARG...: pushes a page that its callers open with an attributes object, built here from
+    /// the type's full name and its constructor's arguments as text (enum names, numbers, true/false, null; unnamed
+    /// optional ones keep their defaults), handed over under the key the app's NavigateAsync uses.</summary>
+    Task OpenWith(string[] words)
+    {
+        var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(words[1])).FirstOrDefault(t => t != null)
+                   ?? throw new InvalidOperationException("no type " + words[1]);
+        var given = words.Length - 2;
+        var ctor = type.GetConstructors().First(c => c.GetParameters().Length >= given && c.GetParameters().Skip(given).All(p => p.IsOptional));
+        var args = ctor.GetParameters().Select((p, i) => i >= given ? p.DefaultValue
+            : words[i + 2] == "null" ? null
+            : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, words[i + 2])
+            : Convert.ChangeType(words[i + 2], Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        return RootShell().GoToAsync(words[0], new Dictionary<string, object> { ["__DATA__"] = ctor.Invoke(args) });
     }
 
     Shell RootShell() => Window.Page as Shell ?? throw new InvalidOperationException("the app has no Shell");

@@ -130,9 +130,6 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         Tap("Button: Save");
         Execute();
         WaitFor(() => ControllerFarmInfo().Contains("River Field East"));
-        OpenFields();
-        TapRow("North Acres");
-        TapRow("Home Farm");
         WaitForScreen("River Field East | 0.000 kg");
     }
 
@@ -161,14 +158,20 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         Open("SelectCropPage", new SelectCropPageViewModelAttributes(PageDataType.Current, true));
         crops = _phone.OnUi(() => (SelectCropPageViewModel)Shell.Current.CurrentPage.BindingContext);
         WaitForScreen("Rye | Density | Moisture | Temperature | 55.0 lb/bu | 14.5 %");
-        _phone.OnUi(() => crops.EditCommand.ExecuteAsync(crops.Crops.Single(c => c.Name == "Rye")));
+        _phone.OnUi(() => crops.AddNewCommand.ExecuteAsync(null));
+        Enter("name", "Durum");
+        Enter("moisture", "12");
+        Tap("Button: Save");
+        Execute();
+        WaitForScreen("Durum | Density | Moisture | Temperature | 60.0 lb/bu | 12.0 %");
+        _phone.OnUi(() => crops.EditCommand.ExecuteAsync(crops.Crops.Single(c => c.Name == "Durum")));
         WaitForScreen("Edit Crop");
-        Enter("name", "Winter Rye");
+        Enter("name", "Durum Wheat");
         Enter("moisture", "13");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("Winter Rye"));
-        WaitForScreen("Winter Rye | Density | Moisture | Temperature | 55.0 lb/bu | 13.0 %");
+        WaitFor(() => ControllerFarmInfo().Contains("Durum Wheat"));
+        WaitForScreen("Durum Wheat | Density | Moisture | Temperature | 60.0 lb/bu | 13.0 %");
     }
 
     [Fact]

@@ -24,7 +24,7 @@ namespace TormeVan.Core.Master;
 /// are loaded after the farm info. In Hold, queued pending
 /// operations are applied once the user has granted execute permission (ApplyOperations): they
 /// run on the local data, the farm info and transfers are pushed to the controller, the executed
-/// ones are cleared, and the files are pulled again. A failed file operation ends in
+/// ones are cleared, and the files other than the farm info are pulled again. A failed file operation ends in
 /// FileSyncFailure; a lost connection in Disconnected, from where a reconnect starts over. Once
 /// the local files are loaded the sending engine polls the controller's parameters.
 /// </summary>
@@ -94,7 +94,7 @@ public class MasterDataSyncer : IMasterDataSyncer
             .Permit(Trigger.MasterModeAcquired, MasterDataState.FileSync)
             .Permit(Trigger.Disconnected, MasterDataState.Disconnected);
         _machine.Configure(MasterDataState.FileSync)
-            .OnEntryAsync(FileSyncAsync)
+            .OnEntryAsync(t => FileSyncAsync(t.Source == MasterDataState.ApplyOperations))
             .Permit(Trigger.FilesSynced, MasterDataState.Hold)
             .Permit(Trigger.FileSyncFailed, MasterDataState.FileSyncFailure)
             .Permit(Trigger.Disconnected, MasterDataState.Disconnected)
@@ -211,9 +211,13 @@ public class MasterDataSyncer : IMasterDataSyncer
         _operationModeManager.SendMasterConnectRequest();
     }
 
-    private async Task FileSyncAsync()
+    /// <summary>
+    /// After applying operations the farm info the controller holds is the one just pushed, so it is not read
+    /// in again (a new copy would leave the open pages holding farm objects the farm info no longer has).
+    /// </summary>
+    private async Task FileSyncAsync(bool farmInfoPushed)
     {
-        var synced = await SyncFile(MasterDataFile.FarmInfo, _masterDataFileIO.PullFarmInfoFromController, _masterDataFileIO.PushFarmInfoToController)
+        var synced = (farmInfoPushed || await SyncFile(MasterDataFile.FarmInfo, _masterDataFileIO.PullFarmInfoFromController, _masterDataFileIO.PushFarmInfoToController))
                      && await SyncFile(MasterDataFile.Transfers, _masterDataFileIO.PullTransfersFromController, _masterDataFileIO.PushTransfersToController);
 
         if (synced)
