@@ -13,7 +13,7 @@ namespace TormeVan.App.Tests;
 
 /// <summary>Fields, farms and clients; crops; trucks and compartments; the offline cart.</summary>
 [Collection("phone")]
-public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
+public sealed class FieldCropTruckTests : AppTestBase, IDisposable
 {
     /// <summary>A controller with a file system, which the farm info reaches after the pending operations run.</summary>
     private readonly ControllerServer _controller;
@@ -50,8 +50,6 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         WaitFor(() => Location().EndsWith(route));
         _phone.Show();
     }
-
-    private void Do(string command) => Console.WriteLine(_phone.Run(command));
 
     /// <summary>Types a name into the prompt that a form's property button opens.</summary>
     private void Enter(string property, string text)
@@ -150,7 +148,6 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         Tap("Tap area (ContentView)");
         Enter("moisture offset", "0.3");
         _phone.Run($"pick {Element("Picker 'moisture mapping'")} 42");
-        Do("show");
         Tap("Button: Save");
         Execute();
         WaitFor(() => ControllerFarmInfo().Contains("Rye"));
@@ -191,10 +188,8 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         Tap("Button: Grain Hauler(1)");
         WaitForScreen("Edit Compartment");
         Enter("Weight Alarm 1", "20000");
-        Do("show");
         Tap("Button: Save");
         WaitForScreen("Add Truck");
-        Do("show");
         Tap("Button: Save");
         Execute();
         WaitFor(() => ControllerFarmInfo().Contains("Grain Hauler (2)"));
@@ -216,7 +211,7 @@ public sealed partial class FieldCropTruckTests : AppTestBase, IDisposable
         var connection = _phone.Services.GetRequiredService<RenviRio.Communication.IDeviceConnection>();
         WaitFor(() => connection.ConnectionStatus, 30);
         TapRow("Folder Id:  9");
-        Do("show");
+        Assert.Contains(_phone.Dialogs, d => d.Title == "Offline feature");
         _phone.Run("answer Ok");
 
         _controller.Stop();
