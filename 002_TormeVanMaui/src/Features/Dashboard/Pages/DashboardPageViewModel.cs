@@ -7,6 +7,7 @@ using TormeVan.Core;
 using TormeVan.Core.Master;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmObjects.Raw;
+using TormeVan.Maui.Features.BinOperations.Models;
 using TormeVan.Maui.Utils.Mvvm;
 using TormeVan.Parameters.CurrentControllerFarmInfo;
 using TormeVan.Parameters.MachineControl;
@@ -136,7 +137,8 @@ public partial class DashboardPageViewModel : BasePageViewModel
     }
 
     [RelayCommand]
-    private Task SelectBinTapped() => NavigateAsync("SelectBinPage");
+    private Task SelectBinTapped() => NavigateAsync("SelectBinPage",
+        new SelectBinPageViewModelAttributes(PageDataType.Current, FarmInfoActionPermission.Allow, TransferSelection.None));
 
     [RelayCommand]
     private Task SelectBinLongPressed() => NavigateAsync("BinTransfersPage");
