@@ -184,10 +184,11 @@ public class MasterDataSyncer : IMasterDataSyncer
         await _masterDataFileIO.SetSelectedMasterDataDirectory(_savedProperties.SelectedCartGuid.ToString());
         await _masterDataManager.InitializeCrcCheckFile();
         await _masterDataManager.InitializeFarmInfoFromFile();
+        // The active objects come before the unloads and transfers, whose reading updates them.
+        await _activeFarmObjects.InitializeActiveObjectsFromFile(_masterDataManager.FarmInfo);
         await _masterDataManager.InitializeUnloadsFromFile();
         await _masterDataManager.InitializeTransfersFromFile();
         await _pendingOperationManager.InitializeFromFile();
-        await _activeFarmObjects.InitializeActiveObjectsFromFile(_masterDataManager.FarmInfo);
         // The controller's parameters (the master key among them) are polled from here on.
         _sendingEngine.Polling = true;
         await _machine.FireAsync(Trigger.VerifyConnection);

@@ -1,0 +1,187 @@
+using System.Text;
+using System.Text.RegularExpressions;
+using Common.Logging;
+using ControllerStandIn;
+using TormeVan.Common;
+using TormeVan.Common.Enums;
+using TormeVan.Common.Services;
+using TormeVan.Core.DataModels;
+using TormeVan.Core.FileIO;
+using TormeVan.Core.Master;
+using TormeVan.Core.ModeManager;
+using TormeVan.Core.PendingOperationManagement;
+using TormeVan.Farm.FarmObjects;
+using TormeVan.Maui.Features.UnloadOperations.Models;
+
+namespace TormeVan.App.Tests;
+
+/// <summary>Bins and transfers, unloads and truckloads, pending operations.</summary>
+[Collection("phone")]
+public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
+{
+    /// <summary>A controller with a file system: it holds the unload files the app pulls and takes the farm info it pushes.</summary>
+    private readonly ControllerServer _controller;
+    private readonly string _files = Directory.CreateTempSubdirectory("tormevan-files-").FullName;
+
+    public BinUnloadPendingTests()
+    {
+        _controller = new ControllerServer(0, _files);
+        _controller.Start();
+        foreach (var line in File.ReadLines(Path.Combine(AppContext.BaseDirectory, "tormevan-values.txt")))
+            if (line.Length > 0 && !line.StartsWith('#'))
+                _controller.Execute(line);
+    }
+
+    public new void Dispose()
+    {
+        base.Dispose();
+        _controller.Stop();
+    }
+
+    private IPendingOperationManager Pending => _phone.Services.GetRequiredService<IPendingOperationManager>();
+
+    private void StartAsMaster()
+    {
+        Start(more: new() { ["ControllerPort"] = _controller.Port.ToString() });
+        var mode = _phone.Services.GetRequiredService<IOperationModeManager>();
+        WaitFor(() => mode.IsConnectedAsMaster, 30);
+    }
+
+    /// <summary>Pushes a route with the attributes the app's NavigateAsync hands it.</summary>
+    private void Open(string route, object attributes)
+    {
+        _phone.OnUi(() => Shell.Current.GoToAsync(route, new Dictionary<string, object> { ["__DATA__"] = attributes })).Wait(10000);
+        WaitFor(() => Location().EndsWith(route));
+    }
+
+    /// <summary>Taps the n-th button shown after this text (a page's title or a list row).</summary>
+    private void TapButtonAfter(string text, int n = 0)
+    {
+        var screen = _phone.Show();
+        var at = screen.IndexOf(text, StringComparison.Ordinal);
+        Assert.True(at >= 0, $"no {text}:\n{screen}");
+        _phone.Run($"tap {Regex.Matches(screen[at..], @"\[(\d+)\] Button:")[n].Groups[1].Value}");
+    }
+
+    private void AddBin(string name)
+    {
+        TapButtonAfter("Select bin title");
+        WaitForScreen("Add Bin");
+        Tap("Button: name");
+        _phone.Run("answer " + name);
+        Tap("Button: Save");
+    }
+
+    private string ControllerFile(string name) => Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(_files, name)));
+
+    [Fact]
+    public void Bins_AddedThroughForm_ExecutedToControllerFarmInfo()
+    {
+        StartAsMaster();
+        Tap("Button: Select bin");
+        WaitForScreen("Default Bin");
+        TapButtonAfter("Select bin title");
+        WaitForScreen("Add Bin");
+        // An empty name is refused and Save stays disabled.
+        Tap("Button: name");
+        _phone.Run("answer  ");
+        WaitForScreen("Alert: Bin name cannot be empty");
+        _phone.Run("answer Ok");
+        Assert.Contains("Button: Save (disabled)", _phone.Show());
+        Tap("Button: name");
+        _phone.Run("answer North Bin");
+        Tap("Button: Save");
+        WaitFor(() => _phone.Dialogs.Any(d => d.Buttons.Contains("View Pending Operations")));
+        _phone.Run("answer View Pending Operations");
+        WaitForScreen("Add | Bin | North Bin");
+        Tap("Button: Execute");
+        WaitFor(() => !Pending.HasUnexecutedOperations, 30);
+        WaitFor(() => ControllerFile("farmInfo.bin").Contains("North Bin"), 30);
+        _phone.Run("open //DashboardPage");
+        Tap("Button: Select bin");
+        WaitForScreen("North Bin |");
+    }
+
+    [Fact]
+    public void PendingOperations_FlaggedOperationCleared_CancelDeniesExecution()
+    {
+        StartAsMaster();
+        Tap("Button: Select bin");
+        WaitForScreen("Default Bin");
+        AddBin("East Bin");
+        WaitFor(() => _phone.Dialogs.Any(d => d.Buttons.Contains("Cancel")));
+        _phone.Run("answer Cancel");
+        AddBin("West Bin");
+        WaitFor(() => _phone.Dialogs.Any(d => d.Buttons.Contains("View Pending Operations")));
+        _phone.Run("answer View Pending Operations");
+        WaitForScreen("Add | Bin | West Bin");
+        var list = Regex.Match(_phone.Show(), @"\[(\d+)\] List: 2 rows\n.*East Bin.*\n.*West Bin").Groups[1].Value;
+        _phone.Run($"pick {list} 1");
+        Assert.True(Pending.Pending.PendingList[0].FlagForRemoval);
+        TapButtonAfter("Label: Pending Operations", 1);
+        WaitFor(() => Pending.Pending.PendingList.Count == 1);
+        Assert.DoesNotContain("East Bin", _phone.Show());
+        Tap("Button: Cancel");
+        WaitFor(() => Location() == "//DashboardPage");
+        Assert.False(Pending.HasExecutePermission);
+        Assert.DoesNotContain("West Bin", ControllerFile("farmInfo.bin"));
+    }
+
+    [Fact]
+    public void BinTransfer_RecordedWithSummary_ReachesControllerTransfers()
+    {
+        StartAsMaster();
+        Tap("Button: Select bin");
+        WaitForScreen("Default Bin");
+        TapButtonAfter("Default Bin |");
+        WaitForScreen("Bin Transfers");
+        TapButtonAfter("Label: Bin Transfers");
+        WaitForScreen("Transfer Amount");
+        Tap("Button: Transfer Amount");
+        _phone.Run("answer 5000");
+        WaitForScreen("5,000 kg");
+        Tap("Button: Save");
+        WaitForScreen("Transfer Summary");
+        Assert.Contains("Label: Source: Default Bin", _phone.Show());
+        Assert.Contains("Label: Weight after: -5000.0 kg", _phone.Show());
+        Tap("Button: Confirm");
+        WaitFor(() => _phone.Dialogs.Any(d => d.Buttons.Contains("View Pending Operations")));
+        _phone.Run("answer View Pending Operations");
+        WaitForScreen("Label: Pending Operations");
+        Tap("Button: Execute");
+        WaitFor(() => !Pending.HasUnexecutedOperations, 30);
+        WaitFor(() => ControllerFile("transfers.bin").Contains("Default Bin"), 30);
+    }
+
+    private sealed class Logs : global::Common.Tools.ILogProvider
+    {
+        public ILog GetLogger<T>() => LogManager.GetLogger<T>();
+    }
+
+    /// <summary>Two unloads in the controller's unloads001.bin, written as the app writes its unload files.</summary>
+    private void ControllerUnloads()
+    {
+        var d = EConstants.DefaultGuid;
+        var now = DateTime.UtcNow;
+        var unloads = new List<Load>
+        {
+            new() { Id = Guid.NewGuid(), Weight = 12000, CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-2), EndDateTime = now.AddHours(-2).AddMinutes(4), LastModifiedDate = now },
+            new() { Id = Guid.NewGuid(), Weight = 8500, CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-1), EndDateTime = now.AddHours(-1).AddMinutes(3), LastModifiedDate = now },
+        };
+        using var file = File.Create(Path.Combine(_files, "unloads001.bin"));
+        new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).WriteSerializedData(unloads, file);
+    }
+
+    [Fact]
+    public void Unloads_PulledFromController_Explore()
+    {
+        ControllerUnloads();
+        StartAsMaster();
+        var data = _phone.Services.GetRequiredService<IMasterDataManager>();
+        WaitFor(() => data.ViewableUnloads.Count() == 2, 30);
+        Open("UnloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
+        Console.WriteLine(_phone.Show());
+        Thread.Sleep(2000);
+        Console.WriteLine(_phone.Show());
+    }
+}
