@@ -54,13 +54,13 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         WaitFor(() => Location().EndsWith(route));
     }
 
-    /// <summary>Taps the n-th button shown after this text (a page's title or a list row).</summary>
-    private void TapButtonAfter(string text, int n = 0)
+    /// <summary>Taps the n-th button (or other element) shown after this text (a page's title or a list row).</summary>
+    private void TapButtonAfter(string text, int n = 0, string element = "Button:")
     {
         var screen = _phone.Show();
         var at = screen.IndexOf(text, StringComparison.Ordinal);
         Assert.True(at >= 0, $"no {text}:\n{screen}");
-        _phone.Run($"tap {Regex.Matches(screen[at..], @"\[(\d+)\] Button:")[n].Groups[1].Value}");
+        _phone.Run($"tap {Regex.Matches(screen[at..], $@"\[(\d+)\] {Regex.Escape(element)}")[n].Groups[1].Value}");
     }
 
     private void AddBin(string name)
@@ -165,8 +165,8 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         var now = DateTime.UtcNow;
         var unloads = new List<Load>
         {
-            new() { Id = Guid.NewGuid(), Weight = 12000, CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-2), EndDateTime = now.AddHours(-2).AddMinutes(4), LastModifiedDate = now },
-            new() { Id = Guid.NewGuid(), Weight = 8500, CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-1), EndDateTime = now.AddHours(-1).AddMinutes(3), LastModifiedDate = now },
+            new() { Id = Guid.NewGuid(), Weight = 12000, TruckloadId = Guid.NewGuid(), CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-2), EndDateTime = now.AddHours(-2).AddMinutes(4), LastModifiedDate = now },
+            new() { Id = Guid.NewGuid(), Weight = 8500, TruckloadId = Guid.NewGuid(), CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-1), EndDateTime = now.AddHours(-1).AddMinutes(3), LastModifiedDate = now },
         };
         using var file = File.Create(Path.Combine(_files, "unloads001.bin"));
         new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).WriteSerializedData(unloads, file);
@@ -180,8 +180,36 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         var data = _phone.Services.GetRequiredService<IMasterDataManager>();
         WaitFor(() => data.ViewableUnloads.Count() == 2, 30);
         Open("UnloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
+        WaitForScreen("12,000 kg");
+        TapButtonAfter("Label: Current", 1);
+        WaitForScreen("Filter");
         Console.WriteLine(_phone.Show());
-        Thread.Sleep(2000);
+        _phone.Run("back");
+        _phone.Run("tap " + Element("Tap area (Grid)"));
+        WaitForScreen("Edit Unload");
+        Tap("Button: unload amount");
+        Console.WriteLine(_phone.Run("answer 0"));
+        Console.WriteLine(_phone.Run("answer Ok"));
+        Tap("Button: unload amount");
+        Console.WriteLine(_phone.Run("answer 9000"));
+        Tap("Button: truck");
+        WaitForScreen("Default Truck |");
+        Console.WriteLine(_phone.Run("tap " + Element("Tap area (Grid)")));
+        WaitForScreen("12,000 kg |");
+        Console.WriteLine(_phone.Show());
+        TapButtonAfter("12,000 kg |", 0, "Tap area");
+        Thread.Sleep(1000);
+        Console.WriteLine(_phone.Show());
+        Tap("Button: Save");
+        WaitFor(() => _phone.Dialogs.Any(d => d.Buttons.Contains("View Pending Operations")));
+        _phone.Run("answer View Pending Operations");
+        Console.WriteLine(_phone.Show());
+        Tap("Button: Execute");
+        WaitFor(() => !Pending.HasUnexecutedOperations, 30);
+        Thread.Sleep(3000);
+        Console.WriteLine(string.Join(", ", Directory.GetFiles(_files).Select(f => Path.GetFileName(f) + " " + new FileInfo(f).Length)));
+        Open("TruckloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
+        Thread.Sleep(1000);
         Console.WriteLine(_phone.Show());
     }
 }

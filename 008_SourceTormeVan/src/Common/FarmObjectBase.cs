@@ -26,6 +26,11 @@ namespace TormeVan.Farm.Common
             return copy;
         }
 
+        /// <summary>
+        /// The object's Name where it has one: pickers without a display binding (the unload filter) show this.
+        /// </summary>
+        public override string ToString() => GetType().GetProperty("Name")?.GetValue(this) as string ?? base.ToString();
+
         protected bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))

@@ -194,7 +194,7 @@ public partial class SelectTruckPageViewModel : BasePageViewModel
                             loadToEdit));
 
                 }
-                else if (selectTruck.Compartments == null)
+                else if (selectTruck.Compartments is null or { Count: 0 })
                 {
                     loadToEdit.TruckId = selectTruck.Id;
                     loadToEdit.TruckName = selectTruck.Name;
@@ -207,8 +207,8 @@ public partial class SelectTruckPageViewModel : BasePageViewModel
                             selectTruck,
                             loadToEdit));
                 }
-                // A top-level truck that has a compartment list, even an empty one, and a page
-                // without a Load to edit both fall through here and do nothing.
+                // A top-level truck that has compartments, and a page without a Load to edit,
+                // both fall through here and do nothing.
                 break;
             }
             case SelectTruckPageViewModelAction.SelectTruck:

@@ -44,7 +44,7 @@ namespace TormeVan.Maui.Features.UnloadOperations.Pages
         private bool CanAddExecute => !NewTruckloadAdded;
 
         private TruckloadSelectForUnloadPageViewModelAttributes? _attributes;
-        private Guid _newTruckloadGuid;
+        private Guid _newTruckloadGuid = Guid.NewGuid();
 
         private ILog _logger;
         private IUserDialogs _dialogs;
@@ -87,8 +87,7 @@ namespace TormeVan.Maui.Features.UnloadOperations.Pages
             // TruckloadSelectForUnloadPageViewModelAttributes; otherwise _attributes is null and
             // this throws.
             var load = _attributes!.LoadToAdd;
-            // _newTruckloadGuid is never assigned here, so the new truckload carries the default
-            // Guid value.
+            // The new truckload's id, one per visit.
             load.TruckloadId = _newTruckloadGuid;
             var truckloadToAdd = new Truckload(new List<ILoad>() { load }, UnitSettings.WeightConverter);
 
@@ -110,11 +109,11 @@ namespace TormeVan.Maui.Features.UnloadOperations.Pages
         [RelayCommand]
         private async Task RowTapped(Truckload truckload)
         {
-            // The last element tells the previous page whether the chosen truckload has a
-            // compartment name.
+            // The last element tells the unload form whether the chosen truckload has a
+            // compartment name; the form is two pages back, behind the truck selection.
             var pageAttribues = (truckload.TruckId, truckload.TruckloadId,
                 truckload.TruckName, truckload.CompartmentName is not null);
-            await base.NavigateBackAsync(pageAttribues);
+            await base.NavigateBackAsync(pageAttribues, navigateBackTwice: true);
         }
 
 
