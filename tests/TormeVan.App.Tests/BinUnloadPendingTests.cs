@@ -172,8 +172,8 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).WriteSerializedData(unloads, file);
     }
 
-    [Fact]
-    public void Unloads_PulledFromController_Explore()
+    /// <summary>Starts with the controller's two unloads pulled and opens their list as the field page's view unloads does.</summary>
+    private void OpenUnloads()
     {
         ControllerUnloads();
         StartAsMaster();
@@ -181,35 +181,59 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         WaitFor(() => data.ViewableUnloads.Count() == 2, 30);
         Open("UnloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
         WaitForScreen("12,000 kg");
-        TapButtonAfter("Label: Current", 1);
-        WaitForScreen("Filter");
-        Console.WriteLine(_phone.Show());
-        _phone.Run("back");
-        _phone.Run("tap " + Element("Tap area (Grid)"));
+    }
+
+    [Fact]
+    public void Unloads_EditedAndMovedToTruckload_ExecutedToControllerUnloadFile()
+    {
+        OpenUnloads();
+        TapButtonAfter("8,500 kg |", 0, "Tap area");
         WaitForScreen("Edit Unload");
+        // A zero weight is refused and the unload keeps its weight.
         Tap("Button: unload amount");
-        Console.WriteLine(_phone.Run("answer 0"));
-        Console.WriteLine(_phone.Run("answer Ok"));
+        _phone.Run("answer 0");
+        WaitForScreen("Alert: Invalid unload weight");
+        _phone.Run("answer Ok");
         Tap("Button: unload amount");
-        Console.WriteLine(_phone.Run("answer 9000"));
+        _phone.Run("answer 9000");
         Tap("Button: truck");
         WaitForScreen("Default Truck |");
-        Console.WriteLine(_phone.Run("tap " + Element("Tap area (Grid)")));
+        TapButtonAfter("Default Truck |", 0, "Tap area");
         WaitForScreen("12,000 kg |");
-        Console.WriteLine(_phone.Show());
         TapButtonAfter("12,000 kg |", 0, "Tap area");
-        Thread.Sleep(1000);
-        Console.WriteLine(_phone.Show());
+        WaitFor(() => Location().EndsWith("UnloadFormPage"));
         Tap("Button: Save");
         WaitFor(() => _phone.Dialogs.Any(d => d.Buttons.Contains("View Pending Operations")));
         _phone.Run("answer View Pending Operations");
-        Console.WriteLine(_phone.Show());
+        WaitForScreen("EDIT | Unload");
         Tap("Button: Execute");
         WaitFor(() => !Pending.HasUnexecutedOperations, 30);
-        Thread.Sleep(3000);
-        Console.WriteLine(string.Join(", ", Directory.GetFiles(_files).Select(f => Path.GetFileName(f) + " " + new FileInfo(f).Length)));
+        List<Load> Sent()
+        {
+            using var file = File.OpenRead(Path.Combine(_files, "unloads001.bin"));
+            return new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).ReadSerializedData<List<Load>>(file);
+        }
+        WaitFor(() => Sent().Any(u => u.Weight == 9000), 30);
+        Assert.Single(Sent().Select(u => u.TruckloadId).Distinct());
         Open("TruckloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
-        Thread.Sleep(1000);
-        Console.WriteLine(_phone.Show());
+        WaitForScreen("Label: 21,000 kg");
+    }
+
+    [Fact]
+    public void Unloads_FilteredByCrop_ListShowsOnlyThatCrop()
+    {
+        OpenUnloads();
+        TapButtonAfter("Label: Current", 1);
+        WaitForScreen("Select Filter");
+        _phone.Run($"pick {Element("Picker '': All [1 All | 2 Default Crop | 3 Corn")} 3");
+        WaitForScreen("Picker '': Corn");
+        Tap("Button: Confirm");
+        WaitFor(() => Location().EndsWith("UnloadSelectPage"));
+        WaitForScreen("List: 0 rows");
+        TapButtonAfter("Label: Current", 1);
+        WaitForScreen("Select Filter");
+        _phone.Run($"pick {Element("Picker '': Corn")} 2");
+        Tap("Button: Confirm");
+        WaitForScreen("List: 2 rows\n  23.1");
     }
 }

@@ -265,8 +265,11 @@ public class MasterDataSyncer : IMasterDataSyncer
     private async Task ApplyOperationsAsync()
     {
         await _masterDataManager.ExecutePendingOperations(false);
+        // The unload files the operations changed go back too, or the next pull would undo their edits.
+        var unloads = _masterDataManager.Loads.UpdatedIndexes.ToList();
         var pushed = (await _masterDataFileIO.PushFarmInfoToController()).ResultCode == ControllerFileOperationResult.Success
-                     && (await _masterDataFileIO.PushTransfersToController()).ResultCode == ControllerFileOperationResult.Success;
+                     && (await _masterDataFileIO.PushTransfersToController()).ResultCode == ControllerFileOperationResult.Success
+                     && (unloads.Count == 0 || (await _masterDataFileIO.PushUnloadsToController(unloads)).All(r => r.ResultCode == ControllerFileOperationResult.Success));
         if (pushed)
             await _pendingOperationManager.ClearSuccessfullyExecuted();
         await _machine.FireAsync(pushed ? Trigger.FilesSynced : Trigger.FileSyncFailed);
