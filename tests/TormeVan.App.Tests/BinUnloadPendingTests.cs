@@ -147,7 +147,7 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         Tap("Button: Confirm");
         WaitFor(() => _phone.Dialogs.Any(d => d.Buttons.Contains("View Pending Operations")));
         _phone.Run("answer View Pending Operations");
-        WaitForScreen("Label: Pending Operations");
+        WaitForScreen("Transfer | Amount: 5000 | Source: Default Bin | Destination: OUT");
         Tap("Button: Execute");
         WaitFor(() => !Pending.HasUnexecutedOperations, 30);
         WaitFor(() => ControllerFile("transfers.bin").Contains("Default Bin"), 30);

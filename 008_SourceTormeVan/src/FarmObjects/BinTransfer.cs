@@ -67,6 +67,9 @@ namespace TormeVan.Farm.FarmObjects
         [ProtoMember(9)]
         public double Weight { get => _weight; set => Set(ref _weight, value); }
 
+        /// <summary>The weight as the pending operation list shows it, as a load's.</summary>
+        public string WeightString => Weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
         [ProtoMember(10)]
         public DateTime DateTime { get => _dateTime; set => Set(ref _dateTime, value); }
 
