@@ -13,11 +13,24 @@ public class MenuButton : Button
         propertyChanged: (bindable, _, newValue) => ((MenuButton)bindable).CommandParameter = newValue);
     public static readonly BindableProperty LongPressCommandProperty = BindableProperty.Create(nameof(LongPressCommand), typeof(ICommand), typeof(MenuButton));
 
+    /// <summary>How long a press lasts before it counts as a long press.</summary>
+    private static readonly TimeSpan LongPressTime = TimeSpan.FromMilliseconds(500);
+    private DateTime _pressedAt;
+    private bool _longPressed;
+
     public MenuButton()
     {
+        Pressed += (_, _) => (_pressedAt, _longPressed) = (DateTime.UtcNow, false);
+        Released += (_, _) =>
+        {
+            // A long press runs the long press command instead of the tap.
+            _longPressed = DateTime.UtcNow - _pressedAt >= LongPressTime && LongPressCommand?.CanExecute(null) == true;
+            if (_longPressed)
+                LongPressCommand.Execute(null);
+        };
         Clicked += (_, _) =>
         {
-            if (TapCommand?.CanExecute(TapCommandParameter) == true)
+            if (!_longPressed && TapCommand?.CanExecute(TapCommandParameter) == true)
                 TapCommand.Execute(TapCommandParameter);
         };
     }

@@ -151,6 +151,13 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         Tap("Button: Execute");
         WaitFor(() => !Pending.HasUnexecutedOperations, 30);
         WaitFor(() => ControllerFile("transfers.bin").Contains("Default Bin"), 30);
+        // A long press on the dashboard's bin button lists all transfers.
+        _phone.Run("open //DashboardPage");
+        var select = Element("Button: Select bin");
+        _phone.Run($"press {select}");
+        Thread.Sleep(600);
+        _phone.Run($"release {select}");
+        WaitForScreen("Default Bin | OUT |");
     }
 
     private sealed class Logs : global::Common.Tools.ILogProvider

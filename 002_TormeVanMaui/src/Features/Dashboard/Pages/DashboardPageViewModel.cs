@@ -141,7 +141,7 @@ public partial class DashboardPageViewModel : BasePageViewModel
         new SelectBinPageViewModelAttributes(PageDataType.Current, FarmInfoActionPermission.Allow, TransferSelection.None));
 
     [RelayCommand]
-    private Task SelectBinLongPressed() => NavigateAsync("BinTransfersPage");
+    private Task SelectBinLongPressed() => NavigateAsync("BinTransfersPage", new BinTransfersPageViewModelAttributes(PageDataType.Current, null, true));
 
     /// <summary>Writes the active bin's capacity to the controller as the limit it warns at.</summary>
     [RelayCommand]

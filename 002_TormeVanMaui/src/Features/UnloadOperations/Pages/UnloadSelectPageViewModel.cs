@@ -176,9 +176,10 @@ public partial class UnloadSelectPageViewModel : BasePageViewModel
         switch (attributes)
         {
             case FarmInfoFilter filter:
-                // Only stores the filter; the list is refiltered in OnAppearingAsync when this
-                // page is shown again.
+                // The returned filter may arrive after the page has appeared again, so the list is
+                // refiltered here too.
                 _attributes.ClientFarmFieldFilter = filter;
+                await UpdateUnloadsList();
                 break;
             // A newly added unload is merged into the current list and re-sorted without
             // refiltering, so it shows even if it falls outside the active filter until the next
