@@ -184,10 +184,11 @@ public class MasterDataSyncer : IMasterDataSyncer
         await _masterDataFileIO.SetSelectedMasterDataDirectory(_savedProperties.SelectedCartGuid.ToString());
         await _masterDataManager.InitializeCrcCheckFile();
         await _masterDataManager.InitializeFarmInfoFromFile();
+        // The active objects come before the unloads and transfers, whose reading updates them.
+        await _activeFarmObjects.InitializeActiveObjectsFromFile(_masterDataManager.FarmInfo);
         await _masterDataManager.InitializeUnloadsFromFile();
         await _masterDataManager.InitializeTransfersFromFile();
         await _pendingOperationManager.InitializeFromFile();
-        await _activeFarmObjects.InitializeActiveObjectsFromFile(_masterDataManager.FarmInfo);
         // The controller's parameters (the master key among them) are polled from here on.
         _sendingEngine.Polling = true;
         await _machine.FireAsync(Trigger.VerifyConnection);
@@ -268,8 +269,11 @@ public class MasterDataSyncer : IMasterDataSyncer
     private async Task ApplyOperationsAsync()
     {
         await _masterDataManager.ExecutePendingOperations(false);
+        // The unload files the operations changed go back too, or the next pull would undo their edits.
+        var unloads = _masterDataManager.Loads.UpdatedIndexes.ToList();
         var pushed = (await _masterDataFileIO.PushFarmInfoToController()).ResultCode == ControllerFileOperationResult.Success
-                     && (await _masterDataFileIO.PushTransfersToController()).ResultCode == ControllerFileOperationResult.Success;
+                     && (await _masterDataFileIO.PushTransfersToController()).ResultCode == ControllerFileOperationResult.Success
+                     && (unloads.Count == 0 || (await _masterDataFileIO.PushUnloadsToController(unloads)).All(r => r.ResultCode == ControllerFileOperationResult.Success));
         if (pushed)
             await _pendingOperationManager.ClearSuccessfullyExecuted();
         await _machine.FireAsync(pushed ? Trigger.FilesSynced : Trigger.FileSyncFailed);
