@@ -45,7 +45,7 @@ public class EventToCommandBehavior : Behavior<VisualElement>
             SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: bindable));
         _event = bindable.GetType().GetRuntimeEvent(EventName)
             ?? throw new ArgumentException($"EventToCommandBehavior: no event {EventName} on {bindable.GetType().Name}", nameof(EventName));
-        _handler = GetType().GetMethod(nameof(OnTriggerHandled), BindingFlags.Instance | BindingFlags.NonPublic)!
+        _handler = typeof(EventToCommandBehavior).GetMethod(nameof(OnTriggerHandled), BindingFlags.Instance | BindingFlags.NonPublic)!
             .CreateDelegate(_event.EventHandlerType!, this);
         _event.AddEventHandler(bindable, _handler);
     }
