@@ -6,6 +6,7 @@
 using System.Globalization;
 using System.Net.NetworkInformation;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Text.Json;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
@@ -188,10 +189,37 @@ static class Platform
         {
             var files = Directory.CreateDirectory(folder).GetFiles().Select(f => f.FullName).Order().ToList();
             int i = (await phone.Ask("FilePicker", options?.PickerTitle ?? "Pick a file", null, files.Select(Path.GetFileName).Append("Cancel"))).Button;
-            return i < files.Count ? new FileResult(files[i]) : null;
+            return i < files.Count ? PickedFile.Of(files[i]) : null;
         }
 
         public async Task<IEnumerable<FileResult>> PickMultipleAsync(PickOptions options = null) =>
             await PickAsync(options) is { } f ? new[] { f } : null;
     }
+
+    /// <summary>A picked file that opens: plain net10.0's FileResult.OpenReadAsync goes to an internal virtual
+    /// PlatformOpenReadAsync that throws; a platform overrides it, here with a type built at start that opens the path.</summary>
+    static class PickedFile
+    {
+        static readonly Type Type = Build();
+
+        public static FileResult Of(string path) => (FileResult)Activator.CreateInstance(Type, path);
+
+        static Type Build()
+        {
+            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PhoneFiles"), AssemblyBuilderAccess.Run);
+            assembly.SetCustomAttribute(new CustomAttributeBuilder(typeof(System.Runtime.CompilerServices.IgnoresAccessChecksToAttribute).GetConstructor([typeof(string)]), ["Microsoft.Maui.Essentials"]));
+            var type = assembly.DefineDynamicModule("PhoneFiles").DefineType("PickedFile", TypeAttributes.Public, typeof(FileResult));
+            var il = type.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, [typeof(string)]).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldarg_1); il.Emit(OpCodes.Call, typeof(FileResult).GetConstructor([typeof(string)])); il.Emit(OpCodes.Ret);
+            var platformOpen = typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic);
+            var open = type.DefineMethod(platformOpen.Name, MethodAttributes.Assembly | MethodAttributes.Virtual | MethodAttributes.HideBySig, typeof(Task<Stream>), Type.EmptyTypes);
+            il = open.GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Call, typeof(FileBase).GetProperty(nameof(FileBase.FullPath)).GetMethod);
+            il.Emit(OpCodes.Call, typeof(File).GetMethod(nameof(File.OpenRead), [typeof(string)]));
+            il.Emit(OpCodes.Call, typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(typeof(Stream))); il.Emit(OpCodes.Ret);
+            type.DefineMethodOverride(open, platformOpen);
+            return type.CreateType();
+        }
+    }
 }
+

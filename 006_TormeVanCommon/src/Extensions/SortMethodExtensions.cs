@@ -20,6 +20,15 @@ namespace TormeVan.Common.Extensions
             SortMethod.Incoming => ResourceStrings.Incoming,
             SortMethod.Outgoing => ResourceStrings.Outgoing,
             SortMethod.LastModifiedDate => ResourceStrings.LastModifiedDateTime,
+            SortMethod.NameAscending => ResourceStrings.SortName,
+            SortMethod.LastModifiedDateDescending => ResourceStrings.LastModifiedDateTime,
+            SortMethod.FieldAscending => ResourceStrings.SortFieldAscending,
+            SortMethod.WeightAscending => ResourceStrings.SortWeightAscending,
+            SortMethod.WeightDescending => ResourceStrings.SortWeightDescending,
+            SortMethod.PercentFullAscending => ResourceStrings.SortPercentFullAscending,
+            SortMethod.PercentFullDescending => ResourceStrings.SortPercentFullDescending,
+            SortMethod.ProductAscending => ResourceStrings.SortProductAscending,
+            SortMethod.CarrierNameAscending => ResourceStrings.SortCarrierNameAscending,
             _ => throw new ArgumentOutOfRangeException($"Failed to get {nameof(SortMethod)} resource string for value {sortMethod}")
         };
     }
