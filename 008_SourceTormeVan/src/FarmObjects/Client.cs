@@ -20,6 +20,9 @@ namespace TormeVan.Farm.FarmObjects
         [ProtoMember(2)]
         public string Name { get => _name; set => Set(ref _name, value); }
 
+        /// <summary>The name, as a picker that lists the records shows them.</summary>
+        public override string ToString() => Name;
+
         [ProtoMember(3)]
         public DateTime LastModifiedDate { get => _lastModifiedDate; set => Set(ref _lastModifiedDate, value); }
 

@@ -24,6 +24,9 @@ namespace TormeVan.Farm.FarmObjects
         [ProtoMember(2)]
         public string Name { get => _name; set => Set(ref _name, value); }
 
+        /// <summary>The name, as a picker that lists the records shows them.</summary>
+        public override string ToString() => Name;
+
         [ProtoMember(3)]
         public Guid ParentId { get => _parentId; set => Set(ref _parentId, value); }
 

@@ -33,6 +33,9 @@ namespace TormeVan.Farm.FarmObjects
         [ProtoMember(3)]
         public string Name { get => _name; set => Set(ref _name, value); }
 
+        /// <summary>The name, as a picker that lists the records shows them.</summary>
+        public override string ToString() => Name;
+
         [ProtoMember(4)]
         public AreaData Area { get => _area; set => Set(ref _area, value); }
 
