@@ -81,13 +81,13 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 			this.Content = collectionView;
 		}
 
-		private static StackLayout CreateSettingRowLayout()
+		private static FlexLayout CreateSettingRowLayout()
 		{
-			var row = new StackLayout
+			// A flex row: the direction, alignment and shrink values below are the flex layout's own.
+			var row = new FlexLayout
 			{
 				Padding = new Thickness(20, 0),
 				HeightRequest = 60,
-				Spacing = 10,
 			};
 			row.SetValue(FlexLayout.DirectionProperty, FlexDirection.Row);
 			row.SetValue(FlexLayout.AlignItemsProperty, FlexAlignItems.Center);
