@@ -1,7 +1,7 @@
 // Stand-in for the MR.Gestures package (not served here): the gesture-aware views the apps use
 // (ContentView and ImageButton with Down/Up/DoubleTapped commands, Image with Down/Up events,
-// AbsoluteLayout with Down/Up/Panning events). Touches arrive through OnDown/OnUp, which the host
-// calls; nothing here raises DoubleTapped or Panning, as the host has no such touch.
+// AbsoluteLayout with Down/Up/Panning events). Touches arrive through OnDown/OnUp/OnPanning, which the
+// host calls; nothing here raises DoubleTapped, as the host has no such touch.
 using System.Windows.Input;
 using MR.Gestures.Maui;
 
@@ -52,4 +52,11 @@ public class AbsoluteLayout : Microsoft.Maui.Controls.AbsoluteLayout
 
     public void OnDown(DownUpEventArgs e) => Touch.Raise(this, Down, null, e);
     public void OnUp(DownUpEventArgs e) => Touch.Raise(this, Up, null, e);
+
+    /// <summary>A finger that moves while down: Center is where it is now, in the view's coordinates.</summary>
+    public void OnPanning(PanEventArgs e)
+    {
+        if (IsEnabled)
+            Panning?.Invoke(this, e);
+    }
 }

@@ -40,6 +40,10 @@ sealed class NoPlatformView : ViewHandler<IView, object>
 {
     public NoPlatformView(IMauiContext context) : base(new PropertyMapper<IView, IViewHandler>()) => SetMauiContext(context);
     protected override object CreatePlatformView() => new();
+
+    /// <summary>With nothing drawn, a view measures as the size it asks for (nothing where it asks for none).</summary>
+    public override Size GetDesiredSize(double widthConstraint, double heightConstraint) =>
+        new(Math.Max(VirtualView.Width, 0), Math.Max(VirtualView.Height, 0));
 }
 
 public sealed class Phone : IPlatformApplication, IDisposable
@@ -104,7 +108,7 @@ public sealed class Phone : IPlatformApplication, IDisposable
     /// <summary>The current screen as numbered text, after any notes (opened links, crashes) since the last output.</summary>
     public string Show() => TakeNotes() + _ui.Invoke(() => (_screen = Screen.Of(this, Dialogs)).Text);
 
-    /// <summary>Runs one command (tap N, type N text, pick N row, toggle N, press N, release N, answer X, back,
+    /// <summary>Runs one command (tap N, type N text, pick N row, toggle N, press N, release N, pan N dx dy, answer X, back,
     /// flyout, open N|route, show, wait seconds) and returns it echoed with its output.</summary>
     public string Run(string command)
     {

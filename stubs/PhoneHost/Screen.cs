@@ -98,12 +98,46 @@ sealed class Screen
     static MethodInfo Touches(Element e, string name) =>
         e.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance) is { } m && m.DeclaringType.Namespace?.StartsWith("MR.Gestures") == true && m.GetParameters().Length == 1 ? m : null;
 
-    static bool Touch(Element e, string name)
+    static bool Touch(Element e, string name, Point at = default)
     {
         if (Touches(e, name) is not { } method) return false;
         var ctor = method.GetParameters()[0].ParameterType.GetConstructors()[0];
-        method.Invoke(e, new[] { ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray()) });
+        method.Invoke(e, new[] { ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType == typeof(Point) ? at : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray()) });
         return true;
+    }
+
+    /// <summary>A finger put down on the element's centre and moved by dx,dy in five steps; it stays down until
+    /// `release`. Nothing is drawn here, so a pad with no size yet gets a 360 square and lays out its views. The MR.Gestures
+    /// views under the finger get Down; the nearest one that pans (the element or a parent) gets each step, each
+    /// point in the view's own coordinates.</summary>
+    static object Pan(Element target, string arg)
+    {
+        var d = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        var chain = new List<Element>();
+        for (var e = target; e != null && e is not Page; e = e.Parent) chain.Add(e);
+        var panned = chain.FirstOrDefault(e => Touches(e, "OnPanning") != null);
+        if (panned == null) return "nothing there pans";
+        if (panned is VisualElement { Width: <= 0 } and ICrossPlatformLayout pad)
+        {
+            ((IView)panned).Frame = new Rect(0, 0, 360, 360);
+            pad.CrossPlatformMeasure(360, 360);
+            pad.CrossPlatformArrange(new Rect(0, 0, 360, 360));
+        }
+        Point At(Element view)
+        {
+            var v = (VisualElement)target;
+            var at = new Point(v.Width / 2, v.Height / 2);
+            for (var e = target; e != view; e = e.Parent) at = at.Offset(((VisualElement)e).X, ((VisualElement)e).Y);
+            return at;
+        }
+        // Views inside the element under the finger (a knob on a pad) are touched too, innermost first.
+        IEnumerable<(Element, Point)> Under(Element e, Point at) =>
+            ((IVisualTreeElement)e).GetVisualChildren().OfType<VisualElement>().Where(c => c.IsVisible && c.Bounds.Contains(at))
+                .SelectMany(c => Under(c, at.Offset(-c.X, -c.Y)).Append((c, at.Offset(-c.X, -c.Y))));
+        foreach (var (e, at) in Under(target, At(target))) Touch(e, "OnDown", at);
+        foreach (var e in chain.TakeWhile(e => e != panned).Append(panned)) Touch(e, "OnDown", At(e));
+        for (int step = 1; step <= 5; step++) Touch(panned, "OnPanning", At(panned).Offset(d[0] * step / 5, d[1] * step / 5));
+        return null;
     }
 
     static List<object> Items(Element list)
@@ -171,6 +205,7 @@ sealed class Screen
             case ("release", Button b): b.SendReleased(); return null;
             case ("press", _): return Touch(e, "OnDown") ? null : "nothing to press";
             case ("release", _): return Touch(e, "OnUp") ? null : "nothing to release";
+            case ("pan", _): return Pan(e, arg);
             case ("toggle", Switch s): s.IsToggled = !s.IsToggled; return null;
             case ("toggle", CheckBox c): c.IsChecked = !c.IsChecked; return null;
             case ("type", InputView input):

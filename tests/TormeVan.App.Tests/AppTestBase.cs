@@ -21,7 +21,7 @@ public abstract class AppTestBase : IDisposable
 
     protected AppTestBase()
     {
-        Controller = new ControllerServer(0);
+        Controller = new ControllerServer(0, Directory.CreateTempSubdirectory("tormevan-controller-").FullName);
         Controller.Start();
         foreach (var line in File.ReadLines(Path.Combine(AppContext.BaseDirectory, "tormevan-values.txt")))
             if (line.Length > 0 && !line.StartsWith('#'))

@@ -6,12 +6,10 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using MR.Gestures;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Controls.Compatibility;
 using Microsoft.Maui.Graphics;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using Image = Microsoft.Maui.Controls.Image;
 using Layout = Microsoft.Maui.Controls.Layout;
-using RelativeLayout = Microsoft.Maui.Controls.Compatibility.RelativeLayout;
 
 public class Joystick : Microsoft.Maui.Controls.Grid, INotifyPropertyChanged
 {
@@ -51,7 +49,7 @@ public class Joystick : Microsoft.Maui.Controls.Grid, INotifyPropertyChanged
         => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     // Public Properties
-    public RelativeLayout JoystickLayout { get; init; }
+    public Microsoft.Maui.Controls.Grid JoystickLayout { get; init; }
 
     public double MaxCircleX
     {
@@ -166,10 +164,13 @@ public class Joystick : Microsoft.Maui.Controls.Grid, INotifyPropertyChanged
         _joybox.SizeChanged += JoystickAbsolute_SizeChanged;
 
         // Create layout
-        JoystickLayout = new RelativeLayout
+        // MAUI's compatibility RelativeLayout needs UseMauiCompatibility (a package not served here); a
+        // one-cell grid whose children are held square on its size gives the same placement.
+        JoystickLayout = new Microsoft.Maui.Controls.Grid();
+        JoystickLayout.SizeChanged += (_, _) =>
         {
-            VerticalOptions = LayoutOptions.Center,
-            HorizontalOptions = LayoutOptions.Center
+            foreach (var child in JoystickLayout.Children.OfType<View>())
+                child.WidthRequest = child.HeightRequest = Math.Min(JoystickLayout.Width, JoystickLayout.Height);
         };
 
         AddViewToJoystickRelativeLayout(_backCircle);
@@ -183,16 +184,8 @@ public class Joystick : Microsoft.Maui.Controls.Grid, INotifyPropertyChanged
     {
         // Each view gets a square of side min(width, height), centred in the parent. The
         // background and the touch area line up exactly.
-        JoystickLayout.Children.Add(
-            view,
-            Constraint.RelativeToParent(parent =>
-                parent.Width / 2 - Math.Min(parent.Width, parent.Height) / 2),
-            Constraint.RelativeToParent(parent =>
-                parent.Height / 2 - Math.Min(parent.Width, parent.Height) / 2),
-            Constraint.RelativeToParent(parent =>
-                Math.Min(parent.Width, parent.Height)),
-            Constraint.RelativeToParent(parent =>
-                Math.Min(parent.Width, parent.Height)));
+        view.HorizontalOptions = view.VerticalOptions = LayoutOptions.Center;
+        JoystickLayout.Children.Add(view);
     }
 
     void JoystickAbsolute_SizeChanged(object? sender, EventArgs e)
