@@ -17,6 +17,10 @@ public partial class WeightCalibrationPage : BasePage
 	public WeightCalibrationPage(WeightCalibrationPageViewModel vm) : base(vm)
 	{
 		InitializeComponent();
+		// The two lists' rows are built in code: an unload with its weight before and after the
+		// calibration, or a truckload.
+		UnloadsList.ItemTemplate = new DataTemplate(new LoadRowTemplate(this).LoadDataTemplate);
+		TruckloadsList.ItemTemplate = new DataTemplate(CreateTruckloadItemView);
 		// Binding context is set after InitializeComponent, so XAML bindings resolve against this
 		// view model.
 		BindingContext = vm;
