@@ -26,6 +26,7 @@ namespace ControllerStandIn
         private readonly ControllerFiles _files;
         // mirror FROM TO: a value the link sets under FROM is stored under TO as well.
         private readonly ConcurrentDictionary<ushort, ushort> _mirrors = new ConcurrentDictionary<ushort, ushort>();
+        private readonly ConcurrentDictionary<ushort, byte> _rejects = new ConcurrentDictionary<ushort, byte>();
 
         /// <summary>
         /// Port 0 takes a free port; Port tells which after Start. filesFolder is the controller's
@@ -85,7 +86,9 @@ namespace ControllerStandIn
         /// set ID@N VALUE (VALUE, a number in 4 bytes, written at byte N of a structured value,
         /// which grows with zeros to hold it),
         /// show ID, device name|serial|part|platform|version VALUE, mute on|off, mirror FROM TO (a
-        /// value the link sets under FROM is stored under TO too). ID is a number or an id name.
+        /// value the link sets under FROM is stored under TO too), reject ID CODE (a set of ID is answered
+        /// with result CODE and not stored, as a controller refusing it; CODE 0 accepts again). ID is a
+        /// number or an id name.
         /// Empty lines and lines starting with # give null.
         /// </summary>
         public string Execute(string line)
@@ -112,11 +115,14 @@ namespace ControllerStandIn
                 case "mirror" when parts.Length == 3 && TryParseId(parts[1], out var from) && TryParseId(parts[2], out var to):
                     _mirrors[from] = to;
                     return $"{from} -> {to}";
+                case "reject" when parts.Length == 3 && TryParseId(parts[1], out var id) && byte.TryParse(parts[2], out var code):
+                    _rejects[id] = code;
+                    return $"{id} answers {code}";
                 case "mute" when parts.Length == 2:
                     Muted = parts[1] == "on";
                     return Muted ? "muted" : "answering";
                 default:
-                    return "commands: set ID VALUE | set ID@N VALUE | show ID | device name|serial|part|platform|version VALUE | mute on|off | mirror FROM TO";
+                    return "commands: set ID VALUE | set ID@N VALUE | show ID | device name|serial|part|platform|version VALUE | mute on|off | mirror FROM TO | reject ID CODE";
             }
         }
 
@@ -242,6 +248,11 @@ namespace ControllerStandIn
                     set.CreatePacket(request.Address);
                     foreach (var (id, value) in ParameterRequestParser.GetSetValues(request))
                     {
+                        if (_rejects.TryGetValue(id, out var code) && code != 0)
+                        {
+                            set.Add(id, (ParameterResultCode)code, null);
+                            continue;
+                        }
                         _values[id] = value;
                         if (_mirrors.TryGetValue(id, out var mirror))
                             _values[mirror] = value;
