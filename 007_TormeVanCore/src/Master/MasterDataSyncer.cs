@@ -227,6 +227,8 @@ public class MasterDataSyncer : IMasterDataSyncer
             }
 
             await _masterDataManager.UpdateUnloadsFromFiles();
+            for (var block = EepromBlock.MACHINE_HOURS; block < EepromBlock.NUMBER_EEPROM_BLOCKS; block++)
+                await _masterDataFileIO.PullConfigFileFromController(block);
             await _masterDataFileIO.PullMissingUnloadEventLogsFromController();
             await _masterDataManager.AddUnloadsFromUefFiles();
             await _activeFarmObjects.InitializeActiveObjectsFromFile(_masterDataManager.FarmInfo);

@@ -29,7 +29,7 @@ namespace TormeVan.Core.Services
                 var timeout = new CancellationTokenSource();
                 timeout.CancelAfter(TimeSpan.FromMilliseconds(500));
                 using var client = new HttpClient();
-                using var response = await client.GetAsync("https://google.com/generate_204", timeout.Token);
+                using var response = await client.GetAsync(Microsoft.Maui.Storage.Preferences.Default.Get("InternetCheckUrl", "https://google.com/generate_204"), timeout.Token);
                 return true;
             }
             catch (Exception e)

@@ -32,9 +32,12 @@ namespace TormeVan.Maui.Features.CloudSync.Pages;
 
 public partial class CloudSyncPageViewModel : BasePageViewModel
 {
-    private const string BaseUrl = "https://cloud.example";
+    private const string CodeBaseUrl = "https://cloud.example";
 
-    private const string ForgotUrl = BaseUrl + "/authentication";
+    /// <summary>The cloud client's address: the saved override when set.</summary>
+    private string BaseUrl => string.IsNullOrEmpty(VelmezoSavedProperties.CloudBaseUrlOverride) ? CodeBaseUrl : VelmezoSavedProperties.CloudBaseUrlOverride;
+
+    private const string ForgotUrl = CodeBaseUrl + "/authentication";
 
     /// <summary>
     /// Starts at 1000 ms; the interval grows while polling.
