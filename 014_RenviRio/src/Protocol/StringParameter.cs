@@ -30,7 +30,7 @@ namespace RenviRio.Protocol
         {
             lock (_lock)
             {
-                return Encoding.UTF8.GetString(_bytes).TrimEnd('\0');
+                return Encoding.UTF8.GetString(_bytes);
             }
         }
 
