@@ -171,7 +171,7 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
         WaitForScreen("Alert 'Changes will be queued'");
         var token = _phone.OnUi(() => Page<CloudSyncPageViewModel>().VelmezoSavedProperties.CloudBearerToken);
         using var http = new HttpClient { DefaultRequestHeaders = { { "Authorization", "Bearer " + token } } };
-        Assert.Contains("\"Default Field\"", http.GetStringAsync(_cloud.Url + "/sync/farm-objects/restore").Result);
+        Assert.Contains("\"Default Field\"", http.GetStringAsync(_cloud.Url + TormeVan.Cloud.Services.SyvofenCloudRestService.RestoreEndpoint).Result);
     }
 
     [Fact]

@@ -19,7 +19,8 @@ namespace TormeVan.Core.Master;
 /// Keeps the local master data (farm info, unloads, transfers, pending operations) in step with
 /// the controller's files. Start: the local files are loaded (Initialize); once the controller is
 /// connected a restore point is saved, master mode is requested (ApplyConnection), and the
-/// controller's farm info, unloads, unload event logs and transfers are pulled and read in
+/// controller's farm info, unloads, unload event logs and transfers are pulled and read in, and its
+/// config files pulled as the restore.* files a restore point keeps
 /// (FileSync); a file the controller lacks is pushed from the local copy. The active farm objects
 /// are loaded after the farm info. In Hold, queued pending
 /// operations are applied once the user has granted execute permission (ApplyOperations): they
