@@ -3,11 +3,5 @@ namespace TormeVan.Common.Enums
     /// <summary>
     /// kg is 0 and is the default value.
     /// </summary>
-    public enum WeightUnit
-    {
-        kg, lbs, t,
-
-        // Other names the callers use for the same units.
-        Tonnes = t, TON = t, Kilograms = kg
-    }
+    public enum WeightUnit { kg, lbs, t }
 }

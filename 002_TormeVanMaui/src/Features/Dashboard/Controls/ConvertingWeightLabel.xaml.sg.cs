@@ -89,7 +89,7 @@ namespace TormeVan.Maui.Features.Dashboard.Controls
                 // Tons show three decimals because a ton is 1000 kg, so 1234.5 kg shows as "1.235"
                 // rather than "1". Every other unit shows whole numbers with thousands separators,
                 // so 12345.6 shows as "12,346".
-                return UnitSettings.WeightUnit is not WeightUnit.TON ? "{0:#,##0}" : "{0:#,##0.000}";
+                return UnitSettings.WeightUnit is not WeightUnit.t ? "{0:#,##0}" : "{0:#,##0.000}";
             }
         }
 

@@ -137,8 +137,8 @@ public partial class ZeroPointValueWithDensityLabel : ContentView
     public string StringFormat =>
         UnitSettings.UnitType switch
         {
-            UnitType.Weight => UnitSettings.WeightUnit != WeightUnit.Kilograms ? "{0:#,##0}" : "{0:#,##0.000}",
-            UnitType.Volume => UnitSettings.VolumeUnit != VolumeUnit.Cubic ? "{0:#,##0}" : "{0:#,##0.000}",
+            UnitType.Weight => UnitSettings.WeightUnit != WeightUnit.kg ? "{0:#,##0}" : "{0:#,##0.000}",
+            UnitType.Volume => UnitSettings.VolumeUnit != VolumeUnit.m3 ? "{0:#,##0}" : "{0:#,##0.000}",
             _ => "{0:#,##0}"
         };
 
@@ -175,12 +175,12 @@ public partial class ZeroPointValueWithDensityLabel : ContentView
                 case UnitType.Volume:
                     switch (unitSettings.VolumeUnit)
                     {
-                        case VolumeUnit.Bushels:
+                        case VolumeUnit.bu:
                             primaryValue = unitSettings.WeightConverter.ConvertKgToBushels(kgValue, densityForCalc);
                             secondaryValue = unitSettings.WeightConverter.ConvertKgToBushels(kgValue - zeroPointValue, densityForCalc);
                             break;
 
-                        case VolumeUnit.Cubic:
+                        case VolumeUnit.m3:
                             primaryValue = unitSettings.WeightConverter.ConvertKgToM3(kgValue, densityForCalc);
                             secondaryValue = unitSettings.WeightConverter.ConvertKgToM3(kgValue - zeroPointValue, densityForCalc);
                             break;

@@ -306,10 +306,10 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
     {
         double kgValue = 0;
 
-        string format = UnitSettings is not null && ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.Kilograms) || 
+        string format = UnitSettings is not null && ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.kg) || 
                                 (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.m3))
                                 ? "{0:#,##0.000}" : "{0:#,##0}";
-        var inputType = UnitSettings is not null && ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.Kilograms) || 
+        var inputType = UnitSettings is not null && ((UnitSettings.UnitType == UnitType.Weight && UnitSettings.WeightUnit == WeightUnit.kg) || 
                                 (UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.m3))
                                 ? InputType.DecimalNumber : InputType.Number;
 

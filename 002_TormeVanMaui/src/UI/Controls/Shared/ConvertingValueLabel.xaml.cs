@@ -194,7 +194,7 @@ public partial class ConvertingValueLabel : ContentView
            switch (UnitSettings.UnitType)
             {
                 case UnitType.Weight:
-                    return UnitSettings.WeightUnit == WeightUnit.Kilograms ? "{0:#,##0.000}" : "{0:#,##0}";
+                    return UnitSettings.WeightUnit == WeightUnit.kg ? "{0:#,##0.000}" : "{0:#,##0}";
                 case UnitType.Volume:
                     return UnitSettings.VolumeUnit == VolumeUnit.m3 ? "{0:#,##0.000}" : "{0:#,##0}";
                 default:
@@ -238,7 +238,7 @@ public partial class ConvertingValueLabel : ContentView
                     units = EnumHelper.ToString(targetVolumeUnit, true);
                     switch (targetVolumeUnit)
                     {
-                        case VolumeUnit.Bushels:
+                        case VolumeUnit.bu:
                             valueToConvert = buValue;
                             break;
                         case VolumeUnit.m3:

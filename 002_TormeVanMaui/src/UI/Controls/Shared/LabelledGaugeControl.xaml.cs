@@ -345,7 +345,7 @@ public partial class LabelledGaugeControl : ContentView
                 }
                 // Cubic volume is shown with three decimals and every other volume unit as whole
                 // numbers.
-                var isDecimalVolumeUnit = volumeUnit == VolumeUnit.Cubic;
+                var isDecimalVolumeUnit = volumeUnit == VolumeUnit.m3;
                 progress = isDecimalVolumeUnit ? String.Format("{0:#,##0.000}", valueProgress) : String.Format("{0:#,##0}", valueProgress);
                 capacity = isDecimalVolumeUnit ? String.Format("{0:#,##0.000}", valueCapacity) : String.Format("{0:#,##0}", valueCapacity);
 

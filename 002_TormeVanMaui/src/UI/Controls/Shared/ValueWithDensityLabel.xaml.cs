@@ -84,8 +84,8 @@ public partial class ValueWithDensityLabel
         // Tonnes and cubic metres get three decimals, everything else whole numbers; 12345.6789
         // shows as "12,345.679" or "12,346". Separators follow the current culture.
         get => UnitSettings.UnitType == UnitType.Weight 
-            ? UnitSettings.WeightUnit == WeightUnit.Tonnes ? "{0:#,##0.000}" : "{0:#,##0}" 
-            : UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.M3 ? "{0:#,##0.000}" : "{0:#,##0}";
+            ? UnitSettings.WeightUnit == WeightUnit.t ? "{0:#,##0.000}" : "{0:#,##0}" 
+            : UnitSettings.UnitType == UnitType.Volume && UnitSettings.VolumeUnit == VolumeUnit.m3 ? "{0:#,##0.000}" : "{0:#,##0}";
     }
 
     public double KgValue
@@ -197,12 +197,12 @@ public partial class ValueWithDensityLabel
                 case UnitType.Volume:
                     switch (unitSettings.VolumeUnit)
                     {
-                        case VolumeUnit.Bushels:
+                        case VolumeUnit.bu:
                             // Volume units depend on the grain's bushel density, so KgValue alone
                             // is not enough here.
                             convertedValue = unitSettings.WeightConverter.ConvertKgToBushels(kgValue, bushelDensity);
                             break;
-                        case VolumeUnit.M3:
+                        case VolumeUnit.m3:
                             convertedValue = unitSettings.WeightConverter.ConvertKgToM3(kgValue, bushelDensity);
                             break;
                         default:
