@@ -30,7 +30,11 @@ public sealed class ArchiveSettingsImportTests : AppTestBase
         return dialog;
     }
 
-    private int ListOf(string rows) => int.Parse(Regex.Match(_phone.Show(), $@"\[(\d+)\] List: {rows} rows").Groups[1].Value);
+    private int ListOf(string rows)
+    {
+        WaitForScreen($"List: {rows} rows");
+        return int.Parse(Regex.Match(_phone.Show(), $@"\[(\d+)\] List: {rows} rows").Groups[1].Value);
+    }
 
     /// <summary>Opens the CSV import page from the Imports flyout item and picks the file from the phone's Download folder.</summary>
     private OpenDialog PickCsv(string name, string content)

@@ -70,11 +70,12 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
         _cart.Execute("device platform Falcon");
         _cart.Execute("device version 1.0.0");
         StartCart();
-        _phone.Run("open ReprogrammingPage");
-        WaitForScreen("Picker 'Select Version': 1.0.1.2");
+        WaitForScreen("'Controller Update Required'");
+        _phone.Run("answer Reprogram");
+        WaitForScreen("Picker 'Select Version': 25.2.1.2");
         Tap("Button: Start Reprogram");
         WaitForScreen("Alert 'Reprogrammed title'");
-        Assert.True(File.Exists(Path.Combine(_files, "p1-velmezo_syvofen_falcon_1.0.1+b00002.hex")));
+        Assert.True(File.Exists(Path.Combine(_files, "p1-velmezo_syvofen_falcon_25.2.1+b00002.hex")));
     }
 
     [Fact]
@@ -83,7 +84,7 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
         _cart.Execute("device platform Falcon");
         StartCart();
         _phone.Run("open ReprogrammingPage");
-        WaitForScreen("Picker 'Select Version': 1.0.1.2");
+        WaitForScreen("Picker 'Select Version': 25.2.1.2");
         _cart.Execute("mute on");
         Tap("Button: Start Reprogram");
         var page = Page<ReprogrammingPageViewModel>();

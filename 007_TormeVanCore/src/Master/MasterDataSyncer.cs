@@ -44,6 +44,7 @@ public class MasterDataSyncer : IMasterDataSyncer
         OperationsQueued,
         PermissionGranted,
         PermissionDenied,
+        FirmwareUpdateRequired,
     }
 
     private readonly ILog _logger;
@@ -79,8 +80,15 @@ public class MasterDataSyncer : IMasterDataSyncer
             .OnEntryAsync(InitializeAsync)
             .Permit(Trigger.VerifyConnection, MasterDataState.VerifyConnection);
         _machine.Configure(MasterDataState.VerifyConnection)
-            .OnEntryAsync(() => _machine.FireAsync(_deviceConnection.ConnectionStatus ? Trigger.Connected : Trigger.Disconnected))
+            .OnEntryAsync(() => _machine.FireAsync(!_deviceConnection.ConnectionStatus ? Trigger.Disconnected
+                : ExpectedControllerSoftware() ? Trigger.Connected : Trigger.FirmwareUpdateRequired))
             .Permit(Trigger.Connected, MasterDataState.CreateRestorePoint)
+            .Permit(Trigger.FirmwareUpdateRequired, MasterDataState.FirmwareUpdateRequired)
+            .Permit(Trigger.Disconnected, MasterDataState.Disconnected);
+        // Another controller software: the app asks for reprogramming and waits; the reprogrammed controller
+        // restarts, and its new connection is verified again.
+        _machine.Configure(MasterDataState.FirmwareUpdateRequired)
+            .OnEntry(() => ReprogrammingRequired?.Invoke(this, EventArgs.Empty))
             .Permit(Trigger.Disconnected, MasterDataState.Disconnected);
         _machine.Configure(MasterDataState.Disconnected)
             .OnEntry(_operationModeManager.ResetConnection)
@@ -136,6 +144,16 @@ public class MasterDataSyncer : IMasterDataSyncer
     }
 
     public MasterDataState CurrentState => _machine.State;
+
+    /// <summary>
+    /// The connected controller runs the software the app expects: major, minor and patch match.
+    /// </summary>
+    private bool ExpectedControllerSoftware()
+    {
+        var connected = _deviceConnection.DeviceInformation.ApplicationSoftwareVersion;
+        var expected = _savedProperties.ExpectedControllerVersion;
+        return connected.Major == expected.Major && connected.Minor == expected.Minor && connected.Patch == expected.Patch;
+    }
 
     public event EventHandler<MasterDataEventArgs> MasterDataStatusUpdated;
     public event EventHandler<EventArgs> ReprogrammingRequired;
