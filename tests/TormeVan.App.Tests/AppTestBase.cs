@@ -17,11 +17,13 @@ public class PhoneCollection
 public abstract class AppTestBase : IDisposable
 {
     protected readonly ControllerServer Controller;
+    /// <summary>The controller stand-in's file system (the files the app pulls and pushes).</summary>
+    protected readonly string ControllerFiles = Directory.CreateTempSubdirectory("tormevan-controller-").FullName;
     protected Phone _phone;
 
     protected AppTestBase()
     {
-        Controller = new ControllerServer(0, Directory.CreateTempSubdirectory("tormevan-controller-").FullName);
+        Controller = new ControllerServer(0, ControllerFiles);
         Controller.Start();
         foreach (var line in File.ReadLines(Path.Combine(AppContext.BaseDirectory, "tormevan-values.txt")))
             if (line.Length > 0 && !line.StartsWith('#'))

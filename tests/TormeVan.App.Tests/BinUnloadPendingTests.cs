@@ -17,32 +17,13 @@ namespace TormeVan.App.Tests;
 
 /// <summary>Bins and transfers, unloads and truckloads, pending operations.</summary>
 [Collection("phone")]
-public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
+public sealed class BinUnloadPendingTests : AppTestBase
 {
-    /// <summary>A controller with a file system: it holds the unload files the app pulls and takes the farm info it pushes.</summary>
-    private readonly ControllerServer _controller;
-    private readonly string _files = Directory.CreateTempSubdirectory("tormevan-files-").FullName;
-
-    public BinUnloadPendingTests()
-    {
-        _controller = new ControllerServer(0, _files);
-        _controller.Start();
-        foreach (var line in File.ReadLines(Path.Combine(AppContext.BaseDirectory, "tormevan-values.txt")))
-            if (line.Length > 0 && !line.StartsWith('#'))
-                _controller.Execute(line);
-    }
-
-    public new void Dispose()
-    {
-        base.Dispose();
-        _controller.Stop();
-    }
-
     private IPendingOperationManager Pending => _phone.Services.GetRequiredService<IPendingOperationManager>();
 
     private void StartAsMaster()
     {
-        Start(more: new() { ["ControllerPort"] = _controller.Port.ToString() });
+        Start();
         var mode = _phone.Services.GetRequiredService<IOperationModeManager>();
         WaitFor(() => mode.IsConnectedAsMaster, 30);
     }
@@ -72,7 +53,7 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         Tap("Button: Save");
     }
 
-    private string ControllerFile(string name) => Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(_files, name)));
+    private string ControllerFile(string name) => Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(ControllerFiles, name)));
 
     [Fact]
     public void Bins_AddedThroughForm_ExecutedToControllerFarmInfo()
@@ -175,7 +156,7 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
             new() { Id = Guid.NewGuid(), Weight = 12000, TruckloadId = Guid.NewGuid(), CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-2), EndDateTime = now.AddHours(-2).AddMinutes(4), LastModifiedDate = now },
             new() { Id = Guid.NewGuid(), Weight = 8500, TruckloadId = Guid.NewGuid(), CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-1), EndDateTime = now.AddHours(-1).AddMinutes(3), LastModifiedDate = now },
         };
-        using var file = File.Create(Path.Combine(_files, "unloads001.bin"));
+        using var file = File.Create(Path.Combine(ControllerFiles, "unloads001.bin"));
         new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).WriteSerializedData(unloads, file);
     }
 
@@ -217,7 +198,7 @@ public sealed class BinUnloadPendingTests : AppTestBase, IDisposable
         WaitFor(() => !Pending.HasUnexecutedOperations, 30);
         List<Load> Sent()
         {
-            using var file = File.OpenRead(Path.Combine(_files, "unloads001.bin"));
+            using var file = File.OpenRead(Path.Combine(ControllerFiles, "unloads001.bin"));
             return new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).ReadSerializedData<List<Load>>(file);
         }
         WaitFor(() => Sent().Any(u => u.Weight == 9000), 30);

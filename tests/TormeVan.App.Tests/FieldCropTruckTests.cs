@@ -13,31 +13,12 @@ namespace TormeVan.App.Tests;
 
 /// <summary>Fields, farms and clients; crops; trucks and compartments; the offline cart.</summary>
 [Collection("phone")]
-public sealed class FieldCropTruckTests : AppTestBase, IDisposable
+public sealed class FieldCropTruckTests : AppTestBase
 {
-    /// <summary>A controller with a file system, which the farm info reaches after the pending operations run.</summary>
-    private readonly ControllerServer _controller;
-    private readonly string _files = Directory.CreateTempSubdirectory("tormevan-files-").FullName;
-
-    public FieldCropTruckTests()
-    {
-        _controller = new ControllerServer(0, _files);
-        _controller.Start();
-        foreach (var line in File.ReadLines(Path.Combine(AppContext.BaseDirectory, "tormevan-values.txt")))
-            if (line.Length > 0 && !line.StartsWith('#'))
-                _controller.Execute(line);
-    }
-
-    public new void Dispose()
-    {
-        base.Dispose();
-        _controller.Stop();
-    }
-
     /// <summary>Starts the app against the controller with files and waits until it is master.</summary>
     private void StartAsMaster()
     {
-        Start(more: new() { ["ControllerPort"] = _controller.Port.ToString() });
+        Start();
         var mode = _phone.Services.GetRequiredService<IOperationModeManager>();
         WaitFor(() => mode.IsConnectedAsMaster, 30);
     }
@@ -81,7 +62,7 @@ public sealed class FieldCropTruckTests : AppTestBase, IDisposable
         _phone.Run("tap " + row.Groups[1].Value);
     }
 
-    private string ControllerFarmInfo() => File.ReadAllText(Path.Combine(_files, "farmInfo.bin"));
+    private string ControllerFarmInfo() => File.ReadAllText(Path.Combine(ControllerFiles, "farmInfo.bin"));
 
     private SelectFieldPageViewModel OpenFields()
     {
@@ -205,7 +186,7 @@ public sealed class FieldCropTruckTests : AppTestBase, IDisposable
             [7] = new { CartGuid = 7, CartSerialNumber = "TV0007", SSID = "North cart" },
             [9] = new { CartGuid = 9, CartSerialNumber = "TV0009", SSID = "South cart" },
         };
-        Start(more: new() { ["ControllerPort"] = _controller.Port.ToString(), ["CART_IDS"] = System.Text.Json.JsonSerializer.Serialize(carts) });
+        Start(more: new() { ["CART_IDS"] = System.Text.Json.JsonSerializer.Serialize(carts) });
         _phone.Run("open //SelectOfflineCart");
         WaitForScreen("Cart S/N:  TV0009");
         var connection = _phone.Services.GetRequiredService<RenviRio.Communication.IDeviceConnection>();
@@ -214,7 +195,7 @@ public sealed class FieldCropTruckTests : AppTestBase, IDisposable
         Assert.Contains(_phone.Dialogs, d => d.Title == "Offline feature");
         _phone.Run("answer Ok");
 
-        _controller.Stop();
+        Controller.Stop();
         WaitFor(() => !connection.ConnectionStatus, 30);
         TapRow("Folder Id:  9");
         WaitFor(() => Location() == "//DashboardPage");
