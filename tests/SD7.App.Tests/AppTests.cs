@@ -238,8 +238,9 @@ public sealed class AppTests : IDisposable
     public void SendDiagnostics_NoMailServer_ShowsFailure()
     {
         Start(smtpPort: FreePort());
-        _controller.Stop();
         _phone.Run("open //SendDiagnosticsPage");
+        WaitForScreen("Button: Download Controller Logs");
+        _controller.Stop();
         WaitForScreen("Button: Email");
 
         Tap("Button: Email");
