@@ -166,7 +166,8 @@ public sealed class BinUnloadPendingTests : AppTestBase
         ControllerUnloads();
         StartAsMaster();
         var data = _phone.Services.GetRequiredService<IMasterDataManager>();
-        WaitFor(() => data.ViewableUnloads.Count() == 2, 30);
+        var syncer = _phone.Services.GetRequiredService<IMasterDataSyncer>();
+        WaitFor(() => data.ViewableUnloads.Count() == 2 && syncer.CurrentState == MasterDataState.Hold, 30);
         Open("UnloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
         WaitForScreen("12,000 kg");
     }
