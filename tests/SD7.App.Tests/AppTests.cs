@@ -217,8 +217,7 @@ public sealed class AppTests : IDisposable
         var port = FreePort();
         using var smtp = SimpleSmtpServer.Start(port);
         Start(smtpPort: port);
-        _phone.Run("open //SendDiagnosticsPage");
-        WaitForScreen("Button: Download Controller Logs");
+        OpenSendDiagnostics();
 
         Tap("Button: Download Controller Logs");
         WaitFor(() => File.Exists(Path.Combine(FileSystem.AppDataDirectory, "Velmezo_SD7", "Controller_Logs", "debug.log")));
@@ -238,8 +237,7 @@ public sealed class AppTests : IDisposable
     public void SendDiagnostics_NoMailServer_ShowsFailure()
     {
         Start(smtpPort: FreePort());
-        _phone.Run("open //SendDiagnosticsPage");
-        WaitForScreen("Button: Download Controller Logs");
+        OpenSendDiagnostics();
         _controller.Stop();
         WaitForScreen("Button: Email");
 
@@ -259,6 +257,19 @@ public sealed class AppTests : IDisposable
         WaitForScreen("Label: Fold state: Transition");
         _controller.Execute("set current_fold_state 0");
         WaitForScreen("Label: Fold state: Field");
+    }
+
+    /// <summary>Opens the diagnostics page connected, once the busy spell of its appearing (which shows the last download) is over.</summary>
+    private void OpenSendDiagnostics()
+    {
+        _phone.Run("open //SendDiagnosticsPage");
+        WaitForScreen("Button: Download Controller Logs");
+        var end = DateTime.UtcNow.AddSeconds(30);
+        while (!_phone.Show().Contains("] Label: Last controller logs download:"))
+        {
+            Assert.True(DateTime.UtcNow < end, "the page stays busy");
+            Thread.Sleep(100);
+        }
     }
 
     private void Reprogram(Action beforeTap = null)
