@@ -204,8 +204,13 @@ public partial class SelectBinPageViewModel : BasePageViewModel
         await SortBins(new(SelectedSortFilter, SelectedSortDirection), DataManager.FarmInfo.Bins);
     }
 
+    private int _sortRuns;
+
     private async Task SortBins(SortParameter sortParameter, IEnumerable<Bin> bins)
     {
+        // Only the latest sort's list is shown: an earlier one (the sort control's first sort of the
+        // still empty list) may finish after it.
+        var run = Interlocked.Increment(ref _sortRuns);
         await Task.Run(() =>
         {
             // In a transfer selection mode the farm's OutBin always heads the list, whatever the
@@ -216,7 +221,7 @@ public partial class SelectBinPageViewModel : BasePageViewModel
 
             // The list is built on a worker thread, but Bins is bound to the UI, so the assignment
             // is marshalled to the main thread.
-            MainThread.InvokeOnMainThreadAsync(() => Bins = sorted);
+            MainThread.InvokeOnMainThreadAsync(() => { if (run == _sortRuns) Bins = sorted; });
         });
     }
 }

@@ -150,15 +150,20 @@ namespace TormeVan.Maui.Features.CropOperations.Pages
             await SortCrops(new SortParameter(SelectedSortFilter, SelectedListSortDirection), DataManager.FarmInfo.Crops);
         }
 
+        private int _sortRuns;
+
         private async Task SortCrops(SortParameter sortParameter, IEnumerable<Crop> crops)
         {
+            // Only the latest sort's list is shown: an earlier one (the sort control's first sort of
+            // the still empty list) may finish after it.
+            var run = Interlocked.Increment(ref _sortRuns);
             // Sorting runs on a background thread, but the result is assigned back on the main
             // thread because Crops is bound to the view. The marshal call is not awaited, so this
             // task can complete before Crops is updated.
             await Task.Run(() =>
             {
                 var sorted = _farmObjectSortService.SortCrops(crops, sortParameter.SortMethod, sortParameter.SortDirection);
-                MainThread.InvokeOnMainThreadAsync(() => Crops = sorted);
+                MainThread.InvokeOnMainThreadAsync(() => { if (run == _sortRuns) Crops = sorted; });
             });
         }
     }

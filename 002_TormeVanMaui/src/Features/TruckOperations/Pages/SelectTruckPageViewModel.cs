@@ -225,6 +225,8 @@ public partial class SelectTruckPageViewModel : BasePageViewModel
         await SortTrucks(sortParameter, Trucks);
     }
 
+    private int _sortRuns;
+
     private async Task SortTrucks(SortParameter sortParameter, IEnumerable<Truck> trucks)
     {
         // A null list leaves the shown trucks as they are.
@@ -233,6 +235,9 @@ public partial class SelectTruckPageViewModel : BasePageViewModel
             return;
         }
 
+        // Only the latest sort's list is shown: an earlier one (the sort control's first sort of the
+        // still empty list) may finish after it.
+        var run = Interlocked.Increment(ref _sortRuns);
         await Task.Run(() =>
         {
             // Only top-level trucks are listed; compartments (trucks with a ParentId) are dropped
@@ -251,7 +256,7 @@ public partial class SelectTruckPageViewModel : BasePageViewModel
 
             // The sort runs off the UI thread, so the bound Trucks list is swapped on the main
             // thread; this call is not awaited, so SortTrucks can finish before the list changes.
-            MainThread.InvokeOnMainThreadAsync(() => Trucks = sorted);
+            MainThread.InvokeOnMainThreadAsync(() => { if (run == _sortRuns) Trucks = sorted; });
         });
     }
 

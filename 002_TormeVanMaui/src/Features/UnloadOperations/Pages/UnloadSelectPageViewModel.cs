@@ -370,8 +370,13 @@ public partial class UnloadSelectPageViewModel : BasePageViewModel
         }
     }
 
+    private int _sortRuns;
+
     private async Task SortUnloads(SortParameter sortParameter, IEnumerable<ILoad> unloads)
     {
+        // Only the latest sort's list is shown: an earlier one (the sort control's first sort of the
+        // still empty list) may finish after it.
+        var run = Interlocked.Increment(ref _sortRuns);
         await Task.Run(() =>
         {
             var sorted = _farmObjectSortService.SortILoads(unloads, sortParameter.SortMethod,
@@ -381,6 +386,7 @@ public partial class UnloadSelectPageViewModel : BasePageViewModel
             // old list.
             MainThread.InvokeOnMainThreadAsync(() =>
             {
+                if (run != _sortRuns) return;
                 ViewableUnloads = sorted;
                 // A page number beyond the new page count (for example page 4 when a filter leaves
                 // 25 unloads, so 2 pages) falls back to page 1 rather than to the last page.
