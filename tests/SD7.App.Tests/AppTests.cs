@@ -47,8 +47,11 @@ public sealed class AppTests : IDisposable
         _controller.Execute("device version 1.0.0");
     }
 
+    /// <summary>The process outlives the phone, so the app's polling stops with it (a killed app's would).</summary>
     public void Dispose()
     {
+        if (_phone?.Services.GetService<ISendingEngine>() is { } engine)
+            engine.Polling = false;
         (_phone?.Services.GetService<IBaseDeviceConnectionManager>() as IDisposable)?.Dispose();
         _phone?.Dispose();
         _controller.Stop();

@@ -30,8 +30,11 @@ public abstract class AppTestBase : IDisposable
                 Controller.Execute(line);
     }
 
+    /// <summary>The process outlives the phone, so the app's polling stops with it (a killed app's would).</summary>
     public void Dispose()
     {
+        if (_phone?.Services.GetService<TormeVan.Core.Communication.ISendingEngine>() is { } engine)
+            engine.Polling = false;
         (_phone?.Services.GetService<IBaseDeviceConnectionManager>() as IDisposable)?.Dispose();
         _phone?.Dispose();
         Controller.Stop();
@@ -56,6 +59,14 @@ public abstract class AppTestBase : IDisposable
         _phone = PhoneHost.Start(MauiProgram.CreateMauiApp, folder);
         _phone.Show();
         return _phone;
+    }
+
+    /// <summary>Waits until the app is the controller's master and its first file sync is over (the syncer holds).</summary>
+    protected void WaitForMaster()
+    {
+        var mode = _phone.Services.GetRequiredService<TormeVan.Core.ModeManager.IOperationModeManager>();
+        var syncer = _phone.Services.GetRequiredService<TormeVan.Core.Master.IMasterDataSyncer>();
+        WaitFor(() => mode.IsConnectedAsMaster && syncer.CurrentState == TormeVan.Core.Master.MasterDataState.Hold, 30);
     }
 
     protected string Location() => _phone.OnUi(() => Shell.Current.CurrentState.Location.OriginalString);

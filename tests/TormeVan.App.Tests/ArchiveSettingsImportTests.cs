@@ -1,6 +1,5 @@
 using System.Text.RegularExpressions;
 using Acr.UserDialogs.Infrastructure;
-using TormeVan.Core.ModeManager;
 using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Maui.Features.Archive.Pages;
 
@@ -11,8 +10,6 @@ namespace TormeVan.App.Tests;
 public sealed class ArchiveSettingsImportTests : AppTestBase
 {
     private const string Csv = "Client,Farm,Field,Area\nSmith,North,Creek,40\nSmith,North,Hill,12\nJones,South,Flat,80\n";
-
-    private void WaitForMaster() => WaitFor(() => _phone.Services.GetRequiredService<IOperationModeManager>().IsConnectedAsMaster, 30);
 
     /// <summary>Both load cell boxes online, which archiving asks for.</summary>
     private void LoadCellsOnline()

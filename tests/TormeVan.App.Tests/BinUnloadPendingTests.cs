@@ -8,7 +8,6 @@ using TormeVan.Common.Services;
 using TormeVan.Core.DataModels;
 using TormeVan.Core.FileIO;
 using TormeVan.Core.Master;
-using TormeVan.Core.ModeManager;
 using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Farm.FarmObjects;
 using TormeVan.Maui.Features.UnloadOperations.Models;
@@ -24,8 +23,7 @@ public sealed class BinUnloadPendingTests : AppTestBase
     private void StartAsMaster()
     {
         Start();
-        var mode = _phone.Services.GetRequiredService<IOperationModeManager>();
-        WaitFor(() => mode.IsConnectedAsMaster, 30);
+        WaitForMaster();
     }
 
     /// <summary>Pushes a route with the attributes the app's NavigateAsync hands it.</summary>
@@ -166,8 +164,7 @@ public sealed class BinUnloadPendingTests : AppTestBase
         ControllerUnloads();
         StartAsMaster();
         var data = _phone.Services.GetRequiredService<IMasterDataManager>();
-        var syncer = _phone.Services.GetRequiredService<IMasterDataSyncer>();
-        WaitFor(() => data.ViewableUnloads.Count() == 2 && syncer.CurrentState == MasterDataState.Hold, 30);
+        WaitFor(() => data.ViewableUnloads.Count() == 2, 30);
         Open("UnloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
         WaitForScreen("12,000 kg");
     }

@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
-using TormeVan.Core.ModeManager;
+using TormeVan.Common.Enums;
 using TormeVan.Parameters.JoystickControl;
+using TormeVan.Parameters.MachineStatus;
 
 namespace TormeVan.App.Tests;
 
@@ -17,8 +18,6 @@ public sealed class CalibrationJoystickTests : AppTestBase
         Assert.True(matches.Count >= n, $"no {text} on the screen:\n{_phone.Show()}");
         return int.Parse(matches[n - 1].Groups[1].Value);
     }
-
-    void WaitForMaster() => WaitFor(() => _phone.Services.GetRequiredService<IOperationModeManager>().IsConnectedAsMaster);
 
     void OpenCalibration(string row)
     {
@@ -98,7 +97,8 @@ public sealed class CalibrationJoystickTests : AppTestBase
         var services = Start().Services;
         // The page enables its controls for a master app on a pro harness with the app joystick connected.
         WaitForMaster();
-        WaitFor(() => services.GetRequiredService<IJoystickStatusesParameter>().AppJoystickConnected);
+        WaitFor(() => services.GetRequiredService<IJoystickStatusesParameter>() is { AppJoystickConnected: true, JoystickError: true }
+                      && services.GetRequiredService<IMachineStatusParameter>().HarnessLayout == HarnessLayout.ProHarness);
         _phone.Run("open 2");
         WaitForScreen("Tap area (AbsoluteLayout)");
         // Pad 360, knob 144: 108 is full scale, so 54 right and 81 up is 50, 75.

@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using ControllerStandIn;
 using TormeVan.Common.Enums;
-using TormeVan.Core.ModeManager;
 using TormeVan.Maui.Features.CropOperations.Pages;
 using TormeVan.Maui.Features.FieldOperations.Pages;
 using TormeVan.Maui.Features.TruckOperations.Pages;
@@ -19,8 +18,7 @@ public sealed class FieldCropTruckTests : AppTestBase
     private void StartAsMaster()
     {
         Start();
-        var mode = _phone.Services.GetRequiredService<IOperationModeManager>();
-        WaitFor(() => mode.IsConnectedAsMaster, 30);
+        WaitForMaster();
     }
 
     /// <summary>Pushes a route with the attributes the app's NavigateAsync hands it.</summary>
