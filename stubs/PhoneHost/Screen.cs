@@ -106,7 +106,7 @@ sealed class Screen
         return true;
     }
 
-    /// <summary>A finger put down on the element's centre and moved by dx,dy in five steps; it stays down until
+    /// <summary>A finger put down on the element's centre and moved by dx,dy in five steps a frame (16 ms) apart; it stays down until
     /// `release`. Nothing is drawn here, so a pad with no size yet gets a 360 square and lays out its views. The MR.Gestures
     /// views under the finger get Down; the nearest one that pans (the element or a parent) gets each step, each
     /// point in the view's own coordinates.</summary>
@@ -136,7 +136,11 @@ sealed class Screen
                 .SelectMany(c => Under(c, at.Offset(-c.X, -c.Y)).Append((c, at.Offset(-c.X, -c.Y))));
         foreach (var (e, at) in Under(target, At(target))) Touch(e, "OnDown", at);
         foreach (var e in chain.TakeWhile(e => e != panned).Append(panned)) Touch(e, "OnDown", At(e));
-        for (int step = 1; step <= 5; step++) Touch(panned, "OnPanning", At(panned).Offset(d[0] * step / 5, d[1] * step / 5));
+        for (int step = 1; step <= 5; step++)
+        {
+            var point = At(panned).Offset(d[0] * step / 5, d[1] * step / 5);
+            panned.Dispatcher.DispatchDelayed(TimeSpan.FromMilliseconds(16 * step), () => Touch(panned, "OnPanning", point));
+        }
         return null;
     }
 

@@ -100,7 +100,8 @@ public sealed class CalibrationJoystickTests : AppTestBase
         WaitFor(() => services.GetRequiredService<IJoystickStatusesParameter>() is { AppJoystickConnected: true, JoystickError: true }
                       && services.GetRequiredService<IMachineStatusParameter>().HarnessLayout == HarnessLayout.ProHarness);
         _phone.Run("open 2");
-        WaitForScreen("Tap area (AbsoluteLayout)");
+        // The page enables the pad once its appearing has run.
+        WaitForScreen("Tap area (AbsoluteLayout)\n");
         // Pad 360, knob 144: 108 is full scale, so 54 right and 81 up is 50, 75.
         _phone.Run($"pan {Element("Tap area (AbsoluteLayout)")} 54 -81");
         WaitFor(() => Show("JOYSTICK_CONTROL").StartsWith("1504: 0x324B"));
