@@ -69,6 +69,23 @@ public abstract class AppTestBase : IDisposable
         WaitFor(() => mode.IsConnectedAsMaster && syncer.CurrentState == TormeVan.Core.Master.MasterDataState.Hold, 30);
     }
 
+    /// <summary>Starts the app against the controller with files and waits until it is master.</summary>
+    protected void StartAsMaster()
+    {
+        Start();
+        WaitForMaster();
+    }
+
+    /// <summary>Pushes a route with the attributes the app's NavigateAsync hands it.</summary>
+    protected void Open(string route, object attributes)
+    {
+        _phone.OnUi(() => Shell.Current.GoToAsync(route, new Dictionary<string, object> { ["__DATA__"] = attributes })).Wait(10000);
+        WaitFor(() => Location().EndsWith(route));
+    }
+
+    /// <summary>A file of the controller stand-in's, as text.</summary>
+    protected string ControllerFile(string name) => File.ReadAllText(Path.Combine(ControllerFiles, name));
+
     protected string Location() => _phone.OnUi(() => Shell.Current.CurrentState.Location.OriginalString);
 
     /// <summary>The number the host gives the first element shown as this text.</summary>

@@ -1,4 +1,3 @@
-using System.Text;
 using System.Text.RegularExpressions;
 using Common.Logging;
 using ControllerStandIn;
@@ -20,19 +19,6 @@ public sealed class BinUnloadPendingTests : AppTestBase
 {
     private IPendingOperationManager Pending => _phone.Services.GetRequiredService<IPendingOperationManager>();
 
-    private void StartAsMaster()
-    {
-        Start();
-        WaitForMaster();
-    }
-
-    /// <summary>Pushes a route with the attributes the app's NavigateAsync hands it.</summary>
-    private void Open(string route, object attributes)
-    {
-        _phone.OnUi(() => Shell.Current.GoToAsync(route, new Dictionary<string, object> { ["__DATA__"] = attributes })).Wait(10000);
-        WaitFor(() => Location().EndsWith(route));
-    }
-
     /// <summary>Taps the n-th button (or other element) shown after this text (a page's title or a list row).</summary>
     private void TapButtonAfter(string text, int n = 0, string element = "Button:")
     {
@@ -50,8 +36,6 @@ public sealed class BinUnloadPendingTests : AppTestBase
         _phone.Run("answer " + name);
         Tap("Button: Save");
     }
-
-    private string ControllerFile(string name) => Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(ControllerFiles, name)));
 
     [Fact]
     public void Bins_AddedThroughForm_ExecutedToControllerFarmInfo()

@@ -14,22 +14,6 @@ namespace TormeVan.App.Tests;
 [Collection("phone")]
 public sealed class FieldCropTruckTests : AppTestBase
 {
-    /// <summary>Starts the app against the controller with files and waits until it is master.</summary>
-    private void StartAsMaster()
-    {
-        Start();
-        WaitForMaster();
-    }
-
-    /// <summary>Pushes a route with the attributes the app's NavigateAsync hands it.</summary>
-    private void Open(string route, object attributes)
-    {
-        var task = _phone.OnUi(() => Shell.Current.GoToAsync(route, new Dictionary<string, object> { ["__DATA__"] = attributes }));
-        task.Wait(TimeSpan.FromSeconds(10));
-        WaitFor(() => Location().EndsWith(route));
-        _phone.Show();
-    }
-
     /// <summary>Types a name into the prompt that a form's property button opens.</summary>
     private void Enter(string property, string text)
     {
@@ -60,8 +44,6 @@ public sealed class FieldCropTruckTests : AppTestBase
         _phone.Run("tap " + row.Groups[1].Value);
     }
 
-    private string ControllerFarmInfo() => File.ReadAllText(Path.Combine(ControllerFiles, "farmInfo.bin"));
-
     private SelectFieldPageViewModel OpenFields()
     {
         Open("SelectFieldPage", new SelectFieldPageViewModelAttributes(PageDataType.Current, true));
@@ -84,7 +66,7 @@ public sealed class FieldCropTruckTests : AppTestBase
         Enter("Property name", "North Acres");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("North Acres"));
+        WaitFor(() => ControllerFile("farmInfo.bin").Contains("North Acres"));
 
         fields = OpenFields();
         TapRow("North Acres");
@@ -99,14 +81,14 @@ public sealed class FieldCropTruckTests : AppTestBase
         Tap("Button: Save");
         Execute();
         WaitForScreen("River Field | 0.000 kg");
-        WaitFor(() => ControllerFarmInfo().Contains("Home Farm") && ControllerFarmInfo().Contains("River Field"));
+        WaitFor(() => ControllerFile("farmInfo.bin").Contains("Home Farm") && ControllerFile("farmInfo.bin").Contains("River Field"));
 
         _phone.OnUi(() => fields.EditFieldCommand.ExecuteAsync(fields.FieldsList.Single()));
         WaitForScreen("Edit Field");
         Enter("Property name", "River Field East");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("River Field East"));
+        WaitFor(() => ControllerFile("farmInfo.bin").Contains("River Field East"));
         WaitForScreen("River Field East | 0.000 kg");
     }
 
@@ -129,7 +111,7 @@ public sealed class FieldCropTruckTests : AppTestBase
         _phone.Run($"pick {Element("Picker 'moisture mapping'")} 42");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("Rye"));
+        WaitFor(() => ControllerFile("farmInfo.bin").Contains("Rye"));
 
         Open("SelectCropPage", new SelectCropPageViewModelAttributes(PageDataType.Current, true));
         crops = _phone.OnUi(() => (SelectCropPageViewModel)Shell.Current.CurrentPage.BindingContext);
@@ -146,7 +128,7 @@ public sealed class FieldCropTruckTests : AppTestBase
         Enter("moisture", "13");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("Durum Wheat"));
+        WaitFor(() => ControllerFile("farmInfo.bin").Contains("Durum Wheat"));
         WaitForScreen("Durum Wheat | Density | Moisture | Temperature | 60.0 lb/bu | 13.0 %");
     }
 
@@ -171,7 +153,7 @@ public sealed class FieldCropTruckTests : AppTestBase
         WaitForScreen("Add Truck");
         Tap("Button: Save");
         Execute();
-        WaitFor(() => ControllerFarmInfo().Contains("Grain Hauler (2)"));
+        WaitFor(() => ControllerFile("farmInfo.bin").Contains("Grain Hauler (2)"));
         Open("SelectTruckPage", new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true));
         WaitForScreen("Grain Hauler | 0.000/50,000.000 kg");
     }
