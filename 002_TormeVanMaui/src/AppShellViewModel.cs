@@ -6,7 +6,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Common.Logging;
 using Common.Tools;
-using TormeVan.Maui.Features.About.Pages;
 using TormeVan.Maui.Features.PendingOperations.Pages;
 using TormeVan.Maui.Utils.Exceptions;
 using TormeVan.Maui.Utils.Services;
@@ -302,8 +301,6 @@ public partial class AppShellViewModel : ObservableObject
         else
         {
             await Shell.Current.GoToAsync("///BlankPage");
-            // The terms to accept, over the blank page.
-            await Shell.Current.GoToAsync(nameof(TermsAndConditionsPage));
         }
 
         // The screen stays on for the whole app session once the shell has loaded.

@@ -60,6 +60,15 @@ public class EventToCommandBehavior : Behavior<VisualElement>
 
     private void OnTriggerHandled(object sender, object eventArgs)
     {
+        // Without a platform MAUI raises Loaded as soon as a view has a window, even inside the window's
+        // constructor; a phone raises it once the window is listed and has its handler: wait for that.
+        if (sender is VisualElement { Window: { Handler: null } window })
+        {
+            EventHandler handled = null;
+            handled = (_, _) => { window.HandlerChanged -= handled; Dispatcher.Dispatch(() => OnTriggerHandled(sender, eventArgs)); };
+            window.HandlerChanged += handled;
+            return;
+        }
         var parameter = ResolveParameter(eventArgs);
         if (Command?.CanExecute(parameter) == true)
             Command.Execute(parameter);

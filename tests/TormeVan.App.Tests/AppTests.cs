@@ -24,6 +24,8 @@ public sealed class AppTests : AppTestBase
     public void Dashboard_ShowsTypedWeightInChosenUnit_AndZeroReachesController()
     {
         Start();
+        // The shell's Loaded ran to its end (its last step keeps the screen on).
+        WaitFor(() => _phone.OnUi(() => DeviceDisplay.Current.KeepScreenOn));
         Controller.Execute("set MERLIN_WEIGHT@0 12345678");
         WaitForScreen("Label: 12,345.678 kg");
         Tap("Button: Units");
