@@ -184,6 +184,9 @@ public sealed class BinUnloadPendingTests : AppTestBase
             return new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).ReadSerializedData<List<Load>>(file);
         }
         WaitFor(() => Sent().Any(u => u.Weight == 9000), 30);
+        // The field's total follows the edit (12,000 + 9,000 kg).
+        var field = _phone.Services.GetRequiredService<IMasterDataManager>().FarmInfo.Fields.Single(f => f.Id == EConstants.DefaultGuid);
+        Assert.Equal(21000, field.AccumulatedWeightKg);
         Assert.Single(Sent().Select(u => u.TruckloadId).Distinct());
         Open("TruckloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
         WaitForScreen("Label: 21,000 kg");

@@ -142,7 +142,11 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
     {
         _cart.Execute("set CART_SERIAL_NUMBER TV-0042");
         StartCart();
+        // The controller's serial, NUL-padded as it comes, reads as it is and is accepted without a prompt.
+        var cart = _phone.Services.GetRequiredService<TormeVan.Parameters.Cart.ICartParameter>();
+        WaitFor(() => cart.CartSerialNumber == "TV-0042", 30);
         _phone.Run("open //DiagnosticsPage/SendDiagnosticsPage");
+        Assert.DoesNotContain(_phone.Dialogs, d => d.Title == "Cart serial not set title");
         Tap("Button: Email");
         Answer("Ok");
         WaitForScreen("Prompt 'Send diagnostics describe issue label'");
@@ -182,9 +186,14 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
         _phone.Run("open //CloudSync/RestoreParameterPage");
         var page = Page<RestoreParameterPageViewModel>();
         Assert.True(page.Parameters.Count > 0, "no restore.parameters pulled from the controller");
-        _phone.OnUi(() => { page.SelectedParameters.Add(page.Parameters.Single(p => p.Id == 1009)); return 0; });
+        var list = Element("List: 7 rows");
+        _phone.Run($"pick {list} 7");
         Tap("Button: Set value");
         WaitFor(() => Stored("1009", "52"));
+        // A second row picked on the same visit is sent too.
+        _phone.Run($"pick {list} 6");
+        Tap("Button: Set value");
+        WaitFor(() => Stored("1008", "12"));
     }
 
     [Fact]

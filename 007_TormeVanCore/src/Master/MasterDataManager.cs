@@ -390,6 +390,7 @@ namespace TormeVan.Core.Master
                     _logger.Debug($"Unload updated! [{unload.Weight} kg] [index: {unload.FileIndex}]");
                 }
                 await SaveUnloadList();
+                await UpdateAccumulatedWeights();
             }
         }
 

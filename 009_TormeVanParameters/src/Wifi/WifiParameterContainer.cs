@@ -52,11 +52,12 @@ namespace TormeVan.Parameters.Wifi
 
         public string SSID
         {
-            get => _ssidParameter.GetValueString();
+            // The controller pads the name with NULs: it ends at the first.
+            get => _ssidParameter.GetValueString().Split('\0')[0];
             set
             {
                 // Sends only when the text differs, so setting the same name again queues nothing.
-                if (value != _ssidParameter.GetValueString())
+                if (value != SSID)
                 {
                     // The controller receives the name as UTF-8 bytes with a trailing zero byte
                     // appended as terminator; "abc" becomes four bytes.

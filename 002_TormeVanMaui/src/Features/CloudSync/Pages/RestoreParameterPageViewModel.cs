@@ -95,6 +95,7 @@ public partial class RestoreParameterPageViewModel : BasePageViewModel
             }
         }
         SelectedParameters = [];
+        OnPropertyChanged(nameof(SelectedParameters));
     }
 
     [RelayCommand]
@@ -109,6 +110,7 @@ public partial class RestoreParameterPageViewModel : BasePageViewModel
             }
         }
         SelectedParameters = [];
+        OnPropertyChanged(nameof(SelectedParameters));
     }
 
     public async Task<bool> ValidateParameter(StoredParameter storedParameter, bool validateDefault)
