@@ -166,9 +166,18 @@ public sealed class FieldCropTruckTests : AppTestBase
             [7] = new { CartGuid = 7, CartSerialNumber = "TV0007", SSID = "North cart" },
             [9] = new { CartGuid = 9, CartSerialNumber = "TV0009", SSID = "South cart" },
         };
-        Start(more: new() { ["CART_IDS"] = System.Text.Json.JsonSerializer.Serialize(carts) });
+        // The controller is cart 7's: a start connected to it selects cart 7 although 9 was saved.
+        Controller.Execute("set ACTIVE_FARM@0 7");
+        Start(more: new() { ["CART_IDS"] = System.Text.Json.JsonSerializer.Serialize(carts), ["SELECTED_CART_GUID_KEY"] = "9" });
+        var saved = _phone.Services.GetRequiredService<TormeVan.Common.SavedProperties.IVelmezoSavedProperties>();
+        WaitFor(() => saved.SelectedCartGuid == 7, 30);
+        // Cart 9's own master data: a bin cart 7 doesn't have.
+        var cart9 = new TormeVan.Farm.FarmObjects.FarmInfo().WithDefaults().WithPredefinedCrops();
+        cart9.Bins.Add(new TormeVan.Farm.FarmObjects.Bin { Id = Guid.NewGuid(), Name = "South Bin", VolumeCapacityBushels = 1000 });
+        using (var file = File.Create(Path.Combine(Directory.CreateDirectory(Path.Combine(Folder, "files", "Velmezo_SyvoFen", "Master_Data", "9")).FullName, "farmInfo.bin")))
+            _phone.Services.GetRequiredService<TormeVan.Core.FileIO.ICrcFileService>().WriteSerializedData(cart9, file);
         _phone.Run("open //SelectOfflineCart");
-        WaitForScreen("Cart S/N:  TV0009");
+        WaitForScreen("Folder Id:  9");
         var connection = _phone.Services.GetRequiredService<RenviRio.Communication.IDeviceConnection>();
         WaitFor(() => connection.ConnectionStatus, 30);
         TapRow("Folder Id:  9");
@@ -181,5 +190,9 @@ public sealed class FieldCropTruckTests : AppTestBase
         WaitFor(() => Location() == "//DashboardPage");
         var farmInfo = _phone.Services.GetRequiredService<TormeVan.Parameters.CurrentControllerFarmInfo.ICurrentControllerFarmInfoParameter>();
         Assert.Equal(9u, farmInfo.CartGuid);
+        // The dashboard's bin list is cart 9's.
+        WaitFor(() => saved.SelectedCartGuid == 9);
+        Tap("Button: Select bin");
+        WaitForScreen("South Bin |");
     }
 }

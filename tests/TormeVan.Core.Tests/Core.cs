@@ -15,6 +15,7 @@ using TormeVan.Common.Converters;
 using TormeVan.Common.SavedProperties;
 using TormeVan.Common.Services;
 using TormeVan.Core.Archives.Services;
+using TormeVan.Core.CartIds;
 using TormeVan.Core.Communication;
 using TormeVan.Core.Email;
 using TormeVan.Core.FileIO;
@@ -123,6 +124,8 @@ public sealed class Core : IDisposable
         s.AddSingleton<IMasterDataFolder, MasterDataFolder>();
         s.AddSingleton<IMasterDataFileIO, MasterDataFileIO>();
         s.AddSingleton<IMasterDataSyncer, MasterDataSyncer>();
+        s.AddSingleton<ICartIds, TormeVan.Core.CartIds.CartIds>();
+        s.AddSingleton<IWifiInfo, NoWifi>();
         s.AddSingleton<IDiagnosticsEmailer, DiagnosticEmailer>();
         s.AddSingleton<IAttemptsAndDelayConfiguration, AttemptsAndDelayConfiguration>();
         s.AddSingleton<IWeightConverter, WeightConverter>();
@@ -202,6 +205,14 @@ public sealed class Core : IDisposable
         public bool IsAndroid() => false;
         public bool IsUWP() => false;
         public void OpenUri(Uri uri) => throw new NotSupportedException();
+    }
+
+    /// <summary>The tests reach the stand-in without a Wi-Fi network.</summary>
+    private sealed class NoWifi : IWifiInfo
+    {
+        public bool WifiEnabled => false;
+        public string ConnectedSSID => string.Empty;
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged { add { } remove { } }
     }
 
     private sealed class LogProvider : ILogProvider

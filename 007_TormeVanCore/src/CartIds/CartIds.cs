@@ -60,8 +60,10 @@ public class CartIds : ICartIds, INotifyPropertyChanged
 
 	public void SaveCartIdentification()
 	{
-		// Nothing is saved while no device is connected.
-		if (_deviceConnection.ConnectionStatus)
+		// Nothing is saved while no device is connected, nor before the connected controller's farm info has shown
+		// it to be the selected cart (a new cart's Wi-Fi name and serial arrive before its cart id is selected).
+		if (_deviceConnection.ConnectionStatus && _currentControllerFarmInfoParameter.IsReceivingUpdates()
+		    && _currentControllerFarmInfoParameter.CartGuid == _velmezoSavedProperties.SelectedCartGuid)
 		{
 			var cartIds = _velmezoSavedProperties.CartIds;
 			

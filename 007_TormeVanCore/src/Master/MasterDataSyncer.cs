@@ -5,20 +5,23 @@ using Stateless;
 using Stateless.Reflection;
 using TormeVan.Common.Enums;
 using TormeVan.Common.SavedProperties;
+using TormeVan.Core.CartIds;
 using TormeVan.Core.Communication;
 using TormeVan.Core.DataModels;
 using TormeVan.Core.FileIO;
 using TormeVan.Core.ModeManager;
 using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Farm.FarmObjects;
+using TormeVan.Parameters.CurrentControllerFarmInfo;
 using RenviRio.Communication;
 
 namespace TormeVan.Core.Master;
 
 /// <summary>
 /// Keeps the local master data (farm info, unloads, transfers, pending operations) in step with
-/// the controller's files. Start: the local files are loaded (Initialize); once the controller is
-/// connected a restore point is saved, master mode is requested (ApplyConnection), and the
+/// the controller's files. Start: the selected cart's local files are loaded (Initialize); once the controller is
+/// connected and reports another cart id than the selected cart's, that cart becomes the selected one, its local files
+/// are loaded and its identification saved (UpdateCartId); then a restore point is saved, master mode is requested (ApplyConnection), and the
 /// controller's farm info, unloads, unload event logs and transfers are pulled and read in, and its
 /// config files pulled as the restore.* files a restore point keeps
 /// (FileSync); a file the controller lacks is pushed from the local copy. The active farm objects
@@ -27,7 +30,8 @@ namespace TormeVan.Core.Master;
 /// run on the local data, the farm info and transfers are pushed to the controller, the executed
 /// ones are cleared, and the files other than the farm info are pulled again. A failed file operation ends in
 /// FileSyncFailure; a lost connection in Disconnected, from where a reconnect starts over. Once
-/// the local files are loaded the sending engine polls the controller's parameters.
+/// the local files are loaded the sending engine polls the controller's parameters. Offline, a cart picked from the
+/// saved ones (CartIds.ChangeCart) becomes the selected cart and its local files are loaded.
 /// </summary>
 public class MasterDataSyncer : IMasterDataSyncer
 {
@@ -45,6 +49,8 @@ public class MasterDataSyncer : IMasterDataSyncer
         PermissionGranted,
         PermissionDenied,
         FirmwareUpdateRequired,
+        CartIdChanged,
+        CartIdUpdated,
     }
 
     private readonly ILog _logger;
@@ -56,12 +62,15 @@ public class MasterDataSyncer : IMasterDataSyncer
     private readonly IVelmezoSavedProperties _savedProperties;
     private readonly ISendingEngine _sendingEngine;
     private readonly IActiveFarmObjects _activeFarmObjects;
+    private readonly ICartIds _cartIds;
+    private readonly ICurrentControllerFarmInfoParameter _controllerFarmInfo;
     private readonly StateMachine<MasterDataState, Trigger> _machine;
     private readonly SemaphoreSlim _fireLock = new(1, 1);
 
     public MasterDataSyncer(ILogProvider logProvider, IDeviceConnection deviceConnection, IOperationModeManager operationModeManager,
         IMasterDataManager masterDataManager, IMasterDataFileIO masterDataFileIO, IPendingOperationManager pendingOperationManager,
-        IVelmezoSavedProperties savedProperties, ISendingEngine sendingEngine, IActiveFarmObjects activeFarmObjects)
+        IVelmezoSavedProperties savedProperties, ISendingEngine sendingEngine, IActiveFarmObjects activeFarmObjects,
+        ICartIds cartIds, ICurrentControllerFarmInfoParameter controllerFarmInfo)
     {
         _logger = logProvider.GetLogger<MasterDataSyncer>();
         _deviceConnection = deviceConnection;
@@ -72,6 +81,8 @@ public class MasterDataSyncer : IMasterDataSyncer
         _savedProperties = savedProperties;
         _sendingEngine = sendingEngine;
         _activeFarmObjects = activeFarmObjects;
+        _cartIds = cartIds;
+        _controllerFarmInfo = controllerFarmInfo;
 
         _machine = new StateMachine<MasterDataState, Trigger>(MasterDataState.Start, FiringMode.Queued);
         _machine.Configure(MasterDataState.Start)
@@ -80,9 +91,11 @@ public class MasterDataSyncer : IMasterDataSyncer
             .OnEntryAsync(InitializeAsync)
             .Permit(Trigger.VerifyConnection, MasterDataState.VerifyConnection);
         _machine.Configure(MasterDataState.VerifyConnection)
-            .OnEntryAsync(() => _machine.FireAsync(!_deviceConnection.ConnectionStatus ? Trigger.Disconnected
-                : ExpectedControllerSoftware() ? Trigger.Connected : Trigger.FirmwareUpdateRequired))
+            .OnEntryAsync(async () => await _machine.FireAsync(!_deviceConnection.ConnectionStatus ? Trigger.Disconnected
+                : !ExpectedControllerSoftware() ? Trigger.FirmwareUpdateRequired
+                : await ControllerReportsAnotherCart() ? Trigger.CartIdChanged : Trigger.Connected))
             .Permit(Trigger.Connected, MasterDataState.CreateRestorePoint)
+            .Permit(Trigger.CartIdChanged, MasterDataState.UpdateCartId)
             .Permit(Trigger.FirmwareUpdateRequired, MasterDataState.FirmwareUpdateRequired)
             .Permit(Trigger.Disconnected, MasterDataState.Disconnected);
         // Another controller software: the app asks for reprogramming and waits; the reprogrammed controller
@@ -90,8 +103,13 @@ public class MasterDataSyncer : IMasterDataSyncer
         _machine.Configure(MasterDataState.FirmwareUpdateRequired)
             .OnEntry(() => ReprogrammingRequired?.Invoke(this, EventArgs.Empty))
             .Permit(Trigger.Disconnected, MasterDataState.Disconnected);
+        _machine.Configure(MasterDataState.UpdateCartId)
+            .OnEntryAsync(UpdateCartIdAsync)
+            .Permit(Trigger.CartIdUpdated, MasterDataState.CreateRestorePoint)
+            .Permit(Trigger.Disconnected, MasterDataState.Disconnected);
         _machine.Configure(MasterDataState.Disconnected)
             .OnEntry(_operationModeManager.ResetConnection)
+            .InternalTransitionAsync(Trigger.CartIdChanged, _ => SelectCartAsync())
             .Permit(Trigger.Connected, MasterDataState.VerifyConnection)
             .Ignore(Trigger.Disconnected);
         _machine.Configure(MasterDataState.CreateRestorePoint)
@@ -141,6 +159,7 @@ public class MasterDataSyncer : IMasterDataSyncer
         _operationModeManager.PropertyChanged += OperationModeManagerOnPropertyChanged;
         _pendingOperationManager.OperationQueued += (s, e) => _ = FireFromEventAsync(Trigger.OperationsQueued);
         _pendingOperationManager.ExecutePermissionSet += (s, granted) => _ = FireFromEventAsync(granted ? Trigger.PermissionGranted : Trigger.PermissionDenied);
+        _cartIds.UpdateCart += (s, e) => _ = FireFromEventAsync(Trigger.CartIdChanged);
     }
 
     public MasterDataState CurrentState => _machine.State;
@@ -153,6 +172,17 @@ public class MasterDataSyncer : IMasterDataSyncer
         var connected = _deviceConnection.DeviceInformation.ApplicationSoftwareVersion;
         var expected = _savedProperties.ExpectedControllerVersion;
         return connected.Major == expected.Major && connected.Minor == expected.Minor && connected.Patch == expected.Patch;
+    }
+
+    /// <summary>
+    /// The controller's cart id comes with its active farm info, polled from the connection on: the first reading
+    /// is waited for (5 s at most).
+    /// </summary>
+    private async Task<bool> ControllerReportsAnotherCart()
+    {
+        for (var wait = 0; wait < 50 && !_controllerFarmInfo.IsReceivingUpdates(); wait++)
+            await Task.Delay(100);
+        return _controllerFarmInfo.CartGuid != _savedProperties.SelectedCartGuid;
     }
 
     public event EventHandler<MasterDataEventArgs> MasterDataStatusUpdated;
@@ -200,6 +230,17 @@ public class MasterDataSyncer : IMasterDataSyncer
 
     private async Task InitializeAsync()
     {
+        await LoadSelectedCartAsync();
+        // The controller's parameters (the master key among them) are polled from here on.
+        _sendingEngine.Polling = true;
+        await _machine.FireAsync(Trigger.VerifyConnection);
+    }
+
+    /// <summary>
+    /// Reads in the selected cart's local files, each cart's in its own folder.
+    /// </summary>
+    private async Task LoadSelectedCartAsync()
+    {
         await _masterDataFileIO.SetSelectedMasterDataDirectory(_savedProperties.SelectedCartGuid.ToString());
         await _masterDataManager.InitializeCrcCheckFile();
         await _masterDataManager.InitializeFarmInfoFromFile();
@@ -208,9 +249,25 @@ public class MasterDataSyncer : IMasterDataSyncer
         await _masterDataManager.InitializeUnloadsFromFile();
         await _masterDataManager.InitializeTransfersFromFile();
         await _pendingOperationManager.InitializeFromFile();
-        // The controller's parameters (the master key among them) are polled from here on.
-        _sendingEngine.Polling = true;
-        await _machine.FireAsync(Trigger.VerifyConnection);
+    }
+
+    /// <summary>
+    /// The cart id the controller farm info holds (the connected controller's, or the cart picked offline, which
+    /// CartIds.ChangeCart sets there) becomes the selected cart, and its local files are read in.
+    /// </summary>
+    private async Task SelectCartAsync()
+    {
+        _savedProperties.SelectedCartGuid = _controllerFarmInfo.CartGuid;
+        await LoadSelectedCartAsync();
+        _masterDataManager.RaisePropertyChangedEvents();
+        CartIdChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    private async Task UpdateCartIdAsync()
+    {
+        await SelectCartAsync();
+        await _cartIds.SaveCartIds();
+        await _machine.FireAsync(Trigger.CartIdUpdated);
     }
 
     private async Task CreateRestorePointAsync()
