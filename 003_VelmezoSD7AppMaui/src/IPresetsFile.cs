@@ -1,5 +1,6 @@
 using Velmezo.SD7.App.Maui.Utils.DataModels;
 using Velmezo.SD7.Parameters;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -18,5 +19,9 @@ namespace Velmezo.SD7.App.Maui
         /// Replaces the saved presets with the given list.
         /// </summary>
         Task SavePresets(List<Preset> newPresets);
+        /// <summary>
+        /// Raised once a loaded or saved list has filled the four preset slots.
+        /// </summary>
+        event EventHandler PresetsLoaded;
     }
 }

@@ -36,6 +36,7 @@ namespace Velmezo.SD7.App.Maui
         private readonly IVelmezoSavedProperties _savedProperties;
         private readonly IControllerFileIO _controllerFileIo;
         private readonly List<Preset> _presetList = new();
+        public event EventHandler PresetsLoaded;
         
         public PresetFile(ILogProvider logProvider, ILocalFileIO localFileIo, ICrcFileService crcFileService, IFileParameter fileParameter, IVelmezoSavedProperties savedProperties, IControllerFileIO controllerFileIo)
         {
@@ -126,6 +127,7 @@ namespace Velmezo.SD7.App.Maui
                 }
             }
             SetDefaultPresets();
+            PresetsLoaded?.Invoke(this, EventArgs.Empty);
         }
         
         /// <summary>

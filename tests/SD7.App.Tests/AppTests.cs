@@ -6,6 +6,7 @@ using Microsoft.Maui.Storage;
 using netDumbster.smtp;
 using PhoneOs;
 using RenviRio.Communication;
+using RenviRio.FileOperations;
 using Velmezo.SD7.App.Maui;
 using Velmezo.SD7.App.Maui.Features.About.Pages;
 using Velmezo.SD7.App.Maui.Features.Dashboard.Models.Faults;
@@ -151,6 +152,12 @@ public sealed class AppTests : IDisposable
         _phone.OnUi(() => { send.Execute(null); return 0; });
         WaitForController("active_preset__down_pressure", 15);
         WaitForController("active_preset__tine_angle", 20);
+
+        // The controller's own file (CRC in front), pulled on a new preset file time.
+        var pulled = "Name,DownPressure,Pitch,Tine,Button\nBarley,1,0,1,1\n"u8.ToArray();
+        File.WriteAllBytes(Path.Combine(_controllerFiles, "pres.csv"), [.. BitConverter.GetBytes(Crc32.calculate_crc32(0xFFFFFFFF, ref pulled, 0, pulled.Length)), .. pulled]);
+        _controller.Execute("set preset_file_time 100");
+        WaitForScreen("Button: Barley");
     }
 
     [Fact]
@@ -178,6 +185,11 @@ public sealed class AppTests : IDisposable
         Tap("Button: Set");
 
         WaitForController("tine_sensor__max_angle", 123);
+
+        // The diagnostics page's read-only reading of the same sensor follows a second value.
+        _phone.Run("open //DiagnosticsPage");
+        _controller.Execute("set tine_sensor__absolute_angle 222");
+        WaitForScreen("Entry '': 22.2");
     }
 
     [Fact]
@@ -203,6 +215,8 @@ public sealed class AppTests : IDisposable
 
         WaitFor(() => _phone.Dialogs.Any(d => d.Message == "The controller was reprogrammed."), 60);
         Assert.Equal("1.0.0.1", _controller.Identity.ApplicationSoftwareVersion.ToString());
+        _phone.Run("open 1");
+        Assert.Equal("//DashboardPage", Location());
     }
 
     [Fact]
@@ -275,10 +289,14 @@ public sealed class AppTests : IDisposable
         }
     }
 
+    /// <summary>The controller runs an older version: the mismatch fault's action opens the update page.</summary>
     private void Reprogram(Action beforeTap = null)
     {
+        _controller.Execute("device version 0.9.0");
         Start();
-        _phone.Run("open //SoftwareUpdatePage");
+        WaitForScreen("Button: Fault mismatch software message");
+        Tap("Button: Fault mismatch software message");
+        _phone.Run("answer Take me there");
         beforeTap?.Invoke();
         Tap("Button: Reprogram");
         _phone.Run("answer Yes");

@@ -8,16 +8,23 @@ public class ParameterEntry : ContentView
 {
     public static readonly BindableProperty CaptionProperty = BindableProperty.Create(nameof(Caption), typeof(string), typeof(ParameterEntry));
     public static readonly BindableProperty DataProperty = BindableProperty.Create(nameof(Data), typeof(object), typeof(ParameterEntry), defaultBindingMode: BindingMode.TwoWay);
-    public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create(nameof(IsReadOnly), typeof(bool), typeof(ParameterEntry));
+    // Read-only, the entry follows Data one way: a value written back would replace the page's binding of Data.
+    public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create(nameof(IsReadOnly), typeof(bool), typeof(ParameterEntry),
+        propertyChanged: (b, _, readOnly) =>
+        {
+            ((ParameterEntry)b)._entry.RemoveBinding(Entry.TextProperty);
+            ((ParameterEntry)b)._entry.SetBinding(Entry.TextProperty, new Binding(nameof(Data), (bool)readOnly ? BindingMode.OneWay : BindingMode.TwoWay, source: b));
+        });
+    private readonly Entry _entry;
 
     public ParameterEntry()
     {
         var caption = new Label { VerticalTextAlignment = TextAlignment.Center };
         caption.SetBinding(Label.TextProperty, new Binding(nameof(Caption), source: this));
-        var entry = new Entry { MinimumWidthRequest = 80 };
-        entry.SetBinding(Entry.TextProperty, new Binding(nameof(Data), BindingMode.TwoWay, source: this));
-        entry.SetBinding(InputView.IsReadOnlyProperty, new Binding(nameof(IsReadOnly), source: this));
-        Content = new HorizontalStackLayout { Spacing = 8, Children = { caption, entry } };
+        _entry = new Entry { MinimumWidthRequest = 80 };
+        _entry.SetBinding(Entry.TextProperty, new Binding(nameof(Data), BindingMode.TwoWay, source: this));
+        _entry.SetBinding(InputView.IsReadOnlyProperty, new Binding(nameof(IsReadOnly), source: this));
+        Content = new HorizontalStackLayout { Spacing = 8, Children = { caption, _entry } };
     }
 
     public string Caption { get => (string)GetValue(CaptionProperty); set => SetValue(CaptionProperty, value); }

@@ -82,16 +82,12 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
 
     private readonly IPresetsFile _presetsFile;
 
-    [NotifyPropertyDependsOn("PresetFileTimeValue")]
     public string Preset1Name => SavedProperties.Preset1Value.Name;
 
-    [NotifyPropertyDependsOn("PresetFileTimeValue")]
     public string Preset2Name => SavedProperties.Preset2Value.Name;
 
-    [NotifyPropertyDependsOn("PresetFileTimeValue")]
     public string Preset3Name => SavedProperties.Preset3Value.Name;
 
-    [NotifyPropertyDependsOn("PresetFileTimeValue")]
     public string Preset4Name => SavedProperties.Preset4Value.Name; 
 
     [NotifyPropertyDependsOn(nameof(MainParameter.SerialNumberValue))]
@@ -215,6 +211,14 @@ public partial class DashboardPageViewModel : NavigationAwareBaseViewModel
 
         FileParameter.PropertyChanged += OnParameterPropertyChanged;
         ManualControlParameter.PropertyChanged += OnParameterPropertyChanged;
+        // The names follow the loaded list; a new preset file time comes before its file is pulled.
+        _presetsFile.PresetsLoaded += (_, _) =>
+        {
+            OnPropertyChanged(nameof(Preset1Name));
+            OnPropertyChanged(nameof(Preset2Name));
+            OnPropertyChanged(nameof(Preset3Name));
+            OnPropertyChanged(nameof(Preset4Name));
+        };
 
         
         // Reads the initial connection state once the handlers are attached. A change arriving

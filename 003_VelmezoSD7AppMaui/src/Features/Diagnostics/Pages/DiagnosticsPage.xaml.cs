@@ -404,79 +404,83 @@ public partial class DiagnosticsPage : BasePage
             Children =
             {
                 // Tine output tuning
-                CreateValueEntry("RestrictedParameter.TineOutputKpValue"),
-                CreateValueEntry("RestrictedParameter.TineOutputKiValue"),
-                CreateValueEntry("RestrictedParameter.TineOutputKdValue"),
-                CreateValueEntry("RestrictedParameter.TinePhaseTimeValue"),
-                CreateValueEntry("ManualControlParameter.TineManualSpeedValue"),
-                CreateToggle("ErrorParameter.TineDisableAutoControlValue"),
-                CreateValueLabel("TineCommandDisplay"),
-                CreateValueLabel("DiagnosticParameter.TineOutputActualDutyCycleValue"),
+                CreateValueEntry("Tine Output Kp", "RestrictedParameter.TineOutputKpValue"),
+                CreateValueEntry("Tine Output Ki", "RestrictedParameter.TineOutputKiValue"),
+                CreateValueEntry("Tine Output Kd", "RestrictedParameter.TineOutputKdValue"),
+                CreateValueEntry("Tine Phase Time", "RestrictedParameter.TinePhaseTimeValue"),
+                CreateValueEntry("Tine Manual Speed", "ManualControlParameter.TineManualSpeedValue"),
+                CreateToggle("Tine Disable Auto Control", "ErrorParameter.TineDisableAutoControlValue"),
+                CreateValueLabel("Tine Command:", "TineCommandDisplay"),
+                CreateValueLabel("Tine Output Actual Duty Cycle:", "DiagnosticParameter.TineOutputActualDutyCycleValue"),
 
                 // Pitch sensor
-                CreateIndicator("ErrorParameter.PitchSensorErrorValue"),
-                CreateValueLabel("CalibrationParameter.PitchSensorVoltageValue"),
-                CreateValueLabel("CalibrationParameter.PitchSensorAbsoluteAngleValue"),
-                CreateValueLabel("DiagnosticParameter.PitchTargetAngleValue"),
-                CreateValueLabel("MainParameter.PitchValue"),
-                CreateValueLabel("DiagnosticParameter.PitchSensorTimerValue"),
-                CreateToggle("CalibrationParameter.PitchReverseSensorValue"),
+                CreateIndicator("Pitch Sensor Error", "ErrorParameter.PitchSensorErrorValue"),
+                CreateValueLabel("Pitch Sensor Voltage:", "CalibrationParameter.PitchSensorVoltageValue"),
+                CreateValueLabel("Pitch Sensor Absolute Angle:", "CalibrationParameter.PitchSensorAbsoluteAngleValue"),
+                CreateValueLabel("Pitch Target Angle:", "DiagnosticParameter.PitchTargetAngleValue"),
+                CreateValueLabel("Pitch:", "MainParameter.PitchValue"),
+                CreateValueLabel("Pitch Sensor Timer:", "DiagnosticParameter.PitchSensorTimerValue"),
+                CreateToggle("Pitch Reverse Sensor", "CalibrationParameter.PitchReverseSensorValue"),
 
                 // Pitch limits
-                CreateValueEntry("CalibrationParameter.PitchMinAngleValue"),
-                CreateValueEntry("CalibrationParameter.PitchMaxAngleValue"),
-                CreateValueEntry("CalibrationParameter.PitchTransportAngleValue"),
-                CreateValueEntry("RestrictedParameter.PitchTimeoutValue"),
-                CreateValueEntry("RestrictedParameter.PitchAngleDeltaToleranceValue"),
+                CreateValueEntry("Pitch Min Angle", "CalibrationParameter.PitchMinAngleValue"),
+                CreateValueEntry("Pitch Max Angle", "CalibrationParameter.PitchMaxAngleValue"),
+                CreateValueEntry("Pitch Transport Angle", "CalibrationParameter.PitchTransportAngleValue"),
+                CreateValueEntry("Pitch Timeout", "RestrictedParameter.PitchTimeoutValue"),
+                CreateValueEntry("Pitch Angle Delta Tolerance", "RestrictedParameter.PitchAngleDeltaToleranceValue"),
 
                 // Pitch output state
-                CreateIndicator("ManualControlParameter.PitchPidTargetReachedValue"),
-                CreateValueLabel("ErrorParameter.PitchIncreaseOutputErrorStateValue"),
-                CreateValueLabel("ErrorParameter.PitchDecreaseOutputErrorStateValue"),
-                CreateIndicator("ErrorParameter.PitchTimeoutValue"),
+                CreateIndicator("Pitch Pid Target Reached", "ManualControlParameter.PitchPidTargetReachedValue"),
+                CreateValueLabel("Pitch Increase Output Error State:", "ErrorParameter.PitchIncreaseOutputErrorStateValue"),
+                CreateValueLabel("Pitch Decrease Output Error State:", "ErrorParameter.PitchDecreaseOutputErrorStateValue"),
+                CreateIndicator("Pitch Timeout Error", "ErrorParameter.PitchTimeoutValue"),
 
                 // Pitch output tuning
-                CreateValueEntry("RestrictedParameter.PitchMinOutputCurrentValue"),
-                CreateValueEntry("RestrictedParameter.PitchMinDutyCycleValue"),
-                CreateValueEntry("RestrictedParameter.PitchMaxDutyCycleValue"),
-                CreateValueEntry("RestrictedParameter.PitchOutputKpValue"),
-                CreateValueEntry("RestrictedParameter.PitchOutputKiValue"),
+                CreateValueEntry("Pitch Min Output Current", "RestrictedParameter.PitchMinOutputCurrentValue"),
+                CreateValueEntry("Pitch Min Duty Cycle", "RestrictedParameter.PitchMinDutyCycleValue"),
+                CreateValueEntry("Pitch Max Duty Cycle", "RestrictedParameter.PitchMaxDutyCycleValue"),
+                CreateValueEntry("Pitch Output Kp", "RestrictedParameter.PitchOutputKpValue"),
+                CreateValueEntry("Pitch Output Ki", "RestrictedParameter.PitchOutputKiValue"),
             }
         };
     }
 
-    private static Entry CreateValueEntry(string path)
+    private static View CreateValueEntry(string caption, string path)
     {
         var entry = new Entry();
         // TwoWay lets the technician's edit write back to the bound parameter, with the text
         // converted by the binding.
         entry.SetBinding(Entry.TextProperty, path, BindingMode.TwoWay);
-        return entry;
+        return Captioned(caption, entry);
     }
 
-    private static Label CreateValueLabel(string path)
+    private static View CreateValueLabel(string caption, string path)
     {
         var label = new Label();
         // OneWay because these are live readings that the user only views.
         label.SetBinding(Label.TextProperty, path, BindingMode.OneWay);
-        return label;
+        return Captioned(caption, label);
     }
 
-    private static Switch CreateToggle(string path)
+    private static View CreateToggle(string caption, string path)
     {
         var toggle = new Switch();
         // TwoWay so flipping the switch updates the bound flag as well as reflecting it.
         toggle.SetBinding(Switch.IsToggledProperty, path, BindingMode.TwoWay);
-        return toggle;
+        return Captioned(caption, toggle);
     }
 
-    private static CheckBox CreateIndicator(string path)
+    private static View CreateIndicator(string caption, string path)
     {
         // Disabled so the box only shows the bound state and cannot be ticked by the user.
         var indicator = new CheckBox { IsEnabled = false };
         indicator.SetBinding(CheckBox.IsCheckedProperty, path, BindingMode.OneWay);
-        return indicator;
+        return Captioned(caption, indicator);
     }
+
+    // Each row has its caption before the control, as the XAML sections have.
+    private static View Captioned(string caption, View control)
+        => new HorizontalStackLayout { Spacing = 8, Children = { new Label { Text = caption, VerticalTextAlignment = TextAlignment.Center }, control } };
 
     /// <summary>
     /// Binds the diagnostics controls in code against whatever BindingContext the page

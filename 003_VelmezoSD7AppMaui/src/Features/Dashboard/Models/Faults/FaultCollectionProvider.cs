@@ -185,12 +185,12 @@ public partial class FaultCollectionProvider : IFaultCollectionProvider, System.
         FaultMismatchSoftwareVersionFault.Action = new  Action(() =>
         {
             // Navigation is started but not awaited, so failures are not observed here.
-            Shell.Current.GoToAsync("SoftwareUpdatePage");
+            Shell.Current.GoToAsync("//SoftwareUpdatePage");
         });
         
         FaultControllerProgrammedWithDifferentVelmezoProductFault.Action = new Action(() =>
         {
-            Shell.Current.GoToAsync("SoftwareUpdatePage");
+            Shell.Current.GoToAsync("//SoftwareUpdatePage");
         });
     }
     
