@@ -170,7 +170,8 @@ public sealed class FieldCropTruckTests : AppTestBase
         Controller.Execute("set ACTIVE_FARM@0 7");
         Start(more: new() { ["CART_IDS"] = System.Text.Json.JsonSerializer.Serialize(carts), ["SELECTED_CART_GUID_KEY"] = "9" });
         var saved = _phone.Services.GetRequiredService<TormeVan.Common.SavedProperties.IVelmezoSavedProperties>();
-        WaitFor(() => saved.SelectedCartGuid == 7, 30);
+        WaitForMaster();
+        Assert.Equal(7, saved.SelectedCartGuid);
         // Cart 9's own master data: a bin cart 7 doesn't have.
         var cart9 = new TormeVan.Farm.FarmObjects.FarmInfo().WithDefaults().WithPredefinedCrops();
         cart9.Bins.Add(new TormeVan.Farm.FarmObjects.Bin { Id = Guid.NewGuid(), Name = "South Bin", VolumeCapacityBushels = 1000 });

@@ -20,8 +20,8 @@ namespace TormeVan.Core.Master;
 /// <summary>
 /// Keeps the local master data (farm info, unloads, transfers, pending operations) in step with
 /// the controller's files. Start: the selected cart's local files are loaded (Initialize); once the controller is
-/// connected and reports another cart id than the selected cart's, that cart becomes the selected one, its local files
-/// are loaded and its identification saved (UpdateCartId); then a restore point is saved, master mode is requested (ApplyConnection), and the
+/// connected, a controller reporting another cart id than the selected cart's makes that cart the selected one and its
+/// local files are loaded, and the connected cart's identification is saved (UpdateCartId); then a restore point is saved, master mode is requested (ApplyConnection), and the
 /// controller's farm info, unloads, unload event logs and transfers are pulled and read in, and its
 /// config files pulled as the restore.* files a restore point keeps
 /// (FileSync); a file the controller lacks is pushed from the local copy. The active farm objects
@@ -91,11 +91,9 @@ public class MasterDataSyncer : IMasterDataSyncer
             .OnEntryAsync(InitializeAsync)
             .Permit(Trigger.VerifyConnection, MasterDataState.VerifyConnection);
         _machine.Configure(MasterDataState.VerifyConnection)
-            .OnEntryAsync(async () => await _machine.FireAsync(!_deviceConnection.ConnectionStatus ? Trigger.Disconnected
-                : !ExpectedControllerSoftware() ? Trigger.FirmwareUpdateRequired
-                : await ControllerReportsAnotherCart() ? Trigger.CartIdChanged : Trigger.Connected))
-            .Permit(Trigger.Connected, MasterDataState.CreateRestorePoint)
-            .Permit(Trigger.CartIdChanged, MasterDataState.UpdateCartId)
+            .OnEntryAsync(() => _machine.FireAsync(!_deviceConnection.ConnectionStatus ? Trigger.Disconnected
+                : ExpectedControllerSoftware() ? Trigger.Connected : Trigger.FirmwareUpdateRequired))
+            .Permit(Trigger.Connected, MasterDataState.UpdateCartId)
             .Permit(Trigger.FirmwareUpdateRequired, MasterDataState.FirmwareUpdateRequired)
             .Permit(Trigger.Disconnected, MasterDataState.Disconnected);
         // Another controller software: the app asks for reprogramming and waits; the reprogrammed controller
@@ -172,17 +170,6 @@ public class MasterDataSyncer : IMasterDataSyncer
         var connected = _deviceConnection.DeviceInformation.ApplicationSoftwareVersion;
         var expected = _savedProperties.ExpectedControllerVersion;
         return connected.Major == expected.Major && connected.Minor == expected.Minor && connected.Patch == expected.Patch;
-    }
-
-    /// <summary>
-    /// The controller's cart id comes with its active farm info, polled from the connection on: the first reading
-    /// is waited for (5 s at most).
-    /// </summary>
-    private async Task<bool> ControllerReportsAnotherCart()
-    {
-        for (var wait = 0; wait < 50 && !_controllerFarmInfo.IsReceivingUpdates(); wait++)
-            await Task.Delay(100);
-        return _controllerFarmInfo.CartGuid != _savedProperties.SelectedCartGuid;
     }
 
     public event EventHandler<MasterDataEventArgs> MasterDataStatusUpdated;
@@ -263,9 +250,17 @@ public class MasterDataSyncer : IMasterDataSyncer
         CartIdChanged?.Invoke(this, EventArgs.Empty);
     }
 
+    /// <summary>
+    /// The controller's cart id comes with its active farm info, polled from the connection on: the first reading
+    /// is waited for (5 s at most). Another cart's controller makes its cart the selected one; the connected cart's
+    /// identification is saved.
+    /// </summary>
     private async Task UpdateCartIdAsync()
     {
-        await SelectCartAsync();
+        for (var wait = 0; wait < 50 && !_controllerFarmInfo.IsReceivingUpdates(); wait++)
+            await Task.Delay(100);
+        if (_controllerFarmInfo.CartGuid != _savedProperties.SelectedCartGuid)
+            await SelectCartAsync();
         await _cartIds.SaveCartIds();
         await _machine.FireAsync(Trigger.CartIdUpdated);
     }

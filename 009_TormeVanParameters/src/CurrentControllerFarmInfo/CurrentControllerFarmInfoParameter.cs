@@ -67,12 +67,11 @@ namespace TormeVan.Parameters.CurrentControllerFarmInfo
                 return;
             }
 
-            // Set before the duplicate check, so unchanged frames still count as received.
-            LastUpdateMessageReceieved = DateTime.Now;
-
-            // Repeats are skipped only after the first post-connection frame has been delivered.
+            // Repeats are skipped only after the first post-connection frame has been delivered;
+            // unchanged frames still count as received.
             if (_value != null && source.SequenceEqual(_value) && !sendFirstRawReading)
             {
+                LastUpdateMessageReceieved = DateTime.Now;
                 return;
             }
 
@@ -81,6 +80,9 @@ namespace TormeVan.Parameters.CurrentControllerFarmInfo
             RawReadings = ByteStructConvert.ByteArrayToStructure<RawActiveFarmInfo>(source);
                        
             Value = source;
+            // Set once the frame has been handed on, so a caller that sees updates arriving
+            // reads this frame's values.
+            LastUpdateMessageReceieved = DateTime.Now;
         }
 
         public override object Value
