@@ -21,7 +21,8 @@ namespace TormeVan.Core.Master;
 /// Keeps the local master data (farm info, unloads, transfers, pending operations) in step with
 /// the controller's files. Start: the selected cart's local files are loaded (Initialize); once the controller is
 /// connected, a controller reporting another cart id than the selected cart's makes that cart the selected one and its
-/// local files are loaded, and the connected cart's identification is saved (UpdateCartId); then a restore point is saved, master mode is requested (ApplyConnection), and the
+/// local files are loaded, and the connected cart's identification is saved (UpdateCartId); then a restore point is
+/// saved, master mode is requested (ApplyConnection), and the
 /// controller's farm info, unloads, unload event logs and transfers are pulled and read in, and its
 /// config files pulled as the restore.* files a restore point keeps
 /// (FileSync); a file the controller lacks is pushed from the local copy. The active farm objects
