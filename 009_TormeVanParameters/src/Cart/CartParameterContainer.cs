@@ -31,9 +31,9 @@ public class CartParameterContainer : ParameterContainer, ICartParameter
         _cartSerialNumberParameter = cartSerialNumberParameter;
         _cartNameParameter = cartNameParameter;
         // Seed the cached strings from the parameters so the properties are readable before any
-        // update arrives. The controller pads its strings with NULs: the text ends at the first.
-        _cartName = cartNameParameter.GetValueString().Split('\0')[0];
-        _cartSerialNumber = cartSerialNumberParameter.GetValueString().Split('\0')[0];
+        // update arrives.
+        _cartName = TextOf(cartNameParameter);
+        _cartSerialNumber = TextOf(cartSerialNumberParameter);
 
         Parameters.Add(_cartSerialNumberParameter);
         Parameters.Add(_cartNameParameter);
@@ -50,13 +50,13 @@ public class CartParameterContainer : ParameterContainer, ICartParameter
     private void CartNameParameterOnValueUpdated(object sender, uint e)
     {
         if (sender is not StringParameter param) return;
-        CartName = param.GetValueString().Split('\0')[0];
+        CartName = TextOf(param);
     }
 
     private void CartSerialNumberParameterOnValueUpdated(object sender, uint e)
     {
         if (sender is not StringParameter param) return;
-        CartSerialNumber = param.GetValueString().Split('\0')[0];
+        CartSerialNumber = TextOf(param);
         // A received serial number ends the pending write, so later polls take the controller
         // value.
         _cartSerialNumberParameter.SetPending = false;
@@ -106,7 +106,7 @@ public class CartParameterContainer : ParameterContainer, ICartParameter
     /// </summary>
     public void SaveCartSerialNumber(string value)
     {
-        if (value != _cartSerialNumberParameter.GetValueString().Split('\0')[0])
+        if (value != TextOf(_cartSerialNumberParameter))
         {
             // Assigned to the field rather than the property, so no change notification is raised
             // here; one follows when the controller echoes the value back.

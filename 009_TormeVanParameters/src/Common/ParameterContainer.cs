@@ -34,6 +34,11 @@ namespace TormeVan.Parameters.Common
             _device.FireOnUiThread(PropertyChanged, this, new PropertyChangedEventArgs(property));
         }
 
+        /// <summary>
+        /// A text parameter's text: the controller pads its strings with NULs, so it ends at the first.
+        /// </summary>
+        protected static string TextOf(StringParameter parameter) => parameter.GetValueString().Split('\0')[0];
+
         protected void FireParameterReadyToSendEvent(ControllerParameter parameter)
         {
                 // Without a connection no packet is built and no event is raised, so the change is

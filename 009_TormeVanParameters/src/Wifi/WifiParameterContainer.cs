@@ -52,8 +52,7 @@ namespace TormeVan.Parameters.Wifi
 
         public string SSID
         {
-            // The controller pads the name with NULs: it ends at the first.
-            get => _ssidParameter.GetValueString().Split('\0')[0];
+            get => TextOf(_ssidParameter);
             set
             {
                 // Sends only when the text differs, so setting the same name again queues nothing.
