@@ -73,7 +73,14 @@ namespace Common.Tools.Background
                         // interval must exceed PollPeriod or it fires every cycle.
                         _timer.Start();
                         _stopWatch.Restart();
-                        this.PollMethod();
+                        try
+                        {
+                            this.PollMethod();
+                        }
+                        catch (Exception)
+                        {
+                            _keepGoing = false;
+                        }
                         _stopWatch.Stop();
                         // The sleep is shortened by the work time: with PollPeriod 1000 and a 300
                         // ms call the thread sleeps 700 ms; a 1200 ms call gives no sleep at all.
@@ -84,8 +91,8 @@ namespace Common.Tools.Background
                         }
                         _timer.Stop();
                     }
-                    // If PollMethod throws, the thread dies before this line and the stop methods
-                    // never see a stopped poller.
+                    // If PollMethod throws, the loop ends after that cycle and the poller reports
+                    // stopped.
                     this._stopped = true;
                 });
                 _thread.IsBackground = true;
