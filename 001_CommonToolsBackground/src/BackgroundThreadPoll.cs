@@ -40,13 +40,31 @@ namespace Common.Tools.Background
             lock (this._threadLock)
             {
                 if (!_stopped)
+                {
+                    _keepGoing = true;
                     return;
+                }
                 _thread = new Thread(() =>
                 {
-                    while (_keepGoing)
+                    while (true)
                     {
+                        lock (this._threadLock)
+                        {
+                            if (!_keepGoing)
+                            {
+                                this._stopped = true;
+                                return;
+                            }
+                        }
                         _stopWatch.Restart();
-                        this.PollMethod();
+                        try
+                        {
+                            this.PollMethod();
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.TraceError("{0}: {1}", this.Name, ex);
+                        }
                         _stopWatch.Stop();
                         // Work time is subtracted from the period: 1000 ms period and a 250 ms
                         // call leave 750 ms of sleep.
@@ -56,7 +74,6 @@ namespace Common.Tools.Background
                             Task.Delay((int)(sleepms)).Wait();
                         }
                     }
-                    this._stopped = true;
                 });
                 // A background thread does not keep the process alive at exit.
                 _thread.IsBackground = true;
