@@ -36,14 +36,16 @@ namespace Common.Tools.Background
         /// </summary>
         public void StartPolling()
         {
-            // Runs without the lock, and _stopped only clears once the thread starts, so two quick
-            // calls can each start a thread.
-            if (!_stopped)
-                return;
+            // Check and clear _stopped under the lock, so only one of two quick calls starts a thread.
+            lock (this._threadLock)
+            {
+                if (!_stopped)
+                    return;
+                _stopped = false;
+            }
             _thread = new Thread(() =>
             {
-                // Until the thread reaches this line IsStopped still reads true, so StopPolling
-                // called right after start may return at once.
+                // IsStopped already reads false from StartPolling; this repeats it on the thread.
                 _stopped = false;
                 while (_keepGoing)
                 {
