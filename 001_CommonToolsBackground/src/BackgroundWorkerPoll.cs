@@ -15,6 +15,7 @@ namespace Common.Tools.Background
 		/// </summary>
 		private bool _keepGoing;
         private bool _stopped = true;
+        private int _generation;
         private Stopwatch _stopWatch;
         private readonly object _threadLock = new object();
 
@@ -75,17 +76,30 @@ namespace Common.Tools.Background
             lock (this._threadLock)
 			{
 				this._keepGoing = true;
+				this._generation++;
 			}
-            await Task.Run(this.Poll);
+            try
+            {
+                await Task.Run(this.Poll);
+            }
+            catch (Exception ex)
+            {
+                Trace.TraceError("{0}: {1}", this.Name, ex);
+            }
         }
 
         private async Task Poll()
         {
+            int generation;
+            lock (this._threadLock)
+            {
+                generation = this._generation;
+            }
             try
             {
                 // Set inside the task, so IsStopped stays true briefly after StartPolling returns.
                 this._stopped = false;
-                while (this._keepGoing)
+                while (this._keepGoing && generation == this._generation)
                 {
                     this._stopWatch.Restart();
                     this.PollMethod();
@@ -103,7 +117,8 @@ namespace Common.Tools.Background
             {
                 // In finally, so a throwing PollMethod still marks the poller stopped and
                 // StopPolling does not hang.
-                this._stopped = true;
+                if (generation == this._generation)
+                    this._stopped = true;
             }
         }
 		
