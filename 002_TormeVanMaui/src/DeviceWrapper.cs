@@ -7,9 +7,12 @@ public class DeviceWrapper : IFormsDevice
 {
     public void StartTimer(TimeSpan interval, Func<bool> callback)
     {
-        // Off a dispatcher thread no dispatcher is found and no timer starts. Returning false from
+        // The timer is started on the main thread so a dispatcher is found. Returning false from
         // callback stops the timer.
-        Dispatcher.GetForCurrentThread()?.StartTimer(interval, callback);
+        MainThread.BeginInvokeOnMainThread(() =>
+        {
+            Dispatcher.GetForCurrentThread()?.StartTimer(interval, callback);
+        });
     }
 
     public void FireOnUiThread(Delegate del, object sender, EventArgs e)
