@@ -167,14 +167,16 @@ public partial class WeightsArchiveFilterPageViewModel : BasePageViewModel
         // left unchanged.
         if (filteredFields != null)
         {
-            // Rebuilds the existing list in place, so Fields must hold a mutable list like the one
-            // set in OnAttributesReceived.
-            Fields.Clear();
-            Fields.Add(ResourceStrings.All);
+            // Builds a new list and assigns it, so the picker is notified of the change.
+            var newFields = new List<object> { ResourceStrings.All };
             foreach (var field in filteredFields)
             {
-                Fields.Add(field);
+                newFields.Add(field);
             }
+            // The picker picks again by index when its list is replaced, so the choice is put back.
+            var selectedField = SelectedField;
+            Fields = newFields;
+            SelectedField = selectedField;
 
             // A field that is no longer listed falls back to "All".
             if (!Fields.Contains(SelectedField))
@@ -203,12 +205,14 @@ public partial class WeightsArchiveFilterPageViewModel : BasePageViewModel
 
         if (filteredFarms != null)
         {
-            Farms.Clear();
-            Farms.Add(ResourceStrings.All);
+            var newFarms = new List<object> { ResourceStrings.All };
             foreach (var farm in filteredFarms)
             {
-                Farms.Add(farm);
+                newFarms.Add(farm);
             }
+            var selectedFarm = SelectedFarm;
+            Farms = newFarms;
+            SelectedFarm = selectedFarm;
 
             if (!Farms.Contains(SelectedFarm))
             {
