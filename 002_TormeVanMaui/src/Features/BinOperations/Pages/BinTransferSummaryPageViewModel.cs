@@ -54,6 +54,7 @@ public partial class BinTransferSummaryPageViewModel : BasePageViewModel
         _pendingOperationQueuer = _serviceResolver.GetPendingOperationQueuer(attributesRec.PageDataType);
 
         HasChanged = false;
+        _transferToDelete = null;
         if (attributesRec.TransferSummaryData != null)
         {
             TransferSummary = attributesRec.TransferSummaryData;
@@ -89,6 +90,10 @@ public partial class BinTransferSummaryPageViewModel : BasePageViewModel
                 LastModifiedDate = DateTime.UtcNow
             };
             TransferSummary = new TransferSummaryData(reversedTransfer);
+            Source = TransferSummary.SummarySections[0];
+            Destination = TransferSummary.SummarySections[1];
+            OnPropertyChanged(nameof(Source));
+            OnPropertyChanged(nameof(Destination));
         }
 
         return base.OnAttributesReceived(attributes);
