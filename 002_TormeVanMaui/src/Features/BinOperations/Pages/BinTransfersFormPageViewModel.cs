@@ -170,6 +170,8 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
             case Crop crop:
                 TempBinTransfer.Crop = crop;
                 TempBinTransfer.Density = crop.Density;;
+                OnPropertyChanged(nameof(SourceWeightCapacityKg));
+                OnPropertyChanged(nameof(DestinationWeightCapacityKg));
                 break;
             case TransferBinSelect binSelect:
                 switch (binSelect.SelectMode)
@@ -273,11 +275,11 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
     private async Task SelectDateTime()
     {
         // The stored time is UTC, so it is shown to the user in local time.
-        TempBinTransfer.DateTime = TempBinTransfer.DateTime.ToLocalTime();
+        var localDateTime = TempBinTransfer.DateTime.ToLocalTime();
         var dateResult = await _userDialogs.DatePromptAsync(new DatePromptConfig()
         {
             Title = "Select Transfer Date",
-            SelectedDate = TempBinTransfer.DateTime,
+            SelectedDate = localDateTime,
             iOSPickerStyle = iOSPickerStyle.Compact
         });
 
@@ -290,7 +292,7 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
             var timeResult = await _userDialogs.TimePromptAsync(new TimePromptConfig()
             {
                 Title = "Select Transfer Time",
-                SelectedTime = TempBinTransfer.DateTime.TimeOfDay,
+                SelectedTime = localDateTime.TimeOfDay,
                 iOSPickerStyle = iOSPickerStyle.Compact
             });
 
@@ -313,9 +315,8 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
         {
             if (Double.TryParse(result.Text, out var value))
             {
-                // The value is checked in the user's unit and again after conversion to pounds per
-                // bushel, and only a value passing both is stored.
-                if (Verify.CropDensity(value))
+                // The value is checked after conversion to pounds per bushel, and only a value
+                // passing that check is stored.
                 {
                     value = UnitManager.ConvertSelectedDensityUnitToPoundsPerBushel(value);
                     
