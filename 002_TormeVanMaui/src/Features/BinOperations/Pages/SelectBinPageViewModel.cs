@@ -183,9 +183,9 @@ public partial class SelectBinPageViewModel : BasePageViewModel
     [RelayCommand]
     private async Task ApplySort(SortParameter sortParameter)
     {
-        // Re-sorts the list on screen, which includes the OutBin when selecting, so the OutBin is
-        // sorted with the rest and then prepended again.
-        await SortBins(sortParameter, Bins);
+        // Re-sorts the list on screen. When selecting, its OutBin is left out here, as SortBins
+        // prepends it again.
+        await SortBins(sortParameter, ShowOutSelection ? Bins.Where(b => b != DataManager.FarmInfo.OutBin) : Bins);
     }
 
     [RelayCommand(CanExecute = nameof(AllowEditing))]
