@@ -254,7 +254,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
         {
             // The double is round-tripped through invariant text. The else branch throws
             // InvalidCastException.
-            if (double.TryParse(param.ToString(CultureInfo.InvariantCulture), out var received))
+            if (double.TryParse(param.ToString(CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var received))
             {
                 DesiredStoredAngle = received;
             }
