@@ -32,6 +32,7 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
     private readonly IWeightConverter _weightConverter;
     private readonly IMerlinSettingsParameter _merlinSettingsParameter;
     private IVelmezoSavedProperties _savedProperties;
+    private bool _isSyncingAutoControls;
 
     /// <summary>
     /// Pounds are shown with two decimals and other units are rounded to whole numbers. The
@@ -87,9 +88,11 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
     public override Task OnAppearingAsync()
     {
         MachineStatusParameter.PropertyChanged += this.MachineStatusParameter_PropertyChanged;
-        // Syncs the toggle with the controller state every time the page appears. This can itself
-        // trigger OnIsMasterAutomaticControlChanging.
+        // Syncs the toggle with the controller state every time the page appears. This sync does
+        // not ask for confirmation.
+        _isSyncingAutoControls = true;
         IsMasterAutomaticControl = !MachineStatusParameter.AutoControlsDisabled;
+        _isSyncingAutoControls = false;
         return base.OnAppearingAsync();
     }
 
@@ -104,18 +107,23 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
     private void MachineStatusParameter_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName == nameof(MachineStatusParameter.AutoControlsDisabled))
+        {
+            _isSyncingAutoControls = true;
             IsMasterAutomaticControl = !MachineStatusParameter.AutoControlsDisabled;
+            _isSyncingAutoControls = false;
+        }
     }
 
     /// <summary>
-    /// Runs on every attempted change, before the new value is stored. Only turning auto controls
-    /// off (old value true) asks for confirmation. Turning them on sends nothing to the controller
+    /// Runs on every attempted change, before the new value is stored. Only the operator turning
+    /// auto controls off (old value true) asks for confirmation. Turning them on sends nothing to the controller
     /// from here.
     /// </summary>
     partial void OnIsMasterAutomaticControlChanging(bool oldValue, bool newValue)
     {
         // Fire-and-forget, so the setter is not blocked by the dialog. The new value is already
         // shown while the dialog is open.
+        if (_isSyncingAutoControls) return;
         Task.Run(async () =>
         {
             if (oldValue)
@@ -134,9 +142,9 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
                 }
                 else
                 {
-                    // Declining puts the toggle back to on. This runs on a background thread. The
+                    // Declining puts the toggle back to on, on the main thread. The
                     // nested change has old value false, so it shows no second dialog.
-                    IsMasterAutomaticControl = true;
+                    MainThread.BeginInvokeOnMainThread(() => IsMasterAutomaticControl = true);
                 }
             }
         });
