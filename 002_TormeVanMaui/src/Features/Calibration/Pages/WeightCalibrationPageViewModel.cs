@@ -251,6 +251,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
             /// </summary>
             private void MerlinSettingsParameter_UncertifiedWeightUpdated(object? sender, EventArgs e)
             {
+                _uncertifiedWeight = MerlinSettingsParameter.UncertifiedWeight;
                 OnPropertyChanged(nameof(UncertifiedWeight));
             }
 
@@ -528,10 +529,10 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                     var selection = SelectedTruckloads.Cast<Truckload>().ToList();
                     foreach (var unload in selection.SelectMany(i => i.Unloads))
                     {
-                        // The comparison truncates both factors to whole numbers, so 0.8 and 0.95
-                        // both become 0 and do not count as a mismatch. Only a difference across
-                        // an integer boundary, such as 0.9 against 1.2, raises the warning.
-                        if ((int)unload.CalibrationFactor != (int)MerlinSettingsParameter.CalibrationFactor)
+                        // Any difference between the recorded and the current factor, such as 0.8
+                        // against 0.95, raises the warning. Both are compared in the controller's
+                        // billionths, as the unload and the settings scale one raw value apart.
+                        if (Math.Round(unload.CalibrationFactor, 9) != Math.Round(MerlinSettingsParameter.CalibrationFactor, 9))
                             calibrationWarning = true;
                     }
                 }
@@ -540,7 +541,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                     var selection = SelectedUnloads.Cast<Load>().ToList();
                     foreach (var unload in selection)
                     {
-                        if ((int)unload.CalibrationFactor != (int)MerlinSettingsParameter.CalibrationFactor)
+                        if (Math.Round(unload.CalibrationFactor, 9) != Math.Round(MerlinSettingsParameter.CalibrationFactor, 9))
                             calibrationWarning = true;
                     }
                 }
