@@ -231,6 +231,8 @@ public partial class CloudSyncPageViewModel : BasePageViewModel
     /// </summary>
     private async void CheckSyncStatusTimerOnElapsed(object? sender, ElapsedEventArgs e)
     {
+        try
+        {
         var statusResponse = await _cloudRestService.SyncStatus();
 
         _checkStatusCounter++;
@@ -280,6 +282,11 @@ public partial class CloudSyncPageViewModel : BasePageViewModel
                     Duration = TimeSpan.FromSeconds(5),
                 });
                 break;
+        }
+        }
+        catch (Exception ex)
+        {
+            _logger.Error("Error while checking sync status:" + ex);
         }
     }
 
@@ -710,7 +717,14 @@ public partial class CloudSyncPageViewModel : BasePageViewModel
         }
 
         IsBusyWithParameters = true;
-        await SyncParametersPressed();
+        try
+        {
+            await SyncParametersPressed();
+        }
+        catch (Exception ex)
+        {
+            _logger.Error("Error while syncing parameters to Cloud:" + ex);
+        }
         IsBusyWithParameters = false;
     }
 
