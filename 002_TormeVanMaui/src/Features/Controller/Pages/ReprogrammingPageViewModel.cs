@@ -143,6 +143,8 @@ public partial class ReprogrammingPageViewModel : BasePageViewModel
         
         ShowFailed = false;
 
+        if (SelectedAppFileData == null) return;
+
         var warningMessage = string.Empty;
         // Warns only when the installed version is newer than the chosen image: a higher major, or
         // the same major with a higher minor, or the same major and minor with a higher patch. For
@@ -171,9 +173,9 @@ public partial class ReprogrammingPageViewModel : BasePageViewModel
 
         if (isCanceled) return;
 
-        // The password prompt applies only when the device connection passed in has one of these
-        // two part numbers; the selected controller is not checked here.
-        var isItDangerTime = new uint[] { 80000002u, 81000002u }.Contains(_deviceConnection.DeviceInformation.PartNumber);
+        // The password prompt applies only when the selected controller has one of these
+        // two part numbers.
+        var isItDangerTime = new uint[] { 80000002u, 81000002u }.Contains(SelectedController.DeviceConnection.DeviceInformation.PartNumber);
         if (isItDangerTime)
         {
             var result = await _userDialogs.PromptAsync(new PromptConfig
@@ -468,6 +470,7 @@ public partial class ReprogrammingPageViewModel : BasePageViewModel
         
         // A new collection is assigned rather than cleared, so the binding receives one property
         // change instead of a change per item.
+        var previousConnection = SelectedController?.DeviceConnection;
         ControllerDisplayObjects = new ObservableCollection<DeviceConnectionDisplayObject>();
         foreach (var controller in _controllers.Where(d => d.ConnectionStatus))
         {
@@ -481,8 +484,9 @@ public partial class ReprogrammingPageViewModel : BasePageViewModel
         }
 
         if (!ControllerDisplayObjects.Any()) return;
-        // Selecting the first controller triggers OnSelectedControllerChanged, which refreshes the
-        // version info and the firmware list.
-        SelectedController = ControllerDisplayObjects.First();
+        // The previously selected controller is kept if still present, else the first is selected.
+        // This triggers OnSelectedControllerChanged, which refreshes the version info and the firmware list.
+        SelectedController = ControllerDisplayObjects.FirstOrDefault(c => c.DeviceConnection == previousConnection)
+                             ?? ControllerDisplayObjects.First();
     }
 }
