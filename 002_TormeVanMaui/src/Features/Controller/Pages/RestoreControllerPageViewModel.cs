@@ -147,10 +147,10 @@ public partial class RestoreControllerPageViewModel : BasePageViewModel
         // Loads the restore list on a background task, so the picker may still be empty when the
         // checks below run.
         CheckForSavedRestoreConfigs();
-        CheckInitializeEnabled();
         // CheckNandCorrupt must run before CheckRestoreEnabled, because the restore checks read
         // the IsNandCorrupt value it sets.
         CheckNandCorrupt();
+        CheckInitializeEnabled();
         CheckRestoreEnabled();
         CheckResetEnabled();
         CheckSaveEnabled();
@@ -454,6 +454,7 @@ public partial class RestoreControllerPageViewModel : BasePageViewModel
             // Restore states depend on IsNandCorrupt, so it is refreshed first.
             case nameof(MachineStatusParameter.NandTestResult):
                 CheckNandCorrupt();
+                CheckInitializeEnabled();
                 CheckRestoreEnabled();
                 break;
             case nameof(MachineStatusParameter.MasterDataInitializeState):
@@ -468,9 +469,9 @@ public partial class RestoreControllerPageViewModel : BasePageViewModel
     /// </summary>
     private void _deviceConnection_ConnectionStatusChanged(object sender, bool e)
     {
-        CheckInitializeEnabled();
         CheckResetEnabled();
         CheckNandCorrupt();
+        CheckInitializeEnabled();
         CheckRestoreEnabled();
         CheckSaveEnabled();
     }
