@@ -77,7 +77,7 @@ public partial class DisablableImageButton
 
 	/// <summary>
 	/// While spinning the icon is blanked to an empty string; on stop it is restored from
-	/// IsEnabled, not ButtonEnabled, so the two must agree or the wrong icon returns.
+	/// ButtonEnabled.
 	/// </summary>
 	public static readonly BindableProperty IsSpinningProperty = BindableProperty.Create(
 		nameof(IsSpinning),
@@ -89,7 +89,7 @@ public partial class DisablableImageButton
 		{
 			if (bindable is not DisablableImageButton imageButton) return;
 			if (!(bool)newValue)
-				imageButton.ImageSource = imageButton.IsEnabled ? imageButton.EnabledSource : imageButton.DisabledSource;
+				imageButton.ImageSource = imageButton.ButtonEnabled ? imageButton.EnabledSource : imageButton.DisabledSource;
 			else
 				imageButton.ImageSource = "";
 		});
