@@ -27,6 +27,7 @@ public partial class ClientFormPageViewModel : BasePageViewModel
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(NotIsDefault))]
     [NotifyPropertyChangedFor(nameof(DisplayDelete))]
+    [NotifyCanExecuteChangedFor(nameof(EnterClientNameCommand))]
     private bool _isDefault = false;
 
     [ObservableProperty]
@@ -184,17 +185,16 @@ public partial class ClientFormPageViewModel : BasePageViewModel
         var deletingActiveClient = false;
 
         // Uses the active field's own parent chain when it has one; otherwise looks the field up
-        // by id in master data. First throws if no field with that id exists, and the fallback
-        // dereferences ActiveField without a null check.
+        // by id in master data. With no active field, or none with that id, the id resolves to null.
         var activeClientId = _activeFarmObjects?.ActiveField?.ParentFarm != null
                 ? _activeFarmObjects.ActiveField.ParentFarm?.ParentClient?.Id
-                : _masterDataManager.FarmInfo.Fields.First(field => field.Id == _activeFarmObjects.ActiveField.Id).ParentFarm?.ParentClient?.Id;
+                : _masterDataManager.FarmInfo.Fields.FirstOrDefault(field => field.Id == _activeFarmObjects?.ActiveField?.Id)?.ParentFarm?.ParentClient?.Id;
         var clientToDeleteId = TempClient?.Id;
 
 
 
-        // A null TempClient.Id equals a null active client id, so with no resolvable active client
-        // this still reads as deleting the active one and blocks the delete.
+        // With no resolvable active client the id is null and never equals the client's own id, so
+        // the delete is not blocked.
         deletingActiveClient = activeClientId == clientToDeleteId; // If active field is in client being deleted
         if (IsClientEditMode)
         {
