@@ -36,7 +36,8 @@ public partial class FarmFormPageViewModel : BasePageViewModel
 	[NotifyCanExecuteChangedFor(nameof(SaveCommand))]
 	private TormeVan.Farm.FarmObjects.Farm _tempFarm;
 
-	[ObservableProperty]
+	[ObservableProperty, NotifyPropertyChangedFor(nameof(IsFarmValid))]
+	[NotifyCanExecuteChangedFor(nameof(SaveCommand))]
 	private Client _selectedClient;
 
 	public bool DisplayDelete => !IsDefault && IsFarmEditMode;
