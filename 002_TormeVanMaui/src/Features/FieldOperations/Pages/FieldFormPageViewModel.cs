@@ -40,7 +40,7 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
         [ObservableProperty]
         private Client _selectedClient;
 
-        [ObservableProperty]
+        [ObservableProperty, NotifyCanExecuteChangedFor(nameof(SaveCommand))]
         private TormeVan.Farm.FarmObjects.Farm _selectedFarm;
 
 
@@ -369,8 +369,12 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
             {
                 if (client is not null)
                 {
-                    // Changing the client does not reset SelectedFarm, so the farm may still
-                    // belong to the previous client.
+                    // Changing the client clears SelectedFarm, so a farm of the new client has to
+                    // be picked before saving.
+                    if (SelectedClient?.Id != client.Id)
+                    {
+                        SelectedFarm = null!;
+                    }
                     SelectedClient = client;
                 }
             }
