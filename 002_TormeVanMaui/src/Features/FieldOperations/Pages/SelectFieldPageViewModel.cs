@@ -314,6 +314,11 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
         {
             case FieldsTabEnum.Clients:
                 if (selected is not Client client) return;
+                if (SelectedClient?.Id != client.Id)
+                {
+                    SelectedFarm = null;
+                    SelectedField = null;
+                }
                 SelectedClient = client;
                 break;
             case FieldsTabEnum.Farms:
@@ -611,10 +616,10 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
 
     private void UpdateFarmsList()
     {
-        // Needs SelectedClient: only farms whose ParentId equals its Id are listed.
+        // Only farms whose ParentId equals SelectedClient's Id are listed; none when no client is selected.
         var sorted = _farmObjectSortService.SortFarms(
             _dataManager.FarmInfo.Farms
-                .Where(farm => farm.ParentId == SelectedClient.Id)
+                .Where(farm => farm.ParentId == SelectedClient?.Id)
                 .Where(farm => farm.Name.Contains(_searchTextFarm, StringComparison.InvariantCultureIgnoreCase)),
             FarmsSortParameter.SortMethod, FarmsSortParameter.SortDirection);
         MainThread.InvokeOnMainThreadAsync(() => FarmsList = sorted);
@@ -622,10 +627,10 @@ public partial class SelectFieldPageViewModel : BasePageViewModel
 
     private void UpdateFieldsList()
     {
-        // Needs SelectedFarm: only fields whose ParentId equals its Id are listed.
+        // Only fields whose ParentId equals SelectedFarm's Id are listed; none when no farm is selected.
         var sorted = _farmObjectSortService.SortFields(
             _dataManager.FarmInfo.Fields
-                .Where(field => field.ParentId == SelectedFarm.Id)
+                .Where(field => field.ParentId == SelectedFarm?.Id)
                 .Where(field => field.Name.Contains(_searchTextField, StringComparison.InvariantCultureIgnoreCase)),
             FieldsSortParameter.SortMethod, FieldsSortParameter.SortDirection);
         MainThread.InvokeOnMainThreadAsync(() => FieldsList = sorted);
