@@ -36,9 +36,8 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
                 switch(setting.Product)
                 {
                     case Products.pfProAg:
-                        // Inserting at index 2 places pfProAg third, which needs at least two
-                        // entries already added before it in ProductSettings order.
-                        VisitAccountItemSource.Insert(2, new ProductSettingItem(setting));
+                        // pfProAg goes third, or last while fewer than two entries are listed.
+                        VisitAccountItemSource.Insert(Math.Min(2, VisitAccountItemSource.Count), new ProductSettingItem(setting));
                         break;
                     default:
                         VisitAccountItemSource.Add(new ProductSettingItem(setting));
