@@ -337,12 +337,12 @@ public partial class GeneralSettingsPageViewModel : BasePageViewModel
                 IsCancellable = true,
                 InputType = Acr.UserDialogs.InputType.DecimalNumber,
                 Title = ResourceStrings.BinVolumeWarningLimit + " (" + _unitSettings.VolumeUnit.ToString() + ")",
-                Text = currentBinWarningVolumeLimit.ToString(CultureInfo.InvariantCulture),
+                Text = currentBinWarningVolumeLimit.ToString(CultureInfo.CurrentCulture),
             });
             if (prompt.Ok)
             {
-                // Parsing uses the current culture, while the seeded text is written with the
-                // invariant culture; on a comma-decimal locale the two formats differ.
+                // Parsing uses the current culture, the same culture the seeded text is written
+                // with, so both formats match on a comma-decimal locale.
                 if (Double.TryParse(prompt.Text, out double unloadWeight))
                 {
                     // Input is converted back to bushels before saving, so the stored value keeps
