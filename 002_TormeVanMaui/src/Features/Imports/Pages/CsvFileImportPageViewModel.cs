@@ -46,8 +46,8 @@ namespace TormeVan.Maui.Features.Imports.Pages
         /// </summary>
         private readonly Dictionary<Tuple<string, string>, Farm> _addedFarmDictionary = new();
         /// <summary>
-        /// Never cleared, so every operation added here is queued again on each save made from this
-        /// instance.
+        /// Cleared only by reset, so every operation added here is queued again on each save made
+        /// from this instance until then.
         /// </summary>
         private readonly List<FarmOperation> _farmOperations = new();
         /// <summary>
@@ -115,7 +115,7 @@ namespace TormeVan.Maui.Features.Imports.Pages
                 });
 
             // Set before the picker opens. A cancelled pick returns null and reaches the reset
-            // below, but an exception other than a header error skips that reset.
+            // below, and a picked file resets it in the finally block.
             IsBusy = true;
             var results = await FilePicker.PickAsync(new PickOptions
             {
@@ -127,9 +127,9 @@ namespace TormeVan.Maui.Features.Imports.Pages
             {
                 try
                 {
-                    // Only the visible rows are cleared here. Rows already in SelectedFields from
-                    // an earlier file stay selected.
+                    // Both the visible rows and the selection from an earlier file are cleared here.
                     Fields.Clear();
+                    SelectedFields.Clear();
 
                     await using var fileStream = await results.OpenReadAsync();
                     var fields = _importService.GetFieldsWithFarmAndClient(fileStream);
@@ -153,6 +153,10 @@ namespace TormeVan.Maui.Features.Imports.Pages
                     });
                     await NavigateBackAsync();
                 }
+                finally
+                {
+                    IsBusy = false;
+                }
             }
 
             IsBusy = false;
@@ -166,6 +170,8 @@ namespace TormeVan.Maui.Features.Imports.Pages
             if (Fields.Any())
             {
                 Fields.Clear();
+                SelectedFields.Clear();
+                _farmOperations.Clear();
                 _addedClientDictionary.Clear();
                 _addedFarmDictionary.Clear();
             }
@@ -226,7 +232,7 @@ namespace TormeVan.Maui.Features.Imports.Pages
             }
 
             // The empty branch is reached only when no rows produced operations. Once anything has
-            // been added, the list never empties again.
+            // been added, the list empties again only on reset.
             if (_farmOperations.Any())
             {
                 await _pendingOperationManager.QueueOperations(_farmOperations.Cast<IPendingOperation>().ToList());
