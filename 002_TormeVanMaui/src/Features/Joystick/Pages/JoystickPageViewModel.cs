@@ -122,7 +122,7 @@ namespace TormeVan.Maui.Features.Joystick.Pages
             // leaving the page no longer reach the machine after the reset.
             _allowJoystickCommands = false;
             ResetJoystick();
-            return base.OnAppearingAsync();
+            return base.OnDisappearingAsync();
         }
 
         [RelayCommand]
