@@ -74,6 +74,8 @@ public partial class TruckloadSelectPageViewModel : BasePageViewModel
     [NotifyPropertyChangedFor(nameof(PagedViewableTruckloads))]
     [NotifyPropertyChangedFor(nameof(NumberOfPages))]
     [NotifyPropertyChangedFor(nameof(NumberOfPagesText))]
+    [NotifyCanExecuteChangedFor(nameof(GoToNextPageCommand))]
+    [NotifyCanExecuteChangedFor(nameof(GoToLastPageCommand))]
     private IEnumerable<Truckload> _viewableTruckloads;
     /// <summary>
     /// Pages are 1-based: page 3 skips 20 truckloads and takes up to 10, so it holds items 21 to
