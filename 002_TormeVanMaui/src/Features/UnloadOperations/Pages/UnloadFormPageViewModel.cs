@@ -419,20 +419,20 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
     [RelayCommand]
     private async Task SelectStartDateTime()
     {
-        TempLoad.StartDateTime = TempLoad.StartDateTime.ToLocalTime();
+        var localStart = TempLoad.StartDateTime.ToLocalTime();
 
         var dateResult = await _userDialogs.DatePromptAsync(new DatePromptConfig
         {
             iOSPickerStyle = Acr.UserDialogs.iOSPickerStyle.Compact,
             Title = ResourceStrings.SelectStartDate,
-            SelectedDate = TempLoad.StartDateTime.Date
+            SelectedDate = localStart.Date
         });
 
         var timeResult = await _userDialogs.TimePromptAsync(new TimePromptConfig
         {
             iOSPickerStyle = Acr.UserDialogs.iOSPickerStyle.Compact,
             Title = ResourceStrings.SelectStartTime,
-            SelectedTime = TempLoad.StartDateTime.TimeOfDay
+            SelectedTime = localStart.TimeOfDay
         });
 
         //if both results are ok then update the length start time
@@ -449,20 +449,20 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
     [RelayCommand]
     private async Task SelectEndDateTime()
     {
-        TempLoad.EndDateTime = TempLoad.EndDateTime.ToLocalTime();
+        var localEnd = TempLoad.EndDateTime.ToLocalTime();
 
         var dateResult = await _userDialogs.DatePromptAsync(new DatePromptConfig
         {
             iOSPickerStyle = Acr.UserDialogs.iOSPickerStyle.Compact,
             Title = ResourceStrings.SelectEndDate,
-            SelectedDate = TempLoad.EndDateTime.Date
+            SelectedDate = localEnd.Date
         });
 
         var timeResult = await _userDialogs.TimePromptAsync(new TimePromptConfig
         {
             iOSPickerStyle = Acr.UserDialogs.iOSPickerStyle.Compact,
             Title = ResourceStrings.SelectEndTime,
-            SelectedTime = TempLoad.EndDateTime.TimeOfDay
+            SelectedTime = localEnd.TimeOfDay
         });
 
         //if both results are ok then update the length end time
