@@ -118,11 +118,12 @@ public class RequestSender : IRequestSender
     public async Task SendRequestWithTimeout(Action requestMethod, Action timedOutCallback, string timedOutMessage, ushort delay = 500, ushort timeout = 5000)
     {
         await Task.Delay(TimeSpan.FromMilliseconds(delay)).ConfigureAwait(false);
-        requestMethod?.Invoke();
         // Each call replaces the token source, so CancelCurrentTimeout stops only the most recent
         // wait.
-        _cts = new CancellationTokenSource();
-        await ResponseTimeout(timeout, timedOutCallback, timedOutMessage, _cts.Token).ConfigureAwait(false);
+        var cts = new CancellationTokenSource();
+        _cts = cts;
+        requestMethod?.Invoke();
+        await ResponseTimeout(timeout, timedOutCallback, timedOutMessage, cts.Token).ConfigureAwait(false);
     }
 
     public void CancelCurrentTimeout()
