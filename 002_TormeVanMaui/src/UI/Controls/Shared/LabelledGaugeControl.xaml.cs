@@ -301,7 +301,7 @@ public partial class LabelledGaugeControl : ContentView
                 // displayed.
                 labelledGauge.Maximum = weightCapacity;
                 labelledGauge.Progress = weightProgress;
-                labelledGauge.XProgressBar.Progress = labelledGauge.Progress / labelledGauge.Maximum;
+                labelledGauge.XProgressBar.Progress = labelledGauge.Maximum == 0 ? 0 : labelledGauge.Progress / labelledGauge.Maximum;
 
                 unitDisplay = $"{weightUnit}";
                 // The chosen weight unit is passed as the converter parameter. The same conversion
@@ -332,7 +332,7 @@ public partial class LabelledGaugeControl : ContentView
                 labelledGauge.Maximum = volumeCapacity;
                 // Both Progress and Maximum are assigned before the division, so the fraction uses
                 // the new pair. Here it comes from raw bushel values.
-                labelledGauge.XProgressBar.Progress = labelledGauge.Progress / labelledGauge.Maximum;
+                labelledGauge.XProgressBar.Progress = labelledGauge.Maximum == 0 ? 0 : labelledGauge.Progress / labelledGauge.Maximum;
 
                 unitDisplay = $"{volumeUnit}";
                 // This conversion goes through UnitManager rather than through the bound settings
