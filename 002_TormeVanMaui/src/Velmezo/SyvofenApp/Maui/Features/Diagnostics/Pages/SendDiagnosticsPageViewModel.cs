@@ -293,9 +293,9 @@ public partial class SendDiagnosticsPageViewModel : BasePageViewModel
 
     private async Task RunDownloadTask(Func<Task> downloadTask)
     {
-        // Low-bandwidth mode and the pull event handlers apply only while the download runs. An
-        // exception from the download skips the restore steps below, leaving the mode on, the
-        // handlers attached and the page busy.
+        // Low-bandwidth mode and the pull event handlers apply only while the download runs. The
+        // restore steps below run even when the download throws, so the mode, the handlers and
+        // the busy state are always reset.
         _sendingEngine.LowBandwidthMode = true;
         IsBusy = true;
 
@@ -303,11 +303,17 @@ public partial class SendDiagnosticsPageViewModel : BasePageViewModel
         // duplicate handlers.
         _masterDataFileIo.ControllerFilePulling += OnMasterDataFileIoOnControllerFilePulling;
         _masterDataFileIo.ControllerFilePulled += OnMasterDataFileIoOnControllerFilePulled;
-        await downloadTask();
-        _masterDataFileIo.ControllerFilePulling -= OnMasterDataFileIoOnControllerFilePulling;
-        _masterDataFileIo.ControllerFilePulled -= OnMasterDataFileIoOnControllerFilePulled;
-        IsBusy = false;
-        _sendingEngine.LowBandwidthMode = false;
+        try
+        {
+            await downloadTask();
+        }
+        finally
+        {
+            _masterDataFileIo.ControllerFilePulling -= OnMasterDataFileIoOnControllerFilePulling;
+            _masterDataFileIo.ControllerFilePulled -= OnMasterDataFileIoOnControllerFilePulled;
+            IsBusy = false;
+            _sendingEngine.LowBandwidthMode = false;
+        }
 
         RefreshView();
     }
