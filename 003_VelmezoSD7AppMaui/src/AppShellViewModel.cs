@@ -94,6 +94,7 @@ public partial class AppShellViewModel : ObservableObject
             // or extra segments will not trigger the prompt.
             if(calibratePageUrls.Contains(args.Current.Location.OriginalString))
             {
+                var deferral = args.GetDeferral();
                 if (await _userDialogs.ConfirmAsync(new ConfirmConfig()
                     {
                         CancelText = "No",
@@ -113,6 +114,7 @@ public partial class AppShellViewModel : ObservableObject
                     // Cancelling keeps calibration mode on and the user on the calibration page.
                     args.Cancel();
                 }
+                deferral.Complete();
             }
         }
     }

@@ -188,6 +188,7 @@ public sealed class AppTests : IDisposable
 
         // The diagnostics page's read-only reading of the same sensor follows a second value.
         _phone.Run("open //DiagnosticsPage");
+        _phone.Run("answer Yes");
         _controller.Execute("set tine_sensor__absolute_angle 222");
         WaitForScreen("Entry '': 22.2");
     }
