@@ -46,8 +46,8 @@ namespace Velmezo.SD7.App.Maui
         }
 
         /// <summary>
-        /// The bare catch also swallows failures from funcTask, so the caller cannot tell success
-        /// from failure. The token only stops the work from starting.
+        /// Only a cancelled task is swallowed; other failures from funcTask reach the caller.
+        /// The token only stops the work from starting.
         /// </summary>
         public static async Task RunTask(SemaphoreSlim _lock, Func<Task> funcTask, CancellationToken cancellationToken = default)
         {
@@ -60,7 +60,7 @@ namespace Velmezo.SD7.App.Maui
                     await funcTask.Invoke();
                 }, cancellationToken);
             }
-            catch  {}
+            catch (TaskCanceledException) { }
             finally
             {
                 _lock.Release();
