@@ -41,9 +41,9 @@ namespace Velmezo.SD7.App.Maui
         }
 
         /// <summary>
-        /// Calculates the CRC of the specified stream and returns as a uint
+        /// Returns the CRC stored in the specified stream as a uint
         /// </summary>
-        /// <param name="mem"> Stream to calculate the CRC for</param>
+        /// <param name="mem"> Stream to read the CRC from</param>
         /// <param name="crcPosition"> Position of the prepended crc, either Prepend or Append</param>
         /// <returns></returns>
         public uint ExtractCrc(MemoryStream mem, CrcPosition crcPosition = CrcPosition.Prepend)
@@ -212,13 +212,14 @@ namespace Velmezo.SD7.App.Maui
         private static uint ExtractAppendedCrc(Stream stream)
         {
             using var mem = new MemoryStream();
+            stream.Position = 0;
             stream.CopyTo(mem);
             var fileBytes = mem.ToArray();
 
             var byteCount = fileBytes.Length - CRC_BYTE_LENGTH;
 
-            // An empty stream yields 0.
-            return fileBytes.Length == 0 ? 0 : Crc32.calculate_crc32(CRC_INITIAL_VALUE, ref fileBytes, 0, byteCount);
+            // A stream shorter than a CRC yields 0.
+            return fileBytes.Length < CRC_BYTE_LENGTH ? 0 : BitConverter.ToUInt32(fileBytes, byteCount);
         }
 
         private static uint ExtractPrependedCrc(Stream stream)
