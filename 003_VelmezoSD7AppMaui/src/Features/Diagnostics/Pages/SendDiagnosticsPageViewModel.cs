@@ -275,10 +275,19 @@ public partial class SendDiagnosticsPageViewModel : NavigationAwareBaseViewModel
   {
     IsBusy = true;
 
-    await downloadTask();
-
-    IsBusy = false;
-    RefreshView();
+    try
+    {
+      await downloadTask();
+    }
+    catch( Exception ex )
+    {
+      _logger.Error( "Debug log download did not complete", ex );
+    }
+    finally
+    {
+      IsBusy = false;
+      RefreshView();
+    }
   }
 
   public async Task SetupLastControllerDiagnosticDownload()
