@@ -15,7 +15,7 @@ public class EventArgsToValueConverter : IValueConverter
             // target.
             return System.Convert.ChangeType(args.NewTextValue, targetType);
         }
-        catch (InvalidCastException)
+        catch (Exception e) when (e is InvalidCastException or FormatException or OverflowException)
         {
             return 0;
         }
