@@ -31,6 +31,7 @@ public partial class PresetsPageViewModel : NavigationAwareBaseViewModel
             if (Equals(value, _selectedPreset)) return;
             _selectedPreset = value;
             OnPropertyChanged(nameof(SelectedPreset));
+            NavigateToEditFormCommand.NotifyCanExecuteChanged();
         }
     }
 
@@ -189,20 +190,17 @@ public partial class PresetsPageViewModel : NavigationAwareBaseViewModel
     {
         Loading = true;
         await base.OnAppearingAsync();
-        await Task.Run(() =>
+        var recordsReversed = await Task.Run(() => _presetsFile.GetPresetRecords());
+
+        // Cleared and refilled on each appearance, so the list always mirrors the stored
+        // records and no old selection survives.
+        PresetList.Clear();
+        SelectedPreset = null;
+
+        foreach (var cfgRecord in recordsReversed)
         {
-            var recordsReversed = _presetsFile.GetPresetRecords();
-            
-            // Cleared and refilled on each appearance, so the list always mirrors the stored
-            // records and no old selection survives.
-            PresetList.Clear();
-            SelectedPreset = null;
-            
-            foreach (var cfgRecord in recordsReversed)
-            {
-                PresetList.Add(cfgRecord);
-            }
-        });
+            PresetList.Add(cfgRecord);
+        }
         Loading = false;
     }
 }
