@@ -30,6 +30,7 @@ public class ParsingEngine : IParsingEngine
         _deviceConnection.CrcPacketFail += _deviceConnection_CrcPacketFail;
 
         _parameters = provider.GetService<MasterParameterContainer>().Containers;
+        _extendedParameters = _parameters;
     }
 
     private void _deviceConnection_CrcPacketFail(object? sender, Packet e)
