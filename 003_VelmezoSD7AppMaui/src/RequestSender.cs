@@ -25,10 +25,12 @@ public class RequestSender : IRequestSender
     {
         await Task.Delay(TimeSpan.FromMilliseconds(delay)).ConfigureAwait(false);
 
+        _cts = new CancellationTokenSource();
+        var token = _cts.Token;
+
         requestMethod?.Invoke();
 
-        _cts = new CancellationTokenSource();
-        await ResponseTimeout(timeout, timedOutCallback, timedOutMessage, _cts.Token).ConfigureAwait(false);
+        await ResponseTimeout(timeout, timedOutCallback, timedOutMessage, token).ConfigureAwait(false);
     }
 
     public void CancelCurrentTimeout()
