@@ -119,8 +119,8 @@ public class SendingEngine : ISendingEngine
     }
 
     /// <summary>
-    /// Sends on a thread-pool task so the raising container is not blocked. The loop has no delay
-    /// or count limit and ends only when Send returns true or throws.
+    /// Sends on a thread-pool task so the raising container is not blocked. Retries wait one poll
+    /// period and end when Send returns true or throws, or the connection drops.
     /// </summary>
     private void OnParameterReadyToSend(object? sender, Packet sendPacket)
     {
@@ -139,8 +139,9 @@ public class SendingEngine : ISendingEngine
 
                         sentResult = _deviceConnection.Send(sendPacket);
 
-                        while (sentResult == false)
+                        while (sentResult == false && _deviceConnection.ConnectionStatus)
                         {
+                            Thread.Sleep(RATE_POLL_PERIOD_MS);
                             _logger.LogInformation($"Retry Sending Parameter {sendPacket.Type}");
                             sentResult = _deviceConnection.Send(sendPacket);
                         }
