@@ -19,8 +19,7 @@ public partial class FieldModeGauge : ContentView
                 return;
             var gauge = (double)newValue;
             // Maps Value onto 0..1 for the bar; for example, with limits 0 and 100 a value of 25
-            // gives 0.25. The bar is only recomputed when Value changes, so set the limits before
-            // Value.
+            // gives 0.25. The bar is also recomputed when either limit changes.
             var linearValue = (gauge - component.MinimumValue) / (component.MaximumValue - component.MinimumValue);
             // The clamps also replace the infinite or NaN result the division gives when both
             // limits are equal.
@@ -93,6 +92,7 @@ public partial class FieldModeGauge : ContentView
             // MiddleValue is computed and has no bindable property, so its label only refreshes
             // when this change is raised by hand.
             component.OnPropertyChanged(nameof(MiddleValue));
+            component.UpdateProgress();
         });
 
     /// <summary> Gets or sets Minimum. </summary>
@@ -118,6 +118,7 @@ public partial class FieldModeGauge : ContentView
                 return;
             // Same reason as for MinimumValue: the middle label depends on both limits.
             component.OnPropertyChanged(nameof(MiddleValue));
+            component.UpdateProgress();
         });
 
     /// <summary> Gets or sets Maximum value. </summary>
@@ -148,6 +149,18 @@ public partial class FieldModeGauge : ContentView
         // Creates PbValue, which the Value callback writes to. Value must not change before this
         // runs.
         InitializeComponent();
+    }
+
+    /// <summary> Recomputes the bar from Value and the current limits. </summary>
+    private void UpdateProgress()
+    {
+        var gauge = Value;
+        var linearValue = (gauge - MinimumValue) / (MaximumValue - MinimumValue);
+        if (gauge >= MaximumValue)
+            linearValue = 1.0;
+        if (gauge <= MinimumValue)
+            linearValue = 0.0;
+        PbValue.Progress = linearValue;
     }
 
     #endregion
