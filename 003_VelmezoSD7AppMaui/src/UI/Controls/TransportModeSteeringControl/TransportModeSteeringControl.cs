@@ -52,10 +52,11 @@ public class TransportModeSteeringControl : GraphicsView
                                                      0.0, BindingMode.TwoWay,
                                                      propertyChanged: (bindableObject, _, newValue) =>
                                                      {
-                                                         // RangeStart, RangeEnd and TickInterval default to 0
-                                                         // here but to -20, 20 and 5 in the drawable. Until
-                                                         // one of them is set, the drawable keeps its own
-                                                         // values, because only a change copies it across.
+                                                         // RangeEnd and TickInterval default to 0 here but
+                                                         // to 20 and 5 in the drawable. Until one of them is
+                                                         // set, the drawable keeps its own values, because
+                                                         // only a change copies it across. RangeStart is
+                                                         // copied once in the constructor.
                                                          if (newValue == null) return;
                                                          if (bindableObject is TransportModeSteeringControl s)
                                                              s.UpdateRangeStart();
@@ -115,6 +116,7 @@ public class TransportModeSteeringControl : GraphicsView
         // The drawable is created before anything else so the Update methods always find it. Their
         // null checks only matter if a subclass replaces it with null.
         Drawable                    = TransportModeSteeringControlDrawable = new TransportModeSteeringControlDrawable();
+        UpdateRangeStart();
         // The tick and label layout is derived from the view height, so the height is capped at
         // 150.
         MaximumHeightRequest        = 150;
