@@ -106,7 +106,7 @@ namespace Velmezo.SD7.Parameters.Common
                 case ParameterType.Sint64:
                 case ParameterType.Sint64Array:     (isSigned, width) = (true, 8);  break;
                 case ParameterType.Enumeration8:    (isSigned, width) = (false, 1); break;
-                case ParameterType.Enumeration16:   (isSigned, width) = (false, 1); break;
+                case ParameterType.Enumeration16:   (isSigned, width) = (false, 2); break;
 
                 // Strings must be created through StringParam, so they are rejected here rather
                 // than given a width.
