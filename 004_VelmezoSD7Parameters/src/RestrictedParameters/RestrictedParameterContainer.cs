@@ -340,13 +340,8 @@ public class RestrictedParameterContainer : ParameterContainer, IRestrictedParam
         // must be the same ParameterId that was used when the parameter was created.
         switch ((ParameterId)param.Descriptor.Id)
         {
-            // This is the only case that also sets SetPending on the parameter after storing its
-            // value. The other cases only store the value and notify.
             case ParameterId.vt_timeout:
                 _vtTimeoutValue = param.GetDecimalValue();
-                // SetPending is set after the field is updated and before PropertyChanged fires,
-                // so listeners already see the pending state on the parameter.
-                param.SetPending = true;
                 // The name passed to FirePropertyChangedEvent must be the public property's name,
                 // not the field's. nameof keeps the two in step when a property is renamed.
                 FirePropertyChangedEvent(nameof(VtTimeoutValue));
