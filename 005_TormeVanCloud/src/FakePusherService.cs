@@ -12,8 +12,7 @@ namespace TormeVan.Cloud
     public class FakePusherService : IPusherService
     {
         /// <summary>
-        /// Never assigned here, so the token-taking SafeConnectAsync overload depends on this field
-        /// being set some other way.
+        /// Never assigned here and not used by the token-taking SafeConnectAsync overload.
         /// </summary>
         private IPusherService _pusherServiceImplementation;
 
@@ -49,7 +48,7 @@ namespace TormeVan.Cloud
 
         public Task SafeConnectAsync(string bearerToken, string userProfileId, int maxAttempts = 100, int delaySeconds = 30)
         {
-            return _pusherServiceImplementation.SafeConnectAsync(bearerToken, userProfileId, maxAttempts, delaySeconds);
+            return ConnectAsync(bearerToken, userProfileId);
         }
 
         /// <summary>
