@@ -727,7 +727,7 @@ namespace TormeVan.Cloud.Services
             // One container is built per distinct archive date found in the cloud unloads and
             // transfers. Archived cloud records are grouped under the archive they were closed
             // into.
-            var dates = farmDataSyncContainer.Unloads.Where(u => u.Archived != null).Select(u => u.Archived!.Value).Union(farmDataSyncContainer.Transfers.Where(t => t.Archived != null).Select(t => t.Archived!.Value)).Distinct();
+            var dates = (farmDataSyncContainer.Unloads?.Where(u => u.Archived != null).Select(u => u.Archived!.Value) ?? Enumerable.Empty<DateTime>()).Union(farmDataSyncContainer.Transfers?.Where(t => t.Archived != null).Select(t => t.Archived!.Value) ?? Enumerable.Empty<DateTime>()).Distinct();
             foreach (DateTime archiveDate in dates)
             {
                 ArchivePendingOperationsContainer archivePendingOperationsContainer = new ArchivePendingOperationsContainer()
@@ -1507,7 +1507,7 @@ namespace TormeVan.Cloud.Services
             new TormeVan.Parameters.StoredParameters.StoredParameter
             {
                 Id = Convert.ToUInt32(cloudStoredParameter.ParameterId),
-                Value = Convert.ToDouble(cloudStoredParameter.Value)
+                Value = Convert.ToDouble(cloudStoredParameter.Value, CultureInfo.InvariantCulture)
             }).ToList();
         }
 
