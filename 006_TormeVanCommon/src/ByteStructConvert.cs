@@ -45,7 +45,7 @@ namespace TormeVan.Common
             var handle = Marshal.AllocHGlobal(rawsize);
 
             // copies data from struct to IntPtr, allocated above
-            Marshal.StructureToPtr(data, handle, true);
+            Marshal.StructureToPtr(data, handle, false);
 
             // copies data from IntPtr to a byte array, so you can send it of nearly any type.
             Marshal.Copy(handle, rawdatas, 0, rawsize);
