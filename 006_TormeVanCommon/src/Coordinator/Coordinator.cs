@@ -44,7 +44,7 @@ namespace TormeVan.Common.Coordinator
         }
 
         /// <summary>
-        /// Every exception is swallowed, so callers cannot tell success from failure.
+        /// Only cancellation is swallowed; other exceptions propagate after the lock is released.
         /// </summary>
         public static async Task RunTask(SemaphoreSlim _lock, Func<Task> funcTask, CancellationToken cancellationToken = default)
         {
@@ -54,7 +54,7 @@ namespace TormeVan.Common.Coordinator
                 await Task.Run(async () => { await funcTask(); }, cancellationToken);
                 return;
             }
-            catch
+            catch (TaskCanceledException)
             {
                 return;
             }
