@@ -64,7 +64,16 @@ namespace TormeVan.Common.Services
             {
                 var messageSizeBytes = new byte[2];
 
-                dataLogStream.ReadExactly(messageSizeBytes, 0, 2);
+                try
+                {
+                    dataLogStream.ReadExactly(messageSizeBytes, 0, 2);
+                }
+                catch (EndOfStreamException)
+                {
+                    _logger.Error("There was a problem Deserializing the DataLogEntry File!");
+
+                    return false;
+                }
 
                 // BitConverter uses machine byte order, so on little-endian hardware bytes 0x10
                 // 0x00 give a size of 16. One entry is at most 65535 bytes.
@@ -73,8 +82,17 @@ namespace TormeVan.Common.Services
                 var messageBytes = new byte[msgSize];
 
                 // A size larger than the bytes left makes ReadExactly throw EndOfStreamException,
-                // which is not caught here.
-                dataLogStream.ReadExactly(messageBytes, 0, msgSize);
+                // which ends the read with false.
+                try
+                {
+                    dataLogStream.ReadExactly(messageBytes, 0, msgSize);
+                }
+                catch (EndOfStreamException)
+                {
+                    _logger.Error("There was a problem Deserializing the DataLogEntry File!");
+
+                    return false;
+                }
 
                 using (var memoryStream = new MemoryStream(messageBytes))
                 {
