@@ -213,7 +213,7 @@ namespace TormeVan.Core.Archives.Services
             {
                 foreach (var transfer in newTransfers)
                 {
-                    Transfers.Add(transfer);
+                    Archive.Data.BinTransfers.Add(transfer);
 
                     _logger.Debug($"Transfer added! [{transfer.Weight} kg]");
                 }
