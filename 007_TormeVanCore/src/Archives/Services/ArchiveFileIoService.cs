@@ -449,8 +449,10 @@ namespace TormeVan.Core.Archives.Services
                             }
 
 
-                            // ms is not rewound after CopyTo, so this check starts at the end of
-                            // the copied data.
+                            // Rewind so both the CRC check and the deserializer start reading from
+                            // the first byte.
+                            ms.Position = 0;
+
                             if (_crcFileService.CheckCrc(ms, CrcPosition.Prepend))
                             {
                                 deserializedObject =
@@ -532,13 +534,13 @@ namespace TormeVan.Core.Archives.Services
         /// <summary>
         /// Returns null if season_data.bin cannot be read. Missing collections are replaced with
         /// empty ones. Farm object parent links, unload names and transfer references are rebuilt
-        /// after loading. FarmInfo is dereferenced without a null check.
+        /// after loading. Also returns null if FarmInfo is missing.
         /// </summary>
         public ArchiveData? LoadArchiveData(long cartGuid, DateTime closeDateTimeUtc)
         {
             var archiveData = DeserializeFromFile<ArchiveData>(GetArchivePathWithCloseDate(cartGuid, closeDateTimeUtc), "season_data.bin", false);
 
-            if (archiveData == null)
+            if (archiveData == null || archiveData.FarmInfo == null)
             {
                 return null;
             }
