@@ -99,7 +99,8 @@ namespace TormeVan.Core.Archives.Services
                     _masterDataManager.FarmInfo.Fields.First(x => x.Id == _activeFarmObjects.ActiveField.Id);
                 var currentChild =
                     _masterDataManager.FarmInfo.Trucks.First(x => x.Id == _activeFarmObjects.ActiveTruck.Id);
-                var currentParent = _activeFarmObjects.ActiveTruck.ParentTruck ?? _activeFarmObjects.ActiveTruck;
+                var currentParent =
+                    _masterDataManager.FarmInfo.Trucks.First(x => x.Id == (_activeFarmObjects.ActiveTruck.ParentTruck ?? _activeFarmObjects.ActiveTruck).Id);
                 var currentOffset =
                     _masterDataManager.FarmInfo.Offsets.First(x =>
                         x.CropId == _activeFarmObjects.ActiveCrop.Id);
