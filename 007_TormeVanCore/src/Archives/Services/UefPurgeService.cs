@@ -64,8 +64,9 @@ public class UefPurgeService : IUefPurgeService
 			return;
 		}
 
-		// The descending sort is by string, not by number: "uef_9.dl" sorts before "uef_10.dl".
-		IEnumerable<string> filesMinusAlreadyPurged = fileList.OrderByDescending(f => f)
+		// The descending sort is by UEF number: "uef_10.dl" sorts before "uef_9.dl".
+		IEnumerable<string> filesMinusAlreadyPurged = fileList.OrderByDescending(f => UefNumber(f).Length)
+		                                                      .ThenByDescending(f => UefNumber(f), StringComparer.Ordinal)
 		                                                      .Except(_purgedUefFiles);
 
 		// This checks the full list count, not the count left after removing purged names.
@@ -114,6 +115,12 @@ public class UefPurgeService : IUefPurgeService
 		// The purged set is saved even when some deletes failed; failed names stay out of it and
 		// are retried later.
 		_velmezoSavedProperties.SelectedCartPurgedUefFiles = _purgedUefFiles;
+	}
+
+
+	private static string UefNumber(string fileName)
+	{
+		return Regex.Match(fileName, UEFRegex).Groups[2].Value.TrimStart('0');
 	}
 
 
