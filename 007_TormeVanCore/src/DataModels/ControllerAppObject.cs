@@ -58,8 +58,8 @@ namespace TormeVan.Core.DataModels
             log = _logProvider.GetLogger<ControllerAppObject>();
 
             Data = data;
-            // Falcon is the default match. Only the Plus and Thrasher patterns are checked after
-            // it, so a Thrasher Plus name never takes this path.
+            // Falcon is the default match. The Plus, Thrasher and Thrasher Plus patterns are
+            // checked after it.
             Match match = Regex.Match(fileName, FalconFirmwareRegex);
             if (Regex.IsMatch(fileName, FalconPlusFirmwareRegex))
             {
@@ -68,6 +68,10 @@ namespace TormeVan.Core.DataModels
             else if (Regex.IsMatch(fileName, VelmezoThrasherFirmwareRegex))
             {
                 match = Regex.Match(fileName, VelmezoThrasherFirmwareRegex);
+            }
+            else if (Regex.IsMatch(fileName, VelmezoThrasherPlusFirmwareRegex))
+            {
+                match = Regex.Match(fileName, VelmezoThrasherPlusFirmwareRegex);
             }
 
             // A failed Match still reports one group, so this count is what tells a real match
@@ -112,12 +116,16 @@ namespace TormeVan.Core.DataModels
 
         /// <summary>
         /// The order is reversed because other is compared against this, which puts higher versions
-        /// first. The versions are compared as text, so "10" sorts before "9".
+        /// first. Major, minor, patch and build are compared as numbers, in that order.
         /// </summary>
         public int CompareTo(ControllerAppObject other)
         {
-            // Use this string comparison since we all the first 4 fields are in X.X.X.X format
-            return string.Compare(other.VersionInfo.ToString(), VersionInfo.ToString(), StringComparison.InvariantCulture);
+            // Compare each of the four version fields numerically
+            int result = other.VersionInfo.Major.CompareTo(VersionInfo.Major);
+            if (result == 0) result = other.VersionInfo.Minor.CompareTo(VersionInfo.Minor);
+            if (result == 0) result = other.VersionInfo.Patch.CompareTo(VersionInfo.Patch);
+            if (result == 0) result = other.VersionInfo.Build.CompareTo(VersionInfo.Build);
+            return result;
         }
 
         #endregion Comparison methods
