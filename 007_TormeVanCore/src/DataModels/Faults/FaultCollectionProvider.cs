@@ -467,27 +467,32 @@ namespace TormeVan.Core.DataModels.Faults
         /// </summary>
         private void HasLoadCellPersistentErrors()
         {
+            _faultloadCell1Error.Active = _faultloadCell1Error.Raised;
             if (!_faultloadCell1Error.Raised)
             {
                 // Both flags get the same value. Any nonzero code counts as an error.
                 _faultloadCell1Error.Raised = _faultloadCell1Error.Active = ((int)_merlinWeightParameter.Loadcell1Error != 0) ? true : false;
                 PopulateLoadCell1Errors();
             }
+            _faultloadCell2Error.Active = _faultloadCell2Error.Raised;
             if (!_faultloadCell2Error.Raised)
             {
                 _faultloadCell2Error.Raised = _faultloadCell2Error.Active = ((int)_merlinWeightParameter.Loadcell2Error != 0) ? true : false;
                 PopulateLoadCell2Errors();
             }
+            _faultloadCell3Error.Active = _faultloadCell3Error.Raised;
             if (!_faultloadCell3Error.Raised)
             {
                 _faultloadCell3Error.Raised = _faultloadCell3Error.Active = ((int)_merlinWeightParameter.Loadcell3Error != 0) ? true : false;
                 PopulateLoadCell3Errors();
             }
+            _faultloadCell4Error.Active = _faultloadCell4Error.Raised;
             if (!_faultloadCell4Error.Raised)
             {
                 _faultloadCell4Error.Raised = _faultloadCell4Error.Active = ((int)_merlinWeightParameter.Loadcell4Error != 0) ? true : false;
                 PopulateLoadCell4Errors();
             }
+            _faultloadCell5Error.Active = _faultloadCell5Error.Raised;
             if (!_faultloadCell5Error.Raised)
             {
                 _faultloadCell5Error.Raised = _faultloadCell5Error.Active = ((int)_merlinWeightParameter.Loadcell5Error != 0) ? true : false;
