@@ -267,9 +267,9 @@ namespace TormeVan.Core.DataModels
     public double AvgCropMoisture { get; set; }
 
     /// <summary>
-    /// Max throws InvalidOperationException when Unloads is empty.
+    /// MinValue when Unloads is empty.
     /// </summary>
-    public DateTime LastModifiedDate => Unloads.Max(unload => unload.LastModifiedDate);
+    public DateTime LastModifiedDate => Unloads.Select(unload => unload.LastModifiedDate).DefaultIfEmpty(DateTime.MinValue).Max();
 
     public string FieldName
     {
