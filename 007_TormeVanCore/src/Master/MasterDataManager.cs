@@ -1321,6 +1321,13 @@ namespace TormeVan.Core.Master
                 // Deserializing is the integrity check. An VelmezoDeserializationException skips
                 // the save, so the main file is left untouched.
                 var deserializedMasterData = await DeserializeFromTemporaryFile<T>(fileType, index);
+                // An empty list file is an empty list and replaces the local one; only an empty
+                // farm info is refused, so the local farm info is not replaced by defaults.
+                if (deserializedMasterData == null && fileType == MasterDataFile.FarmInfo)
+                {
+                    _logger.Warn($"tmp_{fileType}({index}) has no data, local data kept");
+                    return false;
+                }
                 _logger.Info($"Replacing local data from tmp_{fileType}({index})");
                 await _masterDataFileIO.SaveDataFile<T>(fileType, deserializedMasterData, index);
                 success = true;
