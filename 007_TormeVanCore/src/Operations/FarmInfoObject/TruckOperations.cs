@@ -126,9 +126,9 @@ namespace TormeVan.Core.Operations.FarmInfoObject
                 existingTruck.WeightAlarm2Kg = truck.WeightAlarm2Kg;
                 existingTruck.WeightAlarm3Kg = truck.WeightAlarm3Kg;
                 existingTruck.WeightAlarm4Kg = truck.WeightAlarm4Kg;
-                // Compartments are replaced only when the stored truck already has a list; a truck
-                // stored with null compartments keeps null even if the edit supplies some.
-                if (existingTruck.Compartments != null)
+                // Compartments are replaced only when the edit supplies a list; an edit with null
+                // compartments leaves the stored compartments as they are.
+                if (truck.Compartments != null)
                 {
                     existingTruck.Compartments = truck.Compartments;
                 }
