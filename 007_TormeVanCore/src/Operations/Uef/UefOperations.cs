@@ -84,7 +84,7 @@ namespace TormeVan.Core.Operations.Uef
             return idResult;
         }
 
-        public Task<PendingOperationResult> AssignNewId(IUefOperation operation, IDataManager dataManager)
+        public async Task<PendingOperationResult> AssignNewId(IUefOperation operation, IDataManager dataManager)
         {
             // The result is always Success, whether or not any identifier changed.
             var pendingOperationResult = PendingOperationResult.Success;
@@ -95,15 +95,12 @@ namespace TormeVan.Core.Operations.Uef
             // This is null only when there are no loads, and then nothing is changed.
             if (duplicateIds == null)
             {
-                return Task.FromResult(pendingOperationResult);
+                return pendingOperationResult;
             }
 
             foreach (var duplicateId in duplicateIds)
             {
                 var updatedUnloads = new List<ILoad>();
-
-                var harvestIndex = duplicateId.First().FileIndex;
-                var unloadsToChange = dataManager.Loads[harvestIndex].ToList();
 
                 // The first record in each group keeps its identifier and only later copies get a
                 // new one, so three records sharing an identifier end up with two new ones.
@@ -114,22 +111,25 @@ namespace TormeVan.Core.Operations.Uef
                     if (duplicateUnload.FileIndex >= 0 && duplicateUnload.Index >= 0 &&
                         dataManager.Loads[duplicateUnload.FileIndex].Count > duplicateUnload.Index)
                     {
+                        var harvestIndex = duplicateUnload.FileIndex;
+                        var unloadsToChange = dataManager.Loads[harvestIndex].ToList();
                         var newId = Guid.NewGuid();
 
                         _logger.Info($"Changing duplicate unload id {duplicateUnload.Id} to {newId}");
 
                         unloadsToChange[duplicateUnload.Index].Id = newId;
                         updatedUnloads.Add(unloadsToChange[duplicateUnload.Index]);
+
+                        // The copied list with the changed identifiers is written back in place of the
+                        // file's list.
+                        dataManager.Loads[harvestIndex] = unloadsToChange;
                     }
                 }
 
-                // The copied list with the changed identifiers is written back in place of the
-                // file's list.
-                dataManager.Loads[harvestIndex] = unloadsToChange;
-                dataManager.UpdateUnloadsInUnloadList(updatedUnloads);
+                await dataManager.UpdateUnloadsInUnloadList(updatedUnloads);
             }
 
-            return Task.FromResult(pendingOperationResult);
+            return pendingOperationResult;
         }
     }
 }
