@@ -112,6 +112,15 @@ public class UnloadNameUpdaterService : IUnloadNameUpdaterService
         if (truckLookup.TryGetValue(unload.TruckId, out var truckName))
         {
             unload.TruckName = truckName;
+            var cachedCompartment = farmInfo?.Trucks?.SelectMany(t =>
+                    t.Compartments ?? new ObservableCollection<Truck>())
+                .FirstOrDefault(t => t.Id == unload.TruckId && t.ParentId is not null && t.ParentId != t.Id);
+            if (cachedCompartment != null)
+            {
+                unload.CompartmentName = cachedCompartment.Name;
+                unload.ParentTruckId = cachedCompartment.ParentId;
+                unload.ParentTruckName = cachedCompartment.ParentTruck?.Name ?? cachedCompartment.Name;
+            }
             return;
         }
 
@@ -127,8 +136,8 @@ public class UnloadNameUpdaterService : IUnloadNameUpdaterService
             // null or equal to its own ID is treated as a whole truck.
             if (v3Truck.ParentId is not null && v3Truck.ParentId != v3Truck.Id)
             {
-                // Only the name is cached. A later unload that hits the cache gets TruckName but
-                // not the compartment or parent fields.
+                // Only the name is cached. A later unload that hits the cache reads the compartment
+                // and parent fields from its compartment again.
                 truckLookup.Add(v3Truck.Id, v3Truck.Name);
                 unload.TruckName = v3Truck.Name;
                 unload.CompartmentName = v3Truck.Name;
