@@ -97,7 +97,7 @@ namespace TormeVan.Parameters.ControllerFileCrc
 
         public void RaiseFlag(ControllerFileCrcParameterFlags flagToRaise)
         {
-            short value = BitConverter.ToInt16(_controllerFileCrcParameter.GetBytes(), 0);
+            short value = BitConverter.ToInt16(_controllerFileCrcParameter.GetBytes() ?? new byte[sizeof(short)], 0);
             // Raising sets bit flag+5. For example, a flag with value 1 sets bit 6, so 0x0000
             // becomes 0x0040.
             value = (short)(value | (1 << ((int) flagToRaise + 5)));
