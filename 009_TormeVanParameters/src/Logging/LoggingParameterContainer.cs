@@ -74,37 +74,36 @@ namespace TormeVan.Parameters.Logging
             // stale, the toggle sends the wrong state.
             _genericLoggingParameter.SetValue(BitConverter.GetBytes(!GenericLoggingEnabled));
             FireParameterReadyToSendEvent(_genericLoggingParameter);
-            // The property name raised here is the method's own name, not the flag property's
-            // name. Listeners must subscribe to that name.
-            FirePropertyChangedEvent(nameof(ToggleGenericLoggingEnabled));
+            // The property name raised here is the flag property's name.
+            FirePropertyChangedEvent(nameof(GenericLoggingEnabled));
         }
 
         public void ToggleWeightLoggingEnabled()
         {
             _weightLoggingParameter.SetValue(BitConverter.GetBytes(!WeightLoggingEnabled));
             FireParameterReadyToSendEvent(_weightLoggingParameter);
-            FirePropertyChangedEvent(nameof(ToggleWeightLoggingEnabled));
+            FirePropertyChangedEvent(nameof(WeightLoggingEnabled));
         }
 
         public void ToggleDriveLoggingEnabled()
         {
             _driveLoggingParameter.SetValue(BitConverter.GetBytes(!DriveLoggingEnabled));
             FireParameterReadyToSendEvent(_driveLoggingParameter);
-            FirePropertyChangedEvent(nameof(ToggleDriveLoggingEnabled));
+            FirePropertyChangedEvent(nameof(DriveLoggingEnabled));
         }
 
         public void ToggleAugerLoggingEnabled()
         {
             _augerLoggingParameter.SetValue(BitConverter.GetBytes(!AugerLoggingEnabled));
             FireParameterReadyToSendEvent(_augerLoggingParameter);
-            FirePropertyChangedEvent(nameof(ToggleAugerLoggingEnabled));
+            FirePropertyChangedEvent(nameof(AugerLoggingEnabled));
         }
 
         public void ToggleLoadLoggingEnabled()
         {
             _loadLoggingParameter.SetValue(BitConverter.GetBytes(!LoadLoggingEnabled));
             FireParameterReadyToSendEvent(_loadLoggingParameter);
-            FirePropertyChangedEvent(nameof(ToggleLoadLoggingEnabled));
+            FirePropertyChangedEvent(nameof(LoadLoggingEnabled));
         }
     }
 }
