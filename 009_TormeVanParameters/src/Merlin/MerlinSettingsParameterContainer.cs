@@ -347,7 +347,7 @@ namespace TormeVan.Parameters.Merlin
         /// </summary>
         public double UnloadTimeout
         {
-            // Unlike the read-only properties, this setter raises no PropertyChanged; it only
+            // Like the read-only properties, this setter raises PropertyChanged; it also
             // writes the new value to the parameter and queues it.
             get => _unloadTimeout;
             set
@@ -360,6 +360,7 @@ namespace TormeVan.Parameters.Merlin
                 _unloadTimeout = value;
                 _unloadTimeoutParameter.SetValue((decimal)_unloadTimeout);
                 FireParameterReadyToSendEvent(_unloadTimeoutParameter);
+                FirePropertyChangedEvent(nameof(UnloadTimeout));
             }
         }
 
@@ -376,6 +377,7 @@ namespace TormeVan.Parameters.Merlin
                 _blockConfidence = value;
                 _blockConfidenceParameter.SetValue((decimal)_blockConfidence);
                 FireParameterReadyToSendEvent(_blockConfidenceParameter);
+                FirePropertyChangedEvent(nameof(BlockConfidence));
             }
         }
 
@@ -392,6 +394,7 @@ namespace TormeVan.Parameters.Merlin
                 _endUnloadRate = value;
                 _endUnloadRateParameter.SetValue((decimal)_endUnloadRate);
                 FireParameterReadyToSendEvent(_endUnloadRateParameter);
+                FirePropertyChangedEvent(nameof(EndUnloadRate));
             }
         }
 
