@@ -84,6 +84,7 @@ namespace TormeVan.Parameters.Merlin
                 LoadBalance = BALANCE_SCALE * readings.LoadBalance;
                 OverloadedState = readings.OverloadedState;
                 LastUnloadWeight = WEIGHT_SCALE * readings.LastUnloadWeight;
+                LastUnloadTime = readings.LastUnloadTime;
                 // This weight is copied as it arrives, without the thousandths scaling applied to
                 // the other weights.
                 EmaWeight = readings.TotalEmaWeight;
@@ -114,8 +115,7 @@ namespace TormeVan.Parameters.Merlin
             FirePropertyChangedEvent("Merlin2Online");
             FirePropertyChangedEvent("Merlin1Online");
             FirePropertyChangedEvent("LastUnloadWeight");
-            // Nothing in this class ever sets LastUnloadTime, so it stays at zero unless assigned
-            // elsewhere.
+            // LastUnloadTime is copied unscaled from each reading.
             FirePropertyChangedEvent("LastUnloadTime");
             FirePropertyChangedEvent("EmaWeight");
             FirePropertyChangedEvent("Loadcell1Error");
