@@ -420,9 +420,8 @@ namespace TormeVan.Parameters.StoredParameters
                 case ParameterType.UInt8:
                     RenviRio.Protocol.NumericParameter _UInt8 = new RenviRio.Protocol.NumericParameter(new NumericParameterDescriptor(ParameterType.UInt8, parameter.Id, parameter.Name, false, 1));
                     byte UInt8 = (byte)oldData.Clamp(0, 255);
-                    // Same Half encoding as Int8: two bytes of the half-precision pattern for a
-                    // descriptor length of 1.
-                    _UInt8.SetValue(System.BitConverter.GetBytes(((Half)UInt8)));
+                    // Sent as the single raw byte the descriptor declares.
+                    _UInt8.SetValue(new byte[] { UInt8 });
                     SendStoredParameter(_UInt8);
                     break;
                 case ParameterType.Int16:
