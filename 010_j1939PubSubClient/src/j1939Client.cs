@@ -27,6 +27,7 @@ namespace j1939PubSubClient
         
         int _rxTimeoutSec;   
         private bool _subStatus = false;
+        private readonly object _subLock = new object();
 
         public event EventHandler<J1939Message> J1939MessageReceived;
        
@@ -147,8 +148,11 @@ namespace j1939PubSubClient
 
         public void SubscribeToPGNs(uint[] pgns)
         {
-            _pgns = pgns;
-            Subscribe();
+            lock (_subLock)
+            {
+                _pgns = pgns;
+                Subscribe();
+            }
         }
 
         private void Subscribe()
@@ -167,10 +171,13 @@ namespace j1939PubSubClient
         {
             // Unlike SubscribeToPGNs, this calls the socket directly and needs Connect to have
             // made it.
-            foreach (var pgn in pgns)
+            lock (_subLock)
             {
-               
-                _subscriber.Unsubscribe(BitConverter.GetBytes(pgn));
+                foreach (var pgn in pgns)
+                {
+                   
+                    _subscriber.Unsubscribe(BitConverter.GetBytes(pgn));
+                }
             }
         }
 
@@ -181,26 +188,38 @@ namespace j1939PubSubClient
             Thread thread = new Thread(new ThreadStart(() => {
                 // The field is set before the loop so Subscribe() can reach the socket; until then
                 // SubscribeToPGNs only stores the list and this call applies it.
-                using (NetMQ.Sockets.SubscriberSocket subscriber =  _subscriber = new NetMQ.Sockets.SubscriberSocket(subConnection))
+                using (NetMQ.Sockets.SubscriberSocket subscriber = new NetMQ.Sockets.SubscriberSocket(subConnection))
                 {
-                    // The 0x10000 topic is always subscribed in addition to the chosen groups, so
-                    // traffic on it keeps the heartbeat fresh even with no groups chosen.
-                    _subscriber.Subscribe(BitConverter.GetBytes(0x10000u));
-                    Subscribe();
-                    _subStatus = true;
+                    lock (_subLock)
+                    {
+                        _subscriber = subscriber;
+                        // The 0x10000 topic is always subscribed in addition to the chosen groups, so
+                        // traffic on it keeps the heartbeat fresh even with no groups chosen.
+                        _subscriber.Subscribe(BitConverter.GetBytes(0x10000u));
+                        Subscribe();
+                        _subStatus = true;
+                    }
                     while (_subStatus)
                     {
-                        List<byte[]> msg;
+                        List<byte[]> msg = null;
+                        bool received = false;
                         try
                         {
-                            // Frame 0 carries the topic bytes and frame 1 the message body; only
-                            // frame 1 is decoded.
-                            msg = _subscriber.ReceiveMultipartBytes(2);
+                            lock (_subLock)
+                            {
+                                if (!_subStatus)
+                                    break;
+                                // Frame 0 carries the topic bytes and frame 1 the message body; only
+                                // frame 1 is decoded.
+                                received = _subscriber.TryReceiveMultipartBytes(TimeSpan.FromMilliseconds(100), ref msg, 2);
+                            }
                         }
                         catch (NetMQ.TerminatingException)
                         {
                             break;
                         }
+                        if (!received)
+                            continue;
                         if (msg == null)
                             break;
 
@@ -307,7 +326,10 @@ namespace j1939PubSubClient
             // outlive Dispose.
             _txContinue = false;
             _subStatus = false;
-            _subscriber?.Dispose();
+            lock (_subLock)
+            {
+                _subscriber?.Dispose();
+            }
             _watchDogPoller.StopPollingNoWait();
 
             NetMQConfig.Cleanup( true);
