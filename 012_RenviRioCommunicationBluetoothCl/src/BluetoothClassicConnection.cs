@@ -143,9 +143,13 @@ namespace RenviRio.Communication.BluetoothClassic.Android
 					return 0;
 				}
 			}
+			else
+			{
+				// With no socket nothing is written and 0 is returned, so callers can tell a skipped
+				// send from a sent one.
+				return 0;
+			}
 
-			// With no socket nothing is written, yet size is still returned, so callers cannot
-			// tell a skipped send from a sent one.
 			return size;
 		}
 
@@ -168,12 +172,17 @@ namespace RenviRio.Communication.BluetoothClassic.Android
 				{
 					//Get some data from the driver.
 					this._nextByteToProcessIndex = 0; // Start processing from the first byte.
-					// Read blocks until data arrives; a result of 0 or less makes the following
-					// GetNextLocalByte read index 0 of the old buffer.
+					// Read blocks until data arrives; a result of 0 or less means no data, and -1
+					// is returned.
 					this._numberOfBytesLastReadFromBT = this._socket.InputStream.Read(
 						this._btReadDataBuffer,
 						0,
 						this._btReadDataBuffer.Length);
+
+					if (this._numberOfBytesLastReadFromBT <= 0)
+					{
+						return -1;
+					}
 
 					return this.GetNextLocalByte();
 				}
