@@ -64,11 +64,24 @@ namespace Common.Tools.Background
                 // A second start while running is ignored, so only one poll thread exists at a
                 // time.
                 if (!_stopped)
+                {
+                    _keepGoing = true;
                     return;
+                }
                 _thread = new Thread(() =>
                 {
-                    while (_keepGoing)
+                    while (true)
                     {
+                        lock (this._threadLock)
+                        {
+                            // If PollMethod throws, the loop ends here after that cycle and the
+                            // poller reports stopped.
+                            if (!_keepGoing)
+                            {
+                                this._stopped = true;
+                                return;
+                            }
+                        }
                         // The watchdog covers the whole cycle including the sleep, so the watchdog
                         // interval must exceed PollPeriod or it fires every cycle.
                         _timer.Start();
@@ -91,9 +104,6 @@ namespace Common.Tools.Background
                         }
                         _timer.Stop();
                     }
-                    // If PollMethod throws, the loop ends after that cycle and the poller reports
-                    // stopped.
-                    this._stopped = true;
                 });
                 _thread.IsBackground = true;
                 _thread.Name = this.Name;

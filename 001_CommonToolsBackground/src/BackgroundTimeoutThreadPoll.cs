@@ -40,15 +40,26 @@ namespace Common.Tools.Background
             lock (this._threadLock)
             {
                 if (!_stopped)
+                {
+                    _keepGoing = true;
                     return;
+                }
                 _stopped = false;
             }
             _thread = new Thread(() =>
             {
                 // IsStopped already reads false from StartPolling; this repeats it on the thread.
                 _stopped = false;
-                while (_keepGoing)
+                while (true)
                 {
+                    lock (this._threadLock)
+                    {
+                        if (!_keepGoing)
+                        {
+                            this._stopped = true;
+                            return;
+                        }
+                    }
                     // On the first pass the stopwatch reads 0, giving a full PollPeriod delay;
                     // later passes subtract the previous call's time.
                     var sleepms = this.PollPeriod - _stopWatch.ElapsedMilliseconds;
@@ -57,10 +68,16 @@ namespace Common.Tools.Background
                         Task.Delay((int)(sleepms)).Wait();
                     }
                     _stopWatch.Restart();
-                    this.PollMethod();
+                    try
+                    {
+                        this.PollMethod();
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.TraceError("{0}: {1}", this.Name, ex);
+                    }
                     _stopWatch.Stop();
                 }
-                this._stopped = true;
             });
             _thread.IsBackground = true;
             _thread.Name = this.Name;
