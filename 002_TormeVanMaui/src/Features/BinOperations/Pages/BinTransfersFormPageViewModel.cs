@@ -323,6 +323,8 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
                     if (Verify.CropDensity(value))
                     {
                         TempBinTransfer.Density = ControllerValueFormatter.LimitDensityDecimals(value);
+                        OnPropertyChanged(nameof(SourceWeightCapacityKg));
+                        OnPropertyChanged(nameof(DestinationWeightCapacityKg));
                     }
                     else
                     {
