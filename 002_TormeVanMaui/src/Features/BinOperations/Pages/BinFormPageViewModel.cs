@@ -31,6 +31,7 @@ namespace TormeVan.Maui.Features.BinOperations.Pages
         /// </summary>
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(IsNotDefault))]
+        [NotifyCanExecuteChangedFor(nameof(EnterBinNameCommand))]
         private bool _isDefault;
 
         private Bin _binToEdit;

@@ -24,7 +24,7 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
     public partial class FieldFormPageViewModel : BasePageViewModel
     {
         // Fields
-        [ObservableProperty, NotifyPropertyChangedFor(nameof(NotIsDefault)), NotifyPropertyChangedFor(nameof(DisplayDelete)), NotifyCanExecuteChangedFor(nameof(SelectParentClientCommand)), NotifyCanExecuteChangedFor(nameof(SelectParentFarmCommand))]
+        [ObservableProperty, NotifyPropertyChangedFor(nameof(NotIsDefault)), NotifyPropertyChangedFor(nameof(DisplayDelete)), NotifyCanExecuteChangedFor(nameof(SelectParentClientCommand)), NotifyCanExecuteChangedFor(nameof(SelectParentFarmCommand)), NotifyCanExecuteChangedFor(nameof(EnterFieldNameCommand))]
         private bool _isDefault;
 
         [ObservableProperty, NotifyPropertyChangedFor(nameof(DisplayDelete))]
