@@ -32,6 +32,8 @@ public partial class UnloadSelectPageViewModel : BasePageViewModel
     [NotifyPropertyChangedFor(nameof(PagedViewableUnloads))]
     [NotifyPropertyChangedFor(nameof(NumberOfPages))]
     [NotifyPropertyChangedFor(nameof(NumberOfPagesText))]
+    [NotifyCanExecuteChangedFor(nameof(GoToNextPageCommand))]
+    [NotifyCanExecuteChangedFor(nameof(GoToLastPageCommand))]
     private IEnumerable<ILoad> _viewableUnloads;
 
     [ObservableProperty]
