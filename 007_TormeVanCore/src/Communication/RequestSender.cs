@@ -29,13 +29,14 @@ namespace TormeVan.Core.Communication
         {
             await Task.Delay(TimeSpan.FromMilliseconds(delay)).ConfigureAwait(false);
 
-            requestMethod?.Invoke();
-
             // Each call replaces the shared token source, so CancelCurrentTimeout only cancels the
             // most recent request.
-            _cts = new CancellationTokenSource();
+            var cts = new CancellationTokenSource();
+            _cts = cts;
 
-            await ResponseTimeout(timeout, timedOutCallback, timedOutMessage, _cts.Token).ConfigureAwait(false);
+            requestMethod?.Invoke();
+
+            await ResponseTimeout(timeout, timedOutCallback, timedOutMessage, cts.Token).ConfigureAwait(false);
         }
 
         public void CancelCurrentTimeout()
