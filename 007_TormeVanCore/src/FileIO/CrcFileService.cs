@@ -246,13 +246,14 @@ namespace TormeVan.Core.FileIO
         private static uint ExtractAppendedCrc(Stream stream)
         {
             using var mem = new MemoryStream();
+            stream.Position = 0;
             stream.CopyTo(mem);
             var fileBytes = mem.ToArray();
 
             var byteCount = fileBytes.Length - CRC_BYTE_LENGTH;
 
-            // An empty stream yields 0.
-            return fileBytes.Length == 0 ? 0 : Crc32.calculate_crc32(CRC_INITIAL_VALUE, ref fileBytes, 0, byteCount);
+            // A stream shorter than a CRC yields 0.
+            return fileBytes.Length < CRC_BYTE_LENGTH ? 0 : BitConverter.ToUInt32(fileBytes, byteCount);
         }
 
         private static uint ExtractPrependedCrc(Stream stream)
