@@ -412,9 +412,8 @@ namespace TormeVan.Parameters.StoredParameters
                     // The clamp limits are float literals, which are widened to double for the
                     // comparison.
                     sbyte Int8 = (sbyte)oldData.Clamp(-128F, 127F);
-                    // The value is converted to Half before encoding, so the payload is the 2-byte
-                    // half-precision pattern and not the single byte the descriptor declares.
-                    _Int8.SetValue(System.BitConverter.GetBytes(((Half)Int8)));
+                    // Sent as the single raw byte the descriptor declares.
+                    _Int8.SetValue(new byte[] { (byte)Int8 });
                     SendStoredParameter(_Int8);
                     break;
                 case ParameterType.UInt8:
