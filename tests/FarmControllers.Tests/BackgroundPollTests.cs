@@ -53,6 +53,30 @@ public class BackgroundPollTests
     }
 
     [Fact]
+    public void ThrowingPollMethod_LeavesTheProcessUp_AndEveryPollStoppable()
+    {
+        // The thread poll traces the throw and keeps polling.
+        var poll = new BackgroundThreadPollFactory().GetNewBackgroundPoll(20, "throws");
+        int calls = 0;
+        poll.PollMethod = () => { if (Interlocked.Increment(ref calls) == 1) throw new InvalidOperationException(); return true; };
+        poll.StartPolling();
+        Assert.True(SpinWait.SpinUntil(() => calls >= 3, 3000));
+        poll.StopPolling();
+
+        // The monitored poll and the worker poll report stopped after the throw.
+        foreach (var stopping in new[] {
+            new BackgroundThreadPollFactory().GetNewBackgroundMonitoredPoll(20, "monitored", 300, (_, _, _) => { }),
+            new BackgroundPollFactory().GetNewBackgroundPoll(30) })
+        {
+            bool called = false;
+            stopping.PollMethod = () => { called = true; throw new InvalidOperationException(); };
+            stopping.StartPolling();
+            Assert.True(SpinWait.SpinUntil(() => called && stopping.IsStopped, 3000));
+            stopping.StopPolling();
+        }
+    }
+
+    [Fact]
     public void WorkerPoll_RunsUntilStopped_AndTaskFactoryRefusesMonitoring()
     {
         var factory = new BackgroundPollFactory();

@@ -13,6 +13,7 @@ using Velmezo.SD7.Parameters.Common;
 using Velmezo.SD7.Parameters.ErrorParameters;
 using Velmezo.SD7.Parameters.MainParameters;
 using Velmezo.SD7.Parameters.ManualControlParameters;
+using Velmezo.SD7.Parameters.RestrictedParameters;
 using Xunit;
 
 namespace SD7.Parameters.Tests;
@@ -75,6 +76,21 @@ public class ContainerTests : IDisposable
 
         Assert.True(SpinWait.SpinUntil(() => _standIn.Execute("show down_pressure_output__manual_control_percent").EndsWith("= 425"), Wait),
             _standIn.Execute("show down_pressure_output__manual_control_percent"));
+    }
+
+    [Fact]
+    public void RestrictedContainerFollowsEachVtTimeoutTheStandInReports()
+    {
+        var restricted = _master.GetParameterContainer<IRestrictedParameter>(ContainerId.Restricted);
+        // As the restricted parameters page does when it appears.
+        restricted.RequestUpdate = true;
+        _standIn.Execute("set vt_timeout 5000");
+        _sending.Polling = true;
+        Assert.True(SpinWait.SpinUntil(() => restricted.VtTimeoutValue == 5.000m, Wait), "no first value");
+
+        _standIn.Execute("set vt_timeout 7000");
+
+        Assert.True(SpinWait.SpinUntil(() => restricted.VtTimeoutValue == 7.000m, Wait), $"still {restricted.VtTimeoutValue}");
     }
 
     [Fact]

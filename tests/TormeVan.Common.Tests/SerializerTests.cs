@@ -49,4 +49,14 @@ public class SerializerTests
         using var stream = new MemoryStream(new byte[] { 0x0A, 0xFF, 0xFF, 0x01 });
         Assert.Throws<VelmezoDeserializationException>(() => Serializer.Deserialize<Load>(stream));
     }
+
+    [Fact]
+    public void A_data_log_cut_short_returns_false_and_keeps_the_entry_read_before()
+    {
+        // One entry of 2 bytes (date = 7), then one announcing 16 bytes with only 2 present.
+        using var stream = new MemoryStream(new byte[] { 0x02, 0x00, 0x10, 0x07, 0x10, 0x00, 0x01, 0x02 });
+        var entries = new List<DataLogEntry>();
+        Assert.False(Serializer.DeserializeDataLogsFromStream(stream, ref entries));
+        Assert.Equal(7u, Assert.Single(entries).date);
+    }
 }

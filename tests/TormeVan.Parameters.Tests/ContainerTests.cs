@@ -12,6 +12,7 @@ using TormeVan.Farm.FarmObjects;
 using TormeVan.Farm.FarmObjects.Raw;
 using TormeVan.Parameters.Cart;
 using TormeVan.Parameters.Common;
+using TormeVan.Parameters.ControllerFileCrc;
 using TormeVan.Parameters.ControllerDateTime;
 using TormeVan.Parameters.CurrentControllerFarmInfo;
 using TormeVan.Parameters.EepromCrcData;
@@ -122,6 +123,19 @@ public class ContainerTests : IDisposable
 
         Assert.True(SpinWait.SpinUntil(() => _standIn.GetValue(id)?.Length == 8, Wait), "not sent");
         Assert.Equal(calibration.StructureToByteArray(), _standIn.GetValue(id));
+    }
+
+    [Fact]
+    public void FileFlagRaisedBeforeTheFirstStatusReadingReachesTheStandIn()
+    {
+        var crc = _master.GetParameterContainer<IControllerFileCrcParameter>(ContainerId.ControllerFileCrc);
+        var id = (ushort)crc.Parameters.OfType<ControllerFileCrcParameter>().Single().Descriptor.Id;
+        _sending.Polling = true;
+
+        // A farm info push right after connecting, before the low-rate status poll has answered.
+        crc.RaiseFlag(ControllerFileCrcParameterFlags.FarmInfo);
+
+        Assert.True(SpinWait.SpinUntil(() => _standIn.GetValue(id) is [0x40, 0x00], Wait), "not sent");
     }
 
     [Fact]
