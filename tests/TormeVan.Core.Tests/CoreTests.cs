@@ -12,6 +12,7 @@ using TormeVan.Core.Email;
 using TormeVan.Core.Exceptions;
 using TormeVan.Core.Master;
 using TormeVan.Core.ModeManager;
+using TormeVan.Core.Operations.Uef;
 using TormeVan.Core.PendingOperationManagement;
 using TormeVan.Core.Services;
 using TormeVan.Farm.FarmObjects;
@@ -71,6 +72,14 @@ public class CoreTests
         // The unload took its crop's name when it was added.
         Assert.Contains(data.Unloads, u => u.Id == unload.Id && u.Weight == 12345 && u.CropName == crop.Name);
         Assert.Empty(manager.ViewableUnloads);
+
+        // A transfer added to the opened archive is kept and written to disk with it.
+        var opened = core.Get<IArchiveDataManager>();
+        opened.SetArchive(new TormeVan.Core.Archives.DataModels.Archive { Header = header, Data = data });
+        var transfer = new BinTransfer { Id = Guid.NewGuid(), Weight = 1000 };
+        await opened.AddTransfersToTransferList(new List<BinTransfer> { transfer });
+        Assert.Contains(opened.Transfers, t => t.Id == transfer.Id);
+        Assert.Contains((await archives.LoadArchiveDataForHeader(header)).BinTransfers, t => t.Id == transfer.Id && t.Weight == 1000);
     }
 
     [Fact]
@@ -99,6 +108,39 @@ public class CoreTests
         Assert.True(read);
         Assert.Contains(manager.FarmInfo.Bins, b => b.Id == bin.Id && b.Name == "East bin");
         Assert.True(File.Exists(Path.Combine(core.Folder, "controller", "farmInfo.bin")));
+
+        // An empty farm info file on the controller is refused, and the local farm info stays.
+        File.WriteAllBytes(Path.Combine(core.Folder, "controller", "farmInfo.bin"), []);
+        Assert.Equal(Core.Success, (await readBack.PullFarmInfoFromController()).ResultCode);
+        Assert.False(await manager.TryUpdateFromTemporaryFile(TormeVan.Common.Enums.MasterDataFile.FarmInfo).WaitAsync(Core.Wait));
+        await manager.InitializeFarmInfoFromFile();
+        Assert.Contains(manager.FarmInfo.Bins, b => b.Id == bin.Id && b.Name == "East bin");
+    }
+
+    [Fact]
+    public async Task UnloadsIntoOneCompartmentAllTakeItsNamesAndAnIdInTwoUnloadFilesIsRenewedOnTheLaterCopy()
+    {
+        using var core = new Core();
+        await SyncedAsMaster(core);
+        var manager = core.Get<IMasterDataManager>();
+        var truck = new Truck { Id = Guid.NewGuid(), Name = "Semi" };
+        var compartment = new Truck { Id = Guid.NewGuid(), Name = "Front", ParentId = truck.Id };
+        truck.Compartments.Add(compartment);
+        manager.FarmInfo.Trucks.Add(truck);
+        manager.FarmInfo.UpdateParentReferences(null); // as a farm info read in links them
+        // Two unloads into the same compartment both take its name and its truck's.
+        var unloads = new List<ILoad> { new Load { Id = Guid.NewGuid(), TruckId = compartment.Id }, new Load { Id = Guid.NewGuid(), TruckId = compartment.Id } };
+        await manager.AddUnloadsToUnloadList(unloads);
+        Assert.All(unloads, u => Assert.Equal(("Front", truck.Id, "Semi"), (u.CompartmentName, u.ParentTruckId, u.ParentTruckName)));
+
+        // The same id read from a second unload file: the later copy gets a new id, the first keeps its own.
+        var first = unloads[0];
+        var id = first.Id;
+        var copy = new Load { Id = id, FileIndex = first.FileIndex + 1 };
+        manager.Loads.AddUnload(copy);
+        await core.Get<IUefOperations>().AssignNewId(new UefOperation { Action = TormeVan.Common.Enums.SimpleAction.AssignNewId }, manager);
+        Assert.Equal(id, first.Id);
+        Assert.NotEqual(id, copy.Id);
     }
 
     // The cart's transformer as the cloud sync page starts it, the cart saved as the app saves it on connecting.
