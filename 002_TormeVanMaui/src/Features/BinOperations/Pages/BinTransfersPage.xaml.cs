@@ -19,7 +19,7 @@ public partial class BinTransfersPage : BasePage
         var selector = (TransferTemplateSelector)Resources["TransferTemplateSelector"];
         selector.TransferInTemplate = new DataTemplate(new BinTransferItemTemplate().LoadDataTemplate);
         selector.TransferOutTemplate = new DataTemplate(LoadTransferRowTemplate);
-        selector.TransferUnknownTemplate = new DataTemplate(new ww().LoadDataTemplate);
+        selector.TransferUnknownTemplate = new DataTemplate(new UnknownTransferItemTemplate().LoadDataTemplate);
         // Set after InitializeComponent so the XAML's bindings resolve against this view model.
         BindingContext = vm;
     }
@@ -222,7 +222,7 @@ public partial class BinTransfersPage : BasePage
         return null;
     }
 
-    private sealed partial class ww
+    private sealed partial class UnknownTransferItemTemplate
     {
         /// <summary>
         /// Builds a new row view for each item; the caller sets the binding context to a
@@ -230,20 +230,20 @@ public partial class BinTransfersPage : BasePage
         /// </summary>
         internal object LoadDataTemplate()
         {
-            var dldFrameColorDM = MauiEColors.LightestGray;
-            var dldFrameDefaultTextColorDM = MauiEColors.DarkGray;
-            var dldFrameSrcLabelIconGlyph = "\uF30B";
-            var dldFrameTransferButtonIcon = "\uF304";
+            var backgroundColor = MauiEColors.LightestGray;
+            var arrowColor = MauiEColors.DarkGray;
+            var arrowGlyph = "\uF30B";
+            var editGlyph = "\uF304";
 
-            var dldFrameMainGrid = new Grid();
+            var grid = new Grid();
             // The second row is a fixed 1-unit strip used only by the divider; the first row
             // takes all remaining height.
-            dldFrameMainGrid.RowDefinitions = new RowDefinitionCollection(
+            grid.RowDefinitions = new RowDefinitionCollection(
                 new RowDefinition(GridLength.Star),
                 new RowDefinition(new GridLength(1.0)));
             // The button column narrows to 52 on phones and stays 96 elsewhere, leaving more
             // room for the details in the star column.
-            dldFrameMainGrid.ColumnDefinitions = new ColumnDefinitionCollection(
+            grid.ColumnDefinitions = new ColumnDefinitionCollection(
                 new ColumnDefinition(new GridLength(96.0)),
                 new ColumnDefinition(GridLength.Star),
                 new ColumnDefinition(new GridLength(DeviceInfo.Idiom == DeviceIdiom.Phone ? 52.0 : 96.0)));
@@ -251,78 +251,78 @@ public partial class BinTransfersPage : BasePage
             // The box fills the first column behind the names and arrow, giving the
             // source/destination block its background; it must be added before the flex layout
             // so it draws underneath.
-            var dldFrameBoxView = new BoxView();
-            dldFrameBoxView.SetValue(Grid.RowProperty, 0);
-            dldFrameBoxView.SetValue(Grid.ColumnProperty, 0);
-            dldFrameBoxView.SetValue(BoxView.ColorProperty, dldFrameColorDM);
-            dldFrameMainGrid.Children.Add(dldFrameBoxView);
+            var background = new BoxView();
+            background.SetValue(Grid.RowProperty, 0);
+            background.SetValue(Grid.ColumnProperty, 0);
+            background.SetValue(BoxView.ColorProperty, backgroundColor);
+            grid.Children.Add(background);
 
-            var dldFrameFlexSrcDestDM = new FlexLayout();
-            dldFrameFlexSrcDestDM.SetValue(Grid.RowProperty, 0);
-            dldFrameFlexSrcDestDM.SetValue(Grid.ColumnProperty, 0);
-            dldFrameFlexSrcDestDM.SetValue(FlexLayout.DirectionProperty, FlexDirection.Row);
-            dldFrameFlexSrcDestDM.SetValue(FlexLayout.AlignItemsProperty, FlexAlignItems.Center);
-            dldFrameFlexSrcDestDM.SetValue(FlexLayout.JustifyContentProperty, FlexJustify.SpaceEvenly);
+            var indicator = new FlexLayout();
+            indicator.SetValue(Grid.RowProperty, 0);
+            indicator.SetValue(Grid.ColumnProperty, 0);
+            indicator.SetValue(FlexLayout.DirectionProperty, FlexDirection.Row);
+            indicator.SetValue(FlexLayout.AlignItemsProperty, FlexAlignItems.Center);
+            indicator.SetValue(FlexLayout.JustifyContentProperty, FlexJustify.SpaceEvenly);
             // The 2-unit margin keeps the names and arrow inside the coloured box in the same
             // cell.
-            dldFrameFlexSrcDestDM.SetValue(View.MarginProperty, new Thickness(2.0));
+            indicator.SetValue(View.MarginProperty, new Thickness(2.0));
 
-            var dldFrameSrcLabelTextDM = new Label();
-            dldFrameSrcLabelTextDM.SetBinding(Label.TextProperty, new Binding("Source.Name"));
+            var sourceLabel = new Label();
+            sourceLabel.SetBinding(Label.TextProperty, new Binding("Source.Name"));
             // The style is a dynamic resource, so it follows later changes to the resource
             // dictionary.
-            dldFrameSrcLabelTextDM.SetDynamicResource(VisualElement.StyleProperty, "TransferIndicatorNameStyle");
-            dldFrameFlexSrcDestDM.Children.Add(dldFrameSrcLabelTextDM);
+            sourceLabel.SetDynamicResource(VisualElement.StyleProperty, "TransferIndicatorNameStyle");
+            indicator.Children.Add(sourceLabel);
 
-            var dldFrameSrcLabelIconDM = new FALabel();
-            dldFrameSrcLabelIconDM.SetValue(FALabel.ImageSourceProperty, dldFrameSrcLabelIconGlyph);
-            dldFrameSrcLabelIconDM.SetValue(FALabel.TextColorProperty, dldFrameDefaultTextColorDM);
-            dldFrameFlexSrcDestDM.Children.Add(dldFrameSrcLabelIconDM);
+            var arrow = new FALabel();
+            arrow.SetValue(FALabel.ImageSourceProperty, arrowGlyph);
+            arrow.SetValue(FALabel.TextColorProperty, arrowColor);
+            indicator.Children.Add(arrow);
 
-            var dldFrameDestLabelTextDM = new Label();
-            dldFrameDestLabelTextDM.SetBinding(Label.TextProperty, new Binding("Destination.Name"));
-            dldFrameDestLabelTextDM.SetDynamicResource(VisualElement.StyleProperty, "TransferIndicatorNameStyle");
-            dldFrameFlexSrcDestDM.Children.Add(dldFrameDestLabelTextDM);
-            dldFrameMainGrid.Children.Add(dldFrameFlexSrcDestDM);
+            var destinationLabel = new Label();
+            destinationLabel.SetBinding(Label.TextProperty, new Binding("Destination.Name"));
+            destinationLabel.SetDynamicResource(VisualElement.StyleProperty, "TransferIndicatorNameStyle");
+            indicator.Children.Add(destinationLabel);
+            grid.Children.Add(indicator);
 
-            var dldFrameBinTransferDetailsControl = new TransferDetailsControl();
-            dldFrameBinTransferDetailsControl.SetValue(Grid.RowProperty, 0);
-            dldFrameBinTransferDetailsControl.SetValue(Grid.ColumnProperty, 1);
-            dldFrameBinTransferDetailsControl.SetBinding(TransferDetailsControl.LocalTimeStringProperty, new Binding("LocalTimeString"));
-            dldFrameBinTransferDetailsControl.SetBinding(TransferDetailsControl.LocalDateStringProperty, new Binding("LocalDateString"));
-            dldFrameBinTransferDetailsControl.SetBinding(TransferDetailsControl.CropNameProperty, new Binding("Crop.Name"));
-            dldFrameBinTransferDetailsControl.SetBinding(TransferDetailsControl.DensityProperty, new Binding("Density"));
-            dldFrameBinTransferDetailsControl.SetBinding(TransferDetailsControl.WeightProperty, new Binding("Weight"));
+            var details = new TransferDetailsControl();
+            details.SetValue(Grid.RowProperty, 0);
+            details.SetValue(Grid.ColumnProperty, 1);
+            details.SetBinding(TransferDetailsControl.LocalTimeStringProperty, new Binding("LocalTimeString"));
+            details.SetBinding(TransferDetailsControl.LocalDateStringProperty, new Binding("LocalDateString"));
+            details.SetBinding(TransferDetailsControl.CropNameProperty, new Binding("Crop.Name"));
+            details.SetBinding(TransferDetailsControl.DensityProperty, new Binding("Density"));
+            details.SetBinding(TransferDetailsControl.WeightProperty, new Binding("Weight"));
             // UnitSettings belongs to the page's view model, not the transfer, so the binding
             // climbs to the nearest ancestor whose binding context is a
             // BinTransfersPageViewModel.
-            dldFrameBinTransferDetailsControl.SetBinding(TransferDetailsControl.UnitSettingsProperty, new Binding("UnitSettings",
+            details.SetBinding(TransferDetailsControl.UnitSettingsProperty, new Binding("UnitSettings",
                 source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(BinTransfersPageViewModel))));
-            dldFrameMainGrid.Children.Add(dldFrameBinTransferDetailsControl);
+            grid.Children.Add(details);
 
-            var dldFrameTransferButton = new FontIconButton();
-            dldFrameTransferButton.SetValue(Grid.RowProperty, 0);
-            dldFrameTransferButton.SetValue(Grid.ColumnProperty, 2);
-            dldFrameTransferButton.SetValue(FontIconButton.IconSourceProperty, dldFrameTransferButtonIcon);
-            dldFrameTransferButton.SetValue(FontIconButton.BackgroundColorValueProperty, Colors.White);
+            var editButton = new FontIconButton();
+            editButton.SetValue(Grid.RowProperty, 0);
+            editButton.SetValue(Grid.ColumnProperty, 2);
+            editButton.SetValue(FontIconButton.IconSourceProperty, editGlyph);
+            editButton.SetValue(FontIconButton.BackgroundColorValueProperty, Colors.White);
             // EditCommand lives on the page's view model, so it is found through the
             // ancestor's binding context; the row's own context is the transfer.
-            dldFrameTransferButton.SetBinding(FontIconButton.ButtonCommandProperty, new Binding("EditCommand",
+            editButton.SetBinding(FontIconButton.ButtonCommandProperty, new Binding("EditCommand",
                 source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(BinTransfersPageViewModel))));
             // Binding to "." passes the row's whole binding context, the transfer itself, as
             // the edit command's parameter.
-            dldFrameTransferButton.SetBinding(FontIconButton.ButtonCommandParameterProperty, new Binding("."));
-            dldFrameMainGrid.Children.Add(dldFrameTransferButton);
+            editButton.SetBinding(FontIconButton.ButtonCommandParameterProperty, new Binding("."));
+            grid.Children.Add(editButton);
 
-            var dldFrameDividerBoxView = new BoxView();
-            dldFrameDividerBoxView.SetValue(Grid.RowProperty, 1);
-            dldFrameDividerBoxView.SetValue(Grid.ColumnProperty, 0);
+            var divider = new BoxView();
+            divider.SetValue(Grid.RowProperty, 1);
+            divider.SetValue(Grid.ColumnProperty, 0);
             // Spanning all three columns makes the divider run the full width of the row.
-            dldFrameDividerBoxView.SetValue(Grid.ColumnSpanProperty, 3);
-            dldFrameDividerBoxView.SetDynamicResource(VisualElement.StyleProperty, "RowDivider");
-            dldFrameMainGrid.Children.Add(dldFrameDividerBoxView);
+            divider.SetValue(Grid.ColumnSpanProperty, 3);
+            divider.SetDynamicResource(VisualElement.StyleProperty, "RowDivider");
+            grid.Children.Add(divider);
 
-            return dldFrameMainGrid;
+            return grid;
         }
     }
 }
