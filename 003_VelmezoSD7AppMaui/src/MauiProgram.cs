@@ -149,8 +149,8 @@ public static class MauiProgram
 		builder.Services.AddSingleton<ISendingEngine, SendingEngine>();
         // Timeouts are in milliseconds: a 5 s response timeout, retries every 5 s, and 10 s per
         // connection attempt while reprogramming firmware.
-        var reigm = new Reprogrammer(serilogProvider, responseTimeout:5000, connectionRetryTimeout:5000, connectionAttemptTimeout:10000, connectionRetryDelay:5000);
-		builder.Services.AddSingleton<IReprogrammer>(reigm);
+        var reprogrammer = new Reprogrammer(serilogProvider, responseTimeout:5000, connectionRetryTimeout:5000, connectionAttemptTimeout:10000, connectionRetryDelay:5000);
+		builder.Services.AddSingleton<IReprogrammer>(reprogrammer);
 		builder.Services.AddSingleton<IPresetsFile, PresetFile>();
 		builder.Services.AddSingleton<IFileService, FileService>();
 		builder.Services.AddSingleton<IControllerFileIO, ControllerFileIO>();

@@ -90,21 +90,21 @@ namespace j1939PubSubClient.Common
             DataLength = data.Length;
         }
 
-        public static J1939Message BytesToJ1939Message(byte [] mmsg)
+        public static J1939Message BytesToJ1939Message(byte [] bytes)
         {
             // Input must hold at least the 4 header bytes; a shorter array makes this negative and
             // the allocation throws.
-            int datalength = mmsg.Length - HeaderLength;
+            int datalength = bytes.Length - HeaderLength;
             byte[] data = new byte[datalength];
             byte[] header = new byte[4];
 
-            System.Array.Copy(mmsg, HeaderLength , data, 0, datalength);
+            System.Array.Copy(bytes, HeaderLength , data, 0, datalength);
             // Wire order is big-endian (priority byte first, SA last), so the bytes are reversed
             // into the little-endian header.
-            header[0] = mmsg[3];
-            header[1] = mmsg[2];
-            header[2] = mmsg[1];
-            header[3] = mmsg[0];
+            header[0] = bytes[3];
+            header[1] = bytes[2];
+            header[2] = bytes[1];
+            header[3] = bytes[0];
 
             return (new J1939Message(header, data));
         }

@@ -549,9 +549,9 @@ namespace TormeVan.Common.SavedProperties
             set
             {
                 // The map is reloaded first so other carts' timestamps survive the write.
-                var purgedUefFiles = ControllerFiles;
-                purgedUefFiles[SelectedCartGuid] = value;
-                ControllerFiles = purgedUefFiles;
+                var controllerFiles = ControllerFiles;
+                controllerFiles[SelectedCartGuid] = value;
+                ControllerFiles = controllerFiles;
             }
         }
 

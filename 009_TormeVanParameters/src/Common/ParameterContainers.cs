@@ -197,9 +197,9 @@ namespace TormeVan.Parameters.Common
       /// </summary>
       private static IModeRefreshParameter GetModeRefreshContainer(IFormsDevice device, IDeviceConnection deviceConnection)
       {
-         var nparam =
+         var modeRefreshParameter =
             new NumericParameter(new NumericParameterDescriptor(ParameterType.TYPE_02, 1506, _paramNames[ParameterId.MODE_REFRESH], false, 4));
-         var container = new ModeRefreshParameterContainer(device, deviceConnection, nparam);
+         var container = new ModeRefreshParameterContainer(device, deviceConnection, modeRefreshParameter);
          return container;
       }
 
@@ -208,9 +208,9 @@ namespace TormeVan.Parameters.Common
       /// </summary>
       private static IModeKeyParameter GetModeParameterContainer(IFormsDevice device, IDeviceConnection deviceConnection)
       {
-         var nparam =
+         var modeKeyParameter =
             new NumericParameter(new NumericParameterDescriptor(ParameterType.TYPE_02, 1505, _paramNames[ParameterId.MODE_KEY], false, 4));
-         var container = new ModeKeyParameterContainer(device, deviceConnection, nparam);
+         var container = new ModeKeyParameterContainer(device, deviceConnection, modeKeyParameter);
          return container;
       }
       #endregion

@@ -48,11 +48,11 @@ public class BinOperations : IBinOperations
 
         _logger.Info($"Removing Bin: [{bin.Name} ({bin.Id})]");
 
-        var group = dataManager.FarmInfo?.Bins?.FirstOrDefault(b => b.Id == bin.Id);
+        var existingBin = dataManager.FarmInfo?.Bins?.FirstOrDefault(b => b.Id == bin.Id);
 
-        if (group != null)
+        if (existingBin != null)
         {
-            dataManager.FarmInfo.RemoveFarmObject(FarmObjectType.Bin, group.Id);
+            dataManager.FarmInfo.RemoveFarmObject(FarmObjectType.Bin, existingBin.Id);
             result = PendingOperationResult.Completed;
         }
         else
@@ -98,13 +98,13 @@ public class BinOperations : IBinOperations
 
         _logger.Info($"Editing Bin: [{bin.Name} ({bin.Id}) {nameof(Bin.VolumeCapacityBushels)} : {bin.VolumeCapacityBushels}]");
 
-        var group = dataManager.FarmInfo?.Bins?.FirstOrDefault(b => b.Id == bin.Id);
+        var existingBin = dataManager.FarmInfo?.Bins?.FirstOrDefault(b => b.Id == bin.Id);
 
-        if (group != null)
+        if (existingBin != null)
         {
-            group.Name = bin.Name;
-            group.LastModifiedDate = bin.LastModifiedDate;
-            group.VolumeCapacityBushels = bin.VolumeCapacityBushels;
+            existingBin.Name = bin.Name;
+            existingBin.LastModifiedDate = bin.LastModifiedDate;
+            existingBin.VolumeCapacityBushels = bin.VolumeCapacityBushels;
             result = PendingOperationResult.Completed;
         }
         else
@@ -139,12 +139,12 @@ public class BinOperations : IBinOperations
 
         _logger.Info($"Editing Bin Id: [{bin.Name} ({updateIdOperation.Id}) => ({bin.Id})]");
 
-        var group = dataManager.FarmInfo?.Bins?.FirstOrDefault(b => b.Id.Equals(updateIdOperation.Id));
+        var existingBin = dataManager.FarmInfo?.Bins?.FirstOrDefault(b => b.Id.Equals(updateIdOperation.Id));
 
-        if (group != null)
+        if (existingBin != null)
         {
-            group.Id = bin.Id;
-            group.LastModifiedDate = bin.LastModifiedDate;
+            existingBin.Id = bin.Id;
+            existingBin.LastModifiedDate = bin.LastModifiedDate;
             result = PendingOperationResult.Completed;
         }
         else
@@ -161,16 +161,16 @@ public class BinOperations : IBinOperations
         Bin bin = updateIdOperation.Bin;
         PendingOperationResult result = PendingOperationResult.Undefined;
 
-        var group = dataManager.FarmInfo?.Bins?
+        var existingBin = dataManager.FarmInfo?.Bins?
             .GroupBy(t => t.Id == bin.Id).Where(group => group.Key && group.Count() > 1)
                 .FirstOrDefault()?.Skip(1).FirstOrDefault();
 
-        if (group != null)
+        if (existingBin != null)
         {
-            group.Id = Guid.NewGuid();
-            group.LastModifiedDate = DateTime.UtcNow;
+            existingBin.Id = Guid.NewGuid();
+            existingBin.LastModifiedDate = DateTime.UtcNow;
             result = PendingOperationResult.Completed;
-            _logger.Info($"change duplicate Bin Id: [{bin.Name}: {group.Id} ");
+            _logger.Info($"change duplicate Bin Id: [{bin.Name}: {existingBin.Id} ");
         }
         else
         {

@@ -81,12 +81,12 @@ public class ClientOperations : IClientOperations
 
         _logger.Info($"Editing Client Id: [{client.Name} ({updateIdOperation.Id}) => ({client.Id})]");
 
-        var group = dataManager.FarmInfo?.Clients?.FirstOrDefault(c => c.Id.Equals(updateIdOperation.Id));
+        var existingClient = dataManager.FarmInfo?.Clients?.FirstOrDefault(c => c.Id.Equals(updateIdOperation.Id));
 
-        if (group != null)
+        if (existingClient != null)
         {
-            group.Id = client.Id;
-            group.LastModifiedDate = client.LastModifiedDate;
+            existingClient.Id = client.Id;
+            existingClient.LastModifiedDate = client.LastModifiedDate;
             result = PendingOperationResult.Completed;
         }
         else
@@ -111,12 +111,12 @@ public class ClientOperations : IClientOperations
 
         _logger.Info($"Editing Client: [{client.Name} ({client.Id})]");
 
-        var group = dataManager.FarmInfo?.Clients?.FirstOrDefault(c => c.Id == client.Id);
+        var existingClient = dataManager.FarmInfo?.Clients?.FirstOrDefault(c => c.Id == client.Id);
 
-        if (group != null)
+        if (existingClient != null)
         {
-            group.Name = client.Name;
-            group.LastModifiedDate = client.LastModifiedDate;
+            existingClient.Name = client.Name;
+            existingClient.LastModifiedDate = client.LastModifiedDate;
             result = PendingOperationResult.Completed;
         }
         else
@@ -141,9 +141,9 @@ public class ClientOperations : IClientOperations
 
         _logger.Info($"Removing Client: [{client.Name} ({client.Id})]");
 
-        var group = dataManager.FarmInfo?.Clients?.FirstOrDefault(c => c.Id == client.Id);
+        var existingClient = dataManager.FarmInfo?.Clients?.FirstOrDefault(c => c.Id == client.Id);
 
-        if (group != null)
+        if (existingClient != null)
         {
             if (dataManager.FarmInfo.Farms.Any(x => x.ParentClient?.Id == client.Id))
             {
@@ -151,7 +151,7 @@ public class ClientOperations : IClientOperations
             }
             else
             {
-                dataManager.FarmInfo.RemoveFarmObject(FarmObjectType.Client, group.Id);
+                dataManager.FarmInfo.RemoveFarmObject(FarmObjectType.Client, existingClient.Id);
                 result = PendingOperationResult.Completed;
             }
         }
@@ -175,16 +175,16 @@ public class ClientOperations : IClientOperations
         Client client = updateIdOperation.Client;
         PendingOperationResult result = PendingOperationResult.Undefined;
 
-        var group = dataManager.FarmInfo?.Clients?
+        var existingClient = dataManager.FarmInfo?.Clients?
             .GroupBy(t => t.Id == client.Id).Where(group => group.Key && group.Count() > 1)
                 .FirstOrDefault()?.Skip(1).FirstOrDefault();
 
-        if (group != null)
+        if (existingClient != null)
         {
-            group.Id = Guid.NewGuid();
-            group.LastModifiedDate = DateTime.UtcNow;
+            existingClient.Id = Guid.NewGuid();
+            existingClient.LastModifiedDate = DateTime.UtcNow;
             result = PendingOperationResult.Completed;
-            _logger.Info($"change duplicate Client Id: [{group.Name}: {group.Id} ");
+            _logger.Info($"change duplicate Client Id: [{existingClient.Name}: {existingClient.Id} ");
         }
         else
         {

@@ -143,17 +143,17 @@ namespace TormeVan.Core.Operations.FarmInfoObject
             // Grouping on the match test gives a true group of all crops sharing the Id; Skip(1)
             // leaves the first of them untouched. With one or no match the result is null and the
             // call answers NOT_FOUND.
-            var crop2 = dataManager.FarmInfo?.Crops?
+            var duplicateCrop = dataManager.FarmInfo?.Crops?
             .GroupBy(t => t.Id == crop.Id)
             .FirstOrDefault(group => group.Key && group.Count() > 1)?
             .Skip(1)
             .FirstOrDefault();
-            if (crop2 != null)
+            if (duplicateCrop != null)
             {
-                crop2.Id = Guid.NewGuid();
-                crop2.LastModifiedDate = DateTime.UtcNow;
+                duplicateCrop.Id = Guid.NewGuid();
+                duplicateCrop.LastModifiedDate = DateTime.UtcNow;
                 result = PendingOperationResult.SUCCESS;
-                _logger.Info($"change duplicate Crop Id: [{crop2.Name}: {crop2.Id} ");
+                _logger.Info($"change duplicate Crop Id: [{duplicateCrop.Name}: {duplicateCrop.Id} ");
             }
             else
             {

@@ -142,17 +142,17 @@ namespace TormeVan.Core.Operations.FarmInfoObject
         {
             Farm.FarmObjects.Farm farm = updateIdOperation.Farm;
             PendingOperationResult result = PendingOperationResult.FAILURE;
-            Farm.FarmObjects.Farm? farm2 = dataManager.FarmInfo?.Farms?
+            Farm.FarmObjects.Farm? duplicateFarm = dataManager.FarmInfo?.Farms?
             .GroupBy(t => t.Id == farm.Id)
             .FirstOrDefault(group => group.Key && group.Count() > 1)?
             .Skip(1)
             .FirstOrDefault();
-            if (farm2 != null)
+            if (duplicateFarm != null)
             {
-                farm2.Id = Guid.NewGuid();
-                farm2.LastModifiedDate = DateTime.UtcNow;
+                duplicateFarm.Id = Guid.NewGuid();
+                duplicateFarm.LastModifiedDate = DateTime.UtcNow;
                 result = PendingOperationResult.SUCCESS;
-                _logger.Info($"change duplicate Farm Id: [{farm2.Name}: {farm2.Id} ");
+                _logger.Info($"change duplicate Farm Id: [{duplicateFarm.Name}: {duplicateFarm.Id} ");
             }
             else
             {

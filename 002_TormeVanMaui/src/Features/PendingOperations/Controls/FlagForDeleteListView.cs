@@ -25,9 +25,9 @@ namespace TormeVan.Maui.Features.PendingOperations.Controls
             }
 
             // Toggling the flag lets the row's text colour converter show it marked or unmarked.
-            if (e.Item is IFlagForRemoval screw)
+            if (e.Item is IFlagForRemoval flaggable)
             {
-                screw.FlagForRemoval = !screw.FlagForRemoval;
+                flaggable.FlagForRemoval = !flaggable.FlagForRemoval;
             }
         }
     }

@@ -555,10 +555,10 @@ namespace TormeVan.Maui.Features.TruckOperations.Pages
             // An already-empty load returns at once, without asking the operator to confirm.
             if (Compartment.AccumulatedWeightKg == 0)
                 return;
-            var tr = await _dialogs.ConfirmAsync("Are you sure you want to clear the accumulated amounts?", "Clear Truck", "Clear Truck", "Cancel");
+            var confirmed = await _dialogs.ConfirmAsync("Are you sure you want to clear the accumulated amounts?", "Clear Truck", "Clear Truck", "Cancel");
             // Clearing writes straight to the compartment, not to a page copy. It therefore takes
             // effect even if the operator later presses Cancel.
-            if (tr)
+            if (confirmed)
                 Compartment.AccumulatedWeightKg = 0;
         }
         #endregion

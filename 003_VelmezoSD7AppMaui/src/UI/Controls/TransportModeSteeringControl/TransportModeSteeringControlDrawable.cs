@@ -115,15 +115,15 @@ public class TransportModeSteeringControlDrawable : IDrawable
             value = 0;
             
         //Triangle
-        var triangleShape = (float)((dirtyRect.Width - 30) * value + Padding);
+        var tipX = (float)((dirtyRect.Width - 30) * value + Padding);
         // The triangle points downward, with its tip TriangleSize above mid-height and a base
         // 2*TriangleSize wide.
-        var shapPoint     = dirtyRect.Height / 2 - TriangleSize;
+        var tipY = dirtyRect.Height / 2 - TriangleSize;
             
         var triangle = new PathF();
-        triangle.MoveTo(triangleShape,              shapPoint);
-        triangle.LineTo(triangleShape - TriangleSize, shapPoint - TriangleSize);
-        triangle.LineTo(triangleShape + TriangleSize, shapPoint - TriangleSize);
+        triangle.MoveTo(tipX,                tipY);
+        triangle.LineTo(tipX - TriangleSize, tipY - TriangleSize);
+        triangle.LineTo(tipX + TriangleSize, tipY - TriangleSize);
             
         // The Paint is reduced to a single colour, so a gradient ValuePaint is not drawn as a
         // gradient.
