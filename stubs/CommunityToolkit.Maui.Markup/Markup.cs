@@ -1,6 +1,6 @@
 // Stand-in for the CommunityToolkit.Maui.Markup package (not served here): the fluent helpers that
 // 002's SelectFieldPage builds its layout with (Bind, Row, Column, ColumnSpan, BackgroundColor,
-// Color, ItemTemplate) and GridRowsColumns, in the namespace that page imports it from.
+// Color, ItemTemplate) and GridRowsColumns, in the package's own namespace.
 using System.Linq.Expressions;
 using System.Reflection;
 
@@ -61,10 +61,7 @@ namespace CommunityToolkit.Maui.Markup
             return itemsView;
         }
     }
-}
 
-namespace Microsoft.Maui.Controls
-{
     public static class GridRowsColumns
     {
         public static GridLength Star => GridLength.Star;

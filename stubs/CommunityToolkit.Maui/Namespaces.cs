@@ -7,20 +7,6 @@ namespace CommunityToolkit.Maui.Core.Extensions
     }
 }
 
-namespace CommunityToolkit.Maui.Core.Primitives
-{
-    public class ExpandedChangedEventArgs : EventArgs
-    {
-    }
-}
-
-namespace CommunityToolkit.Maui.Core.Views
-{
-    public class PopupPage
-    {
-    }
-}
-
 namespace CommunityToolkit.Maui.Extensions
 {
     public static class PopupExtensions

@@ -4,7 +4,7 @@ using CommunityToolkit.Maui.Storage;
 using TormeVan.Maui.Features.FieldOperations.TemplateSelectors;
 using TormeVan.Maui.UI.Controls.Shared;
 using TormeVan.Maui.Utils.Mvvm;
-using static Microsoft.Maui.Controls.GridRowsColumns;
+using static CommunityToolkit.Maui.Markup.GridRowsColumns;
 
 namespace TormeVan.Maui.Features.FieldOperations.Pages
 {
