@@ -96,7 +96,7 @@ namespace j1939PubSubClient.Common
             // the allocation throws.
             int datalength = bytes.Length - HeaderLength;
             byte[] data = new byte[datalength];
-            byte[] header = new byte[4];
+            byte[] header = new byte[HeaderLength];
 
             System.Array.Copy(bytes, HeaderLength , data, 0, datalength);
             // Wire order is big-endian (priority byte first, SA last), so the bytes are reversed

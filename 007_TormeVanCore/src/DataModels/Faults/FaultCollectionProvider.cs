@@ -61,7 +61,7 @@ namespace TormeVan.Core.DataModels.Faults
                 // True when the controller reports either of these two part numbers. This is ORed
                 // into the different-product fault, so that fault can be active even when the
                 // master data state says otherwise.
-                return new uint[] { 80000002u, 81000002u }.Contains(_deviceConnection.DeviceInformation.PartNumber);
+                return new uint[] { EConstants.PART_NUMBER_SD7_FALCON, EConstants.PART_NUMBER_SD7_FALCON_PLUS }.Contains(_deviceConnection.DeviceInformation.PartNumber);
             }
         }
 

@@ -88,7 +88,7 @@ namespace TormeVan.Maui.Features.BinOperations.Pages
                 case AddBinPageViewModelAction.Add:
                     IsBinEditMode = false;
                     // A new bin starts at 200000 bushels.
-                    TempBin = new Bin { VolumeCapacityBushels = 200000d };
+                    TempBin = new Bin { VolumeCapacityBushels = EConstants.DEFAULT_BIN_VOLUME_CAPACITY_BUSHELS };
                     break;
                 case AddBinPageViewModelAction.Edit:
                     IsBinEditMode = true;

@@ -331,8 +331,8 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
                         // The bounds in the message are 0.1 and 100, passed through
                         // ConvertToSelectedDensity.
                         await _userDialogs.AlertAsync(string.Format(ResourceStrings.InvalidCropDensity,
-                            UnitManager.ConvertToSelectedDensity(0.1),
-                            UnitManager.ConvertToSelectedDensity(100d),
+                            UnitManager.ConvertToSelectedDensity(EConstants.CROP_MIN_DENSITY),
+                            UnitManager.ConvertToSelectedDensity(EConstants.CROP_MAX_DENSITY),
                             UnitSettings.DensityUnit.ToString(true)));
                     }
                 }

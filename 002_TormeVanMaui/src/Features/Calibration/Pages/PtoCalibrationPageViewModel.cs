@@ -81,7 +81,7 @@ namespace TormeVan.Maui.Features.Calibration.Pages
                     // The bounds passed to the message must stay in step with ValidatePtoShaftPpr.
                     await _userDialogs.AlertAsync(
                         string.Format(ResourceStrings.InvalidPTOShaftPPR,
-                            1, 60000));
+                            EConstants.MIN_PTO_SHAFT_PPR, EConstants.MAX_PTO_SHAFT_PPR));
                 }
             }
         }
@@ -91,8 +91,8 @@ namespace TormeVan.Maui.Features.Calibration.Pages
         /// </summary>
         private bool ValidatePtoShaftPpr(int value)
         {
-            return value >= 1 &&
-                   value <= 60000; 
+            return value >= EConstants.MIN_PTO_SHAFT_PPR &&
+                   value <= EConstants.MAX_PTO_SHAFT_PPR; 
         }
         
         

@@ -72,7 +72,7 @@ public partial class WheelCalibrationPageViewModel : BasePageViewModel
             else
             {
                 // The limits passed to the message must match ValidateWheelSpeedPpr.
-                await _dialogs.AlertAsync(string.Format(ResourceStrings.InvalidWheelSpeedPPR, 1d, 60000d));
+                await _dialogs.AlertAsync(string.Format(ResourceStrings.InvalidWheelSpeedPPR, EConstants.MIN_WHEEL_SPEED_PPR, EConstants.MAX_WHEEL_SPEED_PPR));
             }
         }
     }
@@ -99,7 +99,7 @@ public partial class WheelCalibrationPageViewModel : BasePageViewModel
             else
             {
                 // The limits passed to the message must match ValidateWheelRadius.
-                await _dialogs.AlertAsync(string.Format(ResourceStrings.InvalidWheelRadius, 1d, 1000d));
+                await _dialogs.AlertAsync(string.Format(ResourceStrings.InvalidWheelRadius, EConstants.MIN_WHEEL_RADIUS, EConstants.MAX_WHEEL_RADIUS));
             }
         }
     }
@@ -114,12 +114,12 @@ public partial class WheelCalibrationPageViewModel : BasePageViewModel
     private bool ValidateWheelSpeedPpr(int value)
     {
         // Inclusive range, e.g. 1 and 60000 pass, 0 and 60001 fail.
-        return value >= 1 && value <= 60000;
+        return value >= EConstants.MIN_WHEEL_SPEED_PPR && value <= EConstants.MAX_WHEEL_SPEED_PPR;
     }
 
     private bool ValidateWheelRadius(int value)
     {
         // Inclusive range, e.g. 1 and 1000 pass, 0 and 1001 fail.
-        return value >= 1 && value <= 1000;
+        return value >= EConstants.MIN_WHEEL_RADIUS && value <= EConstants.MAX_WHEEL_RADIUS;
     }
 }

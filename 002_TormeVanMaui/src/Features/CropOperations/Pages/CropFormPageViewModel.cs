@@ -344,16 +344,16 @@ namespace TormeVan.Maui.Features.CropOperations.Pages
                         // The allowed range of 0.1 to 100 is in pounds per bushel. It is converted
                         // back to the user's unit so the message matches what they typed.
                         await _dialogs.AlertAsync(string.Format(ResourceStrings.InvalidCropDensity,
-                            UnitManager.ConvertToSelectedDensity(0.1),
-                            UnitManager.ConvertToSelectedDensity(100),
+                            UnitManager.ConvertToSelectedDensity(EConstants.CROP_MIN_DENSITY),
+                            UnitManager.ConvertToSelectedDensity(EConstants.CROP_MAX_DENSITY),
                             EnumHelper.ToString(UnitSettings.Current.DensityUnit, true)));
                     }
                 }
                 else
                 {
                     await _dialogs.AlertAsync(string.Format(ResourceStrings.InvalidCropDensity,
-                        UnitManager.ConvertToSelectedDensity(0.1),
-                        UnitManager.ConvertToSelectedDensity(100),
+                        UnitManager.ConvertToSelectedDensity(EConstants.CROP_MIN_DENSITY),
+                        UnitManager.ConvertToSelectedDensity(EConstants.CROP_MAX_DENSITY),
                         EnumHelper.ToString(UnitSettings.Current.DensityUnit, true)));
                 }
             }

@@ -318,7 +318,7 @@ namespace TormeVan.Maui.Features.FieldOperations.Pages
                 {
                     // The limits shown are 1 and 10000 acres converted into the user's selected
                     // area unit.
-                    await _userDialogs.AlertAsync(String.Format(ResourceStrings.InvalidFieldArea, UnitManager.ConvertToSelectedArea(1), UnitManager.ConvertToSelectedArea(10000), UnitSettings.AreaUnit.ToString(true)));
+                    await _userDialogs.AlertAsync(String.Format(ResourceStrings.InvalidFieldArea, UnitManager.ConvertToSelectedArea(EConstants.FIELD_MIN_ACRES), UnitManager.ConvertToSelectedArea(EConstants.FIELD_MAX_ACRES), UnitSettings.AreaUnit.ToString(true)));
                 }
             }
         }

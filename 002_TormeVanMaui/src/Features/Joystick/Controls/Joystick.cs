@@ -7,6 +7,7 @@ using System.Windows.Input;
 using MR.Gestures;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using TormeVan.Common;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using Image = Microsoft.Maui.Controls.Image;
 using Layout = Microsoft.Maui.Controls.Layout;
@@ -76,7 +77,7 @@ public class Joystick : Microsoft.Maui.Controls.Grid, INotifyPropertyChanged
         {
             // The comparison is against the stored value, which is already clamped.
             if (_scaledX == value) return;
-            _scaledX = value < Convert.ToSByte(-100) ? Convert.ToSByte(-100) : value > Convert.ToSByte(100) ? (sbyte)100 : value;
+            _scaledX = value < EConstants.MIN_JOYSTICK_POSITION ? EConstants.MIN_JOYSTICK_POSITION : value > EConstants.MAX_JOYSTICK_POSITION ? EConstants.MAX_JOYSTICK_POSITION : value;
             RaisePropertyChanged();
         }
     }
@@ -87,7 +88,7 @@ public class Joystick : Microsoft.Maui.Controls.Grid, INotifyPropertyChanged
         set
         {
             if (_scaledY == value) return;
-            _scaledY = value < Convert.ToSByte(-100) ? Convert.ToSByte(-100) : value > Convert.ToSByte(100) ? (sbyte)100 : value;
+            _scaledY = value < EConstants.MIN_JOYSTICK_POSITION ? EConstants.MIN_JOYSTICK_POSITION : value > EConstants.MAX_JOYSTICK_POSITION ? EConstants.MAX_JOYSTICK_POSITION : value;
             RaisePropertyChanged();
         }
     }
@@ -340,11 +341,11 @@ public class Joystick : Microsoft.Maui.Controls.Grid, INotifyPropertyChanged
         var rawX = Math.Round(100 * (JoystickAxisXPosition) / fullScaleWidth);
         // Convert.ToSByte throws outside -128..127, so the value is held to that range first. The
         // ScaledX setter then narrows it to -100..100.
-        ScaledX = rawX < -128 ? (sbyte)-128 : rawX > 127 ? (sbyte)127 : Convert.ToSByte(rawX);
+        ScaledX = rawX < sbyte.MinValue ? sbyte.MinValue : rawX > sbyte.MaxValue ? sbyte.MaxValue : Convert.ToSByte(rawX);
 
         var fullScaleHeight = (JoystickAxisHeight - _pointer.HeightRequest) / 2;
         var rawY = Math.Round(100 * (JoystickAxisYPosition) / fullScaleHeight);
-        ScaledY = rawY < -128 ? (sbyte)-128 : rawY > 127 ? (sbyte)127 : Convert.ToSByte(rawY);
+        ScaledY = rawY < sbyte.MinValue ? sbyte.MinValue : rawY > sbyte.MaxValue ? sbyte.MaxValue : Convert.ToSByte(rawY);
 
         // This runs on every update, even when the scaled values have not changed.
         PointerChanged?.Execute(new Point((double)ScaledX, (double)ScaledY));

@@ -138,8 +138,8 @@ namespace TormeVan.Maui.Features.Joystick.Pages
             // Clamping first keeps the value inside the sbyte range, so Convert.ToSByte cannot
             // throw OverflowException. It rounds to the nearest integer, with halves going to the
             // even one. For example, X = 150.4 gives 100, and Y = -37.5 gives -38.
-            sbyte x = Convert.ToSByte(point.X.Clamp(-100d, 100d));
-            sbyte y = Convert.ToSByte(point.Y.Clamp(-100d, 100d));
+            sbyte x = Convert.ToSByte(point.X.Clamp(EConstants.MIN_JOYSTICK_POSITION, EConstants.MAX_JOYSTICK_POSITION));
+            sbyte y = Convert.ToSByte(point.Y.Clamp(EConstants.MIN_JOYSTICK_POSITION, EConstants.MAX_JOYSTICK_POSITION));
 
             _joystickControlParameter.UpdateJoystickPointer(x, y);
         }

@@ -128,11 +128,11 @@ public partial class TruckFormPageViewModel : BasePageViewModel
                     {
                         Id = Guid.NewGuid(),
                         TruckloadId = Guid.NewGuid(),
-                        WeightCapacityKg = (double)50_000,
-                        WeightAlarm1Kg = (double)0,
-                        WeightAlarm2Kg = (double)0,
-                        WeightAlarm3Kg = (double)0,
-                        WeightAlarm4Kg = (double)0,
+                        WeightCapacityKg = EConstants.DEFAULT_TRUCK_WEIGHT_CAPACITY_KG,
+                        WeightAlarm1Kg = 0,
+                        WeightAlarm2Kg = 0,
+                        WeightAlarm3Kg = 0,
+                        WeightAlarm4Kg = 0,
                         LastModifiedDate = DateTime.UtcNow
                     };
                 }
@@ -223,12 +223,12 @@ public partial class TruckFormPageViewModel : BasePageViewModel
     {
         // Only a nonzero total asks for confirmation. The cleared value becomes a Clear operation
         // only when Save runs.
-        if (TempTruck.AccumulatedWeightKg != (double)0)
+        if (TempTruck.AccumulatedWeightKg != 0)
         {
             bool confirmed = await _dialogs.ConfirmAsync("Are you sure you want to clear the accumulated amounts?", "Clear Truck", "Clear Truck", "Cancel");
             if (confirmed)
             {
-                TempTruck.AccumulatedWeightKg = (double)0;
+                TempTruck.AccumulatedWeightKg = 0;
             }
         }
     }
@@ -762,7 +762,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
 
         // Compartments may hold at most 100,000 kg in total. A truck without compartments sums to
         // 0 and passes this rule.
-        if (truck != null && truck.Compartments.Sum(c => c.WeightCapacityKg) > 100_000)
+        if (truck != null && truck.Compartments.Sum(c => c.WeightCapacityKg) > EConstants.MAX_TRUCK_WEIGHT_CAPACITY_KG)
         {
             isValid = false;
         }
@@ -803,8 +803,8 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         // Each new compartment is 25,000 kg. Both the current capacity and the compartment sum
         // must stay at or below 100,000 kg after adding one: a 50,000 kg truck passes (75,000), an
         // 80,000 kg truck does not.
-        if ((TempTruck.WeightCapacityKg + 25000) > 100000 ||
-            (TempTruck.Compartments.Sum(c => c.WeightCapacityKg) + 25000) > 100000)
+        if ((TempTruck.WeightCapacityKg + EConstants.DEFAULT_COMPARTMENT_WEIGHT_CAPACITY_KG) > EConstants.MAX_TRUCK_WEIGHT_CAPACITY_KG ||
+            (TempTruck.Compartments.Sum(c => c.WeightCapacityKg) + EConstants.DEFAULT_COMPARTMENT_WEIGHT_CAPACITY_KG) > EConstants.MAX_TRUCK_WEIGHT_CAPACITY_KG)
         {
             await _dialogs.AlertAsync(new AlertConfig
             {
@@ -812,7 +812,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
                 Message = ResourceStrings.MaxTruckCapacityReached
             }).ConfigureAwait(true);
         }
-        else if (TempTruck?.Compartments.Count + 1 > 4)
+        else if (TempTruck?.Compartments.Count + 1 > EConstants.MAX_NUMBER_OF_COMPARTMENTS)
         {
             // At most four compartments are allowed. With three, one more can be added; with four,
             // this alert shows.
@@ -846,7 +846,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
                         Name = $"{ TempTruck.Name}({(TempTruck.Compartments.Count + 1)})",
                         ParentId = TempTruck.Id,
                         TruckloadId = TempTruck.TruckloadId,//Keep the truckload id for when the truck has been filled.
-                        WeightCapacityKg = 25000,
+                        WeightCapacityKg = EConstants.DEFAULT_COMPARTMENT_WEIGHT_CAPACITY_KG,
                         WeightAlarm1Kg = 0,
                         WeightAlarm2Kg = 0,
                         WeightAlarm3Kg = 0,
@@ -880,7 +880,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
             if (confirmed && compartment != null)
             {
                 Compartments.Clear();
-                TempTruck.WeightCapacityKg = (double)50_000;
+                TempTruck.WeightCapacityKg = EConstants.DEFAULT_TRUCK_WEIGHT_CAPACITY_KG;
                 ShowAddCompartment = true;
                 ShowOrHideSingleTruckWeightAlarm = true;
                 ShowTotalWeightCapacityForCompartments = false;

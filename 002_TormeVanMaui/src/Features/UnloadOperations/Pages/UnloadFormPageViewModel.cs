@@ -367,8 +367,8 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
             else
             {
                 await _userDialogs.AlertAsync(string.Format(ResourceStrings.InvalidCropDensity,
-                    UnitManager.ConvertToSelectedDensity(0.1),
-                    UnitManager.ConvertToSelectedDensity(100),
+                    UnitManager.ConvertToSelectedDensity(EConstants.CROP_MIN_DENSITY),
+                    UnitManager.ConvertToSelectedDensity(EConstants.CROP_MAX_DENSITY),
                     UnitSettings.DensityUnit.ToString(true)));
             }
         }

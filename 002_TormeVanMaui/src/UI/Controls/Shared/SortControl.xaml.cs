@@ -29,7 +29,7 @@ public partial class SortControl : ContentView
     public Color TextColorValue
     {
         get => (Color)GetValue(TextColorValueProperty);
-        set => SetValue(TextColorValueProperty, (Color)value);
+        set => SetValue(TextColorValueProperty, value);
     }
 
     public ICommand SortChangedCommand
@@ -41,7 +41,7 @@ public partial class SortControl : ContentView
     public NamedFilter CurrentNamedFilter
     {
         get => (NamedFilter)GetValue(CurrentNamedFilterProporty);
-        set => SetValue(CurrentNamedFilterProporty, (NamedFilter)value);
+        set => SetValue(CurrentNamedFilterProporty, value);
     }
     
     public SortMethod SelectedFilter
