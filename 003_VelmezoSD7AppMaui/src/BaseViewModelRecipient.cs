@@ -39,8 +39,7 @@ namespace Velmezo.SD7.App.Maui
         [RelayCommand]
         protected virtual Task BackAsync()
         {
-            var result = AppNavigator.GoBackAsync(animated: false, this.GetType().FullName);
-            return result;
+            return AppNavigator.GoBackAsync(animated: false, this.GetType().FullName);
         }
 
     }

@@ -145,26 +145,22 @@ namespace Velmezo.SD7.App.Maui
 
             // CreateNew throws if a file with this name appears between the existence check and
             // the open.
-            var stream = File.Open(destFilePath, FileMode.CreateNew, FileAccess.Write);
-            return stream;
+            return File.Open(destFilePath, FileMode.CreateNew, FileAccess.Write);
         }
 
         public Stream OpenFileForReading(string filepath)
         {
-            var stream = File.OpenRead(GetAbsolutePath(filepath));
-            return stream;
+            return File.OpenRead(GetAbsolutePath(filepath));
         }
 
         public Stream OpenFileForWritingNew(string filepath)
         {
-            var stream = File.Open(GetAbsolutePath(filepath), FileMode.CreateNew);
-            return stream;
+            return File.Open(GetAbsolutePath(filepath), FileMode.CreateNew);
         }
 
         public Stream OpenFileForWritingExisting(string filepath)
         {
-            var stream = File.Open(GetAbsolutePath(filepath), FileMode.Open);
-            return stream;
+            return File.Open(GetAbsolutePath(filepath), FileMode.Open);
         }
 
         

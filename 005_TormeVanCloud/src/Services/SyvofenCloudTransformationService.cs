@@ -490,7 +490,6 @@ namespace TormeVan.Cloud.Services
         public async Task<DataSyncContainer> TransformControllerDataToCloudDataSyncContainer(ChecksumResponse cloudChecksums, DateTime lastSyncDate) //Will Be Used For First Syncs
         {
             {
-                var lastSyncDateTime = lastSyncDate;
                 var sw = Stopwatch.StartNew();
 
                 // Each call creates its own semaphore with ProcessorCount slots and takes just one
@@ -513,7 +512,7 @@ namespace TormeVan.Cloud.Services
                             // The local query and the cloud query for one type run on separate
                             // thread-pool tasks. A null result from either becomes an empty list.
                             var localTask = Task.Run(() =>
-                                findLocal(checksums, lastSyncDateTime)?.ToList() ?? []);
+                                findLocal(checksums, lastSyncDate)?.ToList() ?? []);
                             var cloudTask = Task.Run(() =>
                                 findCloud(checksums, deletedIds)?.ToList() ?? []);
 
@@ -709,11 +708,9 @@ namespace TormeVan.Cloud.Services
 
         public ParameterSyncContainer TransformControllerDataToCloudParameterSyncContainer()
         {
-            var storedParameters = _localStoredParameters;
-
             _logger.Debug("done with StoredParameters");
 
-            return new ParameterSyncContainer { StoredParameters = storedParameters};
+            return new ParameterSyncContainer { StoredParameters = _localStoredParameters};
         }
 
 

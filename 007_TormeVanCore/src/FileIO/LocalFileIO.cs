@@ -157,20 +157,17 @@ namespace TormeVan.Core.FileIO
 
             // CreateNew throws if a file with this name appears between the existence check and
             // the open.
-            var stream = File.Open(destFilePath, FileMode.CreateNew, FileAccess.Write);
-            return stream;
+            return File.Open(destFilePath, FileMode.CreateNew, FileAccess.Write);
         }
 
         public Stream OpenFileForReading(string filepath)
         {
-            var stream = File.OpenRead(GetAbsolutePath(filepath));
-            return stream;
+            return File.OpenRead(GetAbsolutePath(filepath));
         }
 
         public Stream OpenNewFileForWriting(string filepath)
         {
-            var stream = File.Open(GetAbsolutePath(filepath), FileMode.CreateNew);
-            return stream;
+            return File.Open(GetAbsolutePath(filepath), FileMode.CreateNew);
         }
 
         /// <summary>
@@ -178,8 +175,7 @@ namespace TormeVan.Core.FileIO
         /// </summary>
         public Stream OpenFileForWriting(string filepath)
         {
-            var stream = File.Open(GetAbsolutePath(filepath), FileMode.OpenOrCreate);
-            return stream;
+            return File.Open(GetAbsolutePath(filepath), FileMode.OpenOrCreate);
         }
 
         

@@ -362,16 +362,14 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
     {
         var fullControllerFileList = await _controllerFileIO.GetControllerDirectoryListing();
         var filteredFileList = FilterUEF(ref fullControllerFileList);
-        var results = await CoordinateRemoveFilesFromController(MasterDataFile.uef, filteredFileList.Select(f => f.Name).ToList());
-        return results;
+        return await CoordinateRemoveFilesFromController(MasterDataFile.uef, filteredFileList.Select(f => f.Name).ToList());
     }
 
     public async Task<List<ControllerFileOperationResultData>> RemoveUnloadsFilesFromController()
     {
         var fullControllerFileList = await _controllerFileIO.GetControllerDirectoryListing();
         var filteredFileList = FilterUnloads(ref fullControllerFileList);
-        var results = await CoordinateRemoveFilesFromController(MasterDataFile.Unload, filteredFileList.Select(f => f.Name).ToList());
-        return results;
+        return await CoordinateRemoveFilesFromController(MasterDataFile.Unload, filteredFileList.Select(f => f.Name).ToList());
     }
 
     public async Task<ControllerFileOperationResultData> RemoveLegacyUnloadFileFromController()
@@ -471,8 +469,7 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
             match = new Regex(GetFileName(type));
         }
 
-        var filteredFileNames = availableIndexFiles.Where(f => match.IsMatch(f)).OrderBy(f => f).ToList();
-        return filteredFileNames;
+        return availableIndexFiles.Where(f => match.IsMatch(f)).OrderBy(f => f).ToList();
     }
 
     /// <summary>
@@ -541,8 +538,7 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
             // return a stream that does not depend on it.
             using (var fileStream = _localFileIO.OpenFileForReading(GetFilePath(typeToOpen, index)))
             {
-                var noCrcStream = _crcFileService.RemoveCrc(fileStream, CrcPosition.Prepend);
-                return noCrcStream;
+                return _crcFileService.RemoveCrc(fileStream, CrcPosition.Prepend);
             }
         }, null);
     }
@@ -578,8 +574,7 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
             using (var fileStream = _localFileIO.OpenFileForReading(fileName))
             {
                 _logger.Debug($"Opening file {fileName} and validating CRC");
-                var noCrcStream = _crcFileService.RemoveCrc(fileStream, CrcPosition.Prepend);
-                return noCrcStream;
+                return _crcFileService.RemoveCrc(fileStream, CrcPosition.Prepend);
             }
         }, null);
     }
@@ -1283,15 +1278,13 @@ public class MasterDataFileIO : IMasterDataFileIO, IDataFileIO
         // Only the five UEF files with the highest names are pushed, ordered by name, which for
         // zero-padded numbers puts the newest first.
         var localUefFiles = GetLocalUefFiles(restoreSourcePath).OrderByDescending(f => f.Name).Take(MaxUefFilesToRestore).Select(f => f.Name).ToList();
-        var results = await CoordinatePushFilesToController(MasterDataFile.uef, restoreSourcePath, localUefFiles);
-        return results;
+        return await CoordinatePushFilesToController(MasterDataFile.uef, restoreSourcePath, localUefFiles);
     }
 
     private async Task<List<ControllerFileOperationResultData>> PushConfigFilesToController(string restoreSourcePath)
     {
         _logger.Info($"Pushing Controller Restore Files");
-        var results = await CoordinatePushFilesToController(MasterDataFile.Config, restoreSourcePath, RestoreConfigFileNames.ToList());
-        return results;
+        return await CoordinatePushFilesToController(MasterDataFile.Config, restoreSourcePath, RestoreConfigFileNames.ToList());
     }
 
     public async Task<bool> SaveCurrentRestoreData()

@@ -116,7 +116,6 @@ public partial class RestoreParameterPageViewModel : BasePageViewModel
     public async Task<bool> ValidateParameter(StoredParameter storedParameter, bool validateDefault)
     {
         var (validDefinition, validRange, definitionMessage) = _storedParameterControl.ValidateParameterValue(storedParameter, validateDefault);
-        var messageString = definitionMessage;
 
         // A definition mismatch with a valid range asks the user, and confirming counts as valid.
         // Any out-of-range value only alerts and is never sent, whatever the definition says.
@@ -131,7 +130,7 @@ public partial class RestoreParameterPageViewModel : BasePageViewModel
                         ResourceStrings.ParameterDefinitionMismatchMessage,
                         storedParameter.Id,
                         storedParameter.Name,
-                        messageString),
+                        definitionMessage),
                     OkText = ResourceStrings.Restore
                 });
                 if (result)
