@@ -361,7 +361,7 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
             density = UnitManager.ConvertSelectedDensityUnitToPoundsPerBushel(density);
             if (Verify.CropDensity(density))
             {
-                //HSM-670 Limit the density to 3 decimals
+                //Limit the density to 1 decimal when a pound unit is selected, 3 when a kg unit is
                 TempLoad.CropDensity = ControllerValueFormatter.LimitDensityDecimals(density);
             }
             else
@@ -384,7 +384,7 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
 
             if (Verify.CropMoisture(moisture))
             {
-                //HSM-670 Limit the moisture to 1 decimals
+                //Limit the moisture to 1 decimals
                 TempLoad.CropMoisture = ControllerValueFormatter.LimitMoistureDecimals(moisture);
             }
             else
@@ -406,7 +406,7 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
 
             if (Verify.CropTemperature(temperature))
             {
-                //HSM-670 Limit the temp to 2 decimals
+                //Limit the temp to 1 decimal
                 TempLoad.CropTemperature = ControllerValueFormatter.LimitTemperatureDecimals(temperature);
             }
             else
