@@ -186,6 +186,11 @@ public sealed class AppTests : IDisposable
 
         WaitForController("tine_sensor__max_angle", 123);
 
+        // No to "Complete Calibration?" keeps the app on the calibration page.
+        _phone.Run("open //DiagnosticsPage");
+        _phone.Run("answer No");
+        Assert.Equal("//TineCalibrationPage", Location());
+
         // The diagnostics page's read-only reading of the same sensor follows a second value.
         _phone.Run("open //DiagnosticsPage");
         _phone.Run("answer Yes");

@@ -136,7 +136,12 @@ public sealed class ArchiveSettingsImportTests : AppTestBase
     {
         Start();
         WaitForMaster();
-        PickCsv("fields.csv", "Client,Farm,Field,Area\nSmith,North,Creek,40\nSmith,North,Hill,12\n");
+        PickCsv("first.csv", "Client,Farm,Field,Area\nJones,South,Flat,80\n");
+        WaitForScreen("Flat");
+        // A second file picked on the page replaces the first: only its rows are saved.
+        File.WriteAllText(Path.Combine(Folder, "Download", "fields.csv"), "Client,Farm,Field,Area\nSmith,North,Creek,40\nSmith,North,Hill,12\n");
+        Tap("Button: \uF093");
+        Answer("FilePicker", "fields.csv");
         WaitForScreen("Hill");
         Tap("Button: Save");
         Assert.Equal(TormeVan.Common.ResourceStrings.Success, Answer("Alert", "Ok").Title);

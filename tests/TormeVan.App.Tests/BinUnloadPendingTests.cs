@@ -128,8 +128,8 @@ public sealed class BinUnloadPendingTests : AppTestBase
         public ILog GetLogger<T>() => LogManager.GetLogger<T>();
     }
 
-    /// <summary>Two unloads in the controller's unloads001.bin, written as the app writes its unload files.</summary>
-    private void ControllerUnloads()
+    /// <summary>Two unloads in the controller's unloads001.bin (and more older corn ones, each its own truckload), written as the app writes its unload files.</summary>
+    private void ControllerUnloads(int more = 0)
     {
         var d = EConstants.DefaultGuid;
         var now = DateTime.UtcNow;
@@ -138,6 +138,7 @@ public sealed class BinUnloadPendingTests : AppTestBase
             new() { Id = Guid.NewGuid(), Weight = 12000, TruckloadId = Guid.NewGuid(), CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-2), EndDateTime = now.AddHours(-2).AddMinutes(4), LastModifiedDate = now },
             new() { Id = Guid.NewGuid(), Weight = 8500, TruckloadId = Guid.NewGuid(), CropId = d, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-1), EndDateTime = now.AddHours(-1).AddMinutes(3), LastModifiedDate = now },
         };
+        unloads.AddRange(Enumerable.Range(3, more).Select(i => new Load { Id = Guid.NewGuid(), Weight = 1000, TruckloadId = Guid.NewGuid(), CropId = PredefinedFarmObjects.PredefinedCropList.First(c => c.Name == "Corn").Id, FieldId = d, TruckId = d, BinId = d, CropDensity = 60, StartDateTime = now.AddHours(-i), EndDateTime = now.AddHours(-i).AddMinutes(3), LastModifiedDate = now }));
         using var file = File.Create(Path.Combine(ControllerFiles, "unloads001.bin"));
         new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).WriteSerializedData(unloads, file);
     }
@@ -190,6 +191,25 @@ public sealed class BinUnloadPendingTests : AppTestBase
         Assert.Single(Sent().Select(u => u.TruckloadId).Distinct());
         Open("TruckloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
         WaitForScreen("Label: 21,000 kg");
+    }
+
+    [Fact]
+    public void Truckloads_PagerFollowsTheFilteredList()
+    {
+        ControllerUnloads(more: 19);
+        StartAsMaster();
+        WaitFor(() => _phone.Services.GetRequiredService<IMasterDataManager>().ViewableUnloads.Count() == 21, 30);
+        Open("TruckloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
+        WaitForScreen("Page 1 of 3");
+        TapButtonAfter("Page 1 of 3");
+        WaitForScreen("Page 2 of 3");
+        // The 19 corn truckloads alone: page 2 is now the last, so Next is disabled.
+        TapButtonAfter("Label: Current", 1);
+        WaitForScreen("Select Filter");
+        _phone.Run($"pick {Element("Picker '': All [1 All | 2 Default Crop | 3 Corn")} 3");
+        Tap("Button: Confirm");
+        WaitForScreen("Page 2 of 2");
+        Assert.Matches(@"Page 2 of 2\n\[\d+\] Button: \uF0DA \(disabled\)", _phone.Show());
     }
 
     [Fact]

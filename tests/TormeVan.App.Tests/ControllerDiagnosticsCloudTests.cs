@@ -182,11 +182,12 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
     [Fact]
     public void RestoreParameters_WritesTheChosenParametersToTheController()
     {
-        StartWithConfigFiles([.. new uint[] { 1, 0, 100, 200, 300, 400, 3000, 12, 52 }.SelectMany(BitConverter.GetBytes)]);
+        // 1001 to 1009, then zeros up to 1028, a UInt8 (Manual Unload Control) of 5
+        StartWithConfigFiles([.. new uint[] { 1, 0, 100, 200, 300, 400, 3000, 12, 52 }.Concat(new uint[18]).Append(5u).SelectMany(BitConverter.GetBytes)]);
         _phone.Run("open //CloudSync/RestoreParameterPage");
         var page = Page<RestoreParameterPageViewModel>();
         Assert.True(page.Parameters.Count > 0, "no restore.parameters pulled from the controller");
-        var list = Element("List: 7 rows");
+        var list = Element("List: 23 rows");
         _phone.Run($"pick {list} 7");
         Tap("Button: Set value");
         WaitFor(() => Stored("1009", "52"));
@@ -194,6 +195,10 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
         _phone.Run($"pick {list} 6");
         Tap("Button: Set value");
         WaitFor(() => Stored("1008", "12"));
+        // A one-byte parameter arrives as its value.
+        _phone.Run($"pick {list} 23");
+        Tap("Button: Set value");
+        WaitFor(() => Stored("1028", "5"));
     }
 
     [Fact]

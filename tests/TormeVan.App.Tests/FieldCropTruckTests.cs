@@ -90,6 +90,18 @@ public sealed class FieldCropTruckTests : AppTestBase
         Execute();
         WaitFor(() => ControllerFile("farmInfo.bin").Contains("River Field East"));
         WaitForScreen("River Field East | 0.000 kg");
+
+        // Another client clears the farm: Save waits for one of its farms, and the field goes under that farm.
+        _phone.OnUi(() => fields.EditFieldCommand.ExecuteAsync(fields.FieldsList.Single()));
+        WaitForScreen("Edit Field");
+        Enter("Property client", "Default Client");
+        Element("Button: Save (disabled)");
+        Enter("Property farm", "Default Farm");
+        Tap("Button: Save");
+        Execute();
+        var crc = _phone.Services.GetRequiredService<TormeVan.Core.FileIO.ICrcFileService>();
+        WaitFor(() => crc.ReadSerializedData<TormeVan.Farm.FarmObjects.FarmInfo>(new MemoryStream(File.ReadAllBytes(Path.Combine(ControllerFiles, "farmInfo.bin"))))
+            .Fields.Any(f => f.Name == "River Field East" && f.ParentId == TormeVan.Common.EConstants.DefaultGuid), 30);
     }
 
     [Fact]
