@@ -317,24 +317,22 @@ public partial class BinTransfersFormPageViewModel : BasePageViewModel
             {
                 // The value is checked after conversion to pounds per bushel, and only a value
                 // passing that check is stored.
+                value = UnitManager.ConvertSelectedDensityUnitToPoundsPerBushel(value);
+                
+                if (Verify.CropDensity(value))
                 {
-                    value = UnitManager.ConvertSelectedDensityUnitToPoundsPerBushel(value);
-                    
-                    if (Verify.CropDensity(value))
-                    {
-                        TempBinTransfer.Density = ControllerValueFormatter.LimitDensityDecimals(value);
-                        OnPropertyChanged(nameof(SourceWeightCapacityKg));
-                        OnPropertyChanged(nameof(DestinationWeightCapacityKg));
-                    }
-                    else
-                    {
-                        // The bounds in the message are 0.1 and 100, passed through
-                        // ConvertToSelectedDensity.
-                        await _userDialogs.AlertAsync(string.Format(ResourceStrings.InvalidCropDensity,
-                            UnitManager.ConvertToSelectedDensity(EConstants.CROP_MIN_DENSITY),
-                            UnitManager.ConvertToSelectedDensity(EConstants.CROP_MAX_DENSITY),
-                            UnitSettings.DensityUnit.ToString(true)));
-                    }
+                    TempBinTransfer.Density = ControllerValueFormatter.LimitDensityDecimals(value);
+                    OnPropertyChanged(nameof(SourceWeightCapacityKg));
+                    OnPropertyChanged(nameof(DestinationWeightCapacityKg));
+                }
+                else
+                {
+                    // The bounds in the message are 0.1 and 100, passed through
+                    // ConvertToSelectedDensity.
+                    await _userDialogs.AlertAsync(string.Format(ResourceStrings.InvalidCropDensity,
+                        UnitManager.ConvertToSelectedDensity(EConstants.CROP_MIN_DENSITY),
+                        UnitManager.ConvertToSelectedDensity(EConstants.CROP_MAX_DENSITY),
+                        UnitSettings.DensityUnit.ToString(true)));
                 }
             }
         }
