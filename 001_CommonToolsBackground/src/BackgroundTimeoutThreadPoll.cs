@@ -48,8 +48,6 @@ namespace Common.Tools.Background
             }
             _thread = new Thread(() =>
             {
-                // IsStopped already reads false from StartPolling; this repeats it on the thread.
-                _stopped = false;
                 while (true)
                 {
                     lock (this._threadLock)
