@@ -19,7 +19,7 @@ public class UnloadNameUpdaterService : IUnloadNameUpdaterService
         var cropLookup = new Dictionary<Guid, string>();
         var fieldLoookup = new Dictionary<Guid, string>();
         // Keyed by Guid? because an unload may carry no truck or compartment ID.
-        var truckLoookup = new Dictionary<Guid?, string>(); // trucks or compartments can be null Id
+        var truckLoookup = new Dictionary<Guid?, Truck>(); // trucks or compartments can be null Id
         var binLookup = new Dictionary<Guid, string>();
 
         // Each lookup cache lives only for this call, so a crop, field, truck or bin is searched
@@ -106,29 +106,21 @@ public class UnloadNameUpdaterService : IUnloadNameUpdaterService
         }
     }
 
-    private void SetTruckName(ILoad unload, FarmInfo? farmInfo, Dictionary<Guid?, string> truckLookup)
+    private void SetTruckName(ILoad unload, FarmInfo? farmInfo, Dictionary<Guid?, Truck> truckLookup)
     {
         /* V3 Truck and Compartment Id */
-        if (truckLookup.TryGetValue(unload.TruckId, out var truckName))
+        // The truck or compartment itself is cached, so a later unload that hits the cache gets
+        // the same compartment and parent fields.
+        if (!truckLookup.TryGetValue(unload.TruckId, out var v3Truck))
         {
-            unload.TruckName = truckName;
-            var cachedCompartment = farmInfo?.Trucks?.SelectMany(t =>
-                    t.Compartments ?? new ObservableCollection<Truck>())
-                .FirstOrDefault(t => t.Id == unload.TruckId && t.ParentId is not null && t.ParentId != t.Id);
-            if (cachedCompartment != null)
-            {
-                unload.CompartmentName = cachedCompartment.Name;
-                unload.ParentTruckId = cachedCompartment.ParentId;
-                unload.ParentTruckName = cachedCompartment.ParentTruck?.Name ?? cachedCompartment.Name;
-            }
-            return;
+            // Searches top-level trucks and their compartments together, so an unload may point at
+            // either. A truck with null Compartments adds nothing.
+            v3Truck = farmInfo?.Trucks?.Union(farmInfo.Trucks?.SelectMany(t => 
+                t.Compartments ?? new ObservableCollection<Truck>()) ?? Array.Empty<Truck>())
+                    .FirstOrDefault(t => t.Id == unload.TruckId);
+            if (v3Truck != null)
+                truckLookup.Add(v3Truck.Id, v3Truck);
         }
-
-        // Searches top-level trucks and their compartments together, so an unload may point at
-        // either. A truck with null Compartments adds nothing.
-        var v3Truck = farmInfo?.Trucks?.Union(farmInfo.Trucks?.SelectMany(t => 
-            t.Compartments ?? new ObservableCollection<Truck>()) ?? Array.Empty<Truck>())
-                .FirstOrDefault(t => t.Id == unload.TruckId);
 
         if (v3Truck != null)
         {
@@ -136,9 +128,6 @@ public class UnloadNameUpdaterService : IUnloadNameUpdaterService
             // null or equal to its own ID is treated as a whole truck.
             if (v3Truck.ParentId is not null && v3Truck.ParentId != v3Truck.Id)
             {
-                // Only the name is cached. A later unload that hits the cache reads the compartment
-                // and parent fields from its compartment again.
-                truckLookup.Add(v3Truck.Id, v3Truck.Name);
                 unload.TruckName = v3Truck.Name;
                 unload.CompartmentName = v3Truck.Name;
                 unload.ParentTruckId = v3Truck.ParentId;
@@ -147,7 +136,6 @@ public class UnloadNameUpdaterService : IUnloadNameUpdaterService
                 return;
             }
 
-            truckLookup.Add(v3Truck.Id, v3Truck.Name);
             unload.TruckName = v3Truck.Name;
             return;
         }
