@@ -17,19 +17,7 @@ public partial class FieldModeGauge : ContentView
         {
             if (newValue == null || bindableObject is not FieldModeGauge component)
                 return;
-            var gauge = (double)newValue;
-            // Maps Value onto 0..1 for the bar; for example, with limits 0 and 100 a value of 25
-            // gives 0.25. The bar is also recomputed when either limit changes.
-            var linearValue = (gauge - component.MinimumValue) / (component.MaximumValue - component.MinimumValue);
-            // The clamps also replace the infinite or NaN result the division gives when both
-            // limits are equal.
-            if (gauge >= component.MaximumValue)
-                linearValue = 1.0;
-            // This check runs after the upper clamp, so when both limits are equal the bar shows
-            // empty.
-            if (gauge <= component.MinimumValue)
-                linearValue = 0.0;
-            component.PbValue.Progress = linearValue;
+            component.UpdateProgress();
         });
 
     /// <summary> Gets or sets Value. </summary>
@@ -155,9 +143,15 @@ public partial class FieldModeGauge : ContentView
     private void UpdateProgress()
     {
         var gauge = Value;
+        // Maps Value onto 0..1 for the bar; for example, with limits 0 and 100 a value of 25
+        // gives 0.25. The bar is also recomputed when either limit changes.
         var linearValue = (gauge - MinimumValue) / (MaximumValue - MinimumValue);
+        // The clamps also replace the infinite or NaN result the division gives when both
+        // limits are equal.
         if (gauge >= MaximumValue)
             linearValue = 1.0;
+        // This check runs after the upper clamp, so when both limits are equal the bar shows
+        // empty.
         if (gauge <= MinimumValue)
             linearValue = 0.0;
         PbValue.Progress = linearValue;
