@@ -88,11 +88,8 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
     public override Task OnAppearingAsync()
     {
         MachineStatusParameter.PropertyChanged += this.MachineStatusParameter_PropertyChanged;
-        // Syncs the toggle with the controller state every time the page appears. This sync does
-        // not ask for confirmation.
-        _isSyncingAutoControls = true;
-        IsMasterAutomaticControl = !MachineStatusParameter.AutoControlsDisabled;
-        _isSyncingAutoControls = false;
+        // Syncs the toggle with the controller state every time the page appears.
+        SyncAutoControls();
         return base.OnAppearingAsync();
     }
 
@@ -107,11 +104,17 @@ public partial class AutoControlsCalibrationPageViewModel : BasePageViewModel
     private void MachineStatusParameter_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName == nameof(MachineStatusParameter.AutoControlsDisabled))
-        {
-            _isSyncingAutoControls = true;
-            IsMasterAutomaticControl = !MachineStatusParameter.AutoControlsDisabled;
-            _isSyncingAutoControls = false;
-        }
+            SyncAutoControls();
+    }
+
+    /// <summary>
+    /// Sets the toggle to the controller's state; this sync does not ask for confirmation.
+    /// </summary>
+    private void SyncAutoControls()
+    {
+        _isSyncingAutoControls = true;
+        IsMasterAutomaticControl = !MachineStatusParameter.AutoControlsDisabled;
+        _isSyncingAutoControls = false;
     }
 
     /// <summary>
