@@ -96,14 +96,14 @@ public static class MauiProgram
 #endif
 		builder.Services.AddSingleton<IUserDialogs>(UserDialogs.Instance);
 		var logger = serilogProvider.GetLogger<App>();
-        // On a crash the error is logged and the log is flushed before the process can go down.
-        // Marking it handled keeps the Android runtime from treating the exception as fatal.
+        // On a crash the error is logged and the log is flushed before the process goes down.
+        // It is not marked handled, so the Android runtime still ends the app.
 #if ANDROID
         AndroidEnvironment.UnhandledExceptionRaiser += (s, e) =>
 		{
             logger.Error("Crash", e.Exception);
 			serilogProvider.CloseAndFlush();
-            e.Handled = true;
+            e.Handled = false;
         };
 #else
 		AppDomain.CurrentDomain.UnhandledException += (s, e) =>

@@ -31,7 +31,7 @@ public class UserPresetParameterContainer : ParameterContainer, IUserPresetParam
     {
         _activePresetDownPressureValueParameter = ParameterFactory.NumParam(ParameterType.Uint8,
             Common.ParameterId.active_preset__down_pressure, "ActivePresetDownPressure", 1, null);
-        _activePresetPitchValueParameter = ParameterFactory.NumParam(ParameterType.Uint8,
+        _activePresetPitchValueParameter = ParameterFactory.NumParam(ParameterType.Int8,
             Common.ParameterId.active_preset__pitch, "ActivePresetPitch", 1, null);
         _activePresetTineAngleValueParameter = ParameterFactory.NumParam(ParameterType.Uint8,
             Common.ParameterId.active_preset__tine_angle, "ActivePresetTineAngle", 1, null);

@@ -49,6 +49,7 @@ namespace TormeVan.Cloud.Services
             public Dictionary<Guid, string> Trucks { get; set; } = new Dictionary<Guid, string>();
             public Dictionary<Guid, string> Bins { get; set; } = new Dictionary<Guid, string>();
             public Dictionary<Guid, string> Crops { get; set; } = new Dictionary<Guid, string>();
+            public Dictionary<Guid, string> Offsets { get; set; } = new Dictionary<Guid, string>();
             public Dictionary<Guid, string> Unloads { get; set; } = new Dictionary<Guid, string>();
             public Dictionary<Guid, string> Transfers { get; set; } = new Dictionary<Guid, string>();
         }
@@ -1371,16 +1372,13 @@ namespace TormeVan.Cloud.Services
                             Offset = moistureOffset.Offset,
                             LastModifiedDate = moistureOffset.LastModifiedDate
                         };
-                        // Offsets are keyed by crop id and checked against the crop checksum
-                        // dictionary; no offset checksum dictionary exists. The duplicate check
-                        // also looks at p.Crop, which is null for an operation that holds only an
-                        // offset.
-                        if (_localChecksums.Crops.ContainsKey(moistureOffsetToAdd.CropId))
+                        // Offsets are keyed by crop id.
+                        if (_localChecksums.Offsets.ContainsKey(moistureOffsetToAdd.CropId))
                         {
-                            if (_localChecksums.Crops[moistureOffset.Id].Equals(moistureOffset.Checksum)) continue;
+                            if (_localChecksums.Offsets[moistureOffset.Id].Equals(moistureOffset.Checksum)) continue;
                             FarmOperation editMoistureOffsetOperation = new FarmOperation(FarmOperationType.Edit, moistureOffsetToAdd);
                             if (_pendingOperationManager.Pending.PendingList.OfType<FarmOperation>().Any(p =>
-                                    p.Crop != null && p.Crop.Id.Equals(moistureOffsetToAdd.CropId) && p.OperationType.Equals(FarmOperationType.Edit)))
+                                    p.Offset != null && p.Offset.CropId.Equals(moistureOffsetToAdd.CropId) && p.OperationType.Equals(FarmOperationType.Edit)))
                             {
                                 continue;
                             }
@@ -1390,7 +1388,7 @@ namespace TormeVan.Cloud.Services
                         {
                             FarmOperation addMoistureOffsetOperation = new FarmOperation(FarmOperationType.Add, moistureOffsetToAdd);
                             if (_pendingOperationManager.Pending.PendingList.OfType<FarmOperation>().Any(p =>
-                                    p.Crop != null && p.Crop.Id.Equals(moistureOffsetToAdd.CropId) && p.OperationType.Equals(FarmOperationType.Add)))
+                                    p.Offset != null && p.Offset.CropId.Equals(moistureOffsetToAdd.CropId) && p.OperationType.Equals(FarmOperationType.Add)))
                             {
                                 continue;
                             }
@@ -1549,6 +1547,7 @@ namespace TormeVan.Cloud.Services
                     Trucks = _localTrucks.AsParallel().Select(x => new { x.Id, x.Checksum }).Distinct().ToSafeDictionary(x => x.Id, x => x.Checksum),
                     Bins = _localBins.AsParallel().Select(x => new { x.Id, x.Checksum }).Distinct().ToSafeDictionary(x => x.Id, x => x.Checksum),
                     Crops = _localCrops.AsParallel().Select(x => new { x.Id, x.Checksum }).Distinct().ToSafeDictionary(x => x.Id, x => x.Checksum),
+                    Offsets = _localMoistureOffsets.AsParallel().Select(x => new { x.Id, x.Checksum }).Distinct().ToSafeDictionary(x => x.Id, x => x.Checksum),
                     Unloads = _localUnloads.AsParallel().Select(x => new { x.Id, x.Checksum }).Distinct().ToSafeDictionary(x => x.Id, x => x.Checksum),
                     Transfers = _localTransfers.AsParallel().Select(x => new { x.Id, x.Checksum }).Distinct().ToSafeDictionary(x => x.Id, x => x.Checksum)
                 };

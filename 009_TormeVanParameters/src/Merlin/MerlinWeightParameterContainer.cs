@@ -85,9 +85,7 @@ namespace TormeVan.Parameters.Merlin
                 OverloadedState = readings.OverloadedState;
                 LastUnloadWeight = WEIGHT_SCALE * readings.LastUnloadWeight;
                 LastUnloadTime = readings.LastUnloadTime;
-                // This weight is copied as it arrives, without the thousandths scaling applied to
-                // the other weights.
-                EmaWeight = readings.TotalEmaWeight;
+                EmaWeight = WEIGHT_SCALE * readings.TotalEmaWeight;
                 Loadcell1Error = readings.Loadcell1Error;
                 Loadcell2Error = readings.Loadcell2Error;
                 Loadcell3Error = readings.Loadcell3Error;

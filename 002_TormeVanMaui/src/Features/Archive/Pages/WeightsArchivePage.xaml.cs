@@ -203,8 +203,7 @@ namespace TormeVan.Maui.Features.Archive.Pages
             yieldLabel.SetBinding(YieldLabel.UnitSettingsProperty, new Binding("UnitSettings", source: CreateViewModelSource()));
             valuesLayout.Children.Add(yieldLabel);
 
-            // Lacks a Grid.Column setting, so it also lands in column 0 and does not fill the Auto
-            // column.
+            Grid.SetColumn(valuesLayout, 1);
             grid.Children.Add(valuesLayout);
 
             var divider = new BoxView();
@@ -280,7 +279,7 @@ namespace TormeVan.Maui.Features.Archive.Pages
                 {
                     Padding = new Thickness(ByIdiom(4, 8))
                 };
-                Grid.SetColumn(totalLabel, 0);
+                Grid.SetColumn(totalLabel, 1);
                 totalLabel.SetValue(ConvertingValueLabel.LabelStyleProperty, FindStaticResource("AccumulatedValueListLabelStyle"));
                 // Unit settings live on the page view model, not on the truck item, so these bindings
                 // look up the ancestor binding context.

@@ -22,8 +22,7 @@ namespace TormeVan.Maui.Features.BinOperations.Pages;
 public partial class SelectBinPageViewModel : BasePageViewModel
 {
     /// <summary>
-    /// Kept for its PageDataType, which the add and edit commands pass on; those commands assume
-    /// attributes arrived.
+    /// Kept for its PageDataType, which the add and edit commands pass on.
     /// </summary>
     private SelectBinPageViewModelAttributes _attributes;
 
@@ -84,15 +83,15 @@ public partial class SelectBinPageViewModel : BasePageViewModel
             TransferSelection = selectBinPageViewModelAttributes.TransferSelection;
             Permission = selectBinPageViewModelAttributes.Permission;
             DataManager = _serviceResolver.GetDataManager(selectBinPageViewModelAttributes.PageDataType);
-            // DataManager is set only on this branch, and OnAppearingAsync, the handlers and the
-            // commands all read it.
             await SortBins(new(SelectedSortFilter, SelectedSortDirection), DataManager.FarmInfo.Bins);
         }
         else
         {
-            // Without attributes the page runs in view mode with editing allowed.
+            // Without attributes the page runs in view mode over the current data with editing allowed.
             TransferSelection = TransferSelection.None;
             Permission = FarmInfoActionPermission.Allow;
+            _attributes = new(PageDataType.Current, Permission, TransferSelection);
+            DataManager = _serviceResolver.GetDataManager(PageDataType.Current);
         }
 
         await base.OnAttributesReceived(attributes);

@@ -147,7 +147,7 @@ public partial class WeightCalibrationPage : BasePage
         Grid.SetColumn(currentFactorLabel, 3);
         currentFactorLabel.SetValue(Label.TextColorProperty, FindResource("Gray500"));
         // Bound to the view model's preformatted string, so no numeric format is applied here.
-        currentFactorLabel.SetBinding(Label.TextProperty, new Binding("CalibrationFactorString", stringFormat: "Avg. Cal. Factor: {0}", source: CreateViewModelSource()));
+        currentFactorLabel.SetBinding(Label.TextProperty, new Binding("CalibrationFactorString", stringFormat: "Cal. Factor: {0}", source: CreateViewModelSource()));
         grid.Children.Add(currentFactorLabel);
 
         return grid;

@@ -156,6 +156,7 @@ public partial class RestoreParameterPageViewModel : BasePageViewModel
     public void DecodeStoredParameters()
     {
         IList<StoredParameter> storedParameters = [];
+        Parameters.Clear();
         var jsonFile = Path.Combine(_localFileIo.GetStorageDirectory(DirectoryType.Master),
             _masterDataFolder.SelectedMasterDataFolder, _storedParametersJsonFile);
         var storedParametersFile = Path.Combine(_localFileIo.GetStorageDirectory(DirectoryType.Master),

@@ -92,10 +92,15 @@ public partial class SetLoggingPageViewModel : BasePageViewModel
 		var toggleAllowed = _toggleAllowed;
 		_toggleAllowed = false;
 		var progressDialog = CreateProgressDialog("Removing Controller Logs...");
-		await  _purgeControllerLogFilesService.Purge();
-		// If the purge throws, the dialog stays open and toggling stays blocked.
-		progressDialog.Hide();
-		progressDialog.Dispose();
-		_toggleAllowed = toggleAllowed;
+		try
+		{
+			await  _purgeControllerLogFilesService.Purge();
+		}
+		finally
+		{
+			progressDialog.Hide();
+			progressDialog.Dispose();
+			_toggleAllowed = toggleAllowed;
+		}
 	}
 }

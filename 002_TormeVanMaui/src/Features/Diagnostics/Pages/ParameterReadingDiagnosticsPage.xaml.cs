@@ -10,74 +10,73 @@ namespace TormeVan.Maui.Features.Diagnostics.Pages;
 public partial class ParameterReadingDiagnosticsPage : BasePage
 {
     /// <summary>
-    /// Each binding is built once per type with Binding.Create over a typed lambda, so the path is
-    /// checked at compile time instead of parsed from a string, and the static instances are shared
-    /// by every page instance.
+    /// Each binding is built with Binding.Create over a typed lambda, so the path is checked at
+    /// compile time instead of parsed from a string; every read builds a new instance, as a binding
+    /// serves one target.
     /// </summary>
-    private static readonly BindingBase FoldReversedBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.Reversed );
+    private static BindingBase FoldReversedBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.Reversed );
     /// <summary>
     /// The lambda runs through the whole chain from the view model to the sensor property, so a new
     /// MachineSensorReadingParameter or Fold object updates the bound control only if each step in
     /// the chain raises a property change.
     /// </summary>
-    private static readonly BindingBase FoldVoltageBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.Voltage );
-    private static readonly BindingBase FoldAbsoluteAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.AbsoluteAngle );
-    private static readonly BindingBase FoldCalibratedAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.CalibratedAngle );
-    private static readonly BindingBase FoldPositionBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.Position );
-    private static readonly BindingBase FoldMinAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.MinAngle );
-    private static readonly BindingBase FoldMaxAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.MaxAngle );
+    private static BindingBase FoldVoltageBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.Voltage );
+    private static BindingBase FoldAbsoluteAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.AbsoluteAngle );
+    private static BindingBase FoldCalibratedAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.CalibratedAngle );
+    private static BindingBase FoldPositionBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.Position );
+    private static BindingBase FoldMinAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.MinAngle );
+    private static BindingBase FoldMaxAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Fold.MaxAngle );
 
     /// <summary>
     /// Gate has an ErrorStatus binding that Fold lacks, so the two sensor groups do not expose the
     /// same set of fields on this page.
     /// </summary>
-    private static readonly BindingBase GateErrorStatusBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.ErrorStatus );
-    private static readonly BindingBase GateReversedBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.Reversed );
-    private static readonly BindingBase GateVoltageBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.Voltage );
-    private static readonly BindingBase GateAbsoluteAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.AbsoluteAngle );
-    private static readonly BindingBase GateCalibratedAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.CalibratedAngle );
-    private static readonly BindingBase GatePositionBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.Position );
-    private static readonly BindingBase GateMinAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.MinAngle );
-    private static readonly BindingBase GateMaxAngleBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.MaxAngle );
+    private static BindingBase GateErrorStatusBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.ErrorStatus );
+    private static BindingBase GateReversedBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.Reversed );
+    private static BindingBase GateVoltageBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.Voltage );
+    private static BindingBase GateAbsoluteAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.AbsoluteAngle );
+    private static BindingBase GateCalibratedAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.CalibratedAngle );
+    private static BindingBase GatePositionBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.Position );
+    private static BindingBase GateMinAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.MinAngle );
+    private static BindingBase GateMaxAngleBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Gate.MaxAngle );
 
     /// <summary>
     /// Pivot is bound only for ErrorStatus here; its other readings have no binding on this page.
     /// </summary>
-    private static readonly BindingBase PivotErrorStatusBinding = Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Pivot.ErrorStatus );
+    private static BindingBase PivotErrorStatusBinding => Binding.Create( static ( ParameterReadingDiagnosticsPageViewModel viewModel ) => viewModel.MachineSensorReadingParameter.Pivot.ErrorStatus );
 
     // Pivot angle sensor bindings
-    private static readonly BindingBase PivotReversedBinding =
+    private static BindingBase PivotReversedBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.Pivot.Reversed);
 
     /// <summary>
-    /// Each binding is a static, compiled expression, so the property path is checked at build time
-    /// and one instance is shared by every page instance. The lambdas capture nothing, which is why
-    /// they can be static.
+    /// Each binding is a compiled expression, so the property path is checked at build time, and
+    /// each read builds a new instance. The lambdas capture nothing, which is why they can be static.
     /// </summary>
-    private static readonly BindingBase PivotVoltageBinding =
+    private static BindingBase PivotVoltageBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.Pivot.Voltage);
 
     /// <summary>
     /// Absolute and calibrated angles come through separate bindings, so the page can show both the
     /// raw sensor angle and the calibrated one side by side.
     /// </summary>
-    private static readonly BindingBase PivotAbsoluteAngleBinding =
+    private static BindingBase PivotAbsoluteAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.Pivot.AbsoluteAngle);
 
-    private static readonly BindingBase PivotCalibratedAngleBinding =
+    private static BindingBase PivotCalibratedAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.Pivot.CalibratedAngle);
 
-    private static readonly BindingBase PivotPositionBinding =
+    private static BindingBase PivotPositionBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.Pivot.Position);
 
-    private static readonly BindingBase PivotMinAngleBinding =
+    private static BindingBase PivotMinAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.Pivot.MinAngle);
 
-    private static readonly BindingBase PivotMaxAngleBinding =
+    private static BindingBase PivotMaxAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.Pivot.MaxAngle);
 
     // Spout Z angle sensor bindings
-    private static readonly BindingBase SpoutZErrorStatusBinding =
+    private static BindingBase SpoutZErrorStatusBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.ErrorStatus);
 
     /// <summary>
@@ -85,25 +84,25 @@ public partial class ParameterReadingDiagnosticsPage : BasePage
     /// angle. A field added to one group has no counterpart in the other unless it is added there
     /// too.
     /// </summary>
-    private static readonly BindingBase SpoutZReversedBinding =
+    private static BindingBase SpoutZReversedBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.Reversed);
 
-    private static readonly BindingBase SpoutZVoltageBinding =
+    private static BindingBase SpoutZVoltageBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.Voltage);
 
-    private static readonly BindingBase SpoutZAbsoluteAngleBinding =
+    private static BindingBase SpoutZAbsoluteAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.AbsoluteAngle);
 
-    private static readonly BindingBase SpoutZCalibratedAngleBinding =
+    private static BindingBase SpoutZCalibratedAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.CalibratedAngle);
 
-    private static readonly BindingBase SpoutZPositionBinding =
+    private static BindingBase SpoutZPositionBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.Position);
 
-    private static readonly BindingBase SpoutZMinAngleBinding =
+    private static BindingBase SpoutZMinAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.MinAngle);
 
-    private static readonly BindingBase SpoutZMaxAngleBinding =
+    private static BindingBase SpoutZMaxAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.MaxAngle);
 
     /// <summary>
@@ -111,7 +110,7 @@ public partial class ParameterReadingDiagnosticsPage : BasePage
     /// the view model swaps that object, it must raise change notification at that level, or the
     /// page keeps showing the old readings.
     /// </summary>
-    private static readonly BindingBase SpoutZStoredAngleBinding =
+    private static BindingBase SpoutZStoredAngleBinding =>
         BindingBase.Create(static (ParameterReadingDiagnosticsPageViewModel vm) => vm.MachineSensorReadingParameter.SpoutZ.StoredAngle);
 
     /// <summary>

@@ -154,12 +154,13 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
                                 // At least one item has been checked, so save the data.
                                 try
                                 {
-                                    // Save failures are ignored, so the registration check below
-                                    // still runs.
                                     await UserDataService.SaveChanges();
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
+                                    // The change was not saved: the user is told, and the
+                                    // registration check below still runs.
+                                    await DisplayAlert("Save failed", ex.Message, "OK");
                                 }
                                 await IsSgnRegisteredAsync(Products.pfProAg);
                                 return;

@@ -116,8 +116,8 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 		}
 
 		/// <summary>
-		/// The picker binds one way, so a choice made in it is not written back to
-		/// CurrentCollectionItem through this binding.
+		/// The picker binds both ways, so a choice made in it is written back to
+		/// CurrentCollectionItem.
 		/// </summary>
 		private static View CreatePickerSettingRow()
 		{
@@ -127,7 +127,7 @@ namespace TormeVan.Maui.Features.GeneralSettings.Pages
 			var picker = new Picker();
 			picker.SetValue(FlexLayout.ShrinkProperty, 1f);
 			picker.SetBinding(Picker.ItemsSourceProperty, new Binding("CollectionItems", BindingMode.OneWay));
-			picker.SetBinding(Picker.SelectedItemProperty, new Binding("CurrentCollectionItem", BindingMode.OneWay));
+			picker.SetBinding(Picker.SelectedItemProperty, new Binding("CurrentCollectionItem", BindingMode.TwoWay));
 			row.Add(picker);
 
 			return row;

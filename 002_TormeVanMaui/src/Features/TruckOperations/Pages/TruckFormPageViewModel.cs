@@ -539,10 +539,11 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                // The entry goes through ConvertBushelsToKg with the active crop's density and
+                // The entry, in the selected volume unit, goes to bushels and through
+                // ConvertBushelsToKg with the active crop's density and
                 // lands in WeightAlarm1Kg, the same field the weight prompt sets. Whichever of the
                 // two prompts ran last decides alarm 1.
-                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(value, _activeFarmObjects.ActiveCrop.Density);
+                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
             }
 
             if (Verify.TruckWeightAlarm(kgValue))
@@ -606,7 +607,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(value, _activeFarmObjects.ActiveCrop.Density);
+                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
             }
 
             if (Verify.TruckWeightAlarm(kgValue))
@@ -670,7 +671,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(value, _activeFarmObjects.ActiveCrop.Density);
+                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
             }
 
             if (Verify.TruckWeightAlarm(kgValue))
@@ -734,7 +735,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                KgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(value, _activeFarmObjects.ActiveCrop.Density);
+                KgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
             }
 
             if (Verify.TruckWeightAlarm(KgValue))

@@ -402,7 +402,11 @@ public partial class UnloadFormPageViewModel : BasePageViewModel
         {
             double.TryParse(result.Text, out double temperature);
             double unformattedTemperature = temperature;
-            temperature = UnitManager.ConvertToSelectedTemperature(temperature);
+            if (UnitSettings.TemperatureUnit == TemperatureUnit.F)
+            {
+                // Stored in Celsius, as the crop form stores it.
+                temperature = (temperature - 32) * 5 / 9;
+            }
 
             if (Verify.CropTemperature(temperature))
             {
