@@ -14,6 +14,7 @@ using Velmezo.SD7.Parameters.ErrorParameters;
 using Velmezo.SD7.Parameters.MainParameters;
 using Velmezo.SD7.Parameters.ManualControlParameters;
 using Velmezo.SD7.Parameters.RestrictedParameters;
+using Velmezo.SD7.Parameters.UserPresetParameters;
 using Xunit;
 
 namespace SD7.Parameters.Tests;
@@ -64,6 +65,18 @@ public class ContainerTests : IDisposable
 
         Assert.True(changed.Wait(Wait), "no change");
         Assert.Equal(-12.5m, main.PitchValue);
+    }
+
+    [Fact]
+    public void UserPresetContainerReportsANegativePitchFromTheStandIn()
+    {
+        var preset = _master.GetParameterContainer<IUserPresetParameter>(ContainerId.UserPreset);
+        // Pitch runs -5..5 in tenths; -3.0 is raw -30.
+        _standIn.Execute("set active_preset__pitch -30");
+
+        _sending.Polling = true;
+
+        Assert.True(SpinWait.SpinUntil(() => preset.ActivePresetPitchValue == -3m, Wait), $"still {preset.ActivePresetPitchValue}");
     }
 
     [Fact]

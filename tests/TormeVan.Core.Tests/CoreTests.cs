@@ -175,6 +175,7 @@ public class CoreTests
         var truck = new Truck { Id = Guid.NewGuid(), Name = "Semi", WeightCapacityKg = 30000, WeightAlarm1Kg = 25000, WeightAlarm4Kg = 29000, TruckloadId = Guid.NewGuid(), LastModifiedDate = date };
         var bin = new Bin { Id = Guid.NewGuid(), Name = "East bin", VolumeCapacityBushels = 5000, LastModifiedDate = date };
         var crop = new Crop { Id = Guid.NewGuid(), Name = "Barley", Density = 0.618, Moisture = 14.5, Temperature = 12.3, LastModifiedDate = date };
+        var offset = new MoistureOffset { CropId = crop.Id, Offset = 0.5, LastModifiedDate = date };
         var unload = new Load { Id = Guid.NewGuid(), Weight = 12345, CropId = crop.Id, CropMoisture = 14.5, FieldId = field.Id, TruckId = truck.Id, BinId = bin.Id, StartDateTime = date, EndDateTime = date.AddMinutes(4), LastModifiedDate = date };
         var ids = new[] { client.Id, farm.Id, field.Id, truck.Id, bin.Id, crop.Id, unload.Id };
         List<string> sentObjects;
@@ -186,7 +187,8 @@ public class CoreTests
             await pending.QueueOperations(new List<IPendingOperation>
             {
                 new FarmOperation(FarmOperationType.Add, client), new FarmOperation(FarmOperationType.Add, farm), new FarmOperation(FarmOperationType.Add, field),
-                new FarmOperation(FarmOperationType.Add, truck), new FarmOperation(FarmOperationType.Add, bin), new FarmOperation(FarmOperationType.Add, crop)
+                new FarmOperation(FarmOperationType.Add, truck), new FarmOperation(FarmOperationType.Add, bin), new FarmOperation(FarmOperationType.Add, crop),
+                new FarmOperation(FarmOperationType.Add, offset)
             });
             pending.GrantExecutePermission();
             Assert.True(SpinWait.SpinUntil(() => syncer.CurrentState == MasterDataState.Hold && !pending.PendingItemsExist, Core.Wait), syncer.CurrentState.ToString());
@@ -197,12 +199,20 @@ public class CoreTests
                 .Concat(farmInfo.Crops).Concat(manager.Loads.GetAllUnloads()).Where(o => ids.Contains((Guid)((dynamic)o).Id)).Select(Values).ToList();
 
             // A first sync: the cloud holds nothing, so the cart sends all it has.
-            var sent = await Transformer(core).TransformControllerDataToCloudDataSyncContainer(new ChecksumResponse());
+            var transformer = Transformer(core);
+            var sent = await transformer.TransformControllerDataToCloudDataSyncContainer(new ChecksumResponse());
             cloud = new FarmDataSyncContainer
             {
                 Clients = sent.ClientChecksums, Farms = sent.FarmChecksums, Fields = sent.FieldChecksums, Trucks = sent.TruckChecksums,
                 Bins = sent.BinChecksums, Crops = sent.CropChecksums, Unloads = sent.UnloadChecksums
             };
+
+            // The offsets sent, back from the cloud unchanged, give no operation; a changed one gives one edit.
+            Assert.Contains(sent.CropMoistureOffsetChecksums, o => o.Id == crop.Id);
+            Assert.Empty(transformer.TransformFarmDataFromCloudToPendingOperations(new FarmDataSyncContainer { CropMoistureOffsets = sent.CropMoistureOffsetChecksums }));
+            var changed = new TormeVan.Cloud.Models.MoistureOffset(true) { Id = crop.Id, Offset = 1.5, LastModifiedDate = date.AddDays(1) };
+            var edit = (FarmOperation)Assert.Single(transformer.TransformFarmDataFromCloudToPendingOperations(new FarmDataSyncContainer { CropMoistureOffsets = [changed] }));
+            Assert.Equal((FarmOperationType.Edit, crop.Id, 1.5), (edit.OperationType, edit.Offset.CropId, edit.Offset.Offset));
         }
 
         // The cloud's records, on a cart that lacks them, become the operations that add the same objects.

@@ -102,13 +102,15 @@ public class ContainerTests : IDisposable
         var weight = _master.GetParameterContainer<IMerlinWeightParameter>(ContainerId.MerlinWeight);
         var changed = new ManualResetEventSlim();
         weight.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(IMerlinWeightParameter.CartWeight)) changed.Set(); };
-        // The cart weight is the first field of the Merlin weight, in thousandths.
+        // The cart weight is the first field of the Merlin weight, the EMA weight the one at byte 46; both in thousandths.
         _standIn.Execute("set MERLIN_WEIGHT@0 12345678");
+        _standIn.Execute("set MERLIN_WEIGHT@46 2345678");
 
         _sending.Polling = true;
 
         Assert.True(changed.Wait(Wait), "no weight");
         Assert.Equal(12345.678, weight.CartWeight, 3);
+        Assert.True(SpinWait.SpinUntil(() => Math.Abs(weight.EmaWeight - 2345.678) < 0.0005, Wait), $"EMA weight {weight.EmaWeight}");
     }
 
     [Fact]
