@@ -144,10 +144,11 @@ public sealed class BinUnloadPendingTests : AppTestBase
     }
 
     /// <summary>Starts with the controller's two unloads pulled and opens their list as the field page's view unloads does.</summary>
-    private void OpenUnloads()
+    private void OpenUnloads(Dictionary<string, string> preferences = null)
     {
         ControllerUnloads();
-        StartAsMaster();
+        Start(more: preferences);
+        WaitForMaster();
         var data = _phone.Services.GetRequiredService<IMasterDataManager>();
         WaitFor(() => data.ViewableUnloads.Count() == 2, 30);
         Open("UnloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
@@ -157,7 +158,7 @@ public sealed class BinUnloadPendingTests : AppTestBase
     [Fact]
     public void Unloads_EditedAndMovedToTruckload_ExecutedToControllerUnloadFile()
     {
-        OpenUnloads();
+        OpenUnloads(new() { ["TEMPERATURE_UNIT_KEY"] = ((int)TemperatureUnit.F).ToString() });
         TapButtonAfter("8,500 kg |", 0, "Tap area");
         WaitForScreen("Edit Unload");
         // A zero weight is refused and the unload keeps its weight.
@@ -167,6 +168,8 @@ public sealed class BinUnloadPendingTests : AppTestBase
         _phone.Run("answer Ok");
         Tap("Button: unload amount");
         _phone.Run("answer 9000");
+        Tap("Button: temperature");
+        _phone.Run("answer 68");
         Tap("Button: truck");
         WaitForScreen("Default Truck |");
         TapButtonAfter("Default Truck |", 0, "Tap area");
@@ -185,12 +188,22 @@ public sealed class BinUnloadPendingTests : AppTestBase
             return new CrcFileService(new Logs(), new VelmezoSerializer(new Logs())).ReadSerializedData<List<Load>>(file);
         }
         WaitFor(() => Sent().Any(u => u.Weight == 9000), 30);
+        // 68 °F entered is kept in Celsius.
+        Assert.Equal(20, Sent().Single(u => u.Weight == 9000).CropTemperature);
         // The field's total follows the edit (12,000 + 9,000 kg).
         var field = _phone.Services.GetRequiredService<IMasterDataManager>().FarmInfo.Fields.Single(f => f.Id == EConstants.DefaultGuid);
         Assert.Equal(21000, field.AccumulatedWeightKg);
         Assert.Single(Sent().Select(u => u.TruckloadId).Distinct());
         Open("TruckloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));
         WaitForScreen("Label: 21,000 kg");
+    }
+
+    [Fact]
+    public void SelectBin_OpenedWithoutAttributes_ListsTheCurrentBins()
+    {
+        StartAsMaster();
+        _phone.Run("open SelectBinPage");
+        WaitForScreen("Default Bin |");
     }
 
     [Fact]

@@ -199,6 +199,10 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
         _phone.Run($"pick {list} 23");
         Tap("Button: Set value");
         WaitFor(() => Stored("1028", "5"));
+        // Shown again (back from a page opened over it), the page lists each parameter once.
+        _phone.Run("open CloudRegistrationPage");
+        _phone.Run("back");
+        Element("List: 23 rows");
     }
 
     [Fact]

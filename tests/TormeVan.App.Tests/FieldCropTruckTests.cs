@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using ControllerStandIn;
+using TormeVan.Common;
 using TormeVan.Common.Enums;
 using TormeVan.Maui.Features.CropOperations.Pages;
 using TormeVan.Maui.Features.FieldOperations.Pages;
@@ -168,6 +169,21 @@ public sealed class FieldCropTruckTests : AppTestBase
         WaitFor(() => ControllerFile("farmInfo.bin").Contains("Grain Hauler (2)"));
         Open("SelectTruckPage", new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true));
         WaitForScreen("Grain Hauler | 0.000/50,000.000 kg");
+    }
+
+    [Fact]
+    public void Truck_VolumeAlarmInCubicMetres_KeptAsItsWeightAtTheCropDensity()
+    {
+        Start(more: new() { ["VOLUME_UNIT_VALUE_KEY"] = ((int)VolumeUnit.m3).ToString() });
+        WaitForMaster();
+        Open("SelectTruckPage", new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true));
+        var trucks = _phone.OnUi(() => (SelectTruckPageViewModel)Shell.Current.CurrentPage.BindingContext);
+        _phone.OnUi(() => trucks.AddNewCommand.ExecuteAsync(null));
+        WaitForScreen("Add Truck");
+        Enter("Volume Est. Alarm 1", "1");
+        var density = _phone.Services.GetRequiredService<TormeVan.Farm.FarmObjects.IActiveFarmObjects>().ActiveCrop.Density;
+        var form = _phone.OnUi(() => (TruckFormPageViewModel)Shell.Current.CurrentPage.BindingContext);
+        Assert.Equal(Math.Round(UnitSettings.Current.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertM3ToBu(1), density)), form.TempTruck.WeightAlarm1Kg);
     }
 
     [Fact]
