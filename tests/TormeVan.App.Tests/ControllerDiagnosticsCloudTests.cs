@@ -173,7 +173,9 @@ public sealed class ControllerDiagnosticsCloudTests : AppTestBase, IDisposable
         WaitForScreen("Toast: Cloud login unauthorized");
         _phone.Run($"type {Element("Entry 'Password'")} wheat-2026");
         Tap("Button: Login");
-        WaitForScreen("Alert 'Changes will be queued'");
+        // The sync after the login ends with the cloud's status; the cloud gives back nothing new, so nothing is queued.
+        WaitFor(() => _phone.OnUi(() => Page<CloudSyncPageViewModel>().LastSync) != "Never", 30);
+        Assert.DoesNotContain(_phone.Dialogs, d => d.Title == "Changes will be queued");
         var token = _phone.OnUi(() => Page<CloudSyncPageViewModel>().VelmezoSavedProperties.CloudBearerToken);
         using var http = new HttpClient { DefaultRequestHeaders = { { "Authorization", "Bearer " + token } } };
         Assert.Contains("\"Default Field\"", http.GetStringAsync(_cloud.Url + TormeVan.Cloud.Services.SyvofenCloudRestService.RestoreEndpoint).Result);
