@@ -70,9 +70,9 @@ public abstract class AppTestBase : IDisposable
     }
 
     /// <summary>Starts the app against the controller with files and waits until it is master.</summary>
-    protected void StartAsMaster()
+    protected void StartAsMaster(Dictionary<string, string> more = null)
     {
-        Start();
+        Start(more: more);
         WaitForMaster();
     }
 

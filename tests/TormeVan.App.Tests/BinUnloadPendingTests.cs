@@ -147,8 +147,7 @@ public sealed class BinUnloadPendingTests : AppTestBase
     private void OpenUnloads(Dictionary<string, string> preferences = null)
     {
         ControllerUnloads();
-        Start(more: preferences);
-        WaitForMaster();
+        StartAsMaster(preferences);
         var data = _phone.Services.GetRequiredService<IMasterDataManager>();
         WaitFor(() => data.ViewableUnloads.Count() == 2, 30);
         Open("UnloadSelectPage", new UnloadSelectPageViewModelAttributes(PageDataType.Current, true, true, new FarmInfoFilter()));

@@ -174,8 +174,7 @@ public sealed class FieldCropTruckTests : AppTestBase
     [Fact]
     public void Truck_VolumeAlarmInCubicMetres_KeptAsItsWeightAtTheCropDensity()
     {
-        Start(more: new() { ["VOLUME_UNIT_VALUE_KEY"] = ((int)VolumeUnit.m3).ToString() });
-        WaitForMaster();
+        StartAsMaster(new() { ["VOLUME_UNIT_VALUE_KEY"] = ((int)VolumeUnit.m3).ToString() });
         Open("SelectTruckPage", new SelectTruckPageViewModelAttributes(SelectTruckPageViewModelAction.SelectTruck, PageDataType.Current, true));
         var trucks = _phone.OnUi(() => (SelectTruckPageViewModel)Shell.Current.CurrentPage.BindingContext);
         _phone.OnUi(() => trucks.AddNewCommand.ExecuteAsync(null));
