@@ -309,7 +309,7 @@ namespace TormeVan.Maui.Features.TruckOperations.Pages
             if (result.Ok)
             {
                 if (double.TryParse(result.Text, out double number))
-                    KgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(number), _activeFarmObjects.ActiveCrop.Density);
+                    KgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(number, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
 
                 // The same alarm check as the weight prompt applies, because the volume is
                 // validated only after conversion to kilograms.
@@ -385,7 +385,7 @@ namespace TormeVan.Maui.Features.TruckOperations.Pages
             if (result.Ok)
             {
                 if (double.TryParse(result.Text, out double number))
-                    KgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(number), _activeFarmObjects.ActiveCrop.Density);
+                    KgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(number, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
 
                 if (Verify.TruckWeightAlarm(KgValue))
                     WeightAlarm2 = (uint)Math.Round(KgValue);
@@ -460,7 +460,7 @@ namespace TormeVan.Maui.Features.TruckOperations.Pages
             if (result.Ok)
             {
                 if (double.TryParse(result.Text, out double number))
-                    KgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(number), _activeFarmObjects.ActiveCrop.Density);
+                    KgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(number, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
 
                 if (Verify.TruckWeightAlarm(KgValue))
                     WeightAlarm3 = (uint)Math.Round(KgValue);
@@ -534,7 +534,7 @@ namespace TormeVan.Maui.Features.TruckOperations.Pages
             if (result.Ok)
             {
                 if (double.TryParse(result.Text, out double number))
-                    KgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(number), _activeFarmObjects.ActiveCrop.Density);
+                    KgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(number, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
 
                 if (Verify.TruckWeightAlarm(KgValue))
                     WeightAlarm4 = (uint)Math.Round(KgValue);

@@ -539,11 +539,10 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                // The entry, in the selected volume unit, goes to bushels and through
-                // ConvertBushelsToKg with the active crop's density and
+                // The entry, in the selected volume unit, goes to kg at the active crop's density and
                 // lands in WeightAlarm1Kg, the same field the weight prompt sets. Whichever of the
                 // two prompts ran last decides alarm 1.
-                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
+                kgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(value, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
             }
 
             if (Verify.TruckWeightAlarm(kgValue))
@@ -607,7 +606,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
+                kgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(value, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
             }
 
             if (Verify.TruckWeightAlarm(kgValue))
@@ -671,7 +670,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                kgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
+                kgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(value, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
             }
 
             if (Verify.TruckWeightAlarm(kgValue))
@@ -735,7 +734,7 @@ public partial class TruckFormPageViewModel : BasePageViewModel
         {
             if (double.TryParse(response.Text, out double value))
             {
-                KgValue = UnitSettings.WeightConverter.ConvertBushelsToKg(UnitManager.ConvertFromSelectedVolumeToBushels(value), _activeFarmObjects.ActiveCrop.Density);
+                KgValue = UnitSettings.WeightConverter.ConvertVolumeValueToKg(value, _activeFarmObjects.ActiveCrop.Density, UnitSettings.VolumeUnit);
             }
 
             if (Verify.TruckWeightAlarm(KgValue))
